@@ -5,15 +5,24 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using System.Collections;
-using FT.GenericDBManipulation;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using MSMQHandler;
 
 namespace LORVETRO.UserBL
 {
     public class AdminUser : BaseUser
     {
+        /// <summary>
+        /// A user's status (nStatus).
+        /// </summary>
+        public enum USER_STATUS
+        {
+            ACTIVE = 1,
+            INACTIVE = 2,
+            DELETE = 3
+        }
+
         private Dictionary<string, string> dcMappedCategories = null;
         private Dictionary<string, string> dcMappedBranches = null;
         private string strLastLoginTime = string.Empty;

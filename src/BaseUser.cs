@@ -1,4 +1,4 @@
-using FT.ConstantsBL;
+using LORVETRO.ConstantsBL;
 
 namespace LORVETRO.UserBL
 {

@@ -1,8 +1,8 @@
 using System;
 
-using FT.GenericBL;
-using GenericDBManipulation;
-using FT.ConstantsBL;
+using LORVETRO.GenericBL;
+using LORVETRO.GenericDBManipulation;
+using LORVETRO.ConstantsBL;
 
 
 namespace LORVETRO.UserBL

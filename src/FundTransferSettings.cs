@@ -1,4 +1,4 @@
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;

@@ -3,17 +3,11 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using FT.GenericBL;
-using FT.GenericDBManipulation;
-using GenericResponse;
-using RestDataContracts;
-using Constants;
+using LORVETRO.GenericBL;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using MessageQueueHandler;
 using Newtonsoft.Json.Linq;
-using FT.RENBEMEXEncryption;
 using System.Web;
 
 
@@ -24,7 +18,7 @@ namespace LORVETRO.UserBL
     /// the valid rows in a holding table under the transaction id, runs the stored procedure that
     /// applies them, and returns that transaction's error log.
     /// </summary>
-    public class User : BaseUser
+    public partial class User : BaseUser
     {
         #region Private Methods
 

@@ -1,5 +1,3 @@
-using Constants;
-using RENBEMEXEncryption;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Collections.Generic;
@@ -7,15 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
-using static Constants.CommonConstants;
-using DataAccess = GenericDAL.DataAccess;
-using objADOUtility = GenericDAL.ADOUtilities;
-using CL = FT.GenericBL.CommonLogic;
-using GenConfig = FT.GenericBL.GenericConfigManager;
-using objModel = Constants.Models;
-using DisplayText = Constants.DisplayText;
-using objEBuzzCommon = eBuzzBL.Common;
-using objShows = RestDataContracts.Shows;
+using GenConfig = LORVETRO.GenericBL.GenericConfigManager;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Web;
@@ -323,7 +313,7 @@ namespace LORVETRO.UserBL
                     // Errors from either procedure are logged and swallowed. The caller receives
                     // whatever tables were filled before the failure, which may be none, and gets
                     // no separate failure signal.
-                    FT.GenericBL.ErrorLog.WriteLog("User.cs", "UploadMFAdditionalDetails", GenConfig.EXCEPTION_STACKTRACE_STATUS, ex);
+                    GenericBL.ErrorLog.WriteLog("User.cs", "UploadMFAdditionalDetails", GenConfig.EXCEPTION_STACKTRACE_STATUS, ex);
                 }
                 finally
                 {
@@ -348,9 +338,9 @@ namespace LORVETRO.UserBL
         /// Passes the XML as the single parameter of the stored procedure. Exceptions propagate to
         /// the caller, and the returned response is never populated from the result.
         /// </summary>
-        public static FT.GenericBL.GenericResponse SaveUsersDetailsUpload(AdminUser objUser, string strUsersDetailsXML)
+        public static GenericBL.GenericResponse SaveUsersDetailsUpload(AdminUser objUser, string strUsersDetailsXML)
         {
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
 
             // The Database instance is resolved from the configured connection-string name on
             // every call.
@@ -368,9 +358,9 @@ namespace LORVETRO.UserBL
         /// Saves bank details from XML through a stored procedure. Exceptions propagate, and the
         /// response carries only its default values.
         /// </summary>
-        public static FT.GenericBL.GenericResponse SaveUsersBankDetails(AdminUser objUser, string strBankDetailsXML)
+        public static GenericBL.GenericResponse SaveUsersBankDetails(AdminUser objUser, string strBankDetailsXML)
         {
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
 
             Database database = DatabaseFactory.CreateDatabase(GenConfig.WEBADMIN_CONN_STRING, true);
 
@@ -386,9 +376,9 @@ namespace LORVETRO.UserBL
         /// Saves depository details from XML through a stored procedure. As with the bank details,
         /// errors propagate and the response is left at its defaults.
         /// </summary>
-        public static FT.GenericBL.GenericResponse SaveUsersDPDetails(AdminUser objUser, string strDPDetailsXML)
+        public static GenericBL.GenericResponse SaveUsersDPDetails(AdminUser objUser, string strDPDetailsXML)
         {
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
 
             Database database = DatabaseFactory.CreateDatabase(GenConfig.WEBADMIN_CONN_STRING, true);
 
@@ -401,9 +391,9 @@ namespace LORVETRO.UserBL
         /// Reads the default password of a group. Any failure is reported as status false with an
         /// empty string, never as an exception.
         /// </summary>
-        public static FT.GenericBL.GenericResponse GetDefaultPassword(string strConnection, string strGroupId)
+        public static GenericBL.GenericResponse GetDefaultPassword(string strConnection, string strGroupId)
         {
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
 
             Database database = DatabaseFactory.CreateDatabase(strConnection, true);
 
@@ -429,9 +419,9 @@ namespace LORVETRO.UserBL
         /// Queues password-reset mails described by the XML. WA292 is added only when at least one
         /// row was inserted, and WA293 only on an exception.
         /// </summary>
-        public static FT.GenericBL.GenericResponse ResetMultiplePwds(string strConnection, string strUserPwdXml, string strLoginUserId)
+        public static GenericBL.GenericResponse ResetMultiplePwds(string strConnection, string strUserPwdXml, string strLoginUserId)
         {
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
             objResponse.Messages = new List<string>();
             Database database = DatabaseFactory.CreateDatabase(strConnection, true);
             // Starts at -1 so the success branch is reached only when the procedure actually
@@ -446,13 +436,13 @@ namespace LORVETRO.UserBL
                 if (intRows > 0)
                 {
                     objResponse.ResponseStatus = true;
-                    objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA292"));
+                    objResponse.Messages.Add(GenericBL.MsgManager.GetMsgCodeValue("WA292"));
                 }
             }
             catch
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA293"));
+                objResponse.Messages.Add(GenericBL.MsgManager.GetMsgCodeValue("WA293"));
             }
             return objResponse;
         }
@@ -461,9 +451,9 @@ namespace LORVETRO.UserBL
         /// Same flow as ResetMultiplePwds, but queues the requests through the PM-specific
         /// procedure. It uses the same WA292 and WA293 message codes.
         /// </summary>
-        public static FT.GenericBL.GenericResponse ResetMultiplePwdsForPM(string strConnection, string strUserPwdXml, string strLoginUserId)
+        public static GenericBL.GenericResponse ResetMultiplePwdsForPM(string strConnection, string strUserPwdXml, string strLoginUserId)
         {
-            FT.GenericBL.GenericResponse objResponse = new FT.GenericBL.GenericResponse();
+            GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
             objResponse.Messages = new List<string>();
             Database database = DatabaseFactory.CreateDatabase(strConnection, true);
             int intRows = -1;
@@ -475,13 +465,13 @@ namespace LORVETRO.UserBL
                 if (intRows > 0)
                 {
                     objResponse.ResponseStatus = true;
-                    objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA292"));
+                    objResponse.Messages.Add(GenericBL.MsgManager.GetMsgCodeValue("WA292"));
                 }
             }
             catch
             {
                 objResponse.ResponseStatus = false;
-                objResponse.Messages.Add(FT.GenericBL.MsgManager.GetMsgCodeValue("WA293"));
+                objResponse.Messages.Add(GenericBL.MsgManager.GetMsgCodeValue("WA293"));
             }
             return objResponse;
         }

@@ -1,6 +1,5 @@
 using LORVETRO.GenericBL;
 
-using MSMQHandler.Messaging;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
@@ -9,7 +8,7 @@ using System.Data;
 using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
-using LORVETRO.eBuzzBL;
+using eBuzzBL;
 
 namespace LORVETRO.UserBL
 {

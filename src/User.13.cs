@@ -7,50 +7,11 @@ using System.IO;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 namespace LORVETRO.UserBL
 {
-    public class User : BaseUser
+    public partial class User : BaseUser
     {
-        private const string DBColTransactionId = "sTransactionId";
-        private const string DBColGroupId = "sGroupId";
-        private const string DBColEnteredBy = "sEnteredBy";
-        private const string DBColStatus = "nStatus";
-        private const string CSVColGroupId = "Group Id";
-        private const string CSVColClientId = "Client Id";
-        private string strManagerVersion;
-        public string ActivationGUID { get; set; }
-        public string IncrementalId { get; set; }
-        public int Status { get; set; }
-        public bool LoginThroughOdin { get; set; }
-        public bool OdinUser { get; set; }
-        public string Mode { get; set; }
-        public string DateOfBirth { get; set; }
-        public string Gender { get; set; }
-        public string FatherHusbandName { get; set; }
-        public string PANNo { get; set; }
-
-        public string AddressLine1 { get; set; }
-        public string AddressLine2 { get; set; }
-        public string AddressLine3 { get; set; }
-        public string State { get; set; }
-        public string City { get; set; }
-        public string Country { get; set; }
-        public string PINCode { get; set; }
-        public byte[] Phone { get; set; }
-        public byte[] MobileNo { get; set; }
-        public byte[] EMailId { get; set; }
-        public string Fax { get; set; }
-        public string Occupation { get; set; }
-        public string TaxStatus { get; set; }
-        public bool IsKYCCompleted { get; set; }
-        public bool IsForm60Submitted { get; set; }
-        public int PwdSendMode { get; set; }
-        public UserInfo UserInfo { get; }
-        private string strEnteredBy;
-        private byte[] strEmailId;
-        public string NewUserRegistrationId { get; set; }
-        private string strManagerIp;
 
         #region Method for getting users mapped to some other user
 

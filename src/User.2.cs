@@ -7,12 +7,9 @@ using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Xml;
 
-using FT.GenericBL;
-using FT.RestDataContracts.DataContracts.CommonDataContracts;
-using FT.RestDataContracts.DataContracts.UserDataContracts;
+using LORVETRO.GenericBL;
+using LORVETRO.ConstantsBL;
 using System.Web;
-using FT.SecureDataExchange;
-using RestDataContracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

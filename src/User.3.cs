@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Xml;
 using System.Security;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.UserBL
 {

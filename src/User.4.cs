@@ -1,20 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using LORVETRO.ApplicationFormBL;
-using LORVETRO.MQHandler;
 using LORVETRO.GenericBL;
-using LORVETRO.eBusinessUsers;
-using LORVETRO.GenericBL.RestMethods;
-using LORVETRO.GenericDBManipulation.DBManipulation.DA;
-using LORVETRO.BondsBL;
-using LORVETRO.Constants;
+using LORVETRO.ConstantsBL;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Text;
 using System.Linq;
-using RestDataContracts.API.Response;
-using RestDataContracts.API.Response.MF;
 
 namespace LORVETRO.UserBL
 {

@@ -5,16 +5,13 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using LORVETRO.GenericDBManipulation;
-using LORVETRO.MSMQHandler;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using eBuzzBL;
 using System.Text.RegularExpressions;
-using LORVETRO.Constants;
+using LORVETRO.ConstantsBL;
 using Microsoft.SqlServer.Server;
-using LORVETRO.RestDataContracts;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using LORVETRO.FTILEncryption;
 using System.Web;
 
 namespace LORVETRO.UserBL

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using System.Text;
 using Newtonsoft.Json.Converters;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 
 namespace LORVETRO.UserBL
 {
@@ -1050,60 +1050,6 @@ namespace LORVETRO.UserBL
 
             // bValid is true only when no rule above appended a message.
             return bValid;
-        }
-
-        /// <summary>
-        /// Get user list
-        /// </summary>
-        /// <param name="objUser"></param>
-        /// <returns></returns>
-        public static GenericResponse GetUserList(int nMaxRecords, AdminUser objUser, string strLoginId, string strGroupId, string strClientId,
-            string strFirstName, string strLastName, string strBranchId, string strCategory, string strStatus,
-            string strMode, int iCriteria, string strUserIdXml, string strMobileNo, string strEmailId,
-            string strManagerIp, string strFromDate, string strToDate, string strODINCategory)
-        {
-            // This searches admin-database users with the given filters and returns the first
-            // result table in ResponseObject.
-            GenericResponse genRes = new GenericResponse();
-
-            Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            // A blank ODIN category is sent as -1. Any other value must parse as an integer, or
-            // Convert.ToInt32 throws a FormatException before the query runs.
-            int iODINCategory = -1;
-            if (String.IsNullOrEmpty(strODINCategory))
-                iODINCategory = -1;
-            else
-                iODINCategory = Convert.ToInt32(strODINCategory);
-
-            // With an object array, the Data Access Block discovers the procedure's parameters and
-            // assigns these values by position. The order here must match the parameter order of
-            // stp_WAGetUserList exactly.
-            DataSet ds = db.ExecuteDataSet("stp_WAGetUserList"
-                , new object[] { nMaxRecords, strLoginId, strGroupId,
-                                 strClientId, strBranchId,
-                                 strFirstName, strLastName, strCategory,
-                                 strStatus, strMode, iCriteria, strUserIdXml, strMobileNo, strEmailId, strManagerIp, strFromDate, strToDate
-                                 ,0
-                                    , iODINCategory,string.Empty
-            });
-
-            // A returned DataSet is treated as success even when its first table has no rows.
-            // Tables[0] assumes the procedure returns at least one result set.
-            if (ds != null)
-            {
-                genRes.ResponseObject = ds.Tables[0];
-                genRes.ResponseStatus = true;
-            }
-            else
-            {
-                // "No Records found!" is added only when no DataSet comes back at all, not when
-                // the table is empty.
-                genRes.ResponseObject = null;
-                genRes.ResponseStatus = false;
-                genRes.Messages.Add("No Records found!");
-            }
-
-            return genRes;
         }
 
     }

@@ -1,5 +1,3 @@
-using FT.CryptographyProvider;
-using FT.EncryptionLib;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Win32;
 using System;
@@ -90,7 +88,7 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception ex)
                 {
-                    FT.GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedData", FT.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedData", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 }
             }
             else if (strUploadIdentifier.Equals(((int)UploadIdentifiers.BankDetails).ToString()))
@@ -362,7 +360,7 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception ex)
                 {
-                    FT.GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedPwdPTNData", FT.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedPwdPTNData", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 }
             }
 
@@ -525,7 +523,7 @@ namespace LORVETRO.UserBL
                 {
                     // Exceptions are logged and not rethrown. dsResult then holds whatever was
                     // filled, possibly nothing.
-                    FT.GenericBL.ErrorLog.WriteLog("User.cs", "UploadUserDetails", FT.GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    GenericBL.ErrorLog.WriteLog("User.cs", "UploadUserDetails", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 }
                 finally
                 {

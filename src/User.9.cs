@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.SqlClient;
 using LORVETRO.GenericBL;
 using System.Data;
-using Constants;
 
 
 

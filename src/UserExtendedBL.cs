@@ -10,13 +10,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Xml.Serialization;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using FT.GenericBL;
-using FT.Constants;
-using FTEncryption;
+using LORVETRO.GenericBL;
+using LORVETRO.ConstantsBL;
 using System.Linq;
 using System.Web.SessionState;
 using Newtonsoft.Json;
-using MQHANDLERCOMCLASS;
 #endregion
 
 namespace LORVETRO.UserBL
@@ -168,7 +166,7 @@ namespace LORVETRO.UserBL
             if (bStartsfromService != true)
             {
 
-                if (FT.GenericBL.AdminConfigManager.CLIENTID_AUTOGENERATION_FLAG == "OFF")
+                if (GenericBL.AdminConfigManager.CLIENTID_AUTOGENERATION_FLAG == "OFF")
                     validateMobileNo = true;
                 else
                 {
@@ -298,12 +296,12 @@ namespace LORVETRO.UserBL
                         // reported as invalid.
                         switch (iProductsAllowed1)
                         {
-                            case (int)ProductsAllowed.ALL:
-                            case (int)ProductsAllowed.EQ:
-                            case (int)ProductsAllowed.MF:
-                            case (int)ProductsAllowed.GI:
-                            case (int)ProductsAllowed.FD:
-                            case (int)ProductsAllowed.PF:
+                            case (int)ConstantsBL.ProductsAllowed.ALL:
+                            case (int)ConstantsBL.ProductsAllowed.EQ:
+                            case (int)ConstantsBL.ProductsAllowed.MF:
+                            case (int)ConstantsBL.ProductsAllowed.GI:
+                            case (int)ConstantsBL.ProductsAllowed.FD:
+                            case (int)ConstantsBL.ProductsAllowed.PF:
                                 break;
                             default:
                                 sbErrorReport.Append("Products Allowed is Invalid | ");
@@ -327,12 +325,12 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("First Name cannot be of more than " + 40 + " characters | ");
                 blnValidation = false;
             }
-            else if (!FT.GenericBL.GenericMethods.IsName(strFName))
+            else if (!GenericBL.GenericMethods.IsName(strFName))
             {
                 sbErrorReport.Append("First Name contains special character | ");
                 blnValidation = false;
             }
-            else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strFName, "Y"))
+            else if (!GenericBL.GenericMethods.ContainPipeOrComma(strFName, "Y"))
             {
                 sbErrorReport.Append("First Name should not contain pipe or comma | ");
                 blnValidation = false;
@@ -344,12 +342,12 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("Last Name cannot be of more than " + 40 + " characters | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsName(strLName))
+                else if (!GenericBL.GenericMethods.IsName(strLName))
                 {
                     sbErrorReport.Append("Last Name contains special character | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strLName, "Y"))
+                else if (!GenericBL.GenericMethods.ContainPipeOrComma(strLName, "Y"))
                 {
                     sbErrorReport.Append("Last Name should not contain pipe or comma | ");
                     blnValidation = false;
@@ -367,12 +365,12 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("FULL Name cannot be of more than " + 40 + " characters | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsName(strFullName))
+                else if (!GenericBL.GenericMethods.IsName(strFullName))
                 {
                     sbErrorReport.Append("FULL Name contains special character | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strFullName, "Y"))
+                else if (!GenericBL.GenericMethods.ContainPipeOrComma(strFullName, "Y"))
                 {
                     sbErrorReport.Append("FULL Name should not contain pipe or comma | ");
                     blnValidation = false;
@@ -384,7 +382,7 @@ namespace LORVETRO.UserBL
             bool blnIsValidDate = true;
             // Date of birth may be empty only when the products value is FD. Anything longer than
             // 20 characters is rejected before it is parsed.
-            if (strDOB.Length == 0 && iProductsAllowed1 != (int)ProductsAllowed.FD)
+            if (strDOB.Length == 0 && iProductsAllowed1 != (int)ConstantsBL.ProductsAllowed.FD)
             {
                 sbErrorReport.Append("Date Of Birth is not provided | ");
                 blnIsValidDate = false;
@@ -398,13 +396,13 @@ namespace LORVETRO.UserBL
             }
             else if (strDOB.Length > 0)
             {
-                if (!FT.GenericBL.GenericMethods.IsDate(strDOB))
+                if (!GenericBL.GenericMethods.IsDate(strDOB))
                 {
                     sbErrorReport.Append("Date Of Birth is not in DD/MM/YYYY format | ");
                     blnIsValidDate = false;
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsLessThanCurrentDate(strDOB))
+                else if (!GenericBL.GenericMethods.IsLessThanCurrentDate(strDOB))
                 {
                     sbErrorReport.Append("Date Of Birth cannot be greater than or equal to current date | ");
                     blnIsValidDate = false;
@@ -448,7 +446,7 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("PAN cannot be of more than " + 10 + " characters | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsValidPANFormat(strPAN))
+                else if (!GenericBL.GenericMethods.IsValidPANFormat(strPAN))
                 {
                     if (!objUser.AllowedSpecialPANs.Contains(strPAN))
                     {
@@ -456,7 +454,7 @@ namespace LORVETRO.UserBL
                         blnValidation = false;
                     }
                 }
-                else if (!FT.GenericBL.GenericMethods.IsValidPAN(strPAN))
+                else if (!GenericBL.GenericMethods.IsValidPAN(strPAN))
                 {
                     if (!objUser.AllowedSpecialPANs.Contains(strPAN))
                     {
@@ -521,7 +519,7 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("PIN Code cannot be of more than " + 6 + " characters | ");
                 blnValidation = false;
             }
-            else if (!FT.GenericBL.GenericMethods.IsNumeric(strPinCode))
+            else if (!GenericBL.GenericMethods.IsNumeric(strPinCode))
             {
                 sbErrorReport.Append("PIN Code should be numeric | ");
                 blnValidation = false;
@@ -538,7 +536,7 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("EmailId should not be more than " + 50 + " characters | ");
                 blnValidation = false;
             }
-            else if (!FT.GenericBL.GenericMethods.IsValidEmail(strEmail))
+            else if (!GenericBL.GenericMethods.IsValidEmail(strEmail))
             {
                 sbErrorReport.Append("EmailId is not in proper format | ");
                 blnValidation = false;
@@ -550,7 +548,7 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("Phone No should not be more than " + 20 + " characters | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsNumeric(strPhone))
+                else if (!GenericBL.GenericMethods.IsNumeric(strPhone))
                 {
                     sbErrorReport.Append("Phone No should be numeric | ");
                     blnValidation = false;
@@ -568,7 +566,7 @@ namespace LORVETRO.UserBL
                 }
                 else
                 {
-                    if (!FT.GenericBL.GenericMethods.IsValidMobileNo(strMobile))
+                    if (!GenericBL.GenericMethods.IsValidMobileNo(strMobile))
                     {
                         sbErrorReport.Append("Mobile No is not in proper format | ");
                         blnValidation = false;
@@ -587,7 +585,7 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("Fax No should not be more than " + 20 + " characters | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsNumeric(strFax))
+                else if (!GenericBL.GenericMethods.IsNumeric(strFax))
                 {
                     sbErrorReport.Append("Fax No should be numeric | ");
                     blnValidation = false;
@@ -608,7 +606,7 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("Communication Mode should not be more than " + 1 + " characters | ");
                 blnValidation = false;
             }
-            else if (!FT.GenericBL.GenericMethods.IsNumeric(strCommunicationMode))
+            else if (!GenericBL.GenericMethods.IsNumeric(strCommunicationMode))
             {
                 sbErrorReport.Append("Communication Mode should be numeric | ");
                 blnValidation = false;
@@ -641,7 +639,7 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("Father-Husband Name should not be more than " + 50 + " characters | ");
                     blnValidation = false;
                 }
-                else if (!FT.GenericBL.GenericMethods.IsName(strFatherHusbandName))
+                else if (!GenericBL.GenericMethods.IsName(strFatherHusbandName))
                 {
                     sbErrorReport.Append("Father-Husband Name contains special character | ");
                     blnValidation = false;
@@ -746,12 +744,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("2nd Applicant First Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMF2ndAppFirstName))
+                    else if (!GenericBL.GenericMethods.IsName(strMF2ndAppFirstName))
                     {
                         sbErrorReport.Append("2nd Applicant First Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMF2ndAppFirstName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMF2ndAppFirstName, "Y"))
                     {
                         sbErrorReport.Append("2nd Applicant First Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -764,12 +762,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("2nd Applicant Last Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMF2ndAppLastName))
+                    else if (!GenericBL.GenericMethods.IsName(strMF2ndAppLastName))
                     {
                         sbErrorReport.Append("2nd Applicant Last Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMF2ndAppLastName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMF2ndAppLastName, "Y"))
                     {
                         sbErrorReport.Append("2nd Applicant Last Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -782,7 +780,7 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("2nd Applicant PAN cannot be of more than " + 10 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsValidPANFormat(strMF2ndAppPANNo))
+                    else if (!GenericBL.GenericMethods.IsValidPANFormat(strMF2ndAppPANNo))
                     {
                         if (!objUser.AllowedSpecialPANs.Contains(strMF2ndAppPANNo))
                         {
@@ -790,7 +788,7 @@ namespace LORVETRO.UserBL
                             blnValidation = false;
                         }
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsValidPAN(strMF2ndAppPANNo))
+                    else if (!GenericBL.GenericMethods.IsValidPAN(strMF2ndAppPANNo))
                     {
                         if (!objUser.AllowedSpecialPANs.Contains(strMF2ndAppPANNo))
                         {
@@ -817,12 +815,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("3rd Applicant First Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMF3rdAppFirstName))
+                    else if (!GenericBL.GenericMethods.IsName(strMF3rdAppFirstName))
                     {
                         sbErrorReport.Append("3rd Applicant First Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMF3rdAppFirstName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMF3rdAppFirstName, "Y"))
                     {
                         sbErrorReport.Append("3rd Applicant First Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -835,12 +833,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("3rd Applicant Last Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMF3rdAppLastName))
+                    else if (!GenericBL.GenericMethods.IsName(strMF3rdAppLastName))
                     {
                         sbErrorReport.Append("3rd Applicant Last Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMF3rdAppLastName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMF3rdAppLastName, "Y"))
                     {
                         sbErrorReport.Append("3rd Applicant Last Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -853,7 +851,7 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("3rd Applicant PAN cannot be of more than " + 10 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsValidPANFormat(strMF3rdAppPANNo))
+                    else if (!GenericBL.GenericMethods.IsValidPANFormat(strMF3rdAppPANNo))
                     {
                         if (!objUser.AllowedSpecialPANs.Contains(strMF3rdAppPANNo))
                         {
@@ -861,7 +859,7 @@ namespace LORVETRO.UserBL
                             blnValidation = false;
                         }
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsValidPAN(strMF3rdAppPANNo))
+                    else if (!GenericBL.GenericMethods.IsValidPAN(strMF3rdAppPANNo))
                     {
                         if (!objUser.AllowedSpecialPANs.Contains(strMF3rdAppPANNo))
                         {
@@ -888,12 +886,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("MF Guardian First Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMFGuardianFirstName))
+                    else if (!GenericBL.GenericMethods.IsName(strMFGuardianFirstName))
                     {
                         sbErrorReport.Append("MF Guardian First Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMFGuardianFirstName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMFGuardianFirstName, "Y"))
                     {
                         sbErrorReport.Append("MF Guardian First Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -906,12 +904,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("MF Guardian Last Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMFGuardianLastName))
+                    else if (!GenericBL.GenericMethods.IsName(strMFGuardianLastName))
                     {
                         sbErrorReport.Append("MF Guardian Last Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMFGuardianLastName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMFGuardianLastName, "Y"))
                     {
                         sbErrorReport.Append("MF Guardian Last Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -924,7 +922,7 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("MF Guardian PAN cannot be of more than " + 10 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsValidPANFormat(strMFGuardianPANNo))
+                    else if (!GenericBL.GenericMethods.IsValidPANFormat(strMFGuardianPANNo))
                     {
                         if (!objUser.AllowedSpecialPANs.Contains(strMFGuardianPANNo))
                         {
@@ -932,7 +930,7 @@ namespace LORVETRO.UserBL
                             blnValidation = false;
                         }
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsValidPAN(strMFGuardianPANNo))
+                    else if (!GenericBL.GenericMethods.IsValidPAN(strMFGuardianPANNo))
                     {
                         if (!objUser.AllowedSpecialPANs.Contains(strMFGuardianPANNo))
                         {
@@ -959,12 +957,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("MF Guardian Date Of Birth is not in DD/MM/YYYY format | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsDate(strMFGuardianDOB))
+                    else if (!GenericBL.GenericMethods.IsDate(strMFGuardianDOB))
                     {
                         sbErrorReport.Append("MF Guardian Date Of Birth is not in DD/MM/YYYY format | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsLessThanCurrentDate(strMFGuardianDOB))
+                    else if (!GenericBL.GenericMethods.IsLessThanCurrentDate(strMFGuardianDOB))
                     {
                         sbErrorReport.Append("MF Guardian Date Of Birth cannot be greater than or equal to current date | ");
                         blnValidation = false;
@@ -982,12 +980,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("Nominee First Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMFNomineeFirstName))
+                    else if (!GenericBL.GenericMethods.IsName(strMFNomineeFirstName))
                     {
                         sbErrorReport.Append("Nominee First Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMFNomineeFirstName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMFNomineeFirstName, "Y"))
                     {
                         sbErrorReport.Append("Nominee First Name should not contain pipe or comma |");
                         blnValidation = false;
@@ -1000,12 +998,12 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("Nominee Last Name cannot be of more than " + 25 + " characters | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsName(strMFNomineeLastName))
+                    else if (!GenericBL.GenericMethods.IsName(strMFNomineeLastName))
                     {
                         sbErrorReport.Append("Nominee Last Name contains special character | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.ContainPipeOrComma(strMFNomineeLastName, "Y"))
+                    else if (!GenericBL.GenericMethods.ContainPipeOrComma(strMFNomineeLastName, "Y"))
                     {
                         sbErrorReport.Append("Nominee Last Name should not contain pipe or comma | ");
                         blnValidation = false;
@@ -1024,13 +1022,13 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("Nominee Date Of Birth is not in DD/MM/YYYY format | ");
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsDate(strMFNomineeDOB))
+                    else if (!GenericBL.GenericMethods.IsDate(strMFNomineeDOB))
                     {
                         sbErrorReport.Append("Nominee Date Of Birth is not in DD/MM/YYYY format | ");
                         blnIsValidNomineeDate = false;
                         blnValidation = false;
                     }
-                    else if (!FT.GenericBL.GenericMethods.IsLessThanCurrentDate(strMFNomineeDOB))
+                    else if (!GenericBL.GenericMethods.IsLessThanCurrentDate(strMFNomineeDOB))
                     {
                         sbErrorReport.Append("Nominee Date Of Birth cannot be greater than or equal to current date | ");
                         blnIsValidNomineeDate = false;
@@ -1150,7 +1148,7 @@ namespace LORVETRO.UserBL
                             blnValidation = false;
                             blnIsProperGender = true;
                         }
-                        if (blnIsValidDate && FT.GenericBL.GenericMethods.IsMinorUser(strDOB)
+                        if (blnIsValidDate && GenericBL.GenericMethods.IsMinorUser(strDOB)
                             && !strGender.Equals("NA"))
                         {
                             if (strMFGuardianFirstName.Length == 0)
@@ -1177,7 +1175,7 @@ namespace LORVETRO.UserBL
                     }
                     // A minor nominee also requires all four guardian fields. If both the investor
                     // and the nominee are minors, each guardian message can appear twice.
-                    if (blnIsValidNomineeDate && FT.GenericBL.GenericMethods.IsMinorUser(strMFNomineeDOB))
+                    if (blnIsValidNomineeDate && GenericBL.GenericMethods.IsMinorUser(strMFNomineeDOB))
                     {
                         if (strMFGuardianFirstName.Length == 0)
                         {
@@ -1202,7 +1200,7 @@ namespace LORVETRO.UserBL
                     }
                     // A guardian must not be a minor, judged by the same IsMinorUser rule used for
                     // the investor.
-                    if (strMFGuardianDOB.Length != 0 && FT.GenericBL.GenericMethods.IsMinorUser(strMFGuardianDOB))
+                    if (strMFGuardianDOB.Length != 0 && GenericBL.GenericMethods.IsMinorUser(strMFGuardianDOB))
                     {
                         sbErrorReport.Append("MF Guardian Date of Birth cannot be less than 18 years of age | ");
                         blnValidation = false;

@@ -2,19 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FT.GenericBL.Constants;
-using FT.GenericBL;
+using LORVETRO.GenericBL;
 using System.Data;
 using System.Data.Common;
-using RENBEMEX.Models.User;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using RestDataContracts;
-using static FT.GenericBL.GenericEnums;
-using Constants;
-using CommonMethods = FT.GenericBL.CommonMethods;
+using static LORVETRO.GenericBL.GenericEnums;
 using Newtonsoft.Json;
-using eBuzz.Models;
-using MSMQHandler.JSONMessaging.MessageTypes;
 
 namespace LORVETRO.UserBL
 {
@@ -140,7 +133,7 @@ namespace LORVETRO.UserBL
             bool isClientIdAutoGenerationOn = true;
             // When the flag is "OFF", the user id checks always run. When it is not "OFF", they
             // are skipped for OldATMTrader and CorporateAndRetail.
-            if (FT.GenericBL.AdminConfigManager.CLIENTID_AUTOGENERATION_FLAG == "OFF")
+            if (GenericBL.AdminConfigManager.CLIENTID_AUTOGENERATION_FLAG == "OFF")
                 isClientIdAutoGenerationOn = true;
             else
             {

@@ -1,6 +1,6 @@
-using FT.ConstantsBL;
-using FT.GenericBL;
-using GenericDBManipulation;
+using LORVETRO.ConstantsBL;
+using LORVETRO.GenericBL;
+using LORVETRO.GenericDBManipulation;
 using MSMQHandler;
 using System;
 using System.Data;

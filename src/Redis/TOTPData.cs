@@ -1,9 +1,6 @@
-using GenericBL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using Constants;
-using RestDataContracts;
 
 namespace LORVETRO.UserBL.Redis
 {
