@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using System.Web;
+using LORVETRO.GenericBL;
+
+namespace UserBL.Tests
+{
+    /// <summary>
+    /// Does the web host's part: an HttpContext whose cache works outside a web server.
+    /// </summary>
+    public static class TestHost
+    {
+        private static readonly object objLock = new object();
+
+        public static void Init()
+        {
+            lock (objLock)
+            {
+                if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
+                {
+                    AppDomain.CurrentDomain.SetData(".appVPath", "/");
+                    AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                }
+                if (HttpContext.Current == null)
+                    HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+            }
+        }
+    }
+}
