@@ -22,9 +22,10 @@ if ! mysqladmin ping >/dev/null 2>&1; then
   (mysqld_safe --user=mysql >/dev/null 2>&1 &)
   wait_for MariaDB mysqladmin ping
 fi
-# Each folder of db/ is one database; its scripts run in name order.
+# Each folder of db/ is one database; its scripts run in name order. DB_PREFIX, when set, is put
+# before each database name so that several work trees can test side by side.
 for dir in db/*/; do
-  name=$(basename "$dir")
+  name=${DB_PREFIX:-}$(basename "$dir")
   mysql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\`"
   ! ls "$dir"*.sql >/dev/null 2>&1 || cat "$dir"*.sql | mysql "$name"
 done

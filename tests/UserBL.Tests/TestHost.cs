@@ -21,6 +21,14 @@ namespace UserBL.Tests
                     AppDomain.CurrentDomain.SetData(".appVPath", "/");
                     AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
                 }
+                string strPrefix = Environment.GetEnvironmentVariable("DB_PREFIX");
+                if (!string.IsNullOrEmpty(strPrefix) && !GenericConfigManager.WEBADMIN_CONN_STRING.Contains("Catalog=" + strPrefix))
+                {
+                    GenericConfigManager.WEBADMIN_CONN_STRING = GenericConfigManager.WEBADMIN_CONN_STRING.Replace("Catalog=", "Catalog=" + strPrefix);
+                    GenericConfigManager.PG_CONN_STRING = GenericConfigManager.PG_CONN_STRING.Replace("Catalog=", "Catalog=" + strPrefix);
+                    GenericConfigManager.ODIN_CONN_STRING = GenericConfigManager.ODIN_CONN_STRING.Replace("Catalog=", "Catalog=" + strPrefix);
+                    GenericConfigManager.MF_CONN_STRING = GenericConfigManager.MF_CONN_STRING.Replace("Catalog=", "Catalog=" + strPrefix);
+                }
                 if (HttpContext.Current == null)
                     HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
             }

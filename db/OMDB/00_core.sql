@@ -1,0 +1,1 @@
+-- OMDB database.

@@ -1,0 +1,1 @@
+-- PG database.
