@@ -6,15 +6,27 @@ using System.Linq;
 namespace LORVETRO.GenericBL
 {
     /// <summary>
-    /// Reads the host's settings: a connection string by name from connectionStrings, anything
-    /// else from appSettings. Each manager loads its values once; the host may set them after.
+    /// The host's settings, read once: connection strings by name from connectionStrings,
+    /// anything else from appSettings. The managers' values may be set by the host after.
     /// </summary>
     internal static class Settings
     {
+        private static readonly Dictionary<string, string> dicSettings = Load();
+
+        private static Dictionary<string, string> Load()
+        {
+            Dictionary<string, string> dicValues = new Dictionary<string, string>();
+            foreach (string strKey in ConfigurationManager.AppSettings.AllKeys)
+                dicValues[strKey] = ConfigurationManager.AppSettings[strKey];
+            foreach (ConnectionStringSettings objConn in ConfigurationManager.ConnectionStrings)
+                dicValues[objConn.Name] = objConn.ConnectionString;
+            return dicValues;
+        }
+
         internal static string Get(string strName)
         {
-            ConnectionStringSettings objConn = ConfigurationManager.ConnectionStrings[strName];
-            return objConn != null ? objConn.ConnectionString : ConfigurationManager.AppSettings[strName];
+            string strValue;
+            return dicSettings.TryGetValue(strName, out strValue) ? strValue : null;
         }
 
         internal static bool GetBool(string strName)
@@ -96,6 +108,10 @@ namespace LORVETRO.GenericBL
         public static string VTS_USER_ACTIVATION_LINK { get; set; } = Settings.Get("VTS_USER_ACTIVATION_LINK");
         public static string VTS_USER_DETAILS_URL { get; set; } = Settings.Get("VTS_USER_DETAILS_URL");
         public static string VTS_MANAGER_IP { get; set; } = Settings.Get("VTS_MANAGER_IP");
+        /// <summary>
+        /// Base URL of the SMS/mail gateway.
+        /// </summary>
+        public static string EBUZZ_GATEWAY_URL { get; set; } = Settings.Get("EBUZZ_GATEWAY_URL");
     }
 
     /// <summary>

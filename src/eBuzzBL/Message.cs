@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 namespace eBuzzBL
 {
     /// <summary>
-    /// Sends SMS and mail through the message gateway that the EBUZZ_GATEWAY_URL setting names.
+    /// Sends SMS and mail through the message gateway at ConfigManager.EBUZZ_GATEWAY_URL.
     /// </summary>
     public static class Message
     {
@@ -36,7 +36,7 @@ namespace eBuzzBL
         {
             try
             {
-                string strURL = System.Configuration.ConfigurationManager.AppSettings["EBUZZ_GATEWAY_URL"] ?? string.Empty;
+                string strURL = ConfigManager.EBUZZ_GATEWAY_URL ?? string.Empty;
                 NodeResponse objResponse = RestClientHelper.Post<NodeResponse>(strURL.TrimEnd('/') + "/" + strCall, objBody);
                 return objResponse != null && objResponse.isSuccess;
             }

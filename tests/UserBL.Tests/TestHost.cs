@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using System.Web;
 using LORVETRO.GenericBL;
+using Xunit;
+
+// The tests share one database and the web host's context: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace UserBL.Tests
 {
@@ -18,6 +22,9 @@ namespace UserBL.Tests
             {
                 if (AppDomain.CurrentDomain.GetData(".appVPath") == null)
                 {
+                    // The settings are read from the test's config before the web host's context
+                    // takes the configuration over.
+                    string strRead = GenericConfigManager.WEBADMIN_CONN_STRING;
                     AppDomain.CurrentDomain.SetData(".appVPath", "/");
                     AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
                 }
