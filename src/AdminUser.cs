@@ -1097,7 +1097,7 @@ namespace LORVETRO.UserBL
                                                                   strManagerVersion,
                                                                   intReportType,
                                                                   intMarketSegmentId);
-
+                        strRetVal = strRMSLPQueuStatus;
 
                     }
                 }
@@ -1106,10 +1106,9 @@ namespace LORVETRO.UserBL
             {
                 ErrorLog.WriteLog("Reports.cs", "GenerateRMSQSRequest", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
-            // The result is set to "Y" after the try/catch. So this method returns "Y" even when
-            // the queue write returned "N" or an exception was logged. Unlike
-            // GenerateRMSQSRequest, it does not poll the database for the reply.
-            strRetVal = "Y";
+            // The result is the queue write's: "Y" when written, "N" when not, "" when the dealer or
+            // group code is blank. Unlike GenerateRMSQSRequest, it does not poll the database for
+            // the reply.
             return strRetVal;
 
         }

@@ -167,11 +167,11 @@ namespace LORVETRO.UserBL
                 // validation. Mode 3 is handled by SaveUploaded.
                 if (strUploadIdentifier.Equals("1") && dtUploadedData.Rows.Count > 0)
                 {
-                    UploadODINUserDetails(strPGConnection, dtUploadedData, strTransactionId, strUser, dtUploadResult, strManagerConn);
+                    dsUploadStatus = UploadODINUserDetails(strPGConnection, dtUploadedData, strTransactionId, strUser, dtUploadResult, strManagerConn);
                 }
                 else if (strUploadIdentifier.Equals("2") && dtUploadedData.Rows.Count > 0)
                 {
-                    UploadNonODINUserDetails(strPGConnection, dtUploadedData, strTransactionId, strUser, dtUploadResult);
+                    dsUploadStatus = UploadNonODINUserDetails(strPGConnection, dtUploadedData, strTransactionId, strUser, dtUploadResult);
                 }
                 else if (strUploadIdentifier.Equals("4") && dtUploadedData.Rows.Count > 0)
                 {
@@ -425,7 +425,7 @@ namespace LORVETRO.UserBL
                         // The id is checked first because Dictionary.Add throws on a duplicate
                         // key, and the map survives across calls.
                         if (!dcFundWithdrawProducts.ContainsKey(Convert.ToInt32(row["nFromProductId"])))
-                            dcFundWithdrawProducts.Add(Convert.ToInt32(row["nFromProductId"]), Convert.ToString(row["sProductName"]));
+                            dcFundWithdrawProducts.Add(Convert.ToInt32(row["nFromProductId"]), Convert.ToString(row["sProductName"]).ToUpper());
                     }
                 }
             }
@@ -890,7 +890,8 @@ namespace LORVETRO.UserBL
                             }
 
                             // The manager transaction is committed before the PG transaction. If
-                            // the PG commit then fails, the catch below tries to roll back both.
+                            // the PG commit then fails, the catch below rolls back what is not yet
+                            // committed.
                             if (bODINUser)
                                 ODINTransaction.Commit();
                             PGTransaction.Commit();
@@ -928,15 +929,19 @@ namespace LORVETRO.UserBL
                         }
                         catch (Exception)
                         {
-                            // Any failure in the row rolls back both transactions and records a
-                            // generic error for that client.
-                            if (bODINUser)
+                            // A failure before the commits rolls back both transactions and
+                            // records a generic error for that client. A committed transaction
+                            // has no connection left; a failure after the PG commit leaves the row
+                            // booked.
+                            if (bODINUser && ODINTransaction.Connection != null)
                             {
                                 ODINTransaction.Rollback();
                             }
-                            PGTransaction.Rollback();
-
-                            dtUploadResult.Rows.Add(strUserId, strGroupId, "Error occurred, while Withdrawing Funds");
+                            if (PGTransaction.Connection != null)
+                            {
+                                PGTransaction.Rollback();
+                                dtUploadResult.Rows.Add(strUserId, strGroupId, "Error occurred, while Withdrawing Funds");
+                            }
                         }
                         finally
                         {
@@ -1021,11 +1026,11 @@ namespace LORVETRO.UserBL
                 bValidationStatus = false;
             }
 
-            // Mode 4 accepts any product found in the withdrawal product map. Only the exact
-            // upper-case "MF" is widened to "MUTUAL FUND" before the lookup.
+            // Mode 4 accepts any product found in the withdrawal product map. "MF" in any case is
+            // widened to "MUTUAL FUND" before the lookup.
             if (strUploadIdentifier == "4")
             {
-                strProduct = strProduct == "MF" ? "MUTUAL FUND" : strProduct;
+                strProduct = strProduct.ToUpper() == "MF" ? "MUTUAL FUND" : strProduct;
                 if (strProduct.Length == 0)
                 {
                     sbErrorReport.Append("Product is not provided | ");
@@ -1039,7 +1044,7 @@ namespace LORVETRO.UserBL
             }
             else if (strUploadIdentifier == "5")
             {
-                strProduct = strProduct == "MF" ? "MUTUAL FUND" : strProduct;
+                strProduct = strProduct.ToUpper() == "MF" ? "MUTUAL FUND" : strProduct;
                 if (strProduct.Length == 0)
                 {
                     sbErrorReport.Append("Product is not provided | ");
