@@ -1,0 +1,141 @@
+-- Client profile (issue 5): the client tables beyond 00_core.sql, their seed rows, and the
+-- procedures of the User class's load, save and checks.
+-- Contact fields (sPhone, sMobileNo, sEmail) hold GenericMethods.Compress(text) (gzip); the seed
+-- values below are the bytes Compress gives under Mono.
+
+-- Profile columns the User class reads and saves.
+ALTER TABLE tbl_WAUser
+  ADD COLUMN nRoleId INT DEFAULT 0,
+  ADD COLUMN sManagerIP VARCHAR(50),
+  ADD COLUMN nODINCategoryId INT DEFAULT 0,
+  ADD COLUMN nScore INT NULL,
+  ADD COLUMN sRiskProfile VARCHAR(50),
+  ADD COLUMN dtRiskDateTime DATETIME NULL,
+  ADD COLUMN sPAYMEC VARCHAR(20),
+  ADD COLUMN sPAYMECCode VARCHAR(20),
+  ADD COLUMN sCAMSPAYMEC VARCHAR(20),
+  ADD COLUMN nWADealerId INT NULL,
+  ADD COLUMN sMFHoldingMode VARCHAR(5),
+  ADD COLUMN sAppCategoryCode VARCHAR(10),
+  ADD COLUMN sNewUserRegsId VARCHAR(50),
+  ADD COLUMN bMFIPOOrdersValidationStatus BIT NOT NULL DEFAULT 0;
+
+-- DP type (NSDL/CDSL) of a depository account.
+ALTER TABLE tbl_WAUserDPDetails
+  ADD COLUMN sDPType VARCHAR(10) DEFAULT 'NSDL';
+
+-- Occupation and tax-status codes with their descriptions.
+CREATE TABLE tbl_WAOccupationMaster (
+  sOccupationCode VARCHAR(10) PRIMARY KEY,
+  sOccupationDesc VARCHAR(100)
+);
+CREATE TABLE tbl_WATaxStatusMaster (
+  sTaxStatusId VARCHAR(10) PRIMARY KEY,
+  sTaxStatusDesc VARCHAR(100),
+  sTaxStatusType VARCHAR(5)
+);
+
+-- MF applicants of a client: sApplicantCode MF-2 (second holder), MF-3 (third holder),
+-- MF-G (guardian), MF-N (nominee).
+CREATE TABLE tbl_WAUserMFApplicants (
+  nId INT AUTO_INCREMENT PRIMARY KEY,
+  nWAUserId INT NOT NULL,
+  sApplicantCode VARCHAR(10) NOT NULL,
+  sFirstName VARCHAR(50),
+  sLastName VARCHAR(50),
+  sPANNo VARCHAR(10),
+  sDOB VARCHAR(20),
+  bForm60 BIT DEFAULT 0,
+  sRelation VARCHAR(50),
+  sAddress VARCHAR(300),
+  UNIQUE KEY uq_WAUserMFApplicants (nWAUserId, sApplicantCode)
+);
+
+-- MF exchange codes of a client (the exchange mask itself is tbl_WAUser.nMFExchangeAllowed).
+CREATE TABLE tbl_WAUserMFExchangeDetails (
+  nWAUserId INT PRIMARY KEY,
+  sBSEUCC VARCHAR(20),
+  nBSETransactionMode INT DEFAULT 0,
+  nBSEUCCMode INT DEFAULT 0,
+  sNSEUCC VARCHAR(20),
+  sNSEUCCSecondHolder VARCHAR(20),
+  sNSEUCCThirdHolder VARCHAR(20)
+);
+
+-- MF additional details (FATCA, KYC, exemptions) of a client; columns named as User.cs DBCol*.
+CREATE TABLE tbl_WAUserMFAdditionalDetails (
+  nWAUserId INT PRIMARY KEY,
+  sPlaceBirth1 VARCHAR(50), sCountryBirth1 VARCHAR(50), sTaxRes1 VARCHAR(50), sTaxResID1 VARCHAR(50),
+  sPlaceBirth2 VARCHAR(50), sCountryBirth2 VARCHAR(50), sTaxRes2 VARCHAR(50), sTaxResID2 VARCHAR(50),
+  sPlaceBirth3 VARCHAR(50), sCountryBirth3 VARCHAR(50), sTaxRes3 VARCHAR(50), sTaxResID3 VARCHAR(50),
+  sFormType VARCHAR(10), sCHA4STA VARCHAR(10), sSCFlag VARCHAR(10), sNIGOFlag VARCHAR(10),
+  sFinStatus1 VARCHAR(10), sNetWorth1 VARCHAR(20), dtNetDateJ1 VARCHAR(20), sPEP1 VARCHAR(10),
+  sFinStatus2 VARCHAR(10), sNetWorth2 VARCHAR(20), dtNetDateJ2 VARCHAR(20), sPEP2 VARCHAR(10), sOCCCOD2 VARCHAR(10),
+  sFinStatus3 VARCHAR(10), sNetWorth3 VARCHAR(20), dtNetDateJ3 VARCHAR(20), sPEP3 VARCHAR(10), sOCCCOD3 VARCHAR(10),
+  sFinStatusG VARCHAR(10), sNetWorthG VARCHAR(20), dtNetDateG VARCHAR(20), sPEPg VARCHAR(10), sOCCCODG VARCHAR(10),
+  sForexMCS VARCHAR(10), sGameGable VARCHAR(10), sLSMLPA VARCHAR(10), sEmailACST VARCHAR(10),
+  sFHPANExempt VARCHAR(5), sFHExemptCat VARCHAR(10), sFHKRAExemptNo VARCHAR(20),
+  sJH1PANExempt VARCHAR(5), sJH1ExemptCat VARCHAR(10), sJH1KRAExemptNo VARCHAR(20),
+  sJH2PANExempt VARCHAR(5), sJH2ExemptCat VARCHAR(10), sJH2KRAExemptNo VARCHAR(20),
+  sGPANExempt VARCHAR(5), sGExemptCat VARCHAR(10), sGKRAExemptNo VARCHAR(20),
+  sBankMandateProof VARCHAR(50),
+  nFHCKYCRefNo BIGINT NULL, nJH1CKYCRefNo BIGINT NULL, nJH2CKYCRefNo BIGINT NULL, nGCKYCRefNo BIGINT NULL,
+  dtJH1DOB VARCHAR(20), dtJH2DOB VARCHAR(20),
+  sReserved1 VARCHAR(100), sReserved2 VARCHAR(100), sReserved3 VARCHAR(100), sReserved4 VARCHAR(100), sReserved5 VARCHAR(100)
+);
+
+-- Second-level authentication (2FA / OTP token) of a client.
+CREATE TABLE tbl_WAUserSecondLevelAuth (
+  nWAUserId INT PRIMARY KEY,
+  sTokenId VARCHAR(50),
+  nVendorId INT DEFAULT 0,
+  nAuthStatus INT DEFAULT 0,
+  nLoginAttempts INT DEFAULT 0,
+  nTokenState INT DEFAULT 0,
+  nLoginLevelStatus INT DEFAULT 0,
+  nTransLevelStatus INT DEFAULT 0,
+  sEnteredBy VARCHAR(20),
+  dtEnteredOn DATETIME DEFAULT CURRENT_TIMESTAMP
+);
+
+-- Alternate (correspondence) address of a client.
+CREATE TABLE tbl_WAUserAlternateAddress (
+  nWAUserId INT PRIMARY KEY,
+  sAlternateAddress1 VARCHAR(200),
+  sAlternateAddress2 VARCHAR(200),
+  sAlternateAddress3 VARCHAR(200),
+  sAlternateCity VARCHAR(40),
+  sAlternateState VARCHAR(40),
+  sAlternateCountry VARCHAR(40),
+  sAlternatePincode VARCHAR(10)
+);
+
+-- Seed: masters, contact details, 2FA for ODIN01, MF details for MFCLIENT.
+INSERT INTO tbl_WAOccupationMaster VALUES ('01', 'Business'), ('02', 'Service'), ('03', 'Professional'), ('04', 'Retired'), ('05', 'Student');
+INSERT INTO tbl_WATaxStatusMaster VALUES ('01', 'Individual', 'I'), ('02', 'On behalf of minor', 'I'), ('11', 'NRI - Repatriable', 'NI'), ('21', 'NRE', 'NI');
+
+UPDATE tbl_WAUser SET sMobileNo = 0x1F8B0800000000000003B3B4303200034300CFC68D720A000000,
+  sEmail = 0x1F8B0800000000000003CB4FC9CC33307448AD48CC2DC849D54BCECF0500C03512A112000000,
+  sManagerIP = '127.0.0.1', nODINCategoryId = 1 WHERE sLoginUserId = 'ODIN01';
+UPDATE tbl_WAUser SET sMobileNo = 0x1F8B0800000000000003B3B4303200032300759784EB0A000000,
+  sEmail = 0x1F8B08000000000000034BCEC94CCD2B31307448AD48CC2DC849D54BCECF0500663B7A9514000000 WHERE sLoginUserId = 'CLIENT01';
+UPDATE tbl_WAUser SET sMobileNo = 0x1F8B0800000000000003B3B4303200036300E3A7839C0A000000,
+  sEmail = 0x1F8B0800000000000003CB4D4BCEC94CCD2B7148AD48CC2DC849D54BCECF0500502AF6CE14000000,
+  nMFExchangeAllowed = 7, sPAYMEC = 'DC', sPAYMECCode = 'DC', sCAMSPAYMEC = 'DC', sMFHoldingMode = 'SI', sClientTypeCode = 'IND'
+  WHERE sLoginUserId = 'MFCLIENT';
+
+INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nTokenState, nLoginLevelStatus, nTransLevelStatus)
+  SELECT nWAUserId, 'TOKEN01', 1, 1, 1, 1, 0 FROM tbl_WAUser WHERE sLoginUserId = 'ODIN01';
+
+INSERT INTO tbl_WAUserMFApplicants (nWAUserId, sApplicantCode, sFirstName, sLastName, sPANNo, sDOB, bForm60, sRelation, sAddress)
+  SELECT nWAUserId, 'MF-2', 'Second', 'Holder', 'DEFGH4567J', '', 0, '', '' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT'
+  UNION ALL SELECT nWAUserId, 'MF-N', 'Nominee', 'Person', '', '04/04/2000', 0, 'Son', 'Line 1 Delhi' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
+INSERT INTO tbl_WAUserMFExchangeDetails (nWAUserId, sBSEUCC, nBSETransactionMode, nBSEUCCMode, sNSEUCC, sNSEUCCSecondHolder, sNSEUCCThirdHolder)
+  SELECT nWAUserId, 'BSE0001', 1, 1, 'NSE0001', '', '' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
+INSERT INTO tbl_WAUserMFAdditionalDetails (nWAUserId, sPlaceBirth1, sCountryBirth1, sTaxRes1, sTaxResID1, sFormType, sSCFlag,
+  sFinStatus1, sNetWorth1, dtNetDateJ1, sPEP1, sForexMCS, sGameGable, sLSMLPA)
+  SELECT nWAUserId, 'Delhi', 'India', 'India', 'CDEFG3456H', 'N', 'Y', '01', '100000', '01/04/2023', 'N', 'N', 'N', 'N' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
+INSERT INTO tbl_WAUserAlternateAddress (nWAUserId, sAlternateAddress1, sAlternateCity, sAlternateState, sAlternateCountry, sAlternatePincode)
+  SELECT nWAUserId, 'Alt Line 1', 'Delhi', 'Delhi', 'India', '110002' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
+UPDATE tbl_WAUserDPDetails SET sDPType = 'NSDL';
+UPDATE tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId SET b.sProductType = '0' WHERE u.sLoginUserId = 'MFCLIENT';
