@@ -302,10 +302,7 @@ namespace LORVETRO.UserBL
                     objSqlCmd = new SqlCommand(strExecSp, objSqlCon);
                     objSqlCmd.Parameters.AddWithValue("@UserId", (object)objUser.UserId ?? DBNull.Value);
                     objSqlCmd.CommandTimeout = 0;
-                    // The procedure runs twice: once by ExecuteNonQuery and again when Fill
-                    // executes the same command to read the validation report.
-                    objSqlCmd.ExecuteNonQuery();
-
+                    // Fill runs the procedure once and reads its validation report.
                     objSqlAdapter = new SqlDataAdapter(objSqlCmd);
                     objSqlAdapter.Fill(dsValidationReport);
                 }

@@ -58,7 +58,7 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("Invalid Group Admin Id | ");
                 bStatus = false;
             }
-            if (Regex.IsMatch(strState, "[a-zA-z]"))
+            if (Regex.IsMatch(strStatus, "[a-zA-z]"))
             {
                 sbErrorReport.Append("Status Should Be Numeric Only (1 OR 0) | ");
                 bStatus = false;

@@ -128,19 +128,19 @@ namespace LORVETRO.UserBL
             // before conversion.
             if (SendingMode.Length == 0)
             {
-                sbErrorReport.Append("Opeartion Type is not provided | ");
+                sbErrorReport.Append("Sending Mode is not provided | ");
                 bValid = false;
             }
             else if (SendingMode.Length > 1)
             {
-                sbErrorReport.Append("Opeartion Type cannot be of more than " + 1 + " characters | ");
+                sbErrorReport.Append("Sending Mode cannot be of more than " + 1 + " characters | ");
                 bValid = false;
             }
             else
             {
                 if (!GenericMethods.IsNumeric(SendingMode))
                 {
-                    sbErrorReport.Append("Opeartion Type should contain only numeric characters | ");
+                    sbErrorReport.Append("Sending Mode should contain only numeric characters | ");
                     bValid = false;
                 }
                 else

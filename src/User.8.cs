@@ -117,8 +117,8 @@ namespace LORVETRO.UserBL
                 {
                     // When the bank upload returned no tables (for example, when no row passed
                     // local checks), this builds a summary of the same shape. The web UI then
-                    // always gets a summary. With 3 local rejects, ErrorRecords is 3 and the
-                    // inserted and modified counts are 0.
+                    // always gets a summary. Its ErrorRecords is 0 like the procedure's, which
+                    // counts only its own errors: the local rejects are added once, below.
                     DataTable summary = new DataTable("Table");
                     summary.Columns.Add("InsertedRecords");
                     summary.Columns.Add("ModifiedRecords");
@@ -127,7 +127,7 @@ namespace LORVETRO.UserBL
                     summary.Columns.Add("TotalInsertModifyRecords");
                     summary.Columns.Add("TotalDeletedRecords");
                     summary.Columns.Add("TotalOtherRecords");
-                    summary.Rows.Add("0", "0", dtUploadResult.Rows.Count, "0", iAdditionFailedInPriliminaryCheck, iDeletionFailedInPriliminaryCheck, iOthersFailedInPriliminaryCheck);
+                    summary.Rows.Add("0", "0", "0", "0", iAdditionFailedInPriliminaryCheck, iDeletionFailedInPriliminaryCheck, iOthersFailedInPriliminaryCheck);
                     dsResult.Tables.Add(summary);
                     // An empty second table keeps the shape of two tables, summary and error rows,
                     // that the code below reads from.
@@ -523,7 +523,7 @@ namespace LORVETRO.UserBL
                 {
                     // Exceptions are logged and not rethrown. dsResult then holds whatever was
                     // filled, possibly nothing.
-                    GenericBL.ErrorLog.WriteLog("User.cs", "UploadUserDetails", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    GenericBL.ErrorLog.WriteLog("User.cs", "UploadPwdPTNDetails", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 }
                 finally
                 {

@@ -1224,7 +1224,7 @@ namespace LORVETRO.UserBL
                             strMFINASPaymentMode != "N"
                             )
                         {
-                            sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT");
+                            sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT | ");
                             blnValidation = false;
                         }
                         if (strMFINASPaymentMode == "R")
@@ -1273,7 +1273,7 @@ namespace LORVETRO.UserBL
                     else if (strMFPayoutPaymentMode != "AM" &&
                        strMFPayoutPaymentMode != "CHEQUE")
                     {
-                        sbErrorReport.Append("Other RTA's Payment Code should be from AM - AutoMapping,CHEQUE - Cheque");
+                        sbErrorReport.Append("Other RTA's Payment Code should be from AM - AutoMapping,CHEQUE - Cheque | ");
                         blnValidation = false;
                     }
                 }

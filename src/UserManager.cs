@@ -432,7 +432,7 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("PIN Code cannot be of more than " + 6 + " characters | ");
                 isUserValidated = false;
             }
-            else if (GenericMethods.IsNumeric(strPinCode) == false)
+            else if (strPinCode.Length > 0 && GenericMethods.IsNumeric(strPinCode) == false)
             {
                 sbErrorReport.Append("PIN Code should be numeric | ");
                 isUserValidated = false;
@@ -1111,12 +1111,12 @@ namespace LORVETRO.UserBL
                     }
                     else
                     {
-                        // The payment mode must be one of AM, C, E, R or N, so an empty mode
-                        // fails. D appears in the message but is not accepted.
-                        if (strKarvyPaymentMode != "AM" && strKarvyPaymentMode != "C" && strKarvyPaymentMode != "E"
+                        // The payment mode must be one of AM, C, D, E, R or N, so an empty mode
+                        // fails.
+                        if (strKarvyPaymentMode != "AM" && strKarvyPaymentMode != "C" && strKarvyPaymentMode != "D" && strKarvyPaymentMode != "E"
                             && strKarvyPaymentMode != "R" && strKarvyPaymentMode != "N")
                         {
-                            sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT");
+                            sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT | ");
                             isUserValidated = false;
                         }
                         // The payment code is required for R (at most 11), E (at most 9) and N (at
@@ -1168,7 +1168,7 @@ namespace LORVETRO.UserBL
                         // 7-character limit above matches "CHEQUE".
                         if (strOtherRTAPaymentMode != "AM" && strOtherRTAPaymentMode != "CHEQUE")
                         {
-                            sbErrorReport.Append("Other RTA's Payment Code should be from AM - AutoMapping,CHEQUE - Cheque");
+                            sbErrorReport.Append("Other RTA's Payment Code should be from AM - AutoMapping,CHEQUE - Cheque | ");
                             isUserValidated = false;
                         }
                     }
