@@ -139,3 +139,105 @@ INSERT INTO tbl_WAUserAlternateAddress (nWAUserId, sAlternateAddress1, sAlternat
   SELECT nWAUserId, 'Alt Line 1', 'Delhi', 'Delhi', 'India', '110002' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
 UPDATE tbl_WAUserDPDetails SET sDPType = 'NSDL';
 UPDATE tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId SET b.sProductType = '0' WHERE u.sLoginUserId = 'MFCLIENT';
+
+DELIMITER $$
+-- Text of one node of an XML document (ExtractValue leaves entities as they are).
+CREATE FUNCTION fn_WAXmlText(p_Xml LONGTEXT, p_Path VARCHAR(500)) RETURNS TEXT
+BEGIN
+  RETURN REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(ExtractValue(p_Xml, p_Path),
+    '&lt;', '<'), '&gt;', '>'), '&quot;', '"'), '&apos;', ''''), '&amp;', '&');
+END$$
+
+-- The client profile in the eight result sets User.GetUserDetails reads: 0 the user row, 1 the MF
+-- applicants, 2 the DP accounts, 3 their holders, 4 bank accounts, 5 ODIN database details,
+-- 6 MF exchange codes, 7 additional MF details.
+CREATE PROCEDURE stp_WAGetUser(IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20))
+BEGIN
+  DECLARE v_UserId INT;
+  SELECT nWAUserId INTO v_UserId FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
+
+  SELECT u.sLoginUserId, u.sLoginGroupId, u.nWAUserId, u.sODINGroupId, u.nStatus, u.nScore, u.sRiskProfile,
+    u.dtRiskDateTime AS dtDateTime, u.bLoginThruODIN, u.bODINUser, u.nCategoryId, u.nRoleId, u.sBrokerCode,
+    u.sSubBrokerCodeMF, u.sManagerIP, u.nODINCategoryId, u.nProductAllowed, u.sFirstName AS sFName,
+    u.sLastName AS sLName, u.sPANNo AS sPAN, u.sDOB, u.sOccupation, u.sTaxStatus AS sTaxStatusId,
+    o.sOccupationDesc, t.sTaxStatusType, t.sTaxStatusDesc, u.sFatherHusbandName AS sFHName,
+    u.sAddress1, u.sAddress2, u.sAddress3, u.sCity, u.sState, u.sCity AS sCityDesc, u.sState AS sStateDesc,
+    u.sCountry, u.sPincode AS sPIN, u.sPhone AS sPhoneNo, u.sMobileNo, u.sEmail, u.sFax,
+    IF(u.nKYCCompleted = 1, 'True', 'False') AS bKYC, IF(u.nForm60Submitted = 1, 'True', 'False') AS bForm60,
+    u.sPAYMEC, u.sPAYMECCode, u.sCAMSPAYMEC, u.nWADealerId, u.sMFHoldingMode AS sHoldingMode, u.sClientTypeCode,
+    u.nPwdSendMode AS nPasswordSendMode, u.sGender, a.sTokenId, a.nVendorId, a.nAuthStatus, a.nLoginAttempts,
+    a.nTokenState, IF(a.nLoginLevelStatus = 1, 'True', 'False') AS bLoginLevelStatus,
+    IF(a.nTransLevelStatus = 1, 'True', 'False') AS bTransLevelStatus, u.sNewUserRegsId, u.bMFIPOOrdersValidationStatus
+  FROM tbl_WAUser u
+  LEFT JOIN tbl_WAOccupationMaster o ON o.sOccupationCode = u.sOccupation
+  LEFT JOIN tbl_WATaxStatusMaster t ON t.sTaxStatusId = u.sTaxStatus
+  LEFT JOIN tbl_WAUserSecondLevelAuth a ON a.nWAUserId = u.nWAUserId
+  WHERE u.nWAUserId = v_UserId;
+
+  SELECT sApplicantCode, sFirstName, sLastName, sPANNo, sDOB, bForm60, sRelation, sAddress
+  FROM tbl_WAUserMFApplicants WHERE nWAUserId = v_UserId;
+
+  SELECT sDPType, sDPId, sClientBeneficiaryId, sHoldingType, sRemark, bDefaultDP
+  FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId ORDER BY nId;
+
+  SELECT sDPId, sClientBeneficiaryId, 'DP-1' AS sApplicantCode, sFirstHolderFirstName AS sFirstName, sFirstHolderLastName AS sLastName,
+    sFirstHolderPANNo AS sPANNo, sFirstHolderDOB AS sDOB, sFirstHolderAddress AS sAddress, '' AS sRelation
+  FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId AND IFNULL(sFirstHolderFirstName, '') <> ''
+  UNION ALL
+  SELECT sDPId, sClientBeneficiaryId, 'DP-2', sSecondHolderFirstName, sSecondHolderLastName, sSecondHolderPANNo, sSecondHolderDOB, sSecondHolderAddress, ''
+  FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId AND IFNULL(sSecondHolderFirstName, '') <> ''
+  UNION ALL
+  SELECT sDPId, sClientBeneficiaryId, 'DP-3', sThirdHolderFirstName, sThirdHolderLastName, sThirdHolderPANNo, sThirdHolderDOB, sThirdHolderAddress, ''
+  FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId AND IFNULL(sThirdHolderFirstName, '') <> ''
+  UNION ALL
+  SELECT sDPId, sClientBeneficiaryId, 'DP-G', sGuardianFirstName, sGuardianLastName, sGuardianPANNo, sGuardianDOB, sGuardianAddress, 'Guardian'
+  FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId AND IFNULL(sGuardianFirstName, '') <> '';
+
+  SELECT sBankId, sProductType, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId,
+    bDefault, sBankName, bWithdrawAllowed
+  FROM tbl_WAUserBankDetails WHERE nWAUserId = v_UserId ORDER BY nId;
+
+  SELECT sDBIP, sDBName, sDBLoginId, sDBPassword FROM tbl_WAUserODINDBDetails WHERE nWAUserId = v_UserId;
+
+  SELECT IFNULL(u.nMFExchangeAllowed, 0) AS nExchangeAllowed, IFNULL(e.sBSEUCC, '') AS sBSEUCC,
+    IFNULL(e.nBSETransactionMode, 0) AS nBSETransactionMode, IFNULL(e.nBSEUCCMode, 0) AS nBSEUCCMode,
+    IFNULL(e.sNSEUCC, '') AS sNSEUCC, IFNULL(e.sNSEUCCSecondHolder, '') AS sNSEUCCSecondHolder,
+    IFNULL(e.sNSEUCCThirdHolder, '') AS sNSEUCCThirdHolder
+  FROM tbl_WAUser u LEFT JOIN tbl_WAUserMFExchangeDetails e ON e.nWAUserId = u.nWAUserId
+  WHERE u.nWAUserId = v_UserId;
+
+  SELECT m.*, u.sMobileNo FROM tbl_WAUserMFAdditionalDetails m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId
+  WHERE m.nWAUserId = v_UserId;
+END$$
+
+-- Second-level authentication (2FA) settings of a client.
+CREATE PROCEDURE stp_WAGetSecondLevelAuthDetails(IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20))
+BEGIN
+  SELECT u.nWAUserId, u.sLoginUserId, u.sLoginGroupId, a.sTokenId, a.nVendorId, a.nAuthStatus, a.nLoginAttempts,
+    a.nTokenState, a.nLoginLevelStatus, a.nTransLevelStatus
+  FROM tbl_WAUser u JOIN tbl_WAUserSecondLevelAuth a ON a.nWAUserId = u.nWAUserId
+  WHERE u.sLoginUserId = p_UserId AND u.sLoginGroupId = p_GroupId;
+END$$
+
+-- Bank accounts of a client for a product; an empty bank name or account number matches all.
+CREATE PROCEDURE stp_WAGetUserProductBankDetails(IN p_UserId VARCHAR(20), IN p_ProductType VARCHAR(20), IN p_BankName VARCHAR(100), IN p_AccountNo VARCHAR(40))
+BEGIN
+  SELECT u.nWAUserId, u.sLoginUserId, u.sLoginGroupId, u.sFirstName, u.sLastName, b.sBankId, b.sBankName,
+    b.sBankBranchName, b.sBankBranchCity, b.sAccountNo, b.sIFSC, b.sCustomerId, b.nAccountTypeId, b.bDefault,
+    b.bWithdrawAllowed, b.sProductType, b.sProductTypeDesc
+  FROM tbl_WAUser u JOIN tbl_WAUserBankDetails b ON b.nWAUserId = u.nWAUserId
+  WHERE u.sLoginUserId = p_UserId
+    AND (IFNULL(p_ProductType, '') = '' OR IFNULL(b.sProductType, '0') = p_ProductType)
+    AND (IFNULL(p_BankName, '') = '' OR b.sBankName = p_BankName OR b.sBankId = p_BankName)
+    AND (IFNULL(p_AccountNo, '') = '' OR b.sAccountNo = p_AccountNo)
+  ORDER BY b.nId;
+END$$
+
+-- Whether a dealer may place IPO/MF orders for a client: the client is active and KYC complete.
+CREATE PROCEDURE stp_WAValidationforIPOMForders(IN p_ClientId INT, IN p_ValidationKey VARCHAR(50))
+BEGIN
+  DECLARE v_Eligible INT DEFAULT 0;
+  SELECT IF(nStatus = 1 AND nKYCCompleted = 1, 1, 0) INTO v_Eligible FROM tbl_WAUser WHERE nWAUserId = p_ClientId;
+  SELECT v_Eligible AS bEligible;
+END$$
+DELIMITER ;
