@@ -241,3 +241,243 @@ BEGIN
   SELECT v_Eligible AS bEligible;
 END$$
 DELIMITER ;
+
+DELIMITER $$
+-- Adds (Mode A) or modifies (Mode M) each <UserDetails> of a <UserList> document made by the User
+-- class's XML builders; only the sections present are applied. Returns 0 ErrorRecords, 1 the
+-- ErrorMessage of each rejected user, 2 the saved users as the cache service keeps them.
+CREATE PROCEDURE stp_WASaveUser(IN p_UserXML LONGTEXT, IN p_EnteredBy VARCHAR(20), IN p_RedisFlag VARCHAR(5))
+BEGIN
+  DECLARE v_Count, v_Index, v_SubCount, v_SubIndex, v_HolderCount, v_HolderIndex, v_UserId, v_DPRowId, v_ErrorRecords INT DEFAULT 0;
+  DECLARE v_Base, v_Sub, v_Holder VARCHAR(300);
+  DECLARE v_ClientId, v_GroupId VARCHAR(20);
+  DECLARE v_Mode, v_Code VARCHAR(10);
+  DECLARE v_Error VARCHAR(200);
+
+  DROP TEMPORARY TABLE IF EXISTS tmp_WASaveUserErrors;
+  CREATE TEMPORARY TABLE tmp_WASaveUserErrors (sClientId VARCHAR(20), sGroupId VARCHAR(20), ErrorMessage VARCHAR(200));
+  DROP TEMPORARY TABLE IF EXISTS tmp_WASavedUsers;
+  CREATE TEMPORARY TABLE tmp_WASavedUsers (nWAUserId INT PRIMARY KEY);
+  DROP TEMPORARY TABLE IF EXISTS tmp_WASaveUserDPType;
+  CREATE TEMPORARY TABLE tmp_WASaveUserDPType (sDPId VARCHAR(20), sClientBeneficiaryId VARCHAR(20), sDPType VARCHAR(10));
+
+  SET v_Count = ExtractValue(p_UserXML, 'count(/UserList/UserDetails)');
+  SET v_Index = 1;
+  WHILE v_Index <= v_Count DO
+    SET v_Base = CONCAT('/UserList/UserDetails[', v_Index, ']');
+    SET v_ClientId = TRIM(fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/@ClientId')));
+    SET v_GroupId = TRIM(fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/@GroupId')));
+    SET v_Mode = TRIM(fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/@Mode')));
+    SET v_UserId = NULL;
+    SET v_Error = NULL;
+    SELECT nWAUserId INTO v_UserId FROM tbl_WAUser WHERE sLoginUserId = v_ClientId AND sLoginGroupId = v_GroupId;
+
+    IF v_ClientId = '' OR v_GroupId = '' THEN
+      SET v_Error = 'Client Id and Group Id are required';
+    ELSEIF v_Mode = 'A' AND v_UserId IS NOT NULL THEN
+      SET v_Error = CONCAT('User ', v_ClientId, ' already exists in group ', v_GroupId);
+    ELSEIF v_Mode = 'M' AND v_UserId IS NULL THEN
+      SET v_Error = CONCAT('User ', v_ClientId, ' does not exist in group ', v_GroupId);
+    ELSEIF v_Mode NOT IN ('A', 'M') THEN
+      SET v_Error = CONCAT('Invalid mode ', v_Mode);
+    END IF;
+
+    IF v_Error IS NOT NULL THEN
+      INSERT INTO tmp_WASaveUserErrors VALUES (v_ClientId, v_GroupId, v_Error);
+    ELSE
+      IF v_Mode = 'A' THEN
+        INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, cMode, sEnteredBy) VALUES (v_ClientId, v_GroupId, 'A', p_EnteredBy);
+        SET v_UserId = LAST_INSERT_ID();
+      END IF;
+      UPDATE tbl_WAUser SET cMode = v_Mode, sEnteredBy = p_EnteredBy,
+        nStatus = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/@Status')), ''), nStatus),
+        sNewUserRegsId = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/@NewUserRegsId')), ''), sNewUserRegsId)
+      WHERE nWAUserId = v_UserId;
+
+      -- Basic information.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/BasicInformation)')) > 0 THEN
+        SET v_Sub = CONCAT(v_Base, '/BasicInformation/');
+        UPDATE tbl_WAUser SET
+          sPassword = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Password')), ''), sPassword),
+          nCategoryId = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'CategoryId')), ''), nCategoryId),
+          nRoleId = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'RoleId')), ''), nRoleId),
+          sBrokerCode = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BrokerCode')),
+          sSubBrokerCodeMF = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'SubBrokerCode')),
+          nProductAllowed = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'ProductsAllowed')), ''), nProductAllowed),
+          bLoginThruODIN = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'LoginThruODIN')) = '1',
+          bODINUser = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'ODINUser')) = '1'
+        WHERE nWAUserId = v_UserId;
+      END IF;
+
+      -- Contact details; phone, mobile and e-mail come as Base64 of the compressed bytes.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/ContactDetails)')) > 0 THEN
+        SET v_Sub = CONCAT(v_Base, '/ContactDetails/');
+        UPDATE tbl_WAUser SET
+          sFirstName = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'FirstName')),
+          sLastName = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'LastName')),
+          sDOB = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'DOB')),
+          sGender = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Gender')),
+          sFatherHusbandName = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'FatherHusbandName')),
+          sPANNo = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'PanNo')),
+          sAddress1 = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Address1')),
+          sAddress2 = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Address2')),
+          sAddress3 = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Address3')),
+          sCity = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'City')),
+          sState = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'State')),
+          sCountry = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Country')),
+          sPincode = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'PinCode')),
+          sPhone = IF(ExtractValue(p_UserXML, CONCAT('count(', v_Sub, 'PhoneNo)')) > 0, FROM_BASE64(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'PhoneNo'))), sPhone),
+          sMobileNo = IF(ExtractValue(p_UserXML, CONCAT('count(', v_Sub, 'MobileNo)')) > 0, FROM_BASE64(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'MobileNo'))), sMobileNo),
+          sEmail = IF(ExtractValue(p_UserXML, CONCAT('count(', v_Sub, 'Email)')) > 0, FROM_BASE64(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Email'))), sEmail),
+          sFax = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'FaxNo')),
+          sOccupation = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Occupation')),
+          sTaxStatus = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'TaxStatus')),
+          nKYCCompleted = IF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'KYC')) = '1', 1, 0),
+          nForm60Submitted = IF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'Form60')) = '1', 1, 0)
+        WHERE nWAUserId = v_UserId;
+      END IF;
+
+      -- Bank accounts: the list sent replaces the stored one.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/BankDetails)')) > 0 THEN
+        DELETE FROM tbl_WAUserBankDetails WHERE nWAUserId = v_UserId;
+        SET v_SubCount = ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/BankDetails/Bank)'));
+        SET v_SubIndex = 1;
+        WHILE v_SubIndex <= v_SubCount DO
+          SET v_Sub = CONCAT(v_Base, '/BankDetails/Bank[', v_SubIndex, ']/');
+          INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sProductType, sBankBranchName, sBankBranchCity, sAccountNo,
+            sIFSC, sCustomerId, nAccountTypeId, bDefault, bWithdrawAllowed)
+          VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'ProductType')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BranchName')),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BranchCity')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'AccountNo')),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'IFSC')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'CustomerId')),
+            NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'AccountType')), ''),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'DefaultBank')) = '1', fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'WithdrawAllowed')) = '1');
+          SET v_SubIndex = v_SubIndex + 1;
+        END WHILE;
+        -- The bank name is kept from the earlier row of the same bank id, if there was one.
+        UPDATE tbl_WAUserBankDetails b JOIN (SELECT sBankId, MAX(sBankName) AS sBankName FROM tbl_WAUserBankDetails
+          WHERE sBankName <> sBankId GROUP BY sBankId) n ON n.sBankId = b.sBankId
+        SET b.sBankName = n.sBankName WHERE b.nWAUserId = v_UserId;
+      END IF;
+
+      -- IPO category and client type.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/ProductDetails/IPO)')) > 0 THEN
+        UPDATE tbl_WAUser SET sAppCategoryCode = fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/ProductDetails/IPO/@ApplicationCategory')),
+          sClientTypeCode = fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/ProductDetails/IPO/@ClientType'))
+        WHERE nWAUserId = v_UserId;
+      END IF;
+
+      -- DP accounts and their holders: the list sent replaces the stored one (DP type kept).
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/ProductDetails/DPDetails)')) > 0 THEN
+        DELETE FROM tmp_WASaveUserDPType;
+        INSERT INTO tmp_WASaveUserDPType SELECT sDPId, sClientBeneficiaryId, sDPType FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId;
+        DELETE FROM tbl_WAUserDPDetails WHERE nWAUserId = v_UserId;
+        SET v_SubCount = ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/ProductDetails/DPDetails/DPDetail)'));
+        SET v_SubIndex = 1;
+        WHILE v_SubIndex <= v_SubCount DO
+          SET v_Sub = CONCAT(v_Base, '/ProductDetails/DPDetails/DPDetail[', v_SubIndex, ']');
+          INSERT INTO tbl_WAUserDPDetails (nWAUserId, sDPId, sClientBeneficiaryId, sHoldingType, bDefaultDP, sRemark, sDPType)
+          SELECT v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@DPId')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@ClientBeneficiaryId')),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@HoldingType')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@DefaultDP')) = '1',
+            fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@Remark')),
+            IFNULL((SELECT MAX(sDPType) FROM tmp_WASaveUserDPType WHERE sDPId = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@DPId'))), 'NSDL');
+          SET v_DPRowId = LAST_INSERT_ID();
+          SET v_HolderCount = ExtractValue(p_UserXML, CONCAT('count(', v_Sub, '/DP)'));
+          SET v_HolderIndex = 1;
+          WHILE v_HolderIndex <= v_HolderCount DO
+            SET v_Holder = CONCAT(v_Sub, '/DP[', v_HolderIndex, ']/');
+            SET v_Code = fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Code'));
+            UPDATE tbl_WAUserDPDetails SET
+              sFirstHolderFirstName = IF(v_Code = 'DP-1', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'FName')), sFirstHolderFirstName),
+              sFirstHolderLastName = IF(v_Code = 'DP-1', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'LName')), sFirstHolderLastName),
+              sFirstHolderPANNo = IF(v_Code = 'DP-1', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'PanNo')), sFirstHolderPANNo),
+              sFirstHolderDOB = IF(v_Code = 'DP-1', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'DOB')), sFirstHolderDOB),
+              sFirstHolderAddress = IF(v_Code = 'DP-1', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Address')), sFirstHolderAddress),
+              sSecondHolderFirstName = IF(v_Code = 'DP-2', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'FName')), sSecondHolderFirstName),
+              sSecondHolderLastName = IF(v_Code = 'DP-2', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'LName')), sSecondHolderLastName),
+              sSecondHolderPANNo = IF(v_Code = 'DP-2', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'PanNo')), sSecondHolderPANNo),
+              sSecondHolderDOB = IF(v_Code = 'DP-2', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'DOB')), sSecondHolderDOB),
+              sSecondHolderAddress = IF(v_Code = 'DP-2', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Address')), sSecondHolderAddress),
+              sThirdHolderFirstName = IF(v_Code = 'DP-3', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'FName')), sThirdHolderFirstName),
+              sThirdHolderLastName = IF(v_Code = 'DP-3', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'LName')), sThirdHolderLastName),
+              sThirdHolderPANNo = IF(v_Code = 'DP-3', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'PanNo')), sThirdHolderPANNo),
+              sThirdHolderDOB = IF(v_Code = 'DP-3', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'DOB')), sThirdHolderDOB),
+              sThirdHolderAddress = IF(v_Code = 'DP-3', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Address')), sThirdHolderAddress),
+              sGuardianFirstName = IF(v_Code = 'DP-G', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'FName')), sGuardianFirstName),
+              sGuardianLastName = IF(v_Code = 'DP-G', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'LName')), sGuardianLastName),
+              sGuardianPANNo = IF(v_Code = 'DP-G', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'PanNo')), sGuardianPANNo),
+              sGuardianDOB = IF(v_Code = 'DP-G', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'DOB')), sGuardianDOB),
+              sGuardianAddress = IF(v_Code = 'DP-G', fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Address')), sGuardianAddress)
+            WHERE nId = v_DPRowId;
+            SET v_HolderIndex = v_HolderIndex + 1;
+          END WHILE;
+          SET v_SubIndex = v_SubIndex + 1;
+        END WHILE;
+      END IF;
+
+      -- Mutual fund: payment modes, holding mode, exchange codes and the four applicants.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/ProductDetails/MutualFund)')) > 0 THEN
+        SET v_Sub = CONCAT(v_Base, '/ProductDetails/MutualFund');
+        UPDATE tbl_WAUser SET sPAYMEC = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@PAYMEC')),
+          sPAYMECCode = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@PAYMECCode')),
+          sCAMSPAYMEC = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@CAMSPAYMEC')),
+          sMFHoldingMode = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@HOLDINGMODE')),
+          nMFExchangeAllowed = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@MFEXCHANGEALLOWED')), ''), 0)
+        WHERE nWAUserId = v_UserId;
+        REPLACE INTO tbl_WAUserMFExchangeDetails (nWAUserId, sBSEUCC, nBSETransactionMode, nBSEUCCMode, sNSEUCC, sNSEUCCSecondHolder, sNSEUCCThirdHolder)
+        VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@BSEUCC')),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@BSETransactionMode')), ''), 0),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@BSEUCCMode')), ''), 0),
+          fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@NSEUCC')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@NSEUCC2')),
+          fn_WAXmlText(p_UserXML, CONCAT(v_Sub, '/@NSEUCC3')));
+        SET v_SubCount = ExtractValue(p_UserXML, CONCAT('count(', v_Sub, '/MF)'));
+        SET v_SubIndex = 1;
+        WHILE v_SubIndex <= v_SubCount DO
+          SET v_Holder = CONCAT(v_Sub, '/MF[', v_SubIndex, ']/');
+          REPLACE INTO tbl_WAUserMFApplicants (nWAUserId, sApplicantCode, sFirstName, sLastName, sPANNo, sDOB, bForm60, sRelation, sAddress)
+          VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Code')), fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'FName')),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'LName')), fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'PanNo')),
+            fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'DOB')), fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Form60')) = '1',
+            fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Relation')), fn_WAXmlText(p_UserXML, CONCAT(v_Holder, 'Address')));
+          SET v_SubIndex = v_SubIndex + 1;
+        END WHILE;
+      END IF;
+
+      -- Password send mode.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/PtnDetails)')) > 0 THEN
+        UPDATE tbl_WAUser SET nPwdSendMode = IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Base, '/PtnDetails/PwdSendMode')), ''), nPwdSendMode)
+        WHERE nWAUserId = v_UserId;
+      END IF;
+
+      -- Second-level authentication.
+      IF ExtractValue(p_UserXML, CONCAT('count(', v_Base, '/AuthDetails)')) > 0 THEN
+        SET v_Sub = CONCAT(v_Base, '/AuthDetails/');
+        REPLACE INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus, nTransLevelStatus, sEnteredBy)
+        VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'TokenId')),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'VendorId')), ''), 0),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'AuthStatus')), ''), 0),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'LoginAttempts')), ''), 0),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'TokenState')), ''), 0),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'LoginLevelStatus')), ''), 0),
+          IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'TransLevelStatus')), ''), 0), p_EnteredBy);
+      END IF;
+
+      INSERT IGNORE INTO tmp_WASavedUsers VALUES (v_UserId);
+    END IF;
+    SET v_Index = v_Index + 1;
+  END WHILE;
+
+  SELECT COUNT(*) INTO v_ErrorRecords FROM tmp_WASaveUserErrors;
+  SELECT v_ErrorRecords AS ErrorRecords;
+  SELECT sClientId, sGroupId, ErrorMessage FROM tmp_WASaveUserErrors;
+  -- The saved users as the cache service keeps them (read by Redis.CommonMethod.FillUserData).
+  SELECT u.nWAUserId, u.sLoginUserId, u.sLoginGroupId, CONCAT_WS(' ', u.sFirstName, u.sLastName) AS sUserName, u.sODINGroupId,
+    u.nProductAllowed, u.nCategoryId, CAST(u.bLoginThruODIN AS INT) AS bLoginThruODIN, CAST(u.bODINUser AS INT) AS bODINUser,
+    u.sMobileNo, u.sEmail, u.sPANNo AS sPAN, u.sDOB, a.sTokenId, a.nVendorId, a.nAuthStatus, a.nLoginAttempts, a.nTokenState,
+    a.nLoginLevelStatus AS bLoginLevelStatus, a.nTransLevelStatus AS bTransLevelStatus, 0 AS nRegenCipherCount, u.sPTN,
+    NULL AS sTemplateId, NULL AS sODINPassword
+  FROM tmp_WASavedUsers s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId
+  LEFT JOIN tbl_WAUserSecondLevelAuth a ON a.nWAUserId = u.nWAUserId
+  WHERE IFNULL(p_RedisFlag, '') = 'ON';
+END$$
+DELIMITER ;
