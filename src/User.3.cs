@@ -168,8 +168,8 @@ namespace LORVETRO.UserBL
             objNodeVal.Add("Address3",strAddressLine3);
             objNodeVal.Add(CSVColCity,strCity);
             objNodeVal.Add("State",strState);
-            // The alternate-country element is always written and always empty.
-            objNodeVal.Add(CSVColAlternateCountry,string.Empty);
+            // The country is written under the "Country" key.
+            objNodeVal.Add(CSVColAlternateCountry,strCountry);
             objNodeVal.Add("PinCode",strPINCode);
             // Phone, mobile and e-mail are held as byte arrays and sent as Base64 text. When one
             // is null its element is left out rather than written empty.
@@ -790,9 +790,8 @@ namespace LORVETRO.UserBL
             }
 
 
-            // Combined with the earlier PIN checks, only a numeric PIN code exactly 10 characters
-            // long passes all of them.
-            if (!(this.strPINCode.Length == 10))
+            // The PAN must be exactly 10 characters long.
+            if (!(this.strPANNo.Length == 10))
             {
                 objGenericResponse.ResponseStatus = false;
                 objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));

@@ -359,7 +359,7 @@ namespace LORVETRO.UserBL
                             }
                         }
 
-                        if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "ON")
+                        if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "OFF")
                         {
                             string formType = Convert.ToString(dr[DBColFormType]);
                             string formChaSta = Convert.ToString(dr[DBColCHA4STA]);
@@ -393,7 +393,7 @@ namespace LORVETRO.UserBL
 
                         // && binds before ||, so this block runs when the Franklin pair holds or
                         // whenever the Karvy flag is set.
-                        if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "ON" || blkarvyMFPurchaseOldValidateStatus)
+                        if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "OFF" || blkarvyMFPurchaseOldValidateStatus)
                         {
                             string finStatus1 = Convert.ToString(dr[DBColFinStatus1]);
                             string netWorth1 = Convert.ToString(dr[DBColNetWorth1]);
@@ -546,7 +546,7 @@ namespace LORVETRO.UserBL
                             }
                         }
 
-                        if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "ON")
+                        if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "OFF")
                         {
                             string second = Convert.ToString(dr[DBColOCCCOD2]);
                             string third = Convert.ToString(dr[DBColOCCCOD3]);
