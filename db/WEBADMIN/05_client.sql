@@ -137,6 +137,7 @@ INSERT INTO tbl_WAUserMFAdditionalDetails (nWAUserId, sPlaceBirth1, sCountryBirt
   SELECT nWAUserId, 'Delhi', 'India', 'India', 'CDEFG3456H', 'N', 'Y', '01', '100000', '01/04/2023', 'N', 'N', 'N', 'N' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
 INSERT INTO tbl_WAUserAlternateAddress (nWAUserId, sAlternateAddress1, sAlternateCity, sAlternateState, sAlternateCountry, sAlternatePincode)
   SELECT nWAUserId, 'Alt Line 1', 'Delhi', 'Delhi', 'India', '110002' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
+UPDATE tbl_WAUser SET sPhone = 0x1F8B08000000000000033330020203103004000934BB280B000000 WHERE sLoginUserId IN ('ODIN01', 'CLIENT01', 'MFCLIENT');
 UPDATE tbl_WAUserDPDetails SET sDPType = 'NSDL';
 UPDATE tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId SET b.sProductType = '0' WHERE u.sLoginUserId = 'MFCLIENT';
 
