@@ -279,3 +279,7 @@ BEGIN
   DELETE FROM tbl_WABulkUserPwdPTNDetails WHERE sTransactionId = p_TransactionId;
 END$$
 DELIMITER ;
+
+-- Seed: a retail client whose password/PTN the reset upload test resets.
+INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId)
+  VALUES ('I6P01', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 0, 'Reset', 'Client', 'BR01');
