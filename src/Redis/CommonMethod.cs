@@ -273,6 +273,7 @@ namespace LORVETRO.UserBL.Redis
                     if (response != null && response.isSuccess)
                     {
                         objUserRedisData = JsonConvert.DeserializeObject<UserRedisData>(response.data.ToString());
+                        objUserRedisData.TemplateDetails = string.IsNullOrEmpty(objUserRedisData.TemplateId) ? new SITemplate() : funcGetSITemplateObject(objUserRedisData.TemplateId);
                         if (bFetchMPINDetails && objUserRedisData.MPIN == null)
                             objUserRedisData.MPIN = await GetUserMPINDetails(strUserId, strGroupId, true);
 
@@ -543,10 +544,10 @@ namespace LORVETRO.UserBL.Redis
                             objUserRedisData.SecLevAuth.LoginLevelStatus = (Convert.ToString(dr["bLoginLevelStatus"]).Trim() != string.Empty) ? Convert.ToInt32(dr["bLoginLevelStatus"]) : 0;
                             objUserRedisData.SecLevAuth.TransLevelStatus = (Convert.ToString(dr["bTransLevelStatus"]).Trim() != string.Empty) ? Convert.ToInt32(dr["bTransLevelStatus"]) : 0;
                             objUserRedisData.SecLevAuth.RegenCipherCount = (Convert.ToString(dr["nRegenCipherCount"]).Trim() != string.Empty) ? Convert.ToInt32(dr["nRegenCipherCount"]) : 0;
+                            objUserRedisData.SecLevAuth.PTN = Convert.ToString(dsLoginDetails.Tables[0].Rows[0]["sPTN"]).Trim();
                         }
-                        objUserRedisData.SecLevAuth.PTN = Convert.ToString(dsLoginDetails.Tables[0].Rows[0]["sPTN"]).Trim();
 
-                        if (objUserRedisData.SecLevAuth.VendorId == "4"
+                        if (objUserRedisData.SecLevAuth?.VendorId == "4"
                             && dsLoginDetails.Tables[2].Rows.Count > 0)
                         {
                             objUserRedisData.ECipher = new ECipherData();
@@ -575,7 +576,7 @@ namespace LORVETRO.UserBL.Redis
                 }
                 else
                 {
-                    if (objUserRedisData.SecLevAuth.VendorId == "4" && objUserRedisData.WABasicData.WAUserId > 0 && objUserRedisData.ECipher == null)
+                    if (objUserRedisData.SecLevAuth?.VendorId == "4" && objUserRedisData.WABasicData.WAUserId > 0 && objUserRedisData.ECipher == null)
                     {
                         Database dbWebAdmin = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
                         DataSet dsECipher = dbWebAdmin.ExecuteDataSet("stp_WAGetUserLoginECipherDetails", new object[] { objUserRedisData.WABasicData.WAUserId });
