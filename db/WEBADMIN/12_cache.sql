@@ -2,17 +2,9 @@
 -- second-level authentication (2FA), ECipher challenges, app MPINs, the user's template and
 -- app preferences.
 
-CREATE TABLE IF NOT EXISTS tbl_WASecondLevelAuthDetails (
-  nWAUserId INT PRIMARY KEY,
-  sTokenId VARCHAR(50),
-  nVendorId INT,
-  nAuthStatus INT DEFAULT 0,
-  nLoginAttempts INT DEFAULT 0,
-  nTokenState INT DEFAULT 0,
-  bLoginLevelStatus BIT DEFAULT 0,
-  bTransLevelStatus BIT DEFAULT 0,
-  nRegenCipherCount INT DEFAULT 0
-);
+-- The 2FA details are in tbl_WAUserSecondLevelAuth (05_client.sql); the cache also keeps how often
+-- the ECipher challenge was regenerated.
+ALTER TABLE tbl_WAUserSecondLevelAuth ADD COLUMN nRegenCipherCount INT DEFAULT 0;
 
 CREATE TABLE tbl_WAUserECipherDetails (
   nWAUserId INT PRIMARY KEY,
@@ -57,14 +49,14 @@ BEGIN
     bLoginThruODIN, bODINUser, sMobileNo, sEmail
   FROM tbl_WAUser WHERE nWAUserId = v_WAUserId;
   SELECT sTemplateId FROM tbl_WAUserTemplateMapping WHERE nWAUserId = v_WAUserId;
-  SELECT nVendorId FROM tbl_WASecondLevelAuthDetails WHERE nWAUserId = v_WAUserId;
+  SELECT nVendorId FROM tbl_WAUserSecondLevelAuth WHERE nWAUserId = v_WAUserId;
   SELECT bBannedScripSetting FROM tbl_WAVEUserPreference WHERE nWAUserId = v_WAUserId AND p_FetchBannedScrip = 1;
   SELECT sMPIN, nMPINInvalidAttempt, nMPINSkipped, dMPINCreatedTime, dMPINUpdatedTime
   FROM tbl_WAVEUserMPINDetails WHERE nWAUserId = v_WAUserId AND p_FetchMPIN = 1;
   SELECT u.sPANNo AS sPAN, CONCAT_WS(' ', u.sFirstName, u.sLastName) AS sUserName, u.sDOB,
-    s.sTokenId, s.nVendorId, s.nAuthStatus, s.nLoginAttempts, s.nTokenState, s.bLoginLevelStatus,
-    s.bTransLevelStatus, s.nRegenCipherCount, u.sPTN
-  FROM tbl_WAUser u LEFT JOIN tbl_WASecondLevelAuthDetails s ON s.nWAUserId = u.nWAUserId
+    s.sTokenId, s.nVendorId, s.nAuthStatus, s.nLoginAttempts, s.nTokenState, s.nLoginLevelStatus AS bLoginLevelStatus,
+    s.nTransLevelStatus AS bTransLevelStatus, s.nRegenCipherCount, u.sPTN
+  FROM tbl_WAUser u LEFT JOIN tbl_WAUserSecondLevelAuth s ON s.nWAUserId = u.nWAUserId
   WHERE u.nWAUserId = v_WAUserId AND p_FetchAddnDts = 1;
 END$$
 
@@ -84,8 +76,9 @@ BEGIN
   SELECT nWAUserId INTO v_WAUserId FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
   SELECT nWAUserId, sLoginUserId, sLoginGroupId, sMobileNo, sEmail, sPANNo AS sPAN, sDOB, sPTN
   FROM tbl_WAUser WHERE nWAUserId = v_WAUserId;
-  SELECT sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, bLoginLevelStatus, bTransLevelStatus, nRegenCipherCount
-  FROM tbl_WASecondLevelAuthDetails WHERE nWAUserId = v_WAUserId;
+  SELECT sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus AS bLoginLevelStatus,
+    nTransLevelStatus AS bTransLevelStatus, nRegenCipherCount
+  FROM tbl_WAUserSecondLevelAuth WHERE nWAUserId = v_WAUserId;
   SELECT sCipherCode, sChallenge, nExpired, nTimeValidity, dtModifiedDate
   FROM tbl_WAUserECipherDetails WHERE nWAUserId = v_WAUserId;
 END$$
@@ -104,7 +97,7 @@ INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, sPTN, nCategoryI
   ('I12U01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 'PTN1201', 32, 1, 1, 'G1', 15, 'Cache', 'Client', '12/12/1990', 'EFGHI5678K',
    0x1F8B0800000000000003CB34342A35307448AD48CC2DC849D54BCECF05002843C31912000000,
    0x1F8B0800000000000003B3B43037333530343230040029DF48B20A000000);
-INSERT INTO tbl_WASecondLevelAuthDetails (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, bLoginLevelStatus, bTransLevelStatus, nRegenCipherCount)
+INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus, nTransLevelStatus, nRegenCipherCount)
   SELECT nWAUserId, 'TOK1201', 4, 1, 0, 1, 1, 0, 2 FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';
 INSERT INTO tbl_WAUserECipherDetails (nWAUserId, sCipherCode, sChallenge, nExpired, nTimeValidity, dtModifiedDate)
   SELECT nWAUserId, 'CIPHER1201', 'A1B2C3', 0, 300, '2026-01-15 10:00:00' FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';

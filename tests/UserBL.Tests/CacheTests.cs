@@ -56,7 +56,7 @@ namespace UserBL.Tests
             RunSql(strWA, "INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo) "
                 + "SELECT @sUserId, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo FROM tbl_WAUser WHERE sLoginUserId = 'I12U01'", strUserId);
             string strPair = " FROM {0} t JOIN tbl_WAUser o ON o.nWAUserId = t.nWAUserId AND o.sLoginUserId = 'I12U01' JOIN tbl_WAUser n ON n.sLoginUserId = @sUserId";
-            RunSql(strWA, "INSERT INTO tbl_WASecondLevelAuthDetails SELECT n.nWAUserId, t.sTokenId, t.nVendorId, t.nAuthStatus, t.nLoginAttempts, t.nTokenState, t.bLoginLevelStatus, t.bTransLevelStatus, t.nRegenCipherCount" + string.Format(strPair, "tbl_WASecondLevelAuthDetails"), strUserId);
+            RunSql(strWA, "INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus, nTransLevelStatus, nRegenCipherCount) SELECT n.nWAUserId, t.sTokenId, t.nVendorId, t.nAuthStatus, t.nLoginAttempts, t.nTokenState, t.nLoginLevelStatus, t.nTransLevelStatus, t.nRegenCipherCount" + string.Format(strPair, "tbl_WAUserSecondLevelAuth"), strUserId);
             RunSql(strWA, "INSERT INTO tbl_WAUserECipherDetails SELECT n.nWAUserId, t.sCipherCode, t.sChallenge, t.nExpired, t.nTimeValidity, t.dtModifiedDate" + string.Format(strPair, "tbl_WAUserECipherDetails"), strUserId);
             RunSql(strWA, "INSERT INTO tbl_WAVEUserMPINDetails SELECT n.nWAUserId, t.sMPIN, t.sOldMPIN, t.sUDID, t.nMPINInvalidAttempt, t.nMPINSkipped, t.dMPINCreatedTime, t.dMPINUpdatedTime" + string.Format(strPair, "tbl_WAVEUserMPINDetails"), strUserId);
             RunSql(strWA, "INSERT INTO tbl_WAUserTemplateMapping SELECT n.nWAUserId, t.sTemplateId" + string.Format(strPair, "tbl_WAUserTemplateMapping"), strUserId);
@@ -120,7 +120,7 @@ namespace UserBL.Tests
         {
             // A 2FA vendor without ECipher: the cache service's 2FA answer carries no WABasicData to look one up by.
             string strUserId = NewCacheUser();
-            RunSql(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WASecondLevelAuthDetails s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId SET s.nVendorId = 2 WHERE u.sLoginUserId = @sUserId", strUserId);
+            RunSql(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAUserSecondLevelAuth s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId SET s.nVendorId = 2 WHERE u.sLoginUserId = @sUserId", strUserId);
             ConfigManager.USER_DATA_IN_REDIS_FLAG = "ON";
             try
             {
@@ -154,8 +154,8 @@ namespace UserBL.Tests
             Assert.Equal("CIPHER1201", objData.ECipher.CipherCode);
             Assert.Equal(300, objData.ECipher.TimeValidity);
 
-            UserRedisData objNone = CommonMethod.GetUser2FADetails("CLIENT01", "G1");
-            Assert.Equal("CLIENT01", objNone.WABasicData.UserId);
+            UserRedisData objNone = CommonMethod.GetUser2FADetails("I3U01", "G1");
+            Assert.Equal("I3U01", objNone.WABasicData.UserId);
             Assert.Null(objNone.SecLevAuth);
         }
 
