@@ -13,7 +13,8 @@ CREATE TABLE tbl_MUScripMaster (
 CREATE TABLE tbl_MUBulkTPACodeMapping (
   nId INT AUTO_INCREMENT PRIMARY KEY,
   sSegmentName VARCHAR(20), nMarketSegmentId INT, sSymbol VARCHAR(50), nInternalCode INT,
-  sVendorName VARCHAR(10), sVendorCode VARCHAR(20), nStatus INT, sEnteredBy VARCHAR(20)
+  sVendorName VARCHAR(10), sVendorCode VARCHAR(20), nStatus INT, sEnteredBy VARCHAR(20),
+  nError INT NOT NULL DEFAULT 0
 );
 
 -- A vendor's code for a scrip; nStatus 1 active, 0 inactive.
@@ -54,19 +55,21 @@ CREATE PROCEDURE stp_MUUploadTPACodeMapping(IN p_UserId VARCHAR(20))
 BEGIN
   DECLARE v_Errors INT DEFAULT 0;
   DELETE FROM tbl_MUTPAUploadErrorLog WHERE sEnteredBy = p_UserId;
+  UPDATE tbl_MUBulkTPACodeMapping b SET b.nError = 1 WHERE b.sEnteredBy = p_UserId AND NOT EXISTS (SELECT 1 FROM tbl_MUScripMaster s
+    WHERE s.nMarketSegmentId = b.nMarketSegmentId AND s.nToken = b.nInternalCode AND s.sSymbol = b.sSymbol);
+  -- A vendor code already mapped, or staged earlier in the batch, for another scrip of the vendor.
+  UPDATE tbl_MUBulkTPACodeMapping b SET b.nError = 2 WHERE b.sEnteredBy = p_UserId AND b.nError = 0
+    AND (EXISTS (SELECT 1 FROM tbl_MUTPACodeMapping m WHERE m.sVendorName = b.sVendorName AND m.sVendorCode = b.sVendorCode
+           AND NOT (m.nMarketSegmentId = b.nMarketSegmentId AND m.nInternalCode = b.nInternalCode))
+      OR EXISTS (SELECT 1 FROM tbl_MUBulkTPACodeMapping o WHERE o.sEnteredBy = p_UserId AND o.nId < b.nId AND o.sVendorName = b.sVendorName
+           AND o.sVendorCode = b.sVendorCode AND NOT (o.nMarketSegmentId = b.nMarketSegmentId AND o.nInternalCode = b.nInternalCode)));
   INSERT INTO tbl_MUTPAUploadErrorLog (sEnteredBy, sSegmentName, nMarketSegmentId, sSymbol, nInternalCode, sVendorName, sVendorCode, nStatus, sErrorMessage)
-  SELECT b.sEnteredBy, b.sSegmentName, b.nMarketSegmentId, b.sSymbol, b.nInternalCode, b.sVendorName, b.sVendorCode, b.nStatus,
-    IF(s.nToken IS NULL, 'Scrip does not exist | ', 'Vendor Code already mapped to another scrip | ')
-  FROM tbl_MUBulkTPACodeMapping b
-  LEFT JOIN tbl_MUScripMaster s ON s.nMarketSegmentId = b.nMarketSegmentId AND s.nToken = b.nInternalCode AND s.sSymbol = b.sSymbol
-  WHERE b.sEnteredBy = p_UserId AND (s.nToken IS NULL OR EXISTS (SELECT 1 FROM tbl_MUTPACodeMapping m WHERE m.sVendorName = b.sVendorName
-    AND m.sVendorCode = b.sVendorCode AND NOT (m.nMarketSegmentId = b.nMarketSegmentId AND m.nInternalCode = b.nInternalCode)));
+  SELECT sEnteredBy, sSegmentName, nMarketSegmentId, sSymbol, nInternalCode, sVendorName, sVendorCode, nStatus,
+    IF(nError = 1, 'Scrip does not exist | ', 'Vendor Code already mapped to another scrip | ')
+  FROM tbl_MUBulkTPACodeMapping WHERE sEnteredBy = p_UserId AND nError > 0 ORDER BY nId;
   INSERT INTO tbl_MUTPACodeMapping (nMarketSegmentId, nInternalCode, sVendorName, sSymbol, sVendorCode, nStatus, sEnteredBy)
-  SELECT b.nMarketSegmentId, b.nInternalCode, b.sVendorName, b.sSymbol, b.sVendorCode, b.nStatus, b.sEnteredBy
-  FROM tbl_MUBulkTPACodeMapping b
-  JOIN tbl_MUScripMaster s ON s.nMarketSegmentId = b.nMarketSegmentId AND s.nToken = b.nInternalCode AND s.sSymbol = b.sSymbol
-  WHERE b.sEnteredBy = p_UserId AND NOT EXISTS (SELECT 1 FROM tbl_MUTPACodeMapping m WHERE m.sVendorName = b.sVendorName
-    AND m.sVendorCode = b.sVendorCode AND NOT (m.nMarketSegmentId = b.nMarketSegmentId AND m.nInternalCode = b.nInternalCode))
+  SELECT nMarketSegmentId, nInternalCode, sVendorName, sSymbol, sVendorCode, nStatus, sEnteredBy
+  FROM tbl_MUBulkTPACodeMapping WHERE sEnteredBy = p_UserId AND nError = 0
   ON DUPLICATE KEY UPDATE sVendorCode = VALUES(sVendorCode), nStatus = VALUES(nStatus), sEnteredBy = VALUES(sEnteredBy);
   DELETE FROM tbl_MUBulkTPACodeMapping WHERE sEnteredBy = p_UserId;
   SELECT COUNT(*) INTO v_Errors FROM tbl_MUTPAUploadErrorLog WHERE sEnteredBy = p_UserId;

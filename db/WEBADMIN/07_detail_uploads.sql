@@ -232,7 +232,8 @@ BEGIN
   WHERE b.sTransactionId = p_TransactionId AND b.nError = 0
   ON DUPLICATE KEY UPDATE sTokenId = VALUES(sTokenId), nVendorId = VALUES(nVendorId), nAuthStatus = VALUES(nAuthStatus),
     nLoginLevelStatus = VALUES(nLoginLevelStatus), nTransLevelStatus = VALUES(nTransLevelStatus), sEnteredBy = VALUES(sEnteredBy),
-    nTokenState = IF(b.nStatus IN (1, 2), VALUES(nTokenState), nTokenState), nLoginAttempts = IF(b.nStatus = 3, 0, nLoginAttempts);
+    nTokenState = IF(b.nStatus IN (1, 2), VALUES(nTokenState), tbl_WAUserSecondLevelAuth.nTokenState),
+    nLoginAttempts = IF(b.nStatus = 3, 0, tbl_WAUserSecondLevelAuth.nLoginAttempts);
   DELETE FROM tbl_WADumpSecondLevelAuthDetails WHERE sTransactionId = p_TransactionId;
 END$$
 
@@ -353,9 +354,17 @@ BEGIN
   SELECT b.sBranchId, b.sBranchName, b.sAddress, b.sCity, b.nStatus FROM tbl_WABulkBranchUpload b
   WHERE b.sTransactionId = p_TransactionId AND b.nError = 0
   ON DUPLICATE KEY UPDATE sBranchName = VALUES(sBranchName), nStatus = VALUES(nStatus),
-    sAddress = IFNULL(VALUES(sAddress), sAddress), sCity = IFNULL(VALUES(sCity), sCity);
+    sAddress = IFNULL(VALUES(sAddress), tbl_WABranchMaster.sAddress), sCity = IFNULL(VALUES(sCity), tbl_WABranchMaster.sCity);
   UPDATE tbl_WAUploadSummary SET nInserted = v_Inserted, nModified = v_Modified, nTotalInsertModify = v_Inserted + v_Modified
   WHERE sTransactionId = p_TransactionId;
   DELETE FROM tbl_WABulkBranchUpload WHERE sTransactionId = p_TransactionId;
 END$$
 DELIMITER ;
+
+-- Seed: two retail clients and a dealer the detail upload tests change; a bank account to delete.
+INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId) VALUES
+  ('I7C01', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Detail', 'One', 'BR01'),
+  ('I7C02', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Detail', 'Two', 'BR01'),
+  ('I7D01', 'BR01', 'NROgs10fcirNNsmMzypCgg==', 16, 6, 'Detail', 'Dealer', 'BR01');
+INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sAccountNo, nAccountTypeId, bDefault)
+  SELECT nWAUserId, 'HDFC', 'HDFC Bank', '999000111', 1, 1 FROM tbl_WAUser WHERE sLoginUserId = 'I7C02';
