@@ -4,6 +4,7 @@ using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.UserUploadTests;
 
 namespace UserBL.Tests
 {
@@ -12,32 +13,18 @@ namespace UserBL.Tests
     /// </summary>
     public class DetailUploadTests
     {
-        private static readonly AdminUser objAdmin;
-
-        static DetailUploadTests()
-        {
-            TestHost.Init();
-            objAdmin = new AdminUser("ADMIN", "HO");
-        }
+        private static AdminUser objAdmin;
 
         public DetailUploadTests()
         {
             TestHost.Init();
+            if (objAdmin == null)
+                objAdmin = new AdminUser("ADMIN", "HO");
         }
 
         private static GenericResponse Upload(string strId, string[] arrColumns, params string[][] arrRows)
         {
-            return new User().SaveUploadedData(strId, UserUploadTests.Sheet(arrColumns, arrRows), objAdmin, null, "", false);
-        }
-
-        private static string Error(GenericResponse objResponse, string strId)
-        {
-            return UserUploadTests.ErrorOf(objResponse, strId);
-        }
-
-        private static object WA(string strSql)
-        {
-            return UserUploadTests.WA(strSql);
+            return new User().SaveUploadedData(strId, Sheet(arrColumns, arrRows), objAdmin, null, "", false);
         }
 
         private const string USER_OF = " JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId WHERE u.sLoginUserId = ";
@@ -55,8 +42,8 @@ namespace UserBL.Tests
                 new[] { "User Id=I7C02", "NonTrading Group Id=BR01", "Account No=2", "Account Type=1", "Default=1", "Action=1" });
 
             Assert.Equal("2", objResponse.Messages[0]);
-            Assert.Contains("Bank Id is not provided", Error(objResponse, "I7C02"));
-            Assert.Equal("User does not exist | ", Error(objResponse, "I7NONE"));
+            Assert.Contains("Bank Id is not provided", ErrorOf(objResponse, "I7C02"));
+            Assert.Equal("User does not exist | ", ErrorOf(objResponse, "I7NONE"));
             DataRow drSummary = objResponse.ResponseDataset.Tables[1].Rows[0];
             Assert.Equal("1|1|3|1", drSummary["InsertedRecords"] + "|" + drSummary["DeletedRecords"] + "|" + drSummary["TotalInsertModifyRecords"] + "|" + drSummary["TotalDeletedRecords"]);
             Assert.Equal("1|EQUITY|1", WA("SELECT CONCAT(t.bDefault + 0, '|', t.sProductTypeDesc, '|', t.sProductType) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C01' AND t.sBankId = 'SBI'").ToString().ToUpper());
@@ -82,7 +69,7 @@ namespace UserBL.Tests
             GenericResponse objResponse = Upload("3", arrColumns, arrGood, arrBad);
 
             Assert.Equal("1", objResponse.Messages[0]);
-            Assert.Contains("Invalid Holding Type", Error(objResponse, "I7C02"));
+            Assert.Contains("Invalid Holding Type", ErrorOf(objResponse, "I7C02"));
             Assert.Equal("1|1", WA("SELECT CONCAT(t.sHoldingType, '|', t.bDefaultDP + 0) FROM tbl_WAUserDPDetails t" + USER_OF + "'I7C01' AND t.sClientBeneficiaryId = '1234567800000009'"));
         }
 
@@ -103,9 +90,9 @@ namespace UserBL.Tests
                     new[] { "User Id=I7C01", "Group Id=BR01", "Token=TKN7", "Vendor=1", "ApplicationAllowed=3", "LoginLevel=1", "TransactionLevel=0" },
                     new[] { "User Id=I7C02", "Group Id=BR01", "Token=TKN8", "Vendor=9", "ApplicationAllowed=3", "LoginLevel=1", "TransactionLevel=0" });
 
-                Assert.Contains("Invalid Email id", Error(objContacts, "I7C02"));
-                Assert.Contains("Bond is allowed only if IPO is allowed", Error(objProducts, "I7C02"));
-                Assert.Contains("Invalid Vendor", Error(obj2FA, "I7C02"));
+                Assert.Contains("Invalid Email id", ErrorOf(objContacts, "I7C02"));
+                Assert.Contains("Bond is allowed only if IPO is allowed", ErrorOf(objProducts, "I7C02"));
+                Assert.Contains("Invalid Vendor", ErrorOf(obj2FA, "I7C02"));
                 Assert.Equal("1|1|1", objContacts.Messages[0] + "|" + objProducts.Messages[0] + "|" + obj2FA.Messages[0]);
                 User objUser = new User("I7C01", "BR01");
                 Assert.Equal("new.mail@example.com", GenericMethods.UnCompress(objUser.EMailId));
@@ -131,8 +118,8 @@ namespace UserBL.Tests
             GenericResponse objStatus = Upload("13", new[] { "Client Id", "Group Id", "Status" },
                 new[] { "Client Id=i7c02", "Group Id=br01", "Status=2" }, new[] { "Client Id=I7C01", "Group Id=BR01", "Status=7" });
 
-            Assert.Equal("Status is Invalid | ", Error(objMCT, "I7C02"));
-            Assert.Equal("Status should be 1 or 2", Error(objStatus, "I7C01"));
+            Assert.Equal("Status is Invalid | ", ErrorOf(objMCT, "I7C02"));
+            Assert.Equal("Status should be 1 or 2", ErrorOf(objStatus, "I7C01"));
             Assert.Equal("TPL_1|ONLINE|3", WA("SELECT CONCAT(t.sMsgCatTemplateName, '|', t.sChannelName, '|', t.sOnlineOption) FROM tbl_WAUserMCTChannelMapping t" + USER_OF + "'I7C01'"));
             Assert.Equal("2|1", WA("SELECT CONCAT(c2.nStatus, '|', c1.nStatus) FROM tbl_WAUser c2, tbl_WAUser c1 WHERE c2.sLoginUserId = 'I7C02' AND c1.sLoginUserId = 'I7C01'"));
         }
@@ -155,7 +142,7 @@ namespace UserBL.Tests
             GenericResponse objResponse = Upload("17", arrColumns, arrGood, arrBad);
 
             Assert.Equal("1", objResponse.Messages[0]);
-            Assert.Contains("OCC_COD2 is not valid", Error(objResponse, "I7C02"));
+            Assert.Contains("OCC_COD2 is not valid", ErrorOf(objResponse, "I7C02"));
             Assert.Equal("Alt 1|Pune|411001", WA("SELECT CONCAT(t.sAlternateAddress1, '|', t.sAlternateCity, '|', t.sAlternatePincode) FROM tbl_WAUserAlternateAddress t" + USER_OF + "'I7C01'"));
             Assert.Equal("Pune|02|Y", WA("SELECT CONCAT(t.sPlaceBirth1, '|', t.sOCCCOD2, '|', t.sSCFlag) FROM tbl_WAUserMFAdditionalDetails t" + USER_OF + "'I7C01'"));
         }
@@ -189,7 +176,7 @@ namespace UserBL.Tests
             DataTable dtResult = objResponse.ResponseDataset.Tables[0];
             Assert.Contains("Invalid combination", Convert.ToString(dtResult.Select("SegmentName = 'BSE'")[0]["ErrorMessage"]));
             Assert.Equal("Vendor Code already mapped to another scrip | ", dtResult.Select("Name = 'TCS' AND SegmentName = 'NSE'")[0]["ErrorMessage"]);
-            Assert.Equal("RELIANCE|REL1", UserUploadTests.Scalar(GenericConfigManager.ODIN_CONN_STRING,
+            Assert.Equal("RELIANCE|REL1", Scalar(GenericConfigManager.ODIN_CONN_STRING,
                 "SELECT CONCAT(sSymbol, '|', sVendorCode) FROM tbl_MUTPACodeMapping WHERE sVendorName = 'I7VEND'"));
         }
 
