@@ -136,12 +136,6 @@ CREATE TABLE tbl_WANCTUnitHoldings (
 
 DELIMITER $$
 -- ---------------------------------------------------------------- User.12
--- Text of one XML element, with the entities XmlDocument writes turned back into characters.
-CREATE FUNCTION fn_WAXmlText(p_Xml TEXT, p_Path VARCHAR(100)) RETURNS TEXT DETERMINISTIC
-BEGIN
-  RETURN REPLACE(REPLACE(REPLACE(ExtractValue(p_Xml, p_Path), '&lt;', '<'), '&gt;', '>'), '&amp;', '&');
-END$$
-
 CREATE PROCEDURE stp_WAInsertUpdateModifyPersonalDetails(IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20),
   IN p_Occupation VARCHAR(10), IN p_TaxStatus VARCHAR(10), IN p_AddressLine1 VARCHAR(200), IN p_AddressLine2 VARCHAR(200),
   IN p_AddressLine3 VARCHAR(200), IN p_City VARCHAR(40), IN p_State VARCHAR(40), IN p_Country VARCHAR(40),
@@ -164,7 +158,8 @@ END$$
 
 CREATE PROCEDURE stp_MFSaveModifiedMFDetails(IN p_Xml TEXT, IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_EnteredBy VARCHAR(20))
 BEGIN
-  -- p_Xml: <UserDetails><MF><Code/><FName/><LName/><PanNo/><DOB/><Relation/><Address/></MF>…</UserDetails>
+  -- p_Xml: <UserDetails><MF><Code/><FName/><LName/><PanNo/><DOB/><Relation/><Address/></MF>…</UserDetails>;
+  -- fn_WAXmlText is in 05_client.sql.
   DECLARE v_Count INT;
   DECLARE v_Index INT DEFAULT 1;
   DECLARE v_Path VARCHAR(50);

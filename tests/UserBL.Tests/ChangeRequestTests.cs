@@ -106,13 +106,17 @@ namespace UserBL.Tests
             Assert.Equal("Pending", objRequest.RequestStatus);
             DataTable dtPending = objRequest.GetModifyPendingUserList().ResponseDataset.Tables[0];
             Assert.Contains(dtPending.AsEnumerable(), r => r["sUserId"].ToString() == "I9C01" && r["sTabName"].ToString() == "Contact");
-            Assert.Equal("Old Line 1", DbValue("SELECT sAddress1 FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C01"));
+            Assert.Equal("Old Line 1", new User("I9C01", "G1").AddressLine1);
 
             Assert.True(User.AcceptModifyPendingContactDetails("I9C01", "G1", "Verified", "ADMIN").ResponseStatus);
             Assert.True(User.InsertUpdateWAUserNCTChanges("I9C01", "G1", "ADMIN").ResponseStatus);
 
             Assert.Equal("New Line 1", DbValue("SELECT sAddress1 FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C01"));
-            Assert.Equal("i9c01@example.com", GenericMethods.UnCompress((byte[])DbValue("SELECT sEmail FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C01")));
+            User objProfile = new User("I9C01", "G1");
+            Assert.Equal("New Line 1", objProfile.AddressLine1);
+            Assert.Equal("Nashik", objProfile.City);
+            Assert.Equal("Service", objProfile.OccupationDesc);
+            Assert.Equal("i9c01@example.com", GenericMethods.UnCompress(objProfile.EMailId));
             Assert.Equal(0, System.Convert.ToInt32(DbValue("SELECT bSent FROM tbl_WAUserNCTChanges c JOIN tbl_WAUser u ON u.nWAUserId = c.nWAUserId WHERE u.sLoginUserId = @UserId", "I9C01")));
             objRequest.GetModifiedMFDetails();
             Assert.Equal("Accepted", objRequest.RequestStatus);
@@ -137,14 +141,16 @@ namespace UserBL.Tests
             objRequest.GetModifiedMFDetails();
             Assert.Equal("Rejected", objRequest.MFDetailsRequestStatus);
             Assert.Equal("Proof missing", objRequest.MFDetailsReason);
-            Assert.Equal("Old", DbValue(SqlApplicant, "I9C02", "MF-N"));
+            Assert.Equal("Old", new User("I9C02", "G1").MFNominee.ApplicantFirstName);
             Assert.Null(DbValue(SqlApplicant, "I9C02", "MF-G"));
 
             Assert.True(objClient.ModifyUserDetails().ResponseStatus);
             Assert.True(User.AcceptModifyPendingMFDetails("I9C02", "G1", "Verified", "ADMIN").ResponseStatus);
-            Assert.Equal("New", DbValue(SqlApplicant, "I9C02", "MF-N"));
-            Assert.Equal("Guard", DbValue(SqlApplicant, "I9C02", "MF-G"));
-            Assert.Equal("G & Co, Pune", DbValue("SELECT a.sAddress FROM tbl_WAUserMFApplicants a JOIN tbl_WAUser u ON u.nWAUserId = a.nWAUserId WHERE u.sLoginUserId = @UserId AND a.sApplicantCode = @Extra", "I9C02", "MF-G"));
+            User objProfile = new User("I9C02", "G1");
+            Assert.Equal("New", objProfile.MFNominee.ApplicantFirstName);
+            Assert.Equal("Daughter", objProfile.MFNominee.ApplicantRelation);
+            Assert.Equal("Guard", objProfile.MFGuardian.ApplicantFirstName);
+            Assert.Equal("G & Co, Pune", objProfile.MFGuardian.ApplicantAddress);
         }
 
         [Fact]
@@ -169,8 +175,9 @@ namespace UserBL.Tests
             Assert.NotNull(drRequest);
             Assert.True(Close(drRequest, "A", o => o.UpdatePendingHoldingModeStatus()).ResponseStatus);
 
-            Assert.Equal("JO", DbValue("SELECT sMFHoldingMode FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C03"));
-            Assert.Equal("Second", DbValue(SqlApplicant, "I9C03", "MF-2"));
+            User objProfile = new User("I9C03", "G1");
+            Assert.Equal("JO", objProfile.MFHoldingMode);
+            Assert.Equal("Second", objProfile.MFSecondApplicant.ApplicantFirstName);
             Assert.Null(PendingRequest("I9C03", 1));
             Assert.NotNull(PendingRequest("I9C03", 1, 1));
             // A request already approved cannot be closed again.
@@ -189,6 +196,7 @@ namespace UserBL.Tests
             const string strSql = "SELECT b.sBankId FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = @UserId AND b.bDefault = 1";
             Assert.Equal("ICIC", DbValue(strSql, "I9C04"));
             Assert.Equal("ICIC", objNCT.GetNCTBankDetails().Tables[1].AsEnumerable().Single(r => System.Convert.ToBoolean(r["bDefault"]))["sBankId"]);
+            Assert.Equal("ICIC", new User("I9C04", "G1").BankDetails.Single(b => b.IsDefault).BankId);
         }
 
         [Fact]
@@ -201,8 +209,9 @@ namespace UserBL.Tests
 
             Assert.True(Close(PendingRequest("I9C05", 4), "R", o => o.UpdatePendingNominationStatus()).ResponseStatus);
 
-            Assert.Equal("Old", DbValue(SqlApplicant, "I9C05", "MF-N"));
-            Assert.Null(DbValue(SqlApplicant, "I9C05", "MF-G"));
+            User objProfile = new User("I9C05", "G1");
+            Assert.Equal("Old", objProfile.MFNominee.ApplicantFirstName);
+            Assert.Equal("", objProfile.MFGuardian.ApplicantFirstName ?? "");
             DataRow drRejected = PendingRequest("I9C05", 4, 2);
             Assert.Equal("Proof missing", drRejected["sReason"]);
         }
@@ -224,7 +233,9 @@ namespace UserBL.Tests
             Assert.True(Close(PendingRequest("I9C06", 5), "A", o => o.UpdatePendingContactDetailStatus()).ResponseStatus);
 
             Assert.Equal("Nagpur", DbValue("SELECT sCity FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C06"));
-            Assert.Equal("i9c06@example.com", GenericMethods.UnCompress((byte[])DbValue("SELECT sEmail FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C06")));
+            User objProfile = new User("I9C06", "G1");
+            Assert.Equal("Flat 6", objProfile.AddressLine1);
+            Assert.Equal("i9c06@example.com", GenericMethods.UnCompress(objProfile.EMailId));
         }
 
         [Fact]
