@@ -143,12 +143,14 @@ END$$
 
 CREATE PROCEDURE stp_WASaveCountryForUser(IN p_RegistrationId VARCHAR(50), IN p_Country VARCHAR(50), IN p_Mode CHAR(1))
 BEGIN
+  -- Mode 'A' saves the country; every mode returns the saved country, and mode 'D' then removes it.
   IF p_Mode = 'A' THEN
     REPLACE INTO tbl_WANewUserCountry (sRegistrationId, sCountry) VALUES (p_RegistrationId, p_Country);
-  ELSEIF p_Mode = 'D' THEN
+  END IF;
+  SELECT sCountry FROM tbl_WANewUserCountry WHERE sRegistrationId = p_RegistrationId;
+  IF p_Mode = 'D' THEN
     DELETE FROM tbl_WANewUserCountry WHERE sRegistrationId = p_RegistrationId;
   END IF;
-  SELECT ROW_COUNT() AS nResult, (SELECT sCountry FROM tbl_WANewUserCountry WHERE sRegistrationId = p_RegistrationId) AS sCountry;
 END$$
 DELIMITER ;
 

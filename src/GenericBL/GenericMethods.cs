@@ -405,7 +405,8 @@ namespace LORVETRO.GenericBL
         }
 
         /// <summary>
-        /// Saves (mode "A"), reads or deletes (mode "D") the country of a new-user registration.
+        /// Saves (mode "A") the country of a new-user registration and returns it; mode "D" returns
+        /// it and removes it.
         /// </summary>
         public static DataSet SaveCountryForUser(string strRegistrationId, string strCountry, string strMode)
         {
