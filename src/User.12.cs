@@ -446,13 +446,12 @@ namespace LORVETRO.UserBL
             GenericResponse objResponse = new GenericResponse();
             objResponse.Messages = new List<string>();
             Database objdb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            // intStatus decides acceptance or rejection in the procedure. Any affected row reports
-            // success with the same message text.
+            // intStatus decides acceptance (ACTIVE) or rejection in the procedure.
             int iRowsAffected = objdb.ExecuteNonQuery("stp_WAAcceptRejectNewUserRegistration", strClientId, intStatus, sReason, sEnteredBy);
             if (iRowsAffected > 0)
             {
                 objResponse.ResponseStatus = true;
-                objResponse.Messages.Add("Client rejected successfully");
+                objResponse.Messages.Add(intStatus == (int)AdminUser.USER_STATUS.ACTIVE ? "Client accepted successfully" : "Client rejected successfully");
             }
             else
             {
