@@ -313,13 +313,13 @@ static class Program
         return Node(true, "s-200", $"{op}/{(s.Length > 1 ? s[1] : "")} applied for {userId}");
     }
 
-    /// <summary>ALL: the whole UserRedisData; 2FA: SecLevAuth and ECipher; any other part (MPIN, Col178): that member.</summary>
+    /// <summary>ALL: the whole UserRedisData; 2FA: SecLevAuth, ECipher and the WABasicData they belong to; any other part (MPIN, Col178): that member.</summary>
     static JsonObject GetUser(string userId, string part)
     {
         if (!Users.TryGetValue(userId, out JsonObject user))
             return Node(false, "e-404", "User not found");
         string[] names = Is(part, "ALL") ? user.Select(x => x.Key).ToArray()
-            : Is(part, "2FA") ? new[] { "SecLevAuth", "ECipher" }
+            : Is(part, "2FA") ? new[] { "SecLevAuth", "ECipher", "WABasicData" }
             : new[] { part };
         var data = new JsonObject();
         foreach (string name in names)
