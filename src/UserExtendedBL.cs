@@ -1208,7 +1208,7 @@ namespace LORVETRO.UserBL
                     // The Karvy payment mode must be one of AM, C, D, E, R or N. An empty mode
                     // fails this check. RTGS requires a code of up to 11 characters, ECS one of up
                     // to 9, and NEFT any non-empty code. All codes are held to an overall limit of
-                    // 15. This mode message has no trailing " | " separator.
+                    // 15.
                     if (strMFINASPaymentCode.Length > 15)
                     {
                         sbErrorReport.Append("Karvy Payment Code cannot be of more than " + 15 + " characters | ");
@@ -1264,7 +1264,7 @@ namespace LORVETRO.UserBL
                     }
 
                     // The other-RTA payout mode must be exactly AM or CHEQUE, so an empty value is
-                    // rejected. This message also has no trailing separator.
+                    // rejected.
                     if (strMFPayoutPaymentMode.Length > 7)
                     {
                         sbErrorReport.Append("Other RTA's Payment Mode cannot be of more than " + 7 + " characters | ");
