@@ -1208,7 +1208,7 @@ namespace LORVETRO.UserBL
                     // The Karvy payment mode must be one of AM, C, D, E, R or N. An empty mode
                     // fails this check. RTGS requires a code of up to 11 characters, ECS one of up
                     // to 9, and NEFT any non-empty code. All codes are held to an overall limit of
-                    // 15. This mode message has no trailing " | " separator.
+                    // 15.
                     if (strMFINASPaymentCode.Length > 15)
                     {
                         sbErrorReport.Append("Karvy Payment Code cannot be of more than " + 15 + " characters | ");
@@ -1224,7 +1224,7 @@ namespace LORVETRO.UserBL
                             strMFINASPaymentMode != "N"
                             )
                         {
-                            sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT");
+                            sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT | ");
                             blnValidation = false;
                         }
                         if (strMFINASPaymentMode == "R")
@@ -1264,7 +1264,7 @@ namespace LORVETRO.UserBL
                     }
 
                     // The other-RTA payout mode must be exactly AM or CHEQUE, so an empty value is
-                    // rejected. This message also has no trailing separator.
+                    // rejected.
                     if (strMFPayoutPaymentMode.Length > 7)
                     {
                         sbErrorReport.Append("Other RTA's Payment Mode cannot be of more than " + 7 + " characters | ");
@@ -1273,7 +1273,7 @@ namespace LORVETRO.UserBL
                     else if (strMFPayoutPaymentMode != "AM" &&
                        strMFPayoutPaymentMode != "CHEQUE")
                     {
-                        sbErrorReport.Append("Other RTA's Payment Code should be from AM - AutoMapping,CHEQUE - Cheque");
+                        sbErrorReport.Append("Other RTA's Payment Code should be from AM - AutoMapping,CHEQUE - Cheque | ");
                         blnValidation = false;
                     }
                 }
