@@ -56,9 +56,15 @@ BEGIN
   DELETE FROM tbl_WABulkUserFundDetails WHERE sTransactionId = p_TransactionId;
 END$$
 
--- Maps the staged users to their bank template; unknown users are left out.
+-- Maps the staged users to their bank template; unknown users go to the batch's error log
+-- (tbl_WAUploadErrorLog, read by stp_GetErrorLogs).
 CREATE PROCEDURE stp_WAUploadUserBankMapping(IN p_TransactionId VARCHAR(50), IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Category INT)
 BEGIN
+  INSERT INTO tbl_WAUploadErrorLog (sTransactionId, sEnteredBy, sUploadType, sUserId, sGroupId, sErrorMessage)
+    SELECT b.sTransactionId, b.sEnteredBy, 'BANKMAP', b.sUserId, b.sGroupId, 'User does not exist'
+    FROM tbl_WABulkUserBankMapping b
+    WHERE b.sTransactionId = p_TransactionId
+      AND NOT EXISTS (SELECT 1 FROM tbl_WAUser u WHERE u.sLoginUserId = b.sUserId AND u.sLoginGroupId = b.sGroupId);
   REPLACE INTO tbl_WAUserBankTemplateMapping (nWAUserId, sTemplateId, sEnteredBy)
     SELECT u.nWAUserId, b.sTemplateId, b.sEnteredBy
     FROM tbl_WABulkUserBankMapping b JOIN tbl_WAUser u ON u.sLoginUserId = b.sUserId AND u.sLoginGroupId = b.sGroupId

@@ -172,10 +172,12 @@ namespace UserBL.Tests
                 dtDetails.Columns.Add(strCol);
             dtDetails.Rows.Add("I11NO1", "I11G", "TPL11");
             dtDetails.Rows.Add("I11OD1", "I11G", "TPL-11");
+            dtDetails.Rows.Add("I11ZZ", "I11G", "TPL11");
 
             GenericResponse objResponse = FundUpload.SaveUploaded("3", dtDetails, new AdminUser("ADMIN", "HO"));
 
             Assert.Equal("Template Id should contain only alphanumeric characters | ", Error(objResponse, "I11OD1"));
+            Assert.Equal("User does not exist", Error(objResponse, "I11ZZ"));
             Assert.Equal("TPL11", Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT m.sTemplateId FROM tbl_WAUserBankTemplateMapping m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId WHERE u.sLoginUserId = 'I11NO1'"));
         }
 
