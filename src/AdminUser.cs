@@ -335,6 +335,7 @@ namespace LORVETRO.UserBL
                     //refresh the BO system for the change in password status
                     if (!SSOEnabled && iCode == 10006 && GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN)
                     {
+                        SSOInstanceId = OdinUser ? "NTA" : "ADMIN";
                         SSO.ResetPassword(SSOAPPId, SSOInstanceId, strClientId, strnewPass,
                             GenericConfigManager.SSO_HOST_IP_ADDRESS, false);
                     }
@@ -348,13 +349,12 @@ namespace LORVETRO.UserBL
 
                 UserId = strClientId;
                 GroupId = strGroupId;
-                // Password keeps the value the caller passed. When a new password was given, it is
-                // replaced by GenericMethods.EncryptPassword applied to the new password as
-                // received.
+                // Password keeps the value the caller passed (encrypted form), or the new password
+                // when one was given.
                 Password = strPassword;
                 if (strNewPassword.Trim() != "")
                 {
-                    Password = GenericMethods.EncryptPassword(strNewPassword);
+                    Password = strNewPassword;
                 }
                 ProductsAllowed = Convert.ToInt32(row["ProductAllowed"].ToString());
                 LastLoginTime = row["UserLastLogonTime"].ToString();
@@ -437,7 +437,8 @@ namespace LORVETRO.UserBL
             {
                 obAD.ExecuteNonQuery("stp_WADeleteSession",
                                                         UserUniqueId,
-                                                        strClientManagerIP);
+                                                        strClientManagerIP,
+                                                        strOCToken);
                 objResponse.ResponseStatus = true;
                 objResponse.Messages.Add("Logout Successful");
             }
@@ -801,7 +802,8 @@ namespace LORVETRO.UserBL
             {
                 obAD.ExecuteNonQuery("stp_WADeleteSession",
                                                         strWAUserId,
-                                                        strClientManagerIP);
+                                                        strClientManagerIP,
+                                                        strOCToken);
                 objResponse.ResponseStatus = true;
                 objResponse.Messages.Add("Logout Successful");
             }
@@ -1490,9 +1492,8 @@ namespace LORVETRO.UserBL
         }
 
         /// <summary>
-        /// Unlike the other overloads, this one passes strOCToken as a third argument to the delete
-        /// procedure. Failures are only logged, and nothing is returned. The UserUniqueId parameter
-        /// shadows the inherited property.
+        /// Failures are only logged, and nothing is returned. The UserUniqueId parameter shadows the
+        /// inherited property.
         /// </summary>
         public void LogoutUser(string UserUniqueId, string strClientManagerIP, bool bSkipLogoffToSSO)
         {
