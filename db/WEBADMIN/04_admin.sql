@@ -205,7 +205,7 @@ INSERT INTO tbl_WAODINCategoryMaster VALUES (1, 'Normal'), (2, 'HNI'), (3, 'Deal
 INSERT INTO tbl_WARecommendationTag (sTagName, bPremium) VALUES ('Intraday', 0), ('Positional', 0), ('Long Term', 0), ('Premium Picks', 1);
 
 -- Issue 4's own users (password Admin@123 / Branch@123 / Client@123): super admins for the login,
--- session and log tests, a locked and an expired one, an SSO user, a branch admin of BR02 with a
+-- session and log tests, a locked, an expired, an expiring, an ODIN and a reset one, an SSO user, a branch admin of BR02 with a
 -- dealer and two retail users of BR02 (one by group, one deleted).
 INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName) VALUES
   ('I4ADM', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Admin'),
@@ -217,7 +217,11 @@ INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nPr
   ('I4LOG', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Log');
 INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nLoginAttempts, dtPasswordChanged, sFirstName, sLastName) VALUES
   ('I4LOCK', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 3, NOW(), 'Issue4', 'Locked'),
-  ('I4EXP', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, NOW() - INTERVAL 200 DAY, 'Issue4', 'Expired');
+  ('I4EXP', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, NOW() - INTERVAL 200 DAY, 'Issue4', 'Expired'),
+  ('I4SOON', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, NOW() - INTERVAL 85 DAY, 'Issue4', 'Expiring');
+INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, bODINUser, bLoginThruODIN, bChangePwdOnLogin, sFirstName, sLastName) VALUES
+  ('I4ODN', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 1, 1, 0, 'Issue4', 'ODIN'),
+  ('I4CHG', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 0, 1, 'Issue4', 'Reset');
 INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nStatus, nProductAllowed, sFirstName, sLastName, sBranchId) VALUES
   ('I4BR', 'BR02', 'NROgs10fcirNNsmMzypCgg==', 4, 1, 0, 'Issue4', 'Branch', 'BR02'),
   ('I4DLR', 'BR02', 'NROgs10fcirNNsmMzypCgg==', 16, 1, 0, 'Issue4', 'Dealer', 'BR02'),

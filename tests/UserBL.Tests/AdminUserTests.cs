@@ -90,6 +90,20 @@ namespace UserBL.Tests
         }
 
         [Fact]
+        public void AuthenticateUser_GivesTheSuccessCodesOfODINExpiringAndResetPasswords()
+        {
+            AdminUser objODIN = Login("I4ODN", ADMIN_PWD, NewSession());
+            Assert.Equal(11000, objODIN.AuthMsgCode);
+            Assert.True(objODIN.OdinUser);
+            AdminUser objSoon = Login("I4SOON", ADMIN_PWD, NewSession());
+            Assert.Equal(10004, objSoon.AuthMsgCode);
+            Assert.Equal("5", objSoon.PasswordExpiry);
+            AdminUser objReset = Login("I4CHG", ADMIN_PWD, NewSession());
+            Assert.Equal(10019, objReset.AuthMsgCode);
+            Assert.True(objODIN.LoggedIn && objSoon.LoggedIn && objReset.LoggedIn);
+        }
+
+        [Fact]
         public void AuthenticateUser_WithAnOpenSession_NeedsForceLogout()
         {
             string strFirst = NewSession(), strSecond = NewSession();
