@@ -349,7 +349,7 @@ namespace LORVETRO.UserBL
             int intRows = 0;
             // The affected-row count is stored but never checked, so zero affected rows still
             // returns the same default response.
-            intRows = database.ExecuteNonQuery("stp_WASaveUsersBankDetails", strUsersDetailsXML);
+            intRows = database.ExecuteNonQuery("stp_WASaveUsersDetails", strUsersDetailsXML);
 
             return objResponse;
         }

@@ -344,7 +344,7 @@ namespace LORVETRO.UserBL
                 // Arguments are passed by position, so their order must match the procedure's
                 // parameter list exactly. The first argument caps the number of rows returned at
                 // the configured maximum.
-                objResponse.ResponseDataset = objDb.ExecuteDataSet("stp_WAGetUserList", AdminConfigManager.USERLIST_MAX_RECORDS, strLoggedInClientId, strLoggedinGroupId, strClientId, strGroupId, "", "", 0, 0, 'S', 1, 'N', "", "", "", string.Empty, string.Empty);
+                objResponse.ResponseDataset = objDb.ExecuteDataSet("stp_WAGetUserList", AdminConfigManager.USERLIST_MAX_RECORDS, strLoggedInClientId, strLoggedinGroupId, strClientId, strGroupId, "", "", 0, 0, 'S', 1, 'N', "", "", "", string.Empty, string.Empty, 0, -1, "", 0);
             }
             catch (Exception)
             {
@@ -417,12 +417,12 @@ namespace LORVETRO.UserBL
             }
             // The same three conditions as the first SSO block, so objSSOUser was created there
             // and is not null when this line runs. It runs only for users whose SSO record reports
-            // SSOEnabled false. The call's result does not change the return value.
+            // SSOEnabled true, under their client id. The call's result does not change the return value.
             if (GenericConfigManager.IS_SSO_ENABLED && GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN && 
                 (Convert.ToInt32(strStatus) == 1 || Convert.ToInt32(strStatus) == 3)
-                && !objSSOUser.SSOEnabled)
+                && objSSOUser.SSOEnabled)
             {
-                SSOResponse result = SSO.ChangeUserStatus(strUserId, objSSOUser.APPId, objSSOUser.InstanceId, Convert.ToInt32(strStatus), GenericConfigManager.SSO_HOST_IP_ADDRESS);
+                SSOResponse result = SSO.ChangeUserStatus(strClientId, objSSOUser.APPId, objSSOUser.InstanceId, Convert.ToInt32(strStatus), GenericConfigManager.SSO_HOST_IP_ADDRESS);
             }
             return bActualSetUserStatusStatus;
         }

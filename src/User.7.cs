@@ -135,10 +135,10 @@ namespace LORVETRO.UserBL
             }
 
             // Positional arguments to the same procedure as GetUserList. Here iFormatType, the
-            // ODIN category string and the product id fill the last three slots, and the mobile,
-            // email, IP and date filters are sent empty.
+            // ODIN category string and the product id fill the format, ODIN and product slots, the
+            // notification flag is 0, and the mobile, email, IP and date filters are sent empty.
             DbCommand dbCommand = oDatabase.GetStoredProcCommand("stp_WAGetUserList", nMaxRows, strUserId, strGroupId,
-                strClientId, strBranchId, strFirstName, strLastName, strCategory, strStatus, strMode, iCriteria, strUserIdXml, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, iFormatType, strODINCategory, Convert.ToString(iProductId));
+                strClientId, strBranchId, strFirstName, strLastName, strCategory, strStatus, strMode, iCriteria, strUserIdXml, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, iFormatType, strODINCategory, Convert.ToString(iProductId), 0);
             // A CommandTimeout of 0 makes ADO.NET wait indefinitely, so a large export is never
             // cut off by the client.
             dbCommand.CommandTimeout = 0;
@@ -391,10 +391,9 @@ namespace LORVETRO.UserBL
                     // five values appear in no table at all.
                     if (dtTemp.Rows.Count > 0)
                     {
-                        // RemoveColumn needs the master headers to be present. Because of this,
-                        // the split is meant for formats 0 and 1; for other formats Columns.Remove
-                        // would throw on a missing name.
-                        dtTemp = RemoveColumn(32, dtTemp);
+                        // RemoveColumn needs the master headers to be present, so only formats 0
+                        // and 1 are trimmed; the other formats keep their columns.
+                        if (iFormatType == 0 || iFormatType == 1) dtTemp = RemoveColumn(32, dtTemp);
                         dtTemp.TableName = "RETAILS";
                         dsFM.Tables.Add(dtTemp);
                     }
@@ -403,7 +402,7 @@ namespace LORVETRO.UserBL
                     dtTemp = view.ToTable();
                     if (dtTemp.Rows.Count > 0)
                     {
-                        dtTemp = RemoveColumn(16, dtTemp);
+                        if (iFormatType == 0 || iFormatType == 1) dtTemp = RemoveColumn(16, dtTemp);
                         dtTemp.TableName = "SUBBROKER";
                         dsFM.Tables.Add(dtTemp);
                     }
@@ -412,7 +411,7 @@ namespace LORVETRO.UserBL
                     dtTemp = view.ToTable();
                     if (dtTemp.Rows.Count > 0)
                     {
-                        dtTemp = RemoveColumn(8, dtTemp);
+                        if (iFormatType == 0 || iFormatType == 1) dtTemp = RemoveColumn(8, dtTemp);
                         dtTemp.TableName = "DEALER";
                         dsFM.Tables.Add(dtTemp);
                     }
@@ -421,7 +420,7 @@ namespace LORVETRO.UserBL
                     dtTemp = view.ToTable();
                     if (dtTemp.Rows.Count > 0)
                     {
-                        dtTemp = RemoveColumn(4, dtTemp);
+                        if (iFormatType == 0 || iFormatType == 1) dtTemp = RemoveColumn(4, dtTemp);
                         dtTemp.TableName = "GROUPADMIN";
                         dsFM.Tables.Add(dtTemp);
                     }
@@ -430,7 +429,7 @@ namespace LORVETRO.UserBL
                     dtTemp = view.ToTable();
                     if (dtTemp.Rows.Count > 0)
                     {
-                        dtTemp = RemoveColumn(2, dtTemp);
+                        if (iFormatType == 0 || iFormatType == 1) dtTemp = RemoveColumn(2, dtTemp);
                         dtTemp.TableName = "SUPERADMIN";
                         dsFM.Tables.Add(dtTemp);
                     }
