@@ -3,12 +3,15 @@
 
 ALTER TABLE tbl_WAUser ADD COLUMN IF NOT EXISTS sManagerIP VARCHAR(50);
 
--- Password requests waiting for the mailer service, one row per user and batch.
+-- Password requests waiting for the mailer service, one row per user and batch. The mailer sets
+-- the new password (and, for a reset, the login attempts and status) when it sends the mail.
 CREATE TABLE tbl_WAMailerServiceRequest (
   nId INT AUTO_INCREMENT PRIMARY KEY,
   nWAUserId INT NOT NULL,
   nRequestType INT NOT NULL DEFAULT 1,
   sPassword VARCHAR(200),
+  nLoginAttempts INT,
+  nUserStatus INT,
   nSendMode INT NOT NULL DEFAULT 0,
   sBatchId VARCHAR(60),
   nStatus INT NOT NULL DEFAULT 0,
@@ -159,21 +162,19 @@ BEGIN
   WHERE FIND_IN_SET(nWAUserId, REPLACE(p_Users, ' ', '')) > 0 ORDER BY nWAUserId;
 END$$
 
--- Resets the login attempts and status and queues the new password for the mailer.
+-- Queues the new password, login attempts and status for the mailer (one row: the caller wants exactly 1).
 CREATE PROCEDURE stp_WAResetPwdAndUpdateStatus(IN p_ClientId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Password VARCHAR(200),
   IN p_EnteredBy VARCHAR(20), IN p_LoginAttempts INT, IN p_Status INT, IN p_BatchId VARCHAR(60))
 BEGIN
-  UPDATE tbl_WAUser SET nLoginAttempts = p_LoginAttempts, nStatus = p_Status WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
-  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nSendMode, sBatchId, sEnteredBy)
-  SELECT nWAUserId, 1, p_Password, 0, p_BatchId, p_EnteredBy FROM tbl_WAUser WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
+  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nLoginAttempts, nUserStatus, nSendMode, sBatchId, sEnteredBy)
+  SELECT nWAUserId, 1, p_Password, p_LoginAttempts, p_Status, 0, p_BatchId, p_EnteredBy FROM tbl_WAUser WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
 END$$
 
 CREATE PROCEDURE stp_WAResetPwdAndUpdateStatusForPM(IN p_ClientId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Password VARCHAR(200),
   IN p_EnteredBy VARCHAR(20), IN p_LoginAttempts INT, IN p_Status INT, IN p_BatchId VARCHAR(60), IN p_SendMode INT)
 BEGIN
-  UPDATE tbl_WAUser SET nLoginAttempts = p_LoginAttempts, nStatus = p_Status WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
-  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nSendMode, sBatchId, sEnteredBy)
-  SELECT nWAUserId, 1, p_Password, p_SendMode, p_BatchId, p_EnteredBy FROM tbl_WAUser WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
+  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nLoginAttempts, nUserStatus, nSendMode, sBatchId, sEnteredBy)
+  SELECT nWAUserId, 1, p_Password, p_LoginAttempts, p_Status, p_SendMode, p_BatchId, p_EnteredBy FROM tbl_WAUser WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
 END$$
 
 CREATE PROCEDURE stp_WAInsertSingleMailerServiceReqForPM(IN p_WAUserId INT, IN p_RequestType INT, IN p_EnteredBy VARCHAR(20),
