@@ -1,0 +1,59 @@
+using System.Data;
+using System.Data.SqlClient;
+using LORVETRO.GenericBL;
+using LORVETRO.UserBL;
+using Xunit;
+
+namespace UserBL.Tests
+{
+    /// <summary>
+    /// Dealer–user mappings and mapped-user checks (issue 13). The dealer is I8DLR.
+    /// </summary>
+    public class MappingTests
+    {
+        public MappingTests()
+        {
+            TestHost.Init();
+        }
+
+        private static int WAUserId(string strUserId)
+        {
+            using (SqlConnection objConn = new SqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
+            using (SqlCommand objCmd = new SqlCommand("SELECT nWAUserId FROM tbl_WAUser WHERE sLoginUserId = '" + strUserId + "'", objConn))
+            {
+                objConn.Open();
+                return System.Convert.ToInt32(objCmd.ExecuteScalar());
+            }
+        }
+
+        private static DataTable Mappings(string strTransactionId, params string[] arrUserIds)
+        {
+            DataTable dt = new DataTable();
+            foreach (string strColumn in new[] { "sTransactionId", "sUserId", "sDealerId", "sGroupId", "sEnteredBy" })
+                dt.Columns.Add(strColumn);
+            foreach (string strUserId in arrUserIds)
+                dt.Rows.Add(strTransactionId, strUserId, "I8DLR", "G1", "ADMIN");
+            return dt;
+        }
+
+        [Fact]
+        public void SavedMapping_ReadsBackFromBothSides()
+        {
+            string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
+            Assert.True(User.SaveUserDealerMappings(strConn, Mappings("I8T1", "CLIENT01", "MFCLIENT"), 32).ResponseStatus);
+            int nDealer = WAUserId("I8DLR"), nClient = WAUserId("CLIENT01");
+
+            DataTable dtUsers = User.GetDealerUserMappings(strConn, nDealer.ToString(), "M").ResponseDataset.Tables[0];
+            Assert.Equal(new object[] { "CLIENT01", "MFCLIENT" }, new[] { dtUsers.Rows[0]["sLoginUserId"], dtUsers.Rows[1]["sLoginUserId"] });
+            DataTable dtDealers = User.GetUserDealerMappings(strConn, nClient).ResponseDataset.Tables[0];
+            Assert.Equal("I8DLR", ((DataRow)Assert.Single(dtDealers.Rows))["sLoginUserId"]);
+            Assert.Equal(2, User.GetConnectedUsers(nDealer.ToString(), 32, strConn).ResponseDataset.Tables[0].Rows.Count);
+            Assert.Equal("I8DLR", User.GetConnectedUsers(nClient.ToString(), 8, strConn).ResponseDataset.Tables[0].Rows[0]["sLoginUserId"]);
+
+            // Saving again replaces the dealer's users.
+            User.SaveUserDealerMappings(strConn, Mappings("I8T2", "MFCLIENT"), 32);
+            Assert.Equal("MFCLIENT", ((DataRow)Assert.Single(User.GetDealerUserMappings(strConn, nDealer.ToString(), "M").ResponseDataset.Tables[0].Rows))["sLoginUserId"]);
+            Assert.Empty(User.GetUserDealerMappings(strConn, nClient).ResponseDataset.Tables[0].Rows);
+        }
+    }
+}
