@@ -338,7 +338,7 @@ DELIMITER ;
 INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId, sManagerIP) VALUES
   ('I8U01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Status', 'Client', 'BR01', NULL),
   ('I8U02', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Bank', 'Client', 'BR01', NULL),
-  ('I8U03', 'G8', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Sync', 'Client', 'BR02', '10.8.8.8'),
+  ('I8U03', 'G8', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Sync', 'Client', NULL, '10.8.8.8'),
   ('I8DLR', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 8, 0, 'Eight', 'Dealer', NULL, NULL);
 INSERT INTO tbl_WASSOUser (nWAUserId, bSSOEnabled, sAPPId, sInstanceId) SELECT nWAUserId, 1, 'WA', 'I8' FROM tbl_WAUser WHERE sLoginUserId = 'I8U01';
 INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sAccountNo, nAccountTypeId, bDefault, sProductType)

@@ -55,5 +55,25 @@ namespace UserBL.Tests
             Assert.Equal("MFCLIENT", ((DataRow)Assert.Single(User.GetDealerUserMappings(strConn, nDealer.ToString(), "M").ResponseDataset.Tables[0].Rows))["sLoginUserId"]);
             Assert.Empty(User.GetUserDealerMappings(strConn, nClient).ResponseDataset.Tables[0].Rows);
         }
+
+        [Fact]
+        public void MappedUserChecks_OnTheAdminsMappedRetailUsers()
+        {
+            AdminUser objAdmin = new AdminUser("ADMIN", "HO");
+            DataTable dtMapped = AdminUser.GetAllMappedRetailUsers("ADMIN", "HO");
+            Assert.True(User.IsValidMappedUser(objAdmin, dtMapped, "I8M01", "BR01", "1", "10.8.8.1"));
+            Assert.True(User.IsValidMappedUser(objAdmin, dtMapped, "I8M01", "BR01", "", ""));
+            Assert.False(User.IsValidMappedUser(objAdmin, dtMapped, "I8M01", "BR01", "0", ""));
+            Assert.False(User.IsValidMappedUser(objAdmin, dtMapped, "I8M01", "BR01", "1", "10.0.0.9"));
+            // A group outside the admin's branches, and a deleted user, are not valid.
+            Assert.False(User.IsValidMappedUser(objAdmin, dtMapped, "CLIENT01", "G1", "", ""));
+            Assert.False(User.IsValidMappedUser(objAdmin, dtMapped, "I8M02", "BR01", "", ""));
+
+            DataTable dtAll = AdminUser.GetAllMappedRetailUsersWithStatus("ADMIN", "HO");
+            Assert.Equal("0", User.ValidateClientIdAndProductAllowed("I8M01", "BR01", 2, dtAll));
+            Assert.Equal("-2", User.ValidateClientIdAndProductAllowed("I8M01", "BR01", 4, dtAll));
+            Assert.Equal("-3", User.ValidateClientIdAndProductAllowed("I8M02", "BR01", 2, dtAll));
+            Assert.Equal("-1", User.ValidateClientIdAndProductAllowed("NOSUCH", "BR01", 2, dtAll));
+        }
     }
 }

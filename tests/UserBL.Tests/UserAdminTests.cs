@@ -129,6 +129,16 @@ namespace UserBL.Tests
             Assert.Equal("Welcome@1", User.GetDefaultPassword(strConn, "G1").ResponseString);
         }
 
+        private static int SSOCalls(string strUserId)
+        {
+            string strLog = new WebClient().DownloadString("http://127.0.0.1:18080/sso/requests");
+            string strKey = "\"Call\":\"ChangeUserStatus\"";
+            int iCount = 0;
+            foreach (string strEntry in strLog.Split(new[] { strKey }, StringSplitOptions.None))
+                if (strEntry.Contains("\"UserId\":\"" + strUserId + "\"")) iCount++;
+            return iCount;
+        }
+
         [Fact]
         public void SetUserStatus_TellsTheSSOGatewayOnlyForSSOUsers()
         {
@@ -138,14 +148,12 @@ namespace UserBL.Tests
             GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = true;
             try
             {
-                string strBefore = new WebClient().DownloadString("http://127.0.0.1:18080/sso/requests");
                 string strU01 = WAUserId("I8U01"), strU02 = WAUserId("I8U02");
+                int iU01 = SSOCalls("I8U01"), iU02 = SSOCalls("I8U02") + SSOCalls(strU02);
                 Assert.True(User.SetUserStatus("3", strU01, strConn, "I8U01", "G1"));
                 Assert.True(User.SetUserStatus("3", strU02, strConn, "I8U02", "G1"));
-                string strAfter = new WebClient().DownloadString("http://127.0.0.1:18080/sso/requests").Substring(strBefore.Length - 1);
-                Assert.Contains("\"I8U01\"", strAfter);
-                Assert.DoesNotContain("\"I8U02\"", strAfter);
-                Assert.DoesNotContain("\"" + strU02 + "\"", strAfter);
+                Assert.True(SSOCalls("I8U01") > iU01);
+                Assert.Equal(iU02, SSOCalls("I8U02") + SSOCalls(strU02));
                 Assert.Equal(3, Query("SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I8U02'").Rows[0][0]);
             }
             finally
