@@ -27,7 +27,7 @@ fi
 for dir in db/*/; do
   name=${DB_PREFIX:-}$(basename "$dir")
   mysql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\`"
-  ! ls "$dir"*.sql >/dev/null 2>&1 || cat "$dir"*.sql | mysql "$name"
+  ! ls "$dir"*.sql >/dev/null 2>&1 || cat "$dir"*.sql | mysql --comments "$name"
 done
 
 if ! rabbitmqctl status >/dev/null 2>&1; then
@@ -44,5 +44,11 @@ start_stub() { # start_stub FOLDER PORT
   fi
 }
 start_stub SqlServer 14330
-[ -d stubs/HttpServices ] && start_stub HttpServices 18080
+start_stub HttpServices 18080
+# The RMS manager stand-in (Mono, System.Messaging) answers RMS requests on .\private$\<DB_PREFIX>rmsqs.
+if ! pgrep -f "RmsManager.exe .*${DB_PREFIX:-}rmsqs" >/dev/null; then
+  dotnet build -v q -nologo stubs/RmsManager >/dev/null
+  (nohup mono stubs/RmsManager/bin/Debug/net48/RmsManager.exe ".\\private\$\\${DB_PREFIX:-}rmsqs" \
+    "Data Source=127.0.0.1,14330;Initial Catalog=${DB_PREFIX:-}ODIN;User ID=sa;Password=standin;" >"/tmp/stub-RmsManager${DB_PREFIX:-}.log" 2>&1 &)
+fi
 true

@@ -199,6 +199,7 @@ END$$
 -- Sets a client's balance on a product.
 CREATE PROCEDURE stp_PGUpdateTradingBalance(IN p_ProductCode INT, IN p_ClientId VARCHAR(20), IN p_Amount DOUBLE, IN p_GroupId VARCHAR(20))
 BEGIN
+  -- SET NOCOUNT ON: the caller takes -1 rows for success.
   INSERT INTO tbl_PGClientBalance (sClientId, sGroupId, nProductCode, nBalance) VALUES (p_ClientId, p_GroupId, p_ProductCode, p_Amount)
   ON DUPLICATE KEY UPDATE nBalance = p_Amount;
 END$$
@@ -206,6 +207,7 @@ END$$
 -- Sets a client's limit on a product.
 CREATE PROCEDURE stp_PGUpdateUserLimit(IN p_ProductCode INT, IN p_ClientId VARCHAR(20), IN p_Amount DOUBLE, IN p_GroupId VARCHAR(20))
 BEGIN
+  -- SET NOCOUNT ON: the caller takes -1 rows for success.
   INSERT INTO tbl_PGClientBalance (sClientId, sGroupId, nProductCode, nLimit) VALUES (p_ClientId, p_GroupId, p_ProductCode, p_Amount)
   ON DUPLICATE KEY UPDATE nLimit = p_Amount;
 END$$
@@ -213,6 +215,7 @@ END$$
 -- Sets the limit to the balance on a product, for one client or ('' ) every client.
 CREATE PROCEDURE stp_PGUpdateAllUserLimit(IN p_ProductCode VARCHAR(10), IN p_ClientId VARCHAR(20))
 BEGIN
+  -- SET NOCOUNT ON: the caller takes -1 rows for success.
   UPDATE tbl_PGClientBalance SET nLimit = nBalance WHERE nProductCode = p_ProductCode AND (p_ClientId = '' OR sClientId = p_ClientId);
 END$$
 

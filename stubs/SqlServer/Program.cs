@@ -203,12 +203,34 @@ sealed class Session(TcpClient client, string baseConn, ushort spid)
     {
         var lits = new List<string>();
         var code = Regex.Replace(sql, @"'(?:[^']|'')*'", m => { lits.Add(m.Value.Replace("\\", "\\\\")); return $"\u0001{lits.Count - 1}\u0001"; });
-        code = ExecSql.Replace(code, m => $"CALL {m.Groups[1].Value}({m.Groups[2].Value.TrimEnd()})");
+        code = ExecSql.Replace(code, m => $"CALL {m.Groups[1].Value}({WithDefaults(m.Groups[1].Value, m.Groups[2].Value.TrimEnd())})");
         code = Regex.Replace(code, @"\[dbo\]\.|\bdbo\.", "", RegexOptions.IgnoreCase);
         code = Regex.Replace(code, @"\[((?:[^\]]|\]\])*)\]", m => "`" + m.Groups[1].Value.Replace("]]", "]").Replace("`", "``") + "`");
         code = Regex.Replace(code, @"(?<=[\w`])\.\.(?=[\w`])", ".");
         code = Regex.Replace(code, @"@@trancount\b", inTran ? "1" : "0", RegexOptions.IgnoreCase);
         return Regex.Replace(code, "\u0001(\\d+)\u0001", m => lits[int.Parse(m.Groups[1].Value)]);
+    }
+
+    /// <summary>EXEC arguments with NULL for the trailing parameters left out (SQL Server takes their defaults).</summary>
+    string WithDefaults(string proc, string args)
+    {
+        int given = args.Trim().Length == 0 ? 0 : args.Split(',').Length;
+        int declared = ProcParams(proc.Replace("[", "").Replace("]", "").Replace("dbo.", "")).Count;
+        return given >= declared ? args : string.Join(", ", new[] { args }.Where(a => a.Trim().Length > 0).Concat(Enumerable.Repeat("NULL", declared - given)));
+    }
+
+    /// <summary>True when the SQL calls a procedure whose body says SET NOCOUNT ON (in a comment, as in
+    /// SQL Server): its row counts are not sent, so ExecuteNonQuery gives -1.</summary>
+    bool NoCount(string sql)
+    {
+        var m = Regex.Match(sql, @"^\s*CALL\s+([^\s(]+)", I);
+        if (!m.Success) return false;
+        var parts = m.Groups[1].Value.Replace("`", "").Split('.');
+        using var cmd = new MySqlCommand("SELECT COUNT(*) FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = COALESCE(@s, DATABASE()) " +
+            "AND ROUTINE_NAME = @n AND ROUTINE_DEFINITION LIKE '%SET NOCOUNT ON%'", db);
+        cmd.Parameters.AddWithValue("@s", parts.Length > 1 ? parts[^2] : DBNull.Value);
+        cmd.Parameters.AddWithValue("@n", parts[^1]);
+        return Convert.ToInt64(cmd.ExecuteScalar()) > 0;
     }
 
     /// <summary>Runs SQL on MariaDB and sends every result set, then the affected-row count.
@@ -218,6 +240,7 @@ sealed class Session(TcpClient client, string baseConn, ushort spid)
         bool metadataOnly = FmtOnlySql.Matches(sql).LastOrDefault()?.Groups[1].Value.Equals("on", StringComparison.OrdinalIgnoreCase) == true;
         sql = SetOptionSql.Replace(sql, "");
         if (sql.Trim().Length == 0) return;
+        ushort count = NoCount(sql) ? (ushort)0 : T.Count;
         using var cmd = new MySqlCommand(sql, db);
         if (pars != null) cmd.Parameters.AddRange(pars.ToArray());
         using var rd = cmd.ExecuteReader();
@@ -229,9 +252,9 @@ sealed class Session(TcpClient client, string baseConn, ushort spid)
             var values = new object[cols.Count];
             long n = 0;
             while (!metadataOnly && rd.Read()) { rd.GetValues(values); w.Row(cols, values); n++; }
-            w.Done(doneToken, T.Count, T.Select, n);
+            w.Done(doneToken, count, T.Select, n);
         } while (rd.NextResult());
-        if (rd.RecordsAffected >= 0) w.Done(doneToken, T.Count, T.Insert, rd.RecordsAffected);
+        if (rd.RecordsAffected >= 0) w.Done(doneToken, count, T.Insert, rd.RecordsAffected);
     }
 
     void Exec(string sql)

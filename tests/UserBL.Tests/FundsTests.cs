@@ -144,7 +144,7 @@ namespace UserBL.Tests
             Assert.Equal(0L, Convert.ToInt64(Scalar(GenericConfigManager.PG_CONN_STRING, "SELECT COUNT(*) FROM tbl_PGFundWithdrawalRequest WHERE sClientId = 'I11OD1' AND nAmount = -10")));
         }
 
-        [Fact(Skip = "stp_PGInsertFundWithdrawalRequest is called with 10 values on the trading path and 7 on the MF/IPO path; the SQL Server stand-in does not fill the missing ones")]
+        [Fact]
         public void WithdrawalUpload_NonODINUser_MovesMutualFundBalance()
         {
             GenericResponse objResponse = FundUpload.SaveUploadedData("5", Upload(
@@ -202,14 +202,14 @@ namespace UserBL.Tests
         {
             string strODIN = GenericConfigManager.ODIN_CONN_STRING, strPG = GenericConfigManager.PG_CONN_STRING;
 
-            User.UpdateProductBalance(7, "I11OD1", 450, "I11G", strODIN, strPG, "O");
-            User.UserLimitUpdate(7, "I11OD1", 100, "I11G", strODIN, strPG, "O");
+            Assert.True(User.UpdateProductBalance(7, "I11OD1", 450, "I11G", strODIN, strPG, "O").ResponseStatus);
+            Assert.True(User.UserLimitUpdate(7, "I11OD1", 100, "I11G", strODIN, strPG, "O").ResponseStatus);
             DataTable dtBalance = ((DataSet)User.GetProductBalance(7, "I11OD1", "A", "I11G", strPG).ResponseObject).Tables[0];
             Assert.Equal(450m, dtBalance.Rows[0]["nBalance"]);
             Assert.Equal(100m, dtBalance.Rows[0]["nLimit"]);
             Assert.Equal(450m, Convert.ToDecimal(Scalar(strODIN, "SELECT nBalance FROM tbl_ODINClientBalance WHERE sClientId = 'I11OD1' AND nProductCode = 7")));
 
-            User.AllUserLimitUpdate("7", "I11OD1", strODIN, strPG);
+            Assert.True(User.AllUserLimitUpdate("7", "I11OD1", strODIN, strPG).ResponseStatus);
             Assert.Equal(450m, Convert.ToDecimal(Scalar(strPG, "SELECT nLimit FROM tbl_PGClientBalance WHERE sClientId = 'I11OD1' AND nProductCode = 7")));
             Assert.Equal(450m, Convert.ToDecimal(Scalar(strODIN, "SELECT nLimit FROM tbl_ODINClientBalance WHERE sClientId = 'I11OD1' AND nProductCode = 7")));
         }
