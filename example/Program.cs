@@ -38,7 +38,7 @@ namespace Example
             DataTable dtSheet = ReadCsv(args[3]);
             GenericResponse objUpload = new User().SaveUploadedData(((int)UploadIdentifiers.User).ToString(), dtSheet, objAdmin, null,
                 ((int)UploadSubCategoryIdentifiers.CreateUser).ToString(), false);
-            Console.WriteLine("Upload: " + string.Join("; ", objUpload.Messages));
+            Console.WriteLine("Upload, rows with errors: " + string.Join("; ", objUpload.Messages));
             if (objUpload.ResponseDataset != null)
             {
                 foreach (DataTable dtResult in objUpload.ResponseDataset.Tables)
@@ -46,8 +46,15 @@ namespace Example
             }
 
             GenericResponse objList = User.GetUserList(100, objAdmin, objAdmin.UserId, objAdmin.GroupId, "", "", "", "", "", "", "", 0, "", "", "", "", "", "", "");
-            Console.WriteLine("Users:");
-            Print(objList.ResponseObject as DataTable);
+            // The users of the sheet that the upload created.
+            Console.WriteLine("Users created:");
+            DataTable dtUsers = objList.ResponseObject as DataTable;
+            if (dtUsers != null)
+            {
+                string[] arrIds = dtSheet.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["Client Id"]).ToUpper()).ToArray();
+                DataView dvCreated = new DataView(dtUsers) { RowFilter = "sUserId IN ('" + string.Join("','", arrIds.Select(s => s.Replace("'", "''"))) + "')" };
+                Print(dvCreated.ToTable(false, "sUserId", "sGroupId", "sFirstName", "sLastName", "sCity", "nStatus"));
+            }
             return 0;
         }
 
