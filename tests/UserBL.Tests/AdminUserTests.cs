@@ -1,12 +1,11 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
-using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -22,16 +21,6 @@ namespace UserBL.Tests
             TestHost.Init();
         }
 
-        private static object Scalar(string strSql)
-        {
-            using (SqlConnection objConn = new SqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objConn.Open();
-                return objCmd.ExecuteScalar();
-            }
-        }
-
         private static AdminUser Login(string strUserId, string strPassword, string strSessionId, bool bForceLogout = false, string strNewPassword = "")
         {
             AdminUser objAdmin = new AdminUser();
@@ -41,9 +30,8 @@ namespace UserBL.Tests
 
         private static JArray SSORequests(string strCall, string strUserId)
         {
-            using (WebClient objClient = new WebClient())
-                return new JArray(JArray.Parse(objClient.DownloadString("http://127.0.0.1:18080/sso/requests"))
-                    .Where(r => (string)r["Call"] == strCall && (string)r["Body"]["UserId"] == strUserId));
+            return new JArray(JArray.Parse(StandIn("sso/requests"))
+                .Where(r => (string)r["Call"] == strCall && (string)r["Body"]["UserId"] == strUserId));
         }
 
         private static string NewSession()
@@ -70,7 +58,7 @@ namespace UserBL.Tests
             Assert.Equal(new[] { "BR01", "BR02" }, objAdmin.MappedBranches.Keys.ToArray());
             Assert.Contains("AAAAA0000A", objAdmin.AllowedSpecialPANs);
             Assert.Equal("", objAdmin.XPlazaGroupId);
-            Assert.Equal(strSession, Scalar("SELECT sSessionId FROM tbl_WAUserSession WHERE nWAUserId = " + objAdmin.UserUniqueId));
+            Assert.Equal(strSession, WebAdmin("SELECT sSessionId FROM tbl_WAUserSession WHERE nWAUserId = " + objAdmin.UserUniqueId));
         }
 
         [Fact]
@@ -79,8 +67,8 @@ namespace UserBL.Tests
             AdminUser objWrong = Login("I4WRG", "/R8AytJ+bgmEyf/h+iO98A==", NewSession());
             Assert.False(objWrong.LoggedIn);
             Assert.Equal(10001, objWrong.AuthMsgCode);
-            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT nLoginAttempts FROM tbl_WAUser WHERE sLoginUserId = 'I4WRG'")));
-            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM tbl_WAUserSession s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId WHERE u.sLoginUserId = 'I4WRG'")));
+            Assert.Equal(1, Convert.ToInt32(WebAdmin("SELECT nLoginAttempts FROM tbl_WAUser WHERE sLoginUserId = 'I4WRG'")));
+            Assert.Equal(0, Convert.ToInt32(WebAdmin("SELECT COUNT(*) FROM tbl_WAUserSession s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId WHERE u.sLoginUserId = 'I4WRG'")));
 
             Assert.Equal(10002, Login("I4NONE", ADMIN_PWD, NewSession()).AuthMsgCode);
             Assert.Equal(10003, Login("I4LOCK", ADMIN_PWD, NewSession()).AuthMsgCode);
@@ -139,7 +127,7 @@ namespace UserBL.Tests
                 GenericConfigManager.IS_SSO_ENABLED = false;
                 GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = false;
             }
-            Assert.Equal(strNewPassword, Scalar("SELECT sPassword FROM tbl_WAUser WHERE sLoginUserId = 'I4PWD'"));
+            Assert.Equal(strNewPassword, WebAdmin("SELECT sPassword FROM tbl_WAUser WHERE sLoginUserId = 'I4PWD'"));
             JToken objReset = SSORequests("ResetPassword", "I4PWD").Last()["Body"];
             Assert.Equal("I4New@123", (string)objReset["NewPassword"]);
             Assert.Equal("ADMIN", (string)objReset["InstanceId"]);
@@ -189,7 +177,7 @@ namespace UserBL.Tests
             Assert.True(objResp.ResponseStatus);
             Assert.Equal("Logout Successful", objResp.Messages.Last());
             Assert.False(objAdmin.ValidateSession(objAdmin.UserUniqueId, strSession));
-            Assert.Equal("10.0.0.9", Scalar("SELECT sLogoutIP FROM tbl_WAConnectionLog WHERE sSessionId = '" + strSession + "'"));
+            Assert.Equal("10.0.0.9", WebAdmin("SELECT sLogoutIP FROM tbl_WAConnectionLog WHERE sSessionId = '" + strSession + "'"));
 
             // An admin ends another user's session by its id.
             string strAgain = NewSession();

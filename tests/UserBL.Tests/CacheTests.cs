@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL.Redis;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -34,17 +34,6 @@ namespace UserBL.Tests
             return new SITemplate { TemplateId = strTemplateId, OMConString = strOMConString };
         }
 
-        private static void RunSql(string strConnString, string strSql, string strUserId)
-        {
-            using (SqlConnection objConn = new SqlConnection(strConnString))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objCmd.Parameters.AddWithValue("@sUserId", strUserId);
-                objConn.Open();
-                objCmd.ExecuteNonQuery();
-            }
-        }
-
         /// <summary>
         /// A copy of I12U01 (2FA, ECipher, MPIN, template, preference, ODIN password) under an id
         /// the cache service has never seen.
@@ -53,15 +42,15 @@ namespace UserBL.Tests
         {
             string strUserId = "I12" + DateTime.Now.ToString("HHmmssfff");
             string strWA = GenericConfigManager.WEBADMIN_CONN_STRING;
-            RunSql(strWA, "INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo) "
-                + "SELECT @sUserId, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo FROM tbl_WAUser WHERE sLoginUserId = 'I12U01'", strUserId);
-            string strPair = " FROM {0} t JOIN tbl_WAUser o ON o.nWAUserId = t.nWAUserId AND o.sLoginUserId = 'I12U01' JOIN tbl_WAUser n ON n.sLoginUserId = @sUserId";
-            RunSql(strWA, "INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus, nTransLevelStatus, nRegenCipherCount) SELECT n.nWAUserId, t.sTokenId, t.nVendorId, t.nAuthStatus, t.nLoginAttempts, t.nTokenState, t.nLoginLevelStatus, t.nTransLevelStatus, t.nRegenCipherCount" + string.Format(strPair, "tbl_WAUserSecondLevelAuth"), strUserId);
-            RunSql(strWA, "INSERT INTO tbl_WAUserECipherDetails SELECT n.nWAUserId, t.sCipherCode, t.sChallenge, t.nExpired, t.nTimeValidity, t.dtModifiedDate" + string.Format(strPair, "tbl_WAUserECipherDetails"), strUserId);
-            RunSql(strWA, "INSERT INTO tbl_WAVEUserMPINDetails SELECT n.nWAUserId, t.sMPIN, t.sOldMPIN, t.sUDID, t.nMPINInvalidAttempt, t.nMPINSkipped, t.dMPINCreatedTime, t.dMPINUpdatedTime" + string.Format(strPair, "tbl_WAVEUserMPINDetails"), strUserId);
-            RunSql(strWA, "INSERT INTO tbl_WAUserTemplateMapping SELECT n.nWAUserId, t.sTemplateId" + string.Format(strPair, "tbl_WAUserTemplateMapping"), strUserId);
-            RunSql(strWA, "INSERT INTO tbl_WAVEUserPreference SELECT n.nWAUserId, t.bBannedScripSetting" + string.Format(strPair, "tbl_WAVEUserPreference"), strUserId);
-            RunSql(strOMConString, "INSERT INTO tbl_ODINUserPassword SELECT @sUserId, bPasswordInTDS, sODINPassword FROM tbl_ODINUserPassword WHERE sUserId = 'I12U01'", strUserId);
+            Scalar(strWA, "INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo) "
+                + "SELECT @p0, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo FROM tbl_WAUser WHERE sLoginUserId = 'I12U01'", strUserId);
+            string strPair = " FROM {0} t JOIN tbl_WAUser o ON o.nWAUserId = t.nWAUserId AND o.sLoginUserId = 'I12U01' JOIN tbl_WAUser n ON n.sLoginUserId = @p0";
+            Scalar(strWA, "INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus, nTransLevelStatus, nRegenCipherCount) SELECT n.nWAUserId, t.sTokenId, t.nVendorId, t.nAuthStatus, t.nLoginAttempts, t.nTokenState, t.nLoginLevelStatus, t.nTransLevelStatus, t.nRegenCipherCount" + string.Format(strPair, "tbl_WAUserSecondLevelAuth"), strUserId);
+            Scalar(strWA, "INSERT INTO tbl_WAUserECipherDetails SELECT n.nWAUserId, t.sCipherCode, t.sChallenge, t.nExpired, t.nTimeValidity, t.dtModifiedDate" + string.Format(strPair, "tbl_WAUserECipherDetails"), strUserId);
+            Scalar(strWA, "INSERT INTO tbl_WAVEUserMPINDetails SELECT n.nWAUserId, t.sMPIN, t.sOldMPIN, t.sUDID, t.nMPINInvalidAttempt, t.nMPINSkipped, t.dMPINCreatedTime, t.dMPINUpdatedTime" + string.Format(strPair, "tbl_WAVEUserMPINDetails"), strUserId);
+            Scalar(strWA, "INSERT INTO tbl_WAUserTemplateMapping SELECT n.nWAUserId, t.sTemplateId" + string.Format(strPair, "tbl_WAUserTemplateMapping"), strUserId);
+            Scalar(strWA, "INSERT INTO tbl_WAVEUserPreference SELECT n.nWAUserId, t.bBannedScripSetting" + string.Format(strPair, "tbl_WAVEUserPreference"), strUserId);
+            Scalar(strOMConString, "INSERT INTO tbl_ODINUserPassword SELECT @p0, bPasswordInTDS, sODINPassword FROM tbl_ODINUserPassword WHERE sUserId = 'I12U01'", strUserId);
             return strUserId;
         }
 
@@ -90,7 +79,7 @@ namespace UserBL.Tests
                 Assert.Equal("T12", (string)JObject.Parse(CacheRead(strUserId, "ALL").data.ToString())["TemplateId"]);
 
                 // The database changes; the warm read gives what the cache holds, with the template looked up again.
-                RunSql(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAUser SET sFirstName = 'Changed' WHERE sLoginUserId = @sUserId", strUserId);
+                Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAUser SET sFirstName = 'Changed' WHERE sLoginUserId = @p0", strUserId);
                 UserRedisData objWarm = CommonMethod.GetUserRedisDataForLogin(strUserId, "G1", 1, true, funcTemplate).Result;
                 Assert.Equal("Cache Client", objWarm.WABasicData.UserName);
                 Assert.Equal("MPIN1201", objWarm.MPIN.MPIN);
@@ -120,7 +109,7 @@ namespace UserBL.Tests
         {
             // A 2FA vendor without ECipher: the cache service's 2FA answer carries no WABasicData to look one up by.
             string strUserId = NewCacheUser();
-            RunSql(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAUserSecondLevelAuth s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId SET s.nVendorId = 2 WHERE u.sLoginUserId = @sUserId", strUserId);
+            Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAUserSecondLevelAuth s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId SET s.nVendorId = 2 WHERE u.sLoginUserId = @p0", strUserId);
             ConfigManager.USER_DATA_IN_REDIS_FLAG = "ON";
             try
             {
@@ -131,7 +120,7 @@ namespace UserBL.Tests
                 Assert.Equal(2, obj2FA.SecLevAuth.RegenCipherCount);
 
                 CommonMethod.GetUserRedisDataForLogin(strUserId, "G1", 1, false, GetTemplate).Wait();
-                RunSql(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAVEUserMPINDetails m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId SET m.sMPIN = 'DBMPIN' WHERE u.sLoginUserId = @sUserId", strUserId);
+                Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, "UPDATE tbl_WAVEUserMPINDetails m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId SET m.sMPIN = 'DBMPIN' WHERE u.sLoginUserId = @p0", strUserId);
                 Assert.Equal("MPIN1201", CommonMethod.GetUserMPINDetails(strUserId, "G1").Result.MPIN);
 
                 GenericResponse objPTN = CommonMethod.UpdatePTNInRedis(strUserId, "PTN-NEW");

@@ -1,9 +1,9 @@
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -18,23 +18,8 @@ namespace UserBL.Tests
             TestHost.Init();
         }
 
-        /// <summary>
-        /// One value from the web admin database (text SQL, values as parameters).
-        /// </summary>
-        private static object DbValue(string strSql, string strUserId, string strExtra = "")
-        {
-            using (SqlConnection objConn = new SqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objCmd.Parameters.AddWithValue("@UserId", strUserId);
-                objCmd.Parameters.AddWithValue("@Extra", strExtra);
-                objConn.Open();
-                return objCmd.ExecuteScalar();
-            }
-        }
-
         private const string SqlApplicant = "SELECT a.sFirstName FROM tbl_WAUserMFApplicants a JOIN tbl_WAUser u ON u.nWAUserId = a.nWAUserId " +
-                                            "WHERE u.sLoginUserId = @UserId AND a.sApplicantCode = @Extra";
+                                            "WHERE u.sLoginUserId = @p0 AND a.sApplicantCode = @p1";
 
         /// <summary>
         /// The admin's queue entry of a client's request of one type, with status (pending when 0).
@@ -111,13 +96,13 @@ namespace UserBL.Tests
             Assert.True(User.AcceptModifyPendingContactDetails("I9C01", "G1", "Verified", "ADMIN").ResponseStatus);
             Assert.True(User.InsertUpdateWAUserNCTChanges("I9C01", "G1", "ADMIN").ResponseStatus);
 
-            Assert.Equal("New Line 1", DbValue("SELECT sAddress1 FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C01"));
+            Assert.Equal("New Line 1", WebAdmin("SELECT sAddress1 FROM tbl_WAUser WHERE sLoginUserId = @p0", "I9C01"));
             User objProfile = new User("I9C01", "G1");
             Assert.Equal("New Line 1", objProfile.AddressLine1);
             Assert.Equal("Nashik", objProfile.City);
             Assert.Equal("Service", objProfile.OccupationDesc);
             Assert.Equal("i9c01@example.com", GenericMethods.UnCompress(objProfile.EMailId));
-            Assert.Equal(0, System.Convert.ToInt32(DbValue("SELECT bSent FROM tbl_WAUserNCTChanges c JOIN tbl_WAUser u ON u.nWAUserId = c.nWAUserId WHERE u.sLoginUserId = @UserId", "I9C01")));
+            Assert.Equal(0, System.Convert.ToInt32(WebAdmin("SELECT bSent FROM tbl_WAUserNCTChanges c JOIN tbl_WAUser u ON u.nWAUserId = c.nWAUserId WHERE u.sLoginUserId = @p0", "I9C01")));
             objRequest.GetModifiedMFDetails();
             Assert.Equal("Accepted", objRequest.RequestStatus);
         }
@@ -142,7 +127,7 @@ namespace UserBL.Tests
             Assert.Equal("Rejected", objRequest.MFDetailsRequestStatus);
             Assert.Equal("Proof missing", objRequest.MFDetailsReason);
             Assert.Equal("Old", new User("I9C02", "G1").MFNominee.ApplicantFirstName);
-            Assert.Null(DbValue(SqlApplicant, "I9C02", "MF-G"));
+            Assert.Null(WebAdmin(SqlApplicant, "I9C02", "MF-G"));
 
             Assert.True(objClient.ModifyUserDetails().ResponseStatus);
             Assert.True(User.AcceptModifyPendingMFDetails("I9C02", "G1", "Verified", "ADMIN").ResponseStatus);
@@ -193,8 +178,8 @@ namespace UserBL.Tests
 
             Assert.True(Close(PendingRequest("I9C04", 3), "A", o => o.UpdatePendingBankDetailStatus()).ResponseStatus);
 
-            const string strSql = "SELECT b.sBankId FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = @UserId AND b.bDefault = 1";
-            Assert.Equal("ICIC", DbValue(strSql, "I9C04"));
+            const string strSql = "SELECT b.sBankId FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = @p0 AND b.bDefault = 1";
+            Assert.Equal("ICIC", WebAdmin(strSql, "I9C04"));
             Assert.Equal("ICIC", objNCT.GetNCTBankDetails().Tables[1].AsEnumerable().Single(r => System.Convert.ToBoolean(r["bDefault"]))["sBankId"]);
             Assert.Equal("ICIC", new User("I9C04", "G1").BankDetails.Single(b => b.IsDefault).BankId);
         }
@@ -232,7 +217,7 @@ namespace UserBL.Tests
 
             Assert.True(Close(PendingRequest("I9C06", 5), "A", o => o.UpdatePendingContactDetailStatus()).ResponseStatus);
 
-            Assert.Equal("Nagpur", DbValue("SELECT sCity FROM tbl_WAUser WHERE sLoginUserId = @UserId", "I9C06"));
+            Assert.Equal("Nagpur", WebAdmin("SELECT sCity FROM tbl_WAUser WHERE sLoginUserId = @p0", "I9C06"));
             User objProfile = new User("I9C06", "G1");
             Assert.Equal("Flat 6", objProfile.AddressLine1);
             Assert.Equal("i9c06@example.com", GenericMethods.UnCompress(objProfile.EMailId));
@@ -252,7 +237,7 @@ namespace UserBL.Tests
 
             Assert.True(Close(PendingRequest("I9C07", 2), "A", o => o.UpdatePendingDividendOption()).ResponseStatus);
 
-            Assert.Equal(103, System.Convert.ToInt32(DbValue("SELECT h.nSchemeCode FROM tbl_WANCTUnitHoldings h JOIN tbl_WAUser u ON u.nWAUserId = h.nWAUserId WHERE u.sLoginUserId = @UserId AND h.sFolioNo = @Extra", "I9C07", "F9070001")));
+            Assert.Equal(103, System.Convert.ToInt32(WebAdmin("SELECT h.nSchemeCode FROM tbl_WANCTUnitHoldings h JOIN tbl_WAUser u ON u.nWAUserId = h.nWAUserId WHERE u.sLoginUserId = @p0 AND h.sFolioNo = @p1", "I9C07", "F9070001")));
         }
     }
 }

@@ -1,10 +1,9 @@
 using System;
 using System.Data;
-using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
-using static UserBL.Tests.UserUploadTests;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -46,8 +45,8 @@ namespace UserBL.Tests
             Assert.Equal("User does not exist | ", ErrorOf(objResponse, "I7NONE"));
             DataRow drSummary = objResponse.ResponseDataset.Tables[1].Rows[0];
             Assert.Equal("1|1|3|1", drSummary["InsertedRecords"] + "|" + drSummary["DeletedRecords"] + "|" + drSummary["TotalInsertModifyRecords"] + "|" + drSummary["TotalDeletedRecords"]);
-            Assert.Equal("1|EQUITY|1", WA("SELECT CONCAT(t.bDefault + 0, '|', t.sProductTypeDesc, '|', t.sProductType) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C01' AND t.sBankId = 'SBI'").ToString().ToUpper());
-            Assert.Equal(0L, Convert.ToInt64(WA("SELECT COUNT(*) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C02'")));
+            Assert.Equal("1|EQUITY|1", WebAdmin("SELECT CONCAT(t.bDefault + 0, '|', t.sProductTypeDesc, '|', t.sProductType) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C01' AND t.sBankId = 'SBI'").ToString().ToUpper());
+            Assert.Equal(0L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C02'")));
 
             // Nothing staged: the synthesized summary must not count the local reject a second time.
             GenericResponse objAllBad = Upload("2", arrColumns, new[] { "User Id=I7C01", "NonTrading Group Id=BR01", "Account No=3", "Account Type=1", "Default=1" });
@@ -70,7 +69,7 @@ namespace UserBL.Tests
 
             Assert.Equal("1", objResponse.Messages[0]);
             Assert.Contains("Invalid Holding Type", ErrorOf(objResponse, "I7C02"));
-            Assert.Equal("1|1", WA("SELECT CONCAT(t.sHoldingType, '|', t.bDefaultDP + 0) FROM tbl_WAUserDPDetails t" + USER_OF + "'I7C01' AND t.sClientBeneficiaryId = '1234567800000009'"));
+            Assert.Equal("1|1", WebAdmin("SELECT CONCAT(t.sHoldingType, '|', t.bDefaultDP + 0) FROM tbl_WAUserDPDetails t" + USER_OF + "'I7C01' AND t.sClientBeneficiaryId = '1234567800000009'"));
         }
 
         [Fact]
@@ -97,9 +96,9 @@ namespace UserBL.Tests
                 User objUser = new User("I7C01", "BR01");
                 Assert.Equal("new.mail@example.com", GenericMethods.UnCompress(objUser.EMailId));
                 Assert.Equal("9820099999", GenericMethods.UnCompress(objUser.MobileNo));
-                Assert.Equal("YYY", WA("SELECT CONCAT(t.cMFAllowed, t.cIPOAllowed, t.cBondAllowed) FROM tbl_WAUserProductsAllowed t" + USER_OF + "'I7C01'"));
-                Assert.Equal("TKN7|1|3", WA("SELECT CONCAT(t.sTokenId, '|', t.nVendorId, '|', t.nAuthStatus) FROM tbl_WAUserSecondLevelAuth t" + USER_OF + "'I7C01'"));
-                string strRequests = new WebClient().DownloadString("http://127.0.0.1:18080/scheduler/requests").Replace(" ", "");
+                Assert.Equal("YYY", WebAdmin("SELECT CONCAT(t.cMFAllowed, t.cIPOAllowed, t.cBondAllowed) FROM tbl_WAUserProductsAllowed t" + USER_OF + "'I7C01'"));
+                Assert.Equal("TKN7|1|3", WebAdmin("SELECT CONCAT(t.sTokenId, '|', t.nVendorId, '|', t.nAuthStatus) FROM tbl_WAUserSecondLevelAuth t" + USER_OF + "'I7C01'"));
+                string strRequests = StandIn("scheduler/requests").Replace(" ", "");
                 foreach (string strType in new[] { "Contact", "ProductAllowed", "SecondLevelAuth" })
                     Assert.Contains("\"UploadType\":\"" + strType + "\"", strRequests);
             }
@@ -120,8 +119,8 @@ namespace UserBL.Tests
 
             Assert.Equal("Status is Invalid | ", ErrorOf(objMCT, "I7C02"));
             Assert.Equal("Status should be 1 or 2", ErrorOf(objStatus, "I7C01"));
-            Assert.Equal("TPL_1|ONLINE|3", WA("SELECT CONCAT(t.sMsgCatTemplateName, '|', t.sChannelName, '|', t.sOnlineOption) FROM tbl_WAUserMCTChannelMapping t" + USER_OF + "'I7C01'"));
-            Assert.Equal("2|1", WA("SELECT CONCAT(c2.nStatus, '|', c1.nStatus) FROM tbl_WAUser c2, tbl_WAUser c1 WHERE c2.sLoginUserId = 'I7C02' AND c1.sLoginUserId = 'I7C01'"));
+            Assert.Equal("TPL_1|ONLINE|3", WebAdmin("SELECT CONCAT(t.sMsgCatTemplateName, '|', t.sChannelName, '|', t.sOnlineOption) FROM tbl_WAUserMCTChannelMapping t" + USER_OF + "'I7C01'"));
+            Assert.Equal("2|1", WebAdmin("SELECT CONCAT(c2.nStatus, '|', c1.nStatus) FROM tbl_WAUser c2, tbl_WAUser c1 WHERE c2.sLoginUserId = 'I7C02' AND c1.sLoginUserId = 'I7C01'"));
         }
 
         [Fact]
@@ -143,8 +142,8 @@ namespace UserBL.Tests
 
             Assert.Equal("1", objResponse.Messages[0]);
             Assert.Contains("OCC_COD2 is not valid", ErrorOf(objResponse, "I7C02"));
-            Assert.Equal("Alt 1|Pune|411001", WA("SELECT CONCAT(t.sAlternateAddress1, '|', t.sAlternateCity, '|', t.sAlternatePincode) FROM tbl_WAUserAlternateAddress t" + USER_OF + "'I7C01'"));
-            Assert.Equal("Pune|02|Y", WA("SELECT CONCAT(t.sPlaceBirth1, '|', t.sOCCCOD2, '|', t.sSCFlag) FROM tbl_WAUserMFAdditionalDetails t" + USER_OF + "'I7C01'"));
+            Assert.Equal("Alt 1|Pune|411001", WebAdmin("SELECT CONCAT(t.sAlternateAddress1, '|', t.sAlternateCity, '|', t.sAlternatePincode) FROM tbl_WAUserAlternateAddress t" + USER_OF + "'I7C01'"));
+            Assert.Equal("Pune|02|Y", WebAdmin("SELECT CONCAT(t.sPlaceBirth1, '|', t.sOCCCOD2, '|', t.sSCFlag) FROM tbl_WAUserMFAdditionalDetails t" + USER_OF + "'I7C01'"));
         }
 
         [Fact]
@@ -160,7 +159,7 @@ namespace UserBL.Tests
             DataRow[] arrErrors = objResponse.ResponseDataset.Tables[0].Select("ClientId = 'I7C02'", "ErrorMessage");
             Assert.Equal("Dealer does not exist | ", arrErrors[0]["ErrorMessage"]);
             Assert.Contains("MF Default should be either 'Y' or 'N'", Convert.ToString(arrErrors[1]["ErrorMessage"]));
-            Assert.Equal(2, Convert.ToInt32(WA("SELECT t.nDefaultProduct FROM tbl_WAUserDealerMapping t JOIN tbl_WAUser d ON d.nWAUserId = t.nDealerId AND d.sLoginUserId = 'I7D01'" + USER_OF + "'I7C01'")));
+            Assert.Equal(2, Convert.ToInt32(WebAdmin("SELECT t.nDefaultProduct FROM tbl_WAUserDealerMapping t JOIN tbl_WAUser d ON d.nWAUserId = t.nDealerId AND d.sLoginUserId = 'I7D01'" + USER_OF + "'I7C01'")));
         }
 
         [Fact]
@@ -194,7 +193,7 @@ namespace UserBL.Tests
             DataTable dtResult = objResponse.ResponseDataset.Tables[0];
             Assert.Contains("Status Should Be Numeric", Convert.ToString(dtResult.Select("BranchCode = 'I7B02'")[0]["ErrorMessage"]));
             Assert.Equal("Status should be 1 or 0 | ", dtResult.Select("BranchCode = 'I7B03'")[0]["ErrorMessage"]);
-            Assert.Equal("Upload Branch|1", WA("SELECT CONCAT(sBranchName, '|', nStatus) FROM tbl_WABranchMaster WHERE sBranchId = 'I7B01'"));
+            Assert.Equal("Upload Branch|1", WebAdmin("SELECT CONCAT(sBranchName, '|', nStatus) FROM tbl_WABranchMaster WHERE sBranchId = 'I7B01'"));
         }
     }
 }

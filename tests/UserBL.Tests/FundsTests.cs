@@ -1,12 +1,12 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Messaging;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -27,16 +27,6 @@ namespace UserBL.Tests
         private static string ManagerConn
         {
             get { return GenericConfigManager.ODIN_CONN_STRING.Replace("ODIN;", "OMDB;"); }
-        }
-
-        private static object Scalar(string strConn, string strSql)
-        {
-            using (SqlConnection objConn = new SqlConnection(strConn))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objConn.Open();
-                return objCmd.ExecuteScalar();
-            }
         }
 
         private static DataTable Upload(params string[][] arrRows)

@@ -1,8 +1,8 @@
 using System.Data;
-using System.Data.SqlClient;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -18,12 +18,7 @@ namespace UserBL.Tests
 
         private static int WAUserId(string strUserId)
         {
-            using (SqlConnection objConn = new SqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (SqlCommand objCmd = new SqlCommand("SELECT nWAUserId FROM tbl_WAUser WHERE sLoginUserId = '" + strUserId + "'", objConn))
-            {
-                objConn.Open();
-                return System.Convert.ToInt32(objCmd.ExecuteScalar());
-            }
+            return System.Convert.ToInt32(WebAdmin("SELECT nWAUserId FROM tbl_WAUser WHERE sLoginUserId = '" + strUserId + "'"));
         }
 
         private static DataTable Mappings(string strTransactionId, params string[] arrUserIds)

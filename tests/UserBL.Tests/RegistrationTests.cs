@@ -1,12 +1,11 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
-using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -23,32 +22,14 @@ namespace UserBL.Tests
             TestHost.Init();
         }
 
-        private static object Sql(string strSql, params object[] arrValues)
-        {
-            using (SqlConnection objConn = new SqlConnection(Conn))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                for (int i = 0; i < arrValues.Length; i++)
-                    objCmd.Parameters.AddWithValue("@p" + i, arrValues[i] ?? DBNull.Value);
-                objConn.Open();
-                return objCmd.ExecuteScalar();
-            }
-        }
-
         /// <summary>
         /// A registration row as the user-save job (stp_WASaveUser, another issue) stores it.
         /// </summary>
         private static void AddUser(string strUserId, int iStatus, string strRegsId, string strMobile, string strEmail)
         {
-            Sql("INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nStatus, sFirstName, sLastName, sPANNo, sMobileNo, sEmail, sNewUserRegsId) " +
+            WebAdmin("INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nStatus, sFirstName, sLastName, sPANNo, sMobileNo, sEmail, sNewUserRegsId) " +
                 "VALUES (@p0, 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, @p1, 'Ten', 'User', 'ABCDE1010F', @p2, @p3, @p4)",
                 strUserId, iStatus, GenericMethods.Compress(strMobile), GenericMethods.Compress(strEmail), strRegsId);
-        }
-
-        private static JArray Received(string strPath)
-        {
-            using (WebClient objClient = new WebClient())
-                return JArray.Parse(objClient.DownloadString("http://127.0.0.1:18080/" + strPath));
         }
 
         [Fact]
@@ -71,7 +52,7 @@ namespace UserBL.Tests
             Assert.Equal(-1, User.verifyAndAddUserDetails(strLoginId, strGuid, oUser.EMailId, 1));
             Assert.Equal(strGuid, User.GetGUID(strLoginId, oUser.EMailId).ResponseString);
             Assert.True(oUser.OdinUserDetails().ResponseStatus);
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT bODINUser FROM tbl_WAUser WHERE sLoginUserId = @p0", strLoginId)));
+            Assert.Equal(1, Convert.ToInt32(WebAdmin("SELECT bODINUser FROM tbl_WAUser WHERE sLoginUserId = @p0", strLoginId)));
 
             GenericResponse objStatus = User.GetActivationGuidStatus(strGuid, Conn);
             Assert.True(objStatus.ResponseStatus);
@@ -81,7 +62,7 @@ namespace UserBL.Tests
             GenericResponse objActivate = User.ActivateUserRegistration(strGuid, Conn);
             Assert.True(objActivate.ResponseStatus);
             Assert.Equal(MsgManager.GetMsgCodeValue("WAVTS15"), objActivate.Messages.Single());
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = @p0", strLoginId)));
+            Assert.Equal(1, Convert.ToInt32(WebAdmin("SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = @p0", strLoginId)));
             Assert.Equal(0, User.GetVTSUserDetails(strGuid, 1, Conn).ResponseDataset.Tables[0].Rows.Count);
 
             // An activated or unknown GUID does not activate again.
@@ -113,13 +94,13 @@ namespace UserBL.Tests
             User.SendMailToUser(oUser);
             User.SendOTPForVTS("91" + strMark, "4321", "Your OTP is", "OTP");
 
-            JObject[] arrMails = Received("ebuzz/messages").Select(j => (JObject)j["Body"]).Where(b => (string)b["Email"] == strEmail).ToArray();
+            JObject[] arrMails = JArray.Parse(StandIn("ebuzz/messages")).Select(j => (JObject)j["Body"]).Where(b => (string)b["Email"] == strEmail).ToArray();
             Assert.Equal(2, arrMails.Length);
             Assert.All(arrMails, b => Assert.Equal("2", (string)b["Channel"]));
             Assert.Equal("Activate your account", (string)arrMails[0]["Subject"]);
             Assert.EndsWith("http://127.0.0.1/webadmin/EndUser/frmNewUserRegistration.aspx?mode=act&Id=" + oUser.ActivationGUID, (string)arrMails[0]["Text"]);
             Assert.Equal("Welcome. Your user id is I10R02 and your password is Pass@123", (string)arrMails[1]["Text"]);
-            JObject objSms = Received("ebuzz/messages").Select(j => (JObject)j["Body"]).Single(b => (string)b["Mobile"] == "91" + strMark);
+            JObject objSms = JArray.Parse(StandIn("ebuzz/messages")).Select(j => (JObject)j["Body"]).Single(b => (string)b["Mobile"] == "91" + strMark);
             Assert.Equal("1", (string)objSms["Channel"]);
             Assert.Equal("Your OTP is 4321", (string)objSms["Text"]);
 
@@ -127,7 +108,7 @@ namespace UserBL.Tests
             oUser.Country = "IN";
             oUser.FirstName = strMark;
             Assert.StartsWith(ConfigManager.VTS_USER_DETAILS_URL + "?UserId=I10R02&", User.PostURLWithUserDetails(oUser));
-            JObject objFields = (JObject)Received("vts/requests").Select(j => j["Fields"]).Single(f => (string)f["FirstName"] == strMark);
+            JObject objFields = (JObject)JArray.Parse(StandIn("vts/requests")).Select(j => j["Fields"]).Single(f => (string)f["FirstName"] == strMark);
             Assert.Equal("I10R02", (string)objFields["UserId"]);
             Assert.Equal(strEmail, (string)objFields["EmailId"]);
             Assert.Equal("9100000002", (string)objFields["MobileNo"]);
@@ -154,7 +135,7 @@ namespace UserBL.Tests
             Assert.False(objWrong.ResponseStatus);
             Assert.Equal(-1, objWrong.ResponseCode);
             Assert.True(User.SaveCheckAndDeleteOTP("9110000001", "", 3).ResponseStatus);
-            Assert.Equal(0, Convert.ToInt32(Sql("SELECT COUNT(*) FROM tbl_WAVTSOTP WHERE sPhoneNumber = @p0", "9110000001")));
+            Assert.Equal(0, Convert.ToInt32(WebAdmin("SELECT COUNT(*) FROM tbl_WAVTSOTP WHERE sPhoneNumber = @p0", "9110000001")));
             Assert.False(User.SaveCheckAndDeleteOTP("9110000001", "123456", 2).ResponseStatus);
         }
 
@@ -172,8 +153,8 @@ namespace UserBL.Tests
             Assert.Equal("Client accepted successfully", objAccept.Messages.Single());
             GenericResponse objReject = User.AcceptRejectNewUserRegistration("I10R04B", 3, "Incomplete details", "ADMIN");
             Assert.Equal("Client rejected successfully", objReject.Messages.Single());
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I10R04A'")));
-            Assert.Equal("Incomplete details", Sql("SELECT sRegsReason FROM tbl_WAUser WHERE sLoginUserId = 'I10R04B' AND nStatus = 3"));
+            Assert.Equal(1, Convert.ToInt32(WebAdmin("SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I10R04A'")));
+            Assert.Equal("Incomplete details", WebAdmin("SELECT sRegsReason FROM tbl_WAUser WHERE sLoginUserId = 'I10R04B' AND nStatus = 3"));
 
             // A registration already decided is not pending any more.
             GenericResponse objAgain = User.AcceptRejectNewUserRegistration("I10R04A", 1, "", "ADMIN");
@@ -213,7 +194,7 @@ namespace UserBL.Tests
             Assert.Equal(0, Convert.ToInt32(User.GetPasswordSettings(iId.ToString(), "Wrong@123", Conn, "Y").ResponseDataset.Tables[0].Rows[0]["nResult"]));
 
             Assert.True(User.UpdatePasswordInWebAdmin("I10F01", "G1", GenericMethods.EncryptPassword("New@1234"), Conn).ResponseStatus);
-            Assert.Equal(GenericMethods.EncryptPassword("New@1234"), Sql("SELECT sPassword FROM tbl_WAUser WHERE sLoginUserId = 'I10F01'"));
+            Assert.Equal(GenericMethods.EncryptPassword("New@1234"), WebAdmin("SELECT sPassword FROM tbl_WAUser WHERE sLoginUserId = 'I10F01'"));
         }
 
         [Fact]
@@ -227,7 +208,7 @@ namespace UserBL.Tests
             Assert.True(objRight.ResponseStatus);
             Assert.Equal("Forgot password request sent", objRight.Messages.Single());
             Assert.Equal("Invalid details provided", User.SendForgotPwdRequest("I10F02", "G1", "1", "Rai", Conn).Messages.Single());
-            Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM tbl_WAForgotPwdRequest WHERE nWAUserId = @p0", iId)));
+            Assert.Equal(1, Convert.ToInt32(WebAdmin("SELECT COUNT(*) FROM tbl_WAForgotPwdRequest WHERE nWAUserId = @p0", iId)));
         }
 
         [Fact]
@@ -245,7 +226,7 @@ namespace UserBL.Tests
                 Assert.Equal(strMsg, objResp.Messages.Single());
             }
             Assert.True(User.SendForgotPwdRequest("I10F03", "G1", "", "9100000013", "", 1, "3", "Pune", 0, "10.0.0.1", "MAC1").ResponseStatus);
-            Assert.Equal(6, Convert.ToInt32(Sql("SELECT COUNT(*) FROM tbl_WAForgotPwdRequest WHERE nWAUserId = @p0 AND sClientMAC = 'MAC1'", iId)));
+            Assert.Equal(6, Convert.ToInt32(WebAdmin("SELECT COUNT(*) FROM tbl_WAForgotPwdRequest WHERE nWAUserId = @p0 AND sClientMAC = 'MAC1'", iId)));
 
             Assert.Equal("Invalid details provided", User.SendForgotPwdRequest("I10F03", "G1", "", "", "ZZZZZ9999Z", 0, "", "", 0, "", "").Messages.Single());
             Assert.False(User.SendForgotPwdRequest("I10F03", "G1", "f03@example.com", "", "", 1, "3", "Mumbai", 0, "", "").ResponseStatus);
@@ -257,7 +238,7 @@ namespace UserBL.Tests
         {
             AddUser("I10F04", 1, null, "9100000014", "f04@example.com");
             int iId = User.ValidateClientId("I10F04", "G1");
-            Sql("INSERT INTO tbl_WASSOUser (nWAUserId, bSSOEnabled, sAPPId, sInstanceId) VALUES (@p0, 1, 'APP1', 'INST1')", iId);
+            WebAdmin("INSERT INTO tbl_WASSOUser (nWAUserId, bSSOEnabled, sAPPId, sInstanceId) VALUES (@p0, 1, 'APP1', 'INST1')", iId);
             bool bOld = GenericConfigManager.IS_SSO_ENABLED;
             try
             {
@@ -271,8 +252,8 @@ namespace UserBL.Tests
             {
                 GenericConfigManager.IS_SSO_ENABLED = bOld;
             }
-            Assert.Equal(0, Convert.ToInt32(Sql("SELECT nSSOFlag FROM tbl_WAForgotPwdRequest WHERE nWAUserId = @p0", iId)));
-            Assert.Contains(Received("sso/requests"), j => (string)j["Call"] == "ValidateForgotPassword" && (string)j["Body"]["UserId"] == "I10F04"
+            Assert.Equal(0, Convert.ToInt32(WebAdmin("SELECT nSSOFlag FROM tbl_WAForgotPwdRequest WHERE nWAUserId = @p0", iId)));
+            Assert.Contains(JArray.Parse(StandIn("sso/requests")), j => (string)j["Call"] == "ValidateForgotPassword" && (string)j["Body"]["UserId"] == "I10F04"
                 && (string)j["Body"]["APPId"] == "APP1" && (string)j["Body"]["Email"] == "other@example.com");
         }
     }

@@ -1,10 +1,9 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
-using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -22,20 +21,9 @@ namespace UserBL.Tests
             objAdmin = new AdminUser("ADMIN", "HO");
         }
 
-        private static DataTable Query(string strSql)
-        {
-            using (SqlConnection objConn = new SqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (SqlDataAdapter objAdapter = new SqlDataAdapter(strSql, objConn))
-            {
-                DataTable dt = new DataTable();
-                objAdapter.Fill(dt);
-                return dt;
-            }
-        }
-
         private static string WAUserId(string strUserId)
         {
-            return Query("SELECT nWAUserId FROM tbl_WAUser WHERE sLoginUserId = '" + strUserId + "'").Rows[0][0].ToString();
+            return Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nWAUserId FROM tbl_WAUser WHERE sLoginUserId = '" + strUserId + "'").Rows[0][0].ToString();
         }
 
         [Fact]
@@ -112,7 +100,7 @@ namespace UserBL.Tests
             Assert.Equal("Password send request made", User.SendMultiplePwds(strConn, strXml, "ADMIN").Messages[0]);
             Assert.True(User.SendMultiplePwdsForPM(strConn, strXml, "ADMIN").ResponseStatus);
 
-            DataTable dt = Query("SELECT m.sPassword, m.nUserStatus, m.nSendMode, m.sBatchId FROM tbl_WAMailerServiceRequest m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId WHERE u.sLoginUserId IN ('I8U01','I8U02') ORDER BY m.nId");
+            DataTable dt = Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT m.sPassword, m.nUserStatus, m.nSendMode, m.sBatchId FROM tbl_WAMailerServiceRequest m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId WHERE u.sLoginUserId IN ('I8U01','I8U02') ORDER BY m.nId");
             Assert.Equal(11, dt.Rows.Count);
             Assert.Equal("New@8001", dt.Rows[0]["sPassword"]);
             Assert.StartsWith("ADMIN", dt.Rows[0]["sBatchId"].ToString());
@@ -131,7 +119,7 @@ namespace UserBL.Tests
 
         private static int SSOCalls(string strUserId)
         {
-            string strLog = new WebClient().DownloadString("http://127.0.0.1:18080/sso/requests");
+            string strLog = StandIn("sso/requests");
             string strKey = "\"Call\":\"ChangeUserStatus\"";
             int iCount = 0;
             foreach (string strEntry in strLog.Split(new[] { strKey }, StringSplitOptions.None))
@@ -154,7 +142,7 @@ namespace UserBL.Tests
                 Assert.True(User.SetUserStatus("3", strU02, strConn, "I8U02", "G1"));
                 Assert.True(SSOCalls("I8U01") > iU01);
                 Assert.Equal(iU02, SSOCalls("I8U02") + SSOCalls(strU02));
-                Assert.Equal(3, Query("SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I8U02'").Rows[0][0]);
+                Assert.Equal(3, Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I8U02'").Rows[0][0]);
             }
             finally
             {
@@ -169,12 +157,12 @@ namespace UserBL.Tests
         public void SSOStatusAndGroupSynchronization_AreStored()
         {
             Assert.True(User.SetUserSSOStatus(WAUserId("I8U03"), "1", WAUserId("ADMIN")));
-            Assert.Equal(1, Convert.ToInt32(Query("SELECT s.bSSOEnabled FROM tbl_WASSOUser s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId WHERE u.sLoginUserId = 'I8U03'").Rows[0][0]));
+            Assert.Equal(1, Convert.ToInt32(Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT s.bSSOEnabled FROM tbl_WASSOUser s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId WHERE u.sLoginUserId = 'I8U03'").Rows[0][0]));
 
             GenericResponse objSync = User.SynchronizeGroupId("10.8.8.8", "32", "", "ADMIN");
             Assert.True(objSync.ResponseStatus);
             Assert.Equal("Group Synchronization done successfully for 1 user", objSync.Messages[0]);
-            Assert.Equal("G8", Query("SELECT sODINGroupId FROM tbl_WAUser WHERE sLoginUserId = 'I8U03'").Rows[0][0]);
+            Assert.Equal("G8", Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT sODINGroupId FROM tbl_WAUser WHERE sLoginUserId = 'I8U03'").Rows[0][0]);
             Assert.Equal("No User found for Group Synchronization", User.SynchronizeGroupId("10.8.8.8", "32", "", "ADMIN").Messages[0]);
         }
 
@@ -187,10 +175,10 @@ namespace UserBL.Tests
             User.SaveUsersDPDetails(objAdmin, "<DPDetails><DP><UserId>I8U03</UserId><GroupId>G8</GroupId><DPId>IN300083</DPId><ClientBeneficiaryId>83000001</ClientBeneficiaryId>"
                 + "<HoldingType>SI</HoldingType><DefaultDP>1</DefaultDP></DP></DPDetails>");
 
-            Assert.Equal("Nagpur", Query("SELECT sCity FROM tbl_WAUser WHERE sLoginUserId = 'I8U03'").Rows[0][0]);
-            DataTable dtBank = Query("SELECT b.sIFSC FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = 'I8U03'");
+            Assert.Equal("Nagpur", Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT sCity FROM tbl_WAUser WHERE sLoginUserId = 'I8U03'").Rows[0][0]);
+            DataTable dtBank = Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT b.sIFSC FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = 'I8U03'");
             Assert.Equal("SBIN0000001", ((DataRow)Assert.Single(dtBank.Rows))[0]);
-            DataTable dtDP = Query("SELECT d.sDPId FROM tbl_WAUserDPDetails d JOIN tbl_WAUser u ON u.nWAUserId = d.nWAUserId WHERE u.sLoginUserId = 'I8U03'");
+            DataTable dtDP = Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT d.sDPId FROM tbl_WAUserDPDetails d JOIN tbl_WAUser u ON u.nWAUserId = d.nWAUserId WHERE u.sLoginUserId = 'I8U03'");
             Assert.Equal("IN300083", ((DataRow)Assert.Single(dtDP.Rows))[0]);
         }
 
@@ -200,7 +188,7 @@ namespace UserBL.Tests
             Assert.True(User.DeleteBankDetails("I8U02", "G1", "ICICI", "800000000002").ResponseStatus);
             Assert.False(User.DeleteBankDetails("I8U02", "G1", "ICICI", "800000000002").ResponseStatus);
             Assert.False(User.CheckAndDeleteBankDetails("I8U02", "G1", "HDFC", "0", "800000000001").ResponseStatus);
-            Assert.Equal(1L, Query("SELECT COUNT(*) FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = 'I8U02'").Rows[0][0]);
+            Assert.Equal(1L, Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT COUNT(*) FROM tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId WHERE u.sLoginUserId = 'I8U02'").Rows[0][0]);
 
             Assert.True(User.DeleteIPODPDetails("I8U02", "G1", "80000001", "IN300008").ResponseStatus);
             Assert.False(User.DeleteIPODPDetails("I8U02", "G1", "80000001", "IN300008").ResponseStatus);

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
-using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -22,26 +21,6 @@ namespace UserBL.Tests
             // The host's config has no VALIDATE_IPO_MF_ORDERS; the web admin's names a validation key.
             if (GenericConfigManager.VALIDATE_IPO_MF_ORDERS == null)
                 GenericConfigManager.VALIDATE_IPO_MF_ORDERS = "DEALER";
-        }
-
-        private static object Scalar(string strConn, string strSql)
-        {
-            using (SqlConnection objConn = new SqlConnection(strConn))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objConn.Open();
-                return objCmd.ExecuteScalar();
-            }
-        }
-
-        private static void Exec(string strSql)
-        {
-            using (SqlConnection objConn = new SqlConnection(GenericConfigManager.WEBADMIN_CONN_STRING))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objConn.Open();
-                objCmd.ExecuteNonQuery();
-            }
         }
 
         [Fact]
@@ -101,7 +80,7 @@ namespace UserBL.Tests
                 ConfigManager.USER_DATA_IN_REDIS_FLAG = strFlag;
             }
             Assert.Equal("Nashik", new User("I5U01", "G1").City);
-            Assert.Contains("I5U01", new WebClient().DownloadString("http://127.0.0.1:18080/cache/dump"));
+            Assert.Contains("I5U01", StandIn("cache/dump"));
         }
 
         [Fact]
@@ -121,7 +100,7 @@ namespace UserBL.Tests
             objUser.UserId = "I5U02";
             objUser.Mode = "A";
             Assert.True(objUser.SaveUserDetails(2 | 4).ResponseStatus);
-            Exec("INSERT INTO tbl_WAUserODINDBDetails (nWAUserId, sDBIP, sDBName, sDBLoginId, sDBPassword) SELECT n.nWAUserId, d.sDBIP, d.sDBName, d.sDBLoginId, d.sDBPassword " +
+            WebAdmin("INSERT INTO tbl_WAUserODINDBDetails (nWAUserId, sDBIP, sDBName, sDBLoginId, sDBPassword) SELECT n.nWAUserId, d.sDBIP, d.sDBName, d.sDBLoginId, d.sDBPassword " +
                 "FROM tbl_WAUserODINDBDetails d JOIN tbl_WAUser o ON o.nWAUserId = d.nWAUserId AND o.sLoginUserId = 'ODIN01' JOIN tbl_WAUser n ON n.sLoginUserId = 'I5U02'");
 
             User objOdin = new User("I5U02", "G1");
@@ -210,14 +189,14 @@ namespace UserBL.Tests
         [Fact]
         public void MFChecks_ReportADealerOrderForANonKYCClientAndMissingFranklinDetails()
         {
-            Exec("INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sGender, sPANNo, sAddress1, sCity, sPincode, sTaxStatus, sMFHoldingMode, nMFExchangeAllowed, nKYCCompleted) " +
+            WebAdmin("INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sGender, sPANNo, sAddress1, sCity, sPincode, sTaxStatus, sMFHoldingMode, nMFExchangeAllowed, nKYCCompleted) " +
                 "VALUES ('I5U04', 'G1', 2, 'No', 'Kyc', '01/01/1990', 'M', 'EFGHI5678K', 'Line 1', 'Pune', '411001', '01', 'SI', 1, 0)");
             User objNoKYC = new User("I5U04", "G1");
             Assert.Equal(new List<string> { "Mandate is not valid" }, objNoKYC.ValidateUserMFDetails(1, "", "", "P", "", "", "P", 1, false, "ADMIN").Messages);
 
-            Exec("UPDATE tbl_WAUser SET nKYCCompleted = 1 WHERE sLoginUserId = 'I5U04'");
-            Exec("INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sAccountNo, bDefault, sProductType) SELECT nWAUserId, 'HDFC', '5001', 1, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I5U04'");
-            Exec("INSERT INTO tbl_WAUserMFAdditionalDetails (nWAUserId, sPlaceBirth1, sCountryBirth1, sTaxRes1, sTaxResID1, sSCFlag, sFinStatus1, sNetWorth1, sPEP1) " +
+            WebAdmin("UPDATE tbl_WAUser SET nKYCCompleted = 1 WHERE sLoginUserId = 'I5U04'");
+            WebAdmin("INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sAccountNo, bDefault, sProductType) SELECT nWAUserId, 'HDFC', '5001', 1, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I5U04'");
+            WebAdmin("INSERT INTO tbl_WAUserMFAdditionalDetails (nWAUserId, sPlaceBirth1, sCountryBirth1, sTaxRes1, sTaxResID1, sSCFlag, sFinStatus1, sNetWorth1, sPEP1) " +
                 "SELECT nWAUserId, 'Pune', 'India', 'India', 'EFGHI5678K', 'Y', '01', '1000', 'N' FROM tbl_WAUser WHERE sLoginUserId = 'I5U04'");
             GenericResponse objResp = new User("I5U04", "G1").ValidateUserMFDetails(1, "", "", "P", "", "FRANKLIN", "P", 1, false, "ADMIN");
             Assert.False(objResp.ResponseStatus);

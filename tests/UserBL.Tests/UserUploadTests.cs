@@ -1,10 +1,9 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
-using System.Net;
 using LORVETRO.GenericBL;
 using LORVETRO.UserBL;
 using Xunit;
+using static UserBL.Tests.TestHost;
 
 namespace UserBL.Tests
 {
@@ -30,55 +29,6 @@ namespace UserBL.Tests
         public UserUploadTests()
         {
             TestHost.Init();
-        }
-
-        /// <summary>
-        /// A sheet of string columns; each row is "column=value" pairs, the other cells empty.
-        /// </summary>
-        internal static DataTable Sheet(string[] arrColumns, params string[][] arrRows)
-        {
-            DataTable dtSheet = new DataTable();
-            foreach (string strColumn in arrColumns)
-                dtSheet.Columns.Add(strColumn, typeof(string));
-            foreach (string[] arrPairs in arrRows)
-            {
-                DataRow dr = dtSheet.NewRow();
-                foreach (DataColumn dc in dtSheet.Columns)
-                    dr[dc] = "";
-                foreach (string strPair in arrPairs)
-                {
-                    int iAt = strPair.IndexOf('=');
-                    dr[strPair.Substring(0, iAt)] = strPair.Substring(iAt + 1);
-                }
-                dtSheet.Rows.Add(dr);
-            }
-            return dtSheet;
-        }
-
-        internal static object Scalar(string strConn, string strSql)
-        {
-            using (SqlConnection objConn = new SqlConnection(strConn))
-            using (SqlCommand objCmd = new SqlCommand(strSql, objConn))
-            {
-                objConn.Open();
-                return objCmd.ExecuteScalar();
-            }
-        }
-
-        internal static object WA(string strSql)
-        {
-            return Scalar(GenericConfigManager.WEBADMIN_CONN_STRING, strSql);
-        }
-
-        /// <summary>
-        /// The error message of the result row of a client (null if the client has none).
-        /// </summary>
-        internal static string ErrorOf(GenericResponse objResponse, string strClientId)
-        {
-            foreach (DataRow dr in objResponse.ResponseDataset.Tables[0].Rows)
-                if (Convert.ToString(dr[0]) == strClientId)
-                    return Convert.ToString(dr["ErrorMessage"]);
-            return null;
         }
 
         private static string[] Person(string strId, string strGroup, params string[] arrMore)
@@ -110,10 +60,10 @@ namespace UserBL.Tests
                 User objUser = new User("I6R01", "BR01");
                 Assert.Equal("Upload", objUser.FirstName);
                 Assert.Equal("i6r01@example.com", GenericMethods.UnCompress(objUser.EMailId));
-                Assert.Equal("Second", WA("SELECT a.sFirstName FROM tbl_WAUserMFApplicants a JOIN tbl_WAUser u ON u.nWAUserId = a.nWAUserId WHERE u.sLoginUserId = 'I6R01' AND a.sApplicantCode = 'MF-2'"));
-                Assert.Equal(32, Convert.ToInt32(WA("SELECT nCategoryId FROM tbl_WAUser WHERE sLoginUserId = 'I6R02'")));
-                Assert.Equal(0L, Convert.ToInt64(WA("SELECT COUNT(*) FROM tbl_WAUser WHERE sLoginUserId = 'I6R03'")));
-                Assert.Contains("\"UploadType\":\"User\"", new WebClient().DownloadString("http://127.0.0.1:18080/scheduler/requests").Replace(" ", ""));
+                Assert.Equal("Second", WebAdmin("SELECT a.sFirstName FROM tbl_WAUserMFApplicants a JOIN tbl_WAUser u ON u.nWAUserId = a.nWAUserId WHERE u.sLoginUserId = 'I6R01' AND a.sApplicantCode = 'MF-2'"));
+                Assert.Equal(32, Convert.ToInt32(WebAdmin("SELECT nCategoryId FROM tbl_WAUser WHERE sLoginUserId = 'I6R02'")));
+                Assert.Equal(0L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUser WHERE sLoginUserId = 'I6R03'")));
+                Assert.Contains("\"UploadType\":\"User\"", StandIn("scheduler/requests").Replace(" ", ""));
             }
             finally
             {
@@ -136,7 +86,7 @@ namespace UserBL.Tests
             User objUser = new User("I6E02", "BR01");
             Assert.Equal("12345678", objUser.ClientDPList[0].DPId);
             Assert.Equal("ICICI", objUser.BankDetails[0].BankId);
-            Assert.Equal(0L, Convert.ToInt64(WA("SELECT COUNT(*) FROM tbl_WAUser WHERE sLoginUserId = 'I6E03'")));
+            Assert.Equal(0L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUser WHERE sLoginUserId = 'I6E03'")));
         }
 
         [Fact]
@@ -148,8 +98,8 @@ namespace UserBL.Tests
 
             Assert.Equal("1", objResponse.Messages[0]);
             Assert.NotNull(ErrorOf(objResponse, "I6A03"));
-            Assert.Equal("DEALER|SB01|16", WA("SELECT CONCAT(sRoleName, '|', sBrokerCode, '|', nCategoryId) FROM tbl_WAUser WHERE sLoginUserId = 'I6A01'"));
-            Assert.Equal(1L, Convert.ToInt64(WA("SELECT COUNT(*) FROM tbl_WAUserBranchMapping m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId WHERE u.sLoginUserId = 'I6A02' AND m.sBranchId = 'BR01'")));
+            Assert.Equal("DEALER|SB01|16", WebAdmin("SELECT CONCAT(sRoleName, '|', sBrokerCode, '|', nCategoryId) FROM tbl_WAUser WHERE sLoginUserId = 'I6A01'"));
+            Assert.Equal(1L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUserBranchMapping m JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId WHERE u.sLoginUserId = 'I6A02' AND m.sBranchId = 'BR01'")));
             Assert.Contains(User.GetAllMappedAdminUsers("ADMIN", "HO").ResponseDataset.Tables[0].Select(), dr => Convert.ToString(dr["sLoginUserId"]) == "I6A01");
 
             // BRADMIN manages retail users only: the procedure rejects the row, and the rejection comes back in the result table.
@@ -172,7 +122,7 @@ namespace UserBL.Tests
             DataRow[] arrErrors = objResponse.ResponseDataset.Tables[0].Select("", "ErrorMessage");
             Assert.Equal("Sending Mode can have values between 1 to 7 | ", arrErrors[0]["ErrorMessage"]);
             Assert.Equal("User does not exist | ", arrErrors[1]["ErrorMessage"]);
-            Assert.Equal("3|2", WA("SELECT CONCAT(r.nOperationType, '|', r.nSendingMode) FROM tbl_WAPwdPTNResetRequest r JOIN tbl_WAUser u ON u.nWAUserId = r.nWAUserId WHERE u.sLoginUserId = 'I6P01'"));
+            Assert.Equal("3|2", WebAdmin("SELECT CONCAT(r.nOperationType, '|', r.nSendingMode) FROM tbl_WAPwdPTNResetRequest r JOIN tbl_WAUser u ON u.nWAUserId = r.nWAUserId WHERE u.sLoginUserId = 'I6P01'"));
         }
     }
 }
