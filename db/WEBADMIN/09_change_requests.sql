@@ -264,20 +264,28 @@ BEGIN
   SELECT nNCTTypeId, sNCTTypeName FROM tbl_WANCTMaster ORDER BY nNCTTypeId;
 END$$
 
+-- The header row of a save: a new request (p_NCTId 0) or the given one. p_Id is the request's id,
+-- NULL when no client was found; the caller's own last statement saves the detail row.
+CREATE PROCEDURE stp_WANCTSaveRequest(IN p_NCTId INT, IN p_NCTTypeId INT, IN p_Status INT, IN p_UserId VARCHAR(20),
+  IN p_GroupId VARCHAR(20), IN p_ModifiedBy VARCHAR(20), OUT p_Id INT)
+BEGIN
+  SET p_Id = p_NCTId;
+  IF p_NCTId = 0 THEN
+    INSERT INTO tbl_WANCTRequest (nNCTTypeId, nWAUserId, nStatus, sEnteredBy, dtRequestDate)
+    SELECT p_NCTTypeId, nWAUserId, p_Status, p_ModifiedBy, NOW(6) FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
+    SET p_Id = IF(ROW_COUNT() > 0, LAST_INSERT_ID(), NULL);
+  ELSE
+    UPDATE tbl_WANCTRequest SET nStatus = p_Status, sModifiedBy = p_ModifiedBy, dtModifiedDate = NOW(6) WHERE nNCTId = p_NCTId;
+  END IF;
+END$$
+
 CREATE PROCEDURE stp_WANCTSaveUserHoldingMode(IN p_NCTId INT, IN p_NCTTypeId INT, IN p_Status INT, IN p_UserId VARCHAR(20),
   IN p_GroupId VARCHAR(20), IN p_HoldingMode VARCHAR(5), IN p_ModifiedBy VARCHAR(20), IN p_SHFName VARCHAR(50),
   IN p_SHLName VARCHAR(50), IN p_SHPanNo VARCHAR(10), IN p_SHKYC BIT, IN p_THFName VARCHAR(50), IN p_THLName VARCHAR(50),
   IN p_THPanNo VARCHAR(10), IN p_THKYC BIT)
 BEGIN
-  DECLARE v_Id INT DEFAULT p_NCTId;
-  -- A new request (p_NCTId 0) or the given one.
-  IF p_NCTId = 0 THEN
-    INSERT INTO tbl_WANCTRequest (nNCTTypeId, nWAUserId, nStatus, sEnteredBy, dtRequestDate)
-    SELECT p_NCTTypeId, nWAUserId, p_Status, p_ModifiedBy, NOW(6) FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
-    SET v_Id = IF(ROW_COUNT() > 0, LAST_INSERT_ID(), NULL);
-  ELSE
-    UPDATE tbl_WANCTRequest SET nStatus = p_Status, sModifiedBy = p_ModifiedBy, dtModifiedDate = NOW(6) WHERE nNCTId = p_NCTId;
-  END IF;
+  DECLARE v_Id INT;
+  CALL stp_WANCTSaveRequest(p_NCTId, p_NCTTypeId, p_Status, p_UserId, p_GroupId, p_ModifiedBy, v_Id);
   REPLACE INTO tbl_WANCTHoldingMode (nNCTId, sHoldingMode, sSHFirstName, sSHLastName, sSHPANNo, bSHKYC, sTHFirstName, sTHLastName, sTHPANNo, bTHKYC)
   SELECT v_Id, p_HoldingMode, p_SHFName, p_SHLName, p_SHPanNo, p_SHKYC, p_THFName, p_THLName, p_THPanNo, p_THKYC FROM DUAL WHERE v_Id IS NOT NULL;
 END$$
@@ -314,15 +322,8 @@ CREATE PROCEDURE stp_WANCTSaveBankDetails(IN p_NCTId INT, IN p_NCTTypeId INT, IN
   IN p_GroupId VARCHAR(20), IN p_ModifiedBy VARCHAR(20), IN p_BankId VARCHAR(20), IN p_AccountNo VARCHAR(40), IN p_Default INT,
   IN p_ProductType VARCHAR(20))
 BEGIN
-  DECLARE v_Id INT DEFAULT p_NCTId;
-  -- A new request (p_NCTId 0) or the given one.
-  IF p_NCTId = 0 THEN
-    INSERT INTO tbl_WANCTRequest (nNCTTypeId, nWAUserId, nStatus, sEnteredBy, dtRequestDate)
-    SELECT p_NCTTypeId, nWAUserId, p_Status, p_ModifiedBy, NOW(6) FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
-    SET v_Id = IF(ROW_COUNT() > 0, LAST_INSERT_ID(), NULL);
-  ELSE
-    UPDATE tbl_WANCTRequest SET nStatus = p_Status, sModifiedBy = p_ModifiedBy, dtModifiedDate = NOW(6) WHERE nNCTId = p_NCTId;
-  END IF;
+  DECLARE v_Id INT;
+  CALL stp_WANCTSaveRequest(p_NCTId, p_NCTTypeId, p_Status, p_UserId, p_GroupId, p_ModifiedBy, v_Id);
   REPLACE INTO tbl_WANCTBankDetails (nNCTId, sBankId, sAccountNo, bDefault, sProductType)
   SELECT v_Id, p_BankId, p_AccountNo, p_Default, p_ProductType FROM DUAL WHERE v_Id IS NOT NULL;
 END$$
@@ -355,15 +356,8 @@ CREATE PROCEDURE stp_WANCTSaveNominationDetails(IN p_NCTId INT, IN p_NCTTypeId I
   IN p_NomRelation VARCHAR(50), IN p_NomPAN VARCHAR(10), IN p_NomDOB VARCHAR(20), IN p_NomAdd VARCHAR(300), IN p_NomDate VARCHAR(20),
   IN p_GuardFName VARCHAR(50), IN p_GuardLName VARCHAR(50), IN p_GuardPAN VARCHAR(10), IN p_GuardDOB VARCHAR(20), IN p_GuardAdd VARCHAR(300))
 BEGIN
-  DECLARE v_Id INT DEFAULT p_NCTId;
-  -- A new request (p_NCTId 0) or the given one.
-  IF p_NCTId = 0 THEN
-    INSERT INTO tbl_WANCTRequest (nNCTTypeId, nWAUserId, nStatus, sEnteredBy, dtRequestDate)
-    SELECT p_NCTTypeId, nWAUserId, p_Status, p_ModifiedBy, NOW(6) FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
-    SET v_Id = IF(ROW_COUNT() > 0, LAST_INSERT_ID(), NULL);
-  ELSE
-    UPDATE tbl_WANCTRequest SET nStatus = p_Status, sModifiedBy = p_ModifiedBy, dtModifiedDate = NOW(6) WHERE nNCTId = p_NCTId;
-  END IF;
+  DECLARE v_Id INT;
+  CALL stp_WANCTSaveRequest(p_NCTId, p_NCTTypeId, p_Status, p_UserId, p_GroupId, p_ModifiedBy, v_Id);
   REPLACE INTO tbl_WANCTNomination (nNCTId, sNomFirstName, sNomLastName, sNomRelation, sNomPANNo, sNomDOB, sNomAddress, sNomDate,
     sGuardFirstName, sGuardLastName, sGuardPANNo, sGuardDOB, sGuardAddress)
   SELECT v_Id, p_NomFName, p_NomLName, p_NomRelation, p_NomPAN, p_NomDOB, p_NomAdd, p_NomDate,
@@ -402,15 +396,8 @@ CREATE PROCEDURE stp_WANCTSaveContactDetails(IN p_NCTId INT, IN p_NCTTypeId INT,
   IN p_City VARCHAR(40), IN p_State VARCHAR(40), IN p_PhoneNo VARBINARY(200), IN p_PIN VARCHAR(10), IN p_MobileNo VARBINARY(200),
   IN p_Email VARBINARY(300), IN p_FAX VARCHAR(20), IN p_TAXStatusId VARCHAR(10))
 BEGIN
-  DECLARE v_Id INT DEFAULT p_NCTId;
-  -- A new request (p_NCTId 0) or the given one.
-  IF p_NCTId = 0 THEN
-    INSERT INTO tbl_WANCTRequest (nNCTTypeId, nWAUserId, nStatus, sEnteredBy, dtRequestDate)
-    SELECT p_NCTTypeId, nWAUserId, p_Status, p_ModifiedBy, NOW(6) FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
-    SET v_Id = IF(ROW_COUNT() > 0, LAST_INSERT_ID(), NULL);
-  ELSE
-    UPDATE tbl_WANCTRequest SET nStatus = p_Status, sModifiedBy = p_ModifiedBy, dtModifiedDate = NOW(6) WHERE nNCTId = p_NCTId;
-  END IF;
+  DECLARE v_Id INT;
+  CALL stp_WANCTSaveRequest(p_NCTId, p_NCTTypeId, p_Status, p_UserId, p_GroupId, p_ModifiedBy, v_Id);
   REPLACE INTO tbl_WANCTContactDetails (nNCTId, sAddress1, sAddress2, sAddress3, sCity, sState, sPhone, sPincode, sMobileNo, sEmail, sFax, sTaxStatus)
   SELECT v_Id, p_Add1, p_Add2, p_Add3, p_City, p_State, p_PhoneNo, p_PIN, p_MobileNo, p_Email, p_FAX, p_TAXStatusId FROM DUAL WHERE v_Id IS NOT NULL;
 END$$
@@ -464,15 +451,8 @@ CREATE PROCEDURE stp_WANCTSaveDividendDetails(IN p_NCTId INT, IN p_NCTTypeId INT
   IN p_GroupId VARCHAR(20), IN p_ModifiedBy VARCHAR(20), IN p_ModSchemeCode INT, IN p_SchemeCode INT, IN p_ExchCode INT,
   IN p_FolioNo VARCHAR(30))
 BEGIN
-  DECLARE v_Id INT DEFAULT p_NCTId;
-  -- A new request (p_NCTId 0) or the given one.
-  IF p_NCTId = 0 THEN
-    INSERT INTO tbl_WANCTRequest (nNCTTypeId, nWAUserId, nStatus, sEnteredBy, dtRequestDate)
-    SELECT p_NCTTypeId, nWAUserId, p_Status, p_ModifiedBy, NOW(6) FROM tbl_WAUser WHERE sLoginUserId = p_UserId AND sLoginGroupId = p_GroupId;
-    SET v_Id = IF(ROW_COUNT() > 0, LAST_INSERT_ID(), NULL);
-  ELSE
-    UPDATE tbl_WANCTRequest SET nStatus = p_Status, sModifiedBy = p_ModifiedBy, dtModifiedDate = NOW(6) WHERE nNCTId = p_NCTId;
-  END IF;
+  DECLARE v_Id INT;
+  CALL stp_WANCTSaveRequest(p_NCTId, p_NCTTypeId, p_Status, p_UserId, p_GroupId, p_ModifiedBy, v_Id);
   REPLACE INTO tbl_WANCTDividend (nNCTId, nModSchemeCode, nSchemeCode, nExchCode, sFolioNo)
   SELECT v_Id, p_ModSchemeCode, p_SchemeCode, p_ExchCode, p_FolioNo FROM DUAL WHERE v_Id IS NOT NULL;
 END$$
