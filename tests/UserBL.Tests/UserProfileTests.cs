@@ -192,7 +192,7 @@ namespace UserBL.Tests
             WebAdmin("INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, nProductAllowed, sFirstName, sLastName, sDOB, sGender, sPANNo, sAddress1, sCity, sPincode, sTaxStatus, sMFHoldingMode, nMFExchangeAllowed, nKYCCompleted) " +
                 "VALUES ('I5U04', 'G1', 2, 'No', 'Kyc', '01/01/1990', 'M', 'EFGHI5678K', 'Line 1', 'Pune', '411001', '01', 'SI', 1, 0)");
             User objNoKYC = new User("I5U04", "G1");
-            Assert.Equal(new List<string> { "Mandate is not valid" }, objNoKYC.ValidateUserMFDetails(1, "", "", "P", "", "", "P", 1, false, "ADMIN").Messages);
+            Assert.Equal(new List<string> { "Orders by a dealer are not allowed for this client" }, objNoKYC.ValidateUserMFDetails(1, "", "", "P", "", "", "P", 1, false, "ADMIN").Messages);
 
             WebAdmin("UPDATE tbl_WAUser SET nKYCCompleted = 1 WHERE sLoginUserId = 'I5U04'");
             WebAdmin("INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sAccountNo, bDefault, sProductType) SELECT nWAUserId, 'HDFC', '5001', 1, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I5U04'");
