@@ -180,8 +180,8 @@ END$$
 CREATE PROCEDURE stp_WAGetModifiedMFDetails(IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20))
 BEGIN
   SELECT p.sAddress1, p.sAddress2, p.sAddress3, p.sCity, p.sState, p.sCity AS sCityDesc, p.sState AS sStateDesc, p.sCountry,
-    p.sPhone AS sPhoneNo, p.sPincode AS sPIN, p.sMobileNo, p.sEmail, p.sFax, p.sOccupation, p.sTaxStatus AS sTaxStatusId,
-    o.sOccupationDesc, t.sTaxStatusDesc,
+    IFNULL(p.sPhone, x'') AS sPhoneNo, p.sPincode AS sPIN, IFNULL(p.sMobileNo, x'') AS sMobileNo, IFNULL(p.sEmail, x'') AS sEmail, p.sFax,
+    p.sOccupation, p.sTaxStatus AS sTaxStatusId, o.sOccupationDesc, t.sTaxStatusDesc,
     CASE p.nRequestStatus WHEN 0 THEN 'Pending' WHEN 1 THEN 'Accepted' ELSE 'Rejected' END AS RequestStatus,
     p.dtModifiedDate, p.sReason
   FROM tbl_WAUserModifyPersonalDetails p JOIN tbl_WAUser u ON u.nWAUserId = p.nWAUserId
@@ -488,8 +488,8 @@ BEGIN
 END$$
 DELIMITER ;
 
--- Seed: the change-request types, MF schemes, and clients of this issue's tests (I9C01 … I9C07),
--- I9C04 with two bank accounts, I9C07 with unit holdings.
+-- Seed: the change-request types, MF schemes, and clients of this issue's tests (I9C01 … I9C08),
+-- I9C04 with two bank accounts, I9C07 with unit holdings; none has a phone, mobile or e-mail on file.
 INSERT INTO tbl_WANCTMaster VALUES (1, 'Holding Mode'), (2, 'Dividend Option'), (3, 'Default Bank'), (4, 'Nomination'), (5, 'Contact Details');
 INSERT INTO tbl_WANCTSchemeMaster VALUES
   (101, 'Alpha Equity Fund - Growth', 'AMC1', 'AEF', 'G', 'Growth'),
@@ -504,7 +504,8 @@ INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nPr
   ('I9C04', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Four', '01/01/1980', 'M', 'IJKLM4444A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
   ('I9C05', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Five', '01/01/1980', 'M', 'IJKLM5555A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
   ('I9C06', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Six', '01/01/1980', 'M', 'IJKLM6666A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C07', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Seven', '01/01/1980', 'M', 'IJKLM7777A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI');
+  ('I9C07', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Seven', '01/01/1980', 'M', 'IJKLM7777A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
+  ('I9C08', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Eight', '01/01/1980', 'M', 'IJKLM8888A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI');
 INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, nAccountTypeId, bDefault, sProductType)
   SELECT nWAUserId, 'HDFC', 'HDFC Bank', 'Fort', 'Mumbai', '900000000041', 'HDFC0000001', 1, 1, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I9C04'
   UNION ALL SELECT nWAUserId, 'ICIC', 'ICICI Bank', 'Camp', 'Pune', '900000000042', 'ICIC0000002', 1, 0, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I9C04';

@@ -108,6 +108,23 @@ namespace UserBL.Tests
         }
 
         [Fact]
+        public void ClientWithoutPhoneOrEmail_FormCheckAndChangeRequestLoad()
+        {
+            GenericResponse objCheck = new User("I9C08", "G1").ValidateUserContactMFDetails();
+            Assert.Equal(new[] { "Please provide valid details" }, objCheck.Messages.Distinct());
+
+            User objClient = new User();
+            objClient.UserId = "I9C08";
+            objClient.GroupId = "G1";
+            objClient.AddressLine1 = "New Line 1";
+            objClient.EnteredBy = "I9C08";
+            Assert.True(objClient.SaveModifiedMFDetails().ResponseStatus);
+            Assert.True(objClient.GetModifiedMFDetails().ResponseStatus);
+            Assert.Equal("New Line 1", objClient.AddressLine1);
+            Assert.Empty(objClient.MobileNo);
+        }
+
+        [Fact]
         public void MFDetailsChange_RejectedDoesNotShow_AcceptedDoes()
         {
             User objClient = new User();
