@@ -348,7 +348,8 @@ BEGIN
           SET v_Sub = CONCAT(v_Base, '/BankDetails/Bank[', v_SubIndex, ']/');
           INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sProductType, sBankBranchName, sBankBranchCity, sAccountNo,
             sIFSC, sCustomerId, nAccountTypeId, bDefault, bWithdrawAllowed)
-          VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')),
+          VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')),
+            (SELECT sBankName FROM tbl_WABankMaster WHERE sBankId = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId'))),
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'ProductType')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BranchName')),
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BranchCity')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'AccountNo')),
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'IFSC')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'CustomerId')),
@@ -356,10 +357,6 @@ BEGIN
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'DefaultBank')) = '1', fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'WithdrawAllowed')) = '1');
           SET v_SubIndex = v_SubIndex + 1;
         END WHILE;
-        -- The bank name is kept from the earlier row of the same bank id, if there was one.
-        UPDATE tbl_WAUserBankDetails b JOIN (SELECT sBankId, MAX(sBankName) AS sBankName FROM tbl_WAUserBankDetails
-          WHERE sBankName <> sBankId GROUP BY sBankId) n ON n.sBankId = b.sBankId
-        SET b.sBankName = n.sBankName WHERE b.nWAUserId = v_UserId;
       END IF;
 
       -- IPO category and client type.

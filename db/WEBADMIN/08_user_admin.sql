@@ -273,8 +273,9 @@ BEGIN
                     AND sLoginGroupId = ExtractValue(p_Xml, '//Bank[$@i]/GroupId'));
     DELETE FROM tbl_WAUserBankDetails WHERE nWAUserId = v_UserId AND sBankId = ExtractValue(p_Xml, '//Bank[$@i]/BankId')
       AND sAccountNo = ExtractValue(p_Xml, '//Bank[$@i]/AccountNo');
-    INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId, bDefault, sProductType)
-    SELECT v_UserId, ExtractValue(p_Xml, '//Bank[$@i]/BankId'), ExtractValue(p_Xml, '//Bank[$@i]/BranchName'),
+    INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId, bDefault, sProductType)
+    SELECT v_UserId, ExtractValue(p_Xml, '//Bank[$@i]/BankId'),
+      (SELECT sBankName FROM tbl_WABankMaster WHERE sBankId = ExtractValue(p_Xml, '//Bank[$@i]/BankId')), ExtractValue(p_Xml, '//Bank[$@i]/BranchName'),
       ExtractValue(p_Xml, '//Bank[$@i]/BranchCity'), ExtractValue(p_Xml, '//Bank[$@i]/AccountNo'), ExtractValue(p_Xml, '//Bank[$@i]/IFSC'),
       ExtractValue(p_Xml, '//Bank[$@i]/CustomerId'), ExtractValue(p_Xml, '//Bank[$@i]/AccountType') + 0,
       ExtractValue(p_Xml, '//Bank[$@i]/DefaultBank') = '1', ExtractValue(p_Xml, '//Bank[$@i]/ProductType')

@@ -57,6 +57,7 @@ namespace UserBL.Tests
             objUser.EnteredBy = "ADMIN";
             objUser.Country = "India";
             objUser.MobileNo = GenericMethods.Compress("9820005001");
+            objUser.BankDetails[0].BankId = "SBI";
             GenericResponse objAdd = objUser.SaveUserDetails(2 | 4 | 8 | 16);
             Assert.True(objAdd.ResponseStatus, string.Join(";", objAdd.Messages));
             Assert.Equal("User Details added successfully", objAdd.Messages[0]);
@@ -69,6 +70,7 @@ namespace UserBL.Tests
                 Assert.Equal("9820005001", GenericMethods.UnCompress(objLoaded.MobileNo));
                 Assert.Equal("India", objLoaded.Country);
                 Assert.Equal("000111222333", objLoaded.BankDetails[0].AccountNo);
+                Assert.Equal("State Bank of India", objLoaded.BankDetails[0].BankName);
                 objLoaded.Mode = "M";
                 objLoaded.City = "Nashik";
                 GenericResponse objModify = objLoaded.SaveUserDetails(4);
