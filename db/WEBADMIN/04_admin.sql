@@ -152,12 +152,13 @@ BEGIN
 END$$
 
 -- Retail users (category 32) of the admin's branches (the user's branch or group is a mapped
--- branch), deleted users left out. p_Mode is not used.
+-- branch) and those mapped to the admin as dealer, deleted users left out. p_Mode is not used.
 CREATE PROCEDURE stp_WAGetAllMappedRetailUsers(IN p_AdminId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Mode INT)
 BEGIN
   SELECT DISTINCT r.nWAUserId, r.sLoginUserId, r.sLoginGroupId, r.bODINUser, r.sManagerIP, r.nProductAllowed, r.nStatus, r.sFirstName, r.sLastName, r.sBranchId
-  FROM tbl_WAUser a JOIN tbl_WAUserBranchMapping m ON m.nWAUserId = a.nWAUserId
+  FROM tbl_WAUser a LEFT JOIN tbl_WAUserBranchMapping m ON m.nWAUserId = a.nWAUserId
   JOIN tbl_WAUser r ON r.sBranchId = m.sBranchId OR r.sLoginGroupId = m.sBranchId
+    OR EXISTS (SELECT 1 FROM tbl_WAUserDealerMapping d WHERE d.nDealerId = a.nWAUserId AND d.nWAUserId = r.nWAUserId)
   WHERE a.sLoginUserId = p_AdminId AND a.sLoginGroupId = p_GroupId AND r.nCategoryId = 32 AND r.nStatus <> 3
   ORDER BY r.sLoginUserId;
 END$$
@@ -166,8 +167,9 @@ END$$
 CREATE PROCEDURE stp_WAGetAllMappedRetailUsersWithStatus(IN p_AdminId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Mode INT)
 BEGIN
   SELECT DISTINCT r.nWAUserId, r.sLoginUserId, r.sLoginGroupId, r.bODINUser, r.sManagerIP, r.nProductAllowed, r.nStatus, r.sFirstName, r.sLastName, r.sBranchId
-  FROM tbl_WAUser a JOIN tbl_WAUserBranchMapping m ON m.nWAUserId = a.nWAUserId
+  FROM tbl_WAUser a LEFT JOIN tbl_WAUserBranchMapping m ON m.nWAUserId = a.nWAUserId
   JOIN tbl_WAUser r ON r.sBranchId = m.sBranchId OR r.sLoginGroupId = m.sBranchId
+    OR EXISTS (SELECT 1 FROM tbl_WAUserDealerMapping d WHERE d.nDealerId = a.nWAUserId AND d.nWAUserId = r.nWAUserId)
   WHERE a.sLoginUserId = p_AdminId AND a.sLoginGroupId = p_GroupId AND r.nCategoryId = 32
   ORDER BY r.sLoginUserId;
 END$$

@@ -44,6 +44,9 @@ namespace UserBL.Tests
             Assert.Equal("I8DLR", ((DataRow)Assert.Single(dtDealers.Rows))["sLoginUserId"]);
             Assert.Equal(2, User.GetConnectedUsers(nDealer.ToString(), 32, strConn).ResponseDataset.Tables[0].Rows.Count);
             Assert.Equal("I8DLR", User.GetConnectedUsers(nClient.ToString(), 8, strConn).ResponseDataset.Tables[0].Rows[0]["sLoginUserId"]);
+            // The signed-in dealer's mapped retail users are the clients mapped to it.
+            Assert.Equal(2, AdminUser.GetAllMappedRetailUsers("I8DLR", "HO").Rows.Count);
+            Assert.Equal("0", User.ValidateClientIdAndProductAllowed("CLIENT01", "G1", 2, AdminUser.GetAllMappedRetailUsersWithStatus("I8DLR", "HO")));
 
             // Saving again replaces the dealer's users.
             User.SaveUserDealerMappings(strConn, Mappings("I8T2", "MFCLIENT"), 32);
