@@ -163,7 +163,8 @@ BEGIN
     u.sLastName AS sLName, u.sPANNo AS sPAN, u.sDOB, u.sOccupation, u.sTaxStatus AS sTaxStatusId,
     o.sOccupationDesc, t.sTaxStatusType, t.sTaxStatusDesc, u.sFatherHusbandName AS sFHName,
     u.sAddress1, u.sAddress2, u.sAddress3, u.sCity, u.sState, u.sCity AS sCityDesc, u.sState AS sStateDesc,
-    u.sCountry, u.sPincode AS sPIN, u.sPhone AS sPhoneNo, u.sMobileNo, u.sEmail, u.sFax,
+    u.sCountry, u.sPincode AS sPIN, IFNULL(u.sPhone, x'') AS sPhoneNo, IFNULL(u.sMobileNo, x'') AS sMobileNo,
+    IFNULL(u.sEmail, x'') AS sEmail, u.sFax,
     IF(u.nKYCCompleted = 1, 'True', 'False') AS bKYC, IF(u.nForm60Submitted = 1, 'True', 'False') AS bForm60,
     u.sPAYMEC, u.sPAYMECCode, u.sCAMSPAYMEC, u.nWADealerId, u.sMFHoldingMode AS sHoldingMode, u.sClientTypeCode,
     u.nPwdSendMode AS nPasswordSendMode, u.sGender, a.sTokenId, a.nVendorId, a.nAuthStatus, a.nLoginAttempts,
@@ -347,7 +348,8 @@ BEGIN
           SET v_Sub = CONCAT(v_Base, '/BankDetails/Bank[', v_SubIndex, ']/');
           INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sProductType, sBankBranchName, sBankBranchCity, sAccountNo,
             sIFSC, sCustomerId, nAccountTypeId, bDefault, bWithdrawAllowed)
-          VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')),
+          VALUES (v_UserId, fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId')),
+            (SELECT sBankName FROM tbl_WABankMaster WHERE sBankId = fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BankId'))),
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'ProductType')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BranchName')),
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'BranchCity')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'AccountNo')),
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'IFSC')), fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'CustomerId')),
@@ -355,10 +357,6 @@ BEGIN
             fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'DefaultBank')) = '1', fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'WithdrawAllowed')) = '1');
           SET v_SubIndex = v_SubIndex + 1;
         END WHILE;
-        -- The bank name is kept from the earlier row of the same bank id, if there was one.
-        UPDATE tbl_WAUserBankDetails b JOIN (SELECT sBankId, MAX(sBankName) AS sBankName FROM tbl_WAUserBankDetails
-          WHERE sBankName <> sBankId GROUP BY sBankId) n ON n.sBankId = b.sBankId
-        SET b.sBankName = n.sBankName WHERE b.nWAUserId = v_UserId;
       END IF;
 
       -- IPO category and client type.
