@@ -254,11 +254,12 @@ BEGIN
   DECLARE v_ClientId, v_GroupId VARCHAR(20);
   DECLARE v_Mode, v_Code VARCHAR(10);
   DECLARE v_Error VARCHAR(200);
+  DECLARE v_OMDBName VARCHAR(50);
 
   DROP TEMPORARY TABLE IF EXISTS tmp_WASaveUserErrors;
   CREATE TEMPORARY TABLE tmp_WASaveUserErrors (sClientId VARCHAR(20), sGroupId VARCHAR(20), ErrorMessage VARCHAR(200));
   DROP TEMPORARY TABLE IF EXISTS tmp_WASavedUsers;
-  CREATE TEMPORARY TABLE tmp_WASavedUsers (nWAUserId INT PRIMARY KEY);
+  CREATE TEMPORARY TABLE tmp_WASavedUsers (nWAUserId INT PRIMARY KEY, sODINPassword VARBINARY(200));
   DROP TEMPORARY TABLE IF EXISTS tmp_WASaveUserDPType;
   CREATE TEMPORARY TABLE tmp_WASaveUserDPType (sDPId VARCHAR(20), sClientBeneficiaryId VARCHAR(20), sDPType VARCHAR(10));
 
@@ -463,7 +464,16 @@ BEGIN
           IFNULL(NULLIF(fn_WAXmlText(p_UserXML, CONCAT(v_Sub, 'TransLevelStatus')), ''), 0), p_EnteredBy);
       END IF;
 
-      INSERT IGNORE INTO tmp_WASavedUsers VALUES (v_UserId);
+      INSERT IGNORE INTO tmp_WASavedUsers (nWAUserId) VALUES (v_UserId);
+      -- For the cache, the ODIN password kept in TDS form in the user's order-manager database.
+      SET v_OMDBName = NULL;
+      SELECT sDBName INTO v_OMDBName FROM tbl_WAUserODINDBDetails WHERE nWAUserId = v_UserId;
+      IF v_OMDBName IS NOT NULL AND IFNULL(p_RedisFlag, '') = 'ON' THEN
+        PREPARE stmt_ODINPassword FROM CONCAT('UPDATE tmp_WASavedUsers SET sODINPassword = (SELECT sODINPassword FROM `', v_OMDBName,
+          '`.tbl_ODINUserPassword WHERE sUserId = ? AND bPasswordInTDS = 1) WHERE nWAUserId = ?');
+        EXECUTE stmt_ODINPassword USING v_ClientId, v_UserId;
+        DEALLOCATE PREPARE stmt_ODINPassword;
+      END IF;
     END IF;
     SET v_Index = v_Index + 1;
   END WHILE;
@@ -475,10 +485,11 @@ BEGIN
   SELECT u.nWAUserId, u.sLoginUserId, u.sLoginGroupId, CONCAT_WS(' ', u.sFirstName, u.sLastName) AS sUserName, u.sODINGroupId,
     u.nProductAllowed, u.nCategoryId, CAST(u.bLoginThruODIN AS INT) AS bLoginThruODIN, CAST(u.bODINUser AS INT) AS bODINUser,
     u.sMobileNo, u.sEmail, u.sPANNo AS sPAN, u.sDOB, a.sTokenId, a.nVendorId, a.nAuthStatus, a.nLoginAttempts, a.nTokenState,
-    a.nLoginLevelStatus AS bLoginLevelStatus, a.nTransLevelStatus AS bTransLevelStatus, 0 AS nRegenCipherCount, u.sPTN,
-    NULL AS sTemplateId, NULL AS sODINPassword
+    a.nLoginLevelStatus AS bLoginLevelStatus, a.nTransLevelStatus AS bTransLevelStatus, a.nRegenCipherCount, u.sPTN,
+    t.sTemplateId, s.sODINPassword
   FROM tmp_WASavedUsers s JOIN tbl_WAUser u ON u.nWAUserId = s.nWAUserId
   LEFT JOIN tbl_WAUserSecondLevelAuth a ON a.nWAUserId = u.nWAUserId
+  LEFT JOIN tbl_WAUserTemplateMapping t ON t.nWAUserId = u.nWAUserId
   WHERE IFNULL(p_RedisFlag, '') = 'ON';
 END$$
 DELIMITER ;

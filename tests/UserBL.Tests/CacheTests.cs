@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using LORVETRO.GenericBL;
+using LORVETRO.UserBL;
 using LORVETRO.UserBL.Redis;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -168,6 +169,28 @@ namespace UserBL.Tests
             }
             Assert.True(CommonMethod.RedisUpdateUserData("", new JObject { { "UserId", strUserId }, { "Col178", GenericMethods.EncryptPasswordToTDES("Cached@1") } }, strUserId, "updateUserPasswordData", true).ResponseStatus);
             Assert.Equal("Cached@1", CommonMethod.GetUserPasswordfromRedis(strUserId, strOMConString).Result);
+        }
+
+        [Fact]
+        public void SaveUserDetails_CachesTheUsersTemplateRegenCountAndODINPassword()
+        {
+            string strUserId = NewCacheUser();
+            WebAdmin("INSERT INTO tbl_WAUserODINDBDetails SELECT n.nWAUserId, d.sDBIP, d.sDBName, d.sDBLoginId, d.sDBPassword, d.sOCProfileDBName FROM tbl_WAUserODINDBDetails d "
+                + "JOIN tbl_WAUser o ON o.nWAUserId = d.nWAUserId AND o.sLoginUserId = 'ODIN01' JOIN tbl_WAUser n ON n.sLoginUserId = @p0", strUserId);
+            User objUser = new User(strUserId, "G1") { Mode = "M" };
+            ConfigManager.USER_DATA_IN_REDIS_FLAG = "ON";
+            try
+            {
+                Assert.EndsWith("User Updated in Redis", objUser.SaveUserDetails(4).Messages[0]);
+            }
+            finally
+            {
+                ConfigManager.USER_DATA_IN_REDIS_FLAG = "OFF";
+            }
+            JObject objCached = JObject.Parse(CacheRead(strUserId, "ALL").data.ToString());
+            Assert.Equal("T12", (string)objCached["TemplateId"]);
+            Assert.Equal(2, (int)objCached["SecLevAuth"]["RegenCipherCount"]);
+            Assert.Equal("Odin@123", GenericMethods.DecryptPasswordFromTDES((string)objCached["Col178"]));
         }
 
         [Fact]
