@@ -32,9 +32,20 @@ namespace LORVETRO.GenericBL
     {
         private static readonly HttpClient objClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
+        /// <summary>
+        /// Reads from the URL; a failed request is logged and the default of T comes back.
+        /// </summary>
         public static T Get<T>(string strURL)
         {
-            return Task.Run(() => GetAsync<T>(strURL)).GetAwaiter().GetResult();
+            try
+            {
+                return Task.Run(() => GetAsync<T>(strURL)).GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("RestClientHelper.cs", "Get", "Failed request to " + strURL + " " + ex.Message);
+                return default(T);
+            }
         }
 
         /// <summary>
