@@ -707,11 +707,12 @@ namespace LORVETRO.UserBL
                 objVTSRequest.ContentLength = output.Length;
                 objVTSRequest.AllowAutoRedirect = true;
 
-                // Only the request body is written; the response is never read, and the returned
-                // string is the URL with the parameters appended, not the server's reply.
+                // The response is closed unread; the returned string is the URL with the
+                // parameters appended, not the server's reply.
                 System.IO.Stream os = objVTSRequest.GetRequestStream();
                 os.Write(output, 0, output.Length);//Push it out there
                 os.Close();
+                objVTSRequest.GetResponse().Close();
 
                 return ConfigManager.VTS_USER_DETAILS_URL + "?" + sParameters;
             }

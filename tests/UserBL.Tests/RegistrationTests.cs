@@ -104,11 +104,14 @@ namespace UserBL.Tests
             Assert.Equal("1", (string)objSms["Channel"]);
             Assert.Equal("Your OTP is 4321", (string)objSms["Text"]);
 
-            // The partner gets the details with the country name of the code.
+            // The partner gets the details with the country name of the code, on every call.
             oUser.Country = "IN";
-            oUser.FirstName = strMark;
-            Assert.StartsWith(ConfigManager.VTS_USER_DETAILS_URL + "?UserId=I10R02&", User.PostURLWithUserDetails(oUser));
-            JObject objFields = (JObject)JArray.Parse(StandIn("vts/requests")).Select(j => j["Fields"]).Single(f => (string)f["FirstName"] == strMark);
+            for (int i = 0; i < 3; i++)
+            {
+                oUser.FirstName = strMark + i;
+                Assert.StartsWith(ConfigManager.VTS_USER_DETAILS_URL + "?UserId=I10R02&", User.PostURLWithUserDetails(oUser));
+            }
+            JObject objFields = (JObject)JArray.Parse(StandIn("vts/requests")).Select(j => j["Fields"]).Single(f => (string)f["FirstName"] == strMark + 2);
             Assert.Equal("I10R02", (string)objFields["UserId"]);
             Assert.Equal(strEmail, (string)objFields["EmailId"]);
             Assert.Equal("9100000002", (string)objFields["MobileNo"]);
