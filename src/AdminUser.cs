@@ -327,10 +327,14 @@ namespace LORVETRO.UserBL
                         iCode = AuthUserSSOResponse.NetNetResponseCode;
                         strMessage = AuthUserSSOResponse.ResponseMessage;
                         LoginMessage = strMessage;
-                        // The token is kept only on gateway success. Logout and session calls send
-                        // whatever SSOTokenId holds.
+                        // The token is kept only on gateway success, also in the user's SSO record
+                        // for an admin's logout of the user. Logout and session calls send whatever
+                        // SSOTokenId holds.
                         if (AuthUserSSOResponse.ResponseStatus)
+                        {
                             SSOTokenId = AuthUserSSOResponse.TokenId;
+                            obAD.ExecuteNonQuery("stp_WASaveSSOToken", UserUniqueId, SSOTokenId);
+                        }
                     }
                     //refresh the BO system for the change in password status
                     if (!SSOEnabled && iCode == 10006 && GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN)

@@ -6,7 +6,8 @@
 -- expiring within 7 days, 10005 password expired (90 days), 10006 password changed, 10007 an open
 -- session elsewhere (login again with force logout), 10008 inactive user, 10019 success but the
 -- password must be changed, 10020 success after the open session was logged out, 11000 success of
--- a user who logs in through ODIN. With SSO on for the user the gateway checks the password.
+-- a user who logs in through ODIN. With SSO on for the user the gateway checks the password: past the
+-- lock, status and open-session checks the answer is 10000 and the gateway's code decides.
 
 -- Set when an administrator resets a password: the user must change it at the next login.
 ALTER TABLE tbl_WAUser ADD COLUMN IF NOT EXISTS bChangePwdOnLogin BIT NOT NULL DEFAULT 0;
@@ -76,13 +77,13 @@ BEGIN
       SET v_Code = 10008;
     ELSEIF v_Attempts >= 3 THEN
       SET v_Code = 10003;
-    ELSEIF p_SSOEnabled = 1 THEN
-      SET v_Code = 10000;
-    ELSEIF IFNULL(v_Password, '') <> IFNULL(p_Password, '') THEN
+    ELSEIF IFNULL(p_SSOEnabled, 0) = 0 AND IFNULL(v_Password, '') <> IFNULL(p_Password, '') THEN
       UPDATE tbl_WAUser SET nLoginAttempts = nLoginAttempts + 1 WHERE nWAUserId = v_Id;
       SET v_Code = 10001;
     ELSEIF v_OpenSession IS NOT NULL AND p_ForceLogout = 0 THEN
       SET v_Code = 10007;
+    ELSEIF p_SSOEnabled = 1 THEN
+      SET v_Code = 10000;
     ELSEIF IFNULL(p_NewPassword, '') <> '' THEN
       UPDATE tbl_WAUser SET sPassword = p_NewPassword, dtPasswordChanged = NOW(), bChangePwdOnLogin = 0 WHERE nWAUserId = v_Id;
       SET v_DaysLeft = 90;
@@ -116,12 +117,19 @@ BEGIN
   FROM (SELECT 1 AS n) d LEFT JOIN tbl_WAUser u ON u.nWAUserId = v_Id;
 END$$
 
--- Logout: closes the user's connection-log row and deletes the session. p_OCToken is the
+-- Logout: closes the user's connection-log row, deletes the session and the SSO token. p_OCToken is the
 -- OneClick token of the session; it goes with the session row.
 CREATE PROCEDURE stp_WADeleteSession(IN p_WAUserId INT, IN p_IPAddress VARCHAR(50), IN p_OCToken VARCHAR(100))
 BEGIN
   UPDATE tbl_WAConnectionLog SET dtLogoutTime = NOW(), sLogoutIP = p_IPAddress WHERE nWAUserId = p_WAUserId AND dtLogoutTime IS NULL;
   DELETE FROM tbl_WAUserSession WHERE nWAUserId = p_WAUserId;
+  UPDATE tbl_WASSOUser SET sSSOTokenId = NULL WHERE nWAUserId = p_WAUserId;
+END$$
+
+-- The SSO gateway's token of the user's login (read by SSOUser, sent at an admin's logout of the user).
+CREATE PROCEDURE stp_WASaveSSOToken(IN p_WAUserId INT, IN p_SSOTokenId VARCHAR(100))
+BEGIN
+  UPDATE tbl_WASSOUser SET sSSOTokenId = p_SSOTokenId WHERE nWAUserId = p_WAUserId;
 END$$
 
 -- 1 when the session is the user's open session, else 0.

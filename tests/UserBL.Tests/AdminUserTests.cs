@@ -139,20 +139,24 @@ namespace UserBL.Tests
             GenericConfigManager.IS_SSO_ENABLED = true;
             try
             {
-                AdminUser objAdmin = Login("I4SSO", ADMIN_PWD, NewSession());
+                AdminUser objAdmin = Login("I4SSO", ADMIN_PWD, NewSession(), true);
                 Assert.True(objAdmin.LoggedIn);
                 Assert.Equal("ADMIN", objAdmin.SSOInstanceId);
                 Assert.False(string.IsNullOrEmpty(objAdmin.SSOTokenId));
                 Assert.Equal("Admin@123", (string)SSORequests("AuthenticateUser", "I4SSO").Last()["Body"]["Password"]);
 
                 AdminUser objToken = new AdminUser();
-                objToken.AuthenticateUser("I4SSO", "", "", "HO", "10.0.0.4", NewSession(), false, true, true, objAdmin.SSOTokenId);
+                string strTokenSession = NewSession();
+                objToken.AuthenticateUser("I4SSO", "", "", "HO", "10.0.0.4", strTokenSession, true, true, true, objAdmin.SSOTokenId);
                 Assert.True(objToken.LoggedIn);
                 Assert.Equal(10000, objToken.AuthMsgCode);
 
+                // Without force logout the open session stays, whatever the token.
                 AdminUser objBadToken = new AdminUser();
                 objBadToken.AuthenticateUser("I4SSO", "", "", "HO", "10.0.0.4", NewSession(), false, true, true, "no-such-token");
                 Assert.False(objBadToken.LoggedIn);
+                Assert.Equal(10007, objBadToken.AuthMsgCode);
+                Assert.True(objToken.ValidateSession(objToken.UserUniqueId, strTokenSession));
 
                 AdminUser objNoSSO = new AdminUser();
                 GenericResponse objResp = objNoSSO.AuthenticateUser("I4ADM", "", "", "HO", "10.0.0.4", NewSession(), false, true, true, "any-token");
@@ -188,13 +192,33 @@ namespace UserBL.Tests
         }
 
         [Fact]
+        public void LogoutUser_OfAnSSOUserByAnAdmin_EndsTheGatewaySession()
+        {
+            GenericConfigManager.IS_SSO_ENABLED = true;
+            try
+            {
+                string strSession = NewSession();
+                AdminUser objUser = Login("I4SSO", ADMIN_PWD, strSession, true);
+                Assert.True(new AdminUser("I4ADM", "HO").LogoutUser(objUser.UserUniqueId, "10.0.0.9", "I4SSO", "HO").ResponseStatus);
+                Assert.Contains(SSORequests("LogoutInstance", "I4SSO"), r => (string)r["Body"]["TokenId"] == objUser.SSOTokenId);
+                int iCode;
+                Assert.False(objUser.ValidateSSOSession(objUser.UserUniqueId, strSession, "", out iCode));
+                Assert.Equal(112, iCode);
+            }
+            finally
+            {
+                GenericConfigManager.IS_SSO_ENABLED = false;
+            }
+        }
+
+        [Fact]
         public void ValidateSSOSession_FollowsTheGatewayAndLogsOutWhenItEnded()
         {
             GenericConfigManager.IS_SSO_ENABLED = true;
             try
             {
                 string strSession = NewSession();
-                AdminUser objAdmin = Login("I4SSO", ADMIN_PWD, strSession);
+                AdminUser objAdmin = Login("I4SSO", ADMIN_PWD, strSession, true);
                 int iCode;
                 Assert.True(objAdmin.ValidateSSOSession(objAdmin.UserUniqueId, strSession, strSession, out iCode));
                 Assert.False(objAdmin.ValidateSSOSession(objAdmin.UserUniqueId, strSession, "other-transaction", out iCode));

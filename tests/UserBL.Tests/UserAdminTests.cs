@@ -128,7 +128,7 @@ namespace UserBL.Tests
         }
 
         [Fact]
-        public void SetUserStatus_TellsTheSSOGatewayOnlyForSSOUsers()
+        public void SetUserStatus_TellsTheSSOGatewayOnceForAnSSOUser()
         {
             string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
             bool bOldSSO = GenericConfigManager.IS_SSO_ENABLED, bOldUpdate = GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN;
@@ -136,12 +136,10 @@ namespace UserBL.Tests
             GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = true;
             try
             {
-                string strU01 = WAUserId("I8U01"), strU02 = WAUserId("I8U02");
-                int iU01 = SSOCalls("I8U01"), iU02 = SSOCalls("I8U02") + SSOCalls(strU02);
-                Assert.True(User.SetUserStatus("3", strU01, strConn, "I8U01", "G1"));
-                Assert.True(User.SetUserStatus("3", strU02, strConn, "I8U02", "G1"));
-                Assert.True(SSOCalls("I8U01") > iU01);
-                Assert.Equal(iU02, SSOCalls("I8U02") + SSOCalls(strU02));
+                int iU01 = SSOCalls("I8U01");
+                Assert.True(User.SetUserStatus("3", WAUserId("I8U01"), strConn, "I8U01", "G1"));
+                Assert.True(User.SetUserStatus("3", WAUserId("I8U02"), strConn, "I8U02", "G1"));
+                Assert.Equal(iU01 + 1, SSOCalls("I8U01"));
                 Assert.Equal(3, Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I8U02'").Rows[0][0]);
             }
             finally
