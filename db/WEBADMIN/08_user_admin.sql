@@ -40,8 +40,8 @@ CREATE TABLE tbl_PHOENIXGuestUser (
 DELIMITER $$
 -- The user search. Callers: GetUserList (format 0), GetUserDetailsForExport (formats 0-6) and
 -- GetUsersForChangeUserStatus. p_LoginId/p_GroupId are the acting admin (a non-super admin sees
--- its mapped branches only); p_ClientId/p_BranchId the searched user and group (exact with
--- p_Criteria 1, else prefix); category and status "0" or empty = all; p_UserIdXml
+-- its mapped branches only, an unknown one no user); p_ClientId/p_BranchId the searched user and
+-- group (exact with p_Criteria 1, else prefix); category and status "0" or empty = all; p_UserIdXml
 -- <Users><UserId>..</UserId>..</Users> limits to those ids (anything not XML is no filter);
 -- p_ODINCategory -1/empty = all, 0 non-ODIN, 1 ODIN users; dates dd/MM/yyyy on dtEnteredOn.
 CREATE PROCEDURE stp_WAGetUserList(IN p_MaxRecords INT, IN p_LoginId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_ClientId VARCHAR(20),
@@ -50,7 +50,7 @@ CREATE PROCEDURE stp_WAGetUserList(IN p_MaxRecords INT, IN p_LoginId VARCHAR(20)
   IN p_FromDate VARCHAR(20), IN p_ToDate VARCHAR(20), IN p_FormatType INT, IN p_ODINCategory VARCHAR(10), IN p_ProductId VARCHAR(10),
   IN p_Notification TINYINT)
 BEGIN
-  DECLARE v_AdminCategory INT DEFAULT 1;
+  DECLARE v_AdminCategory INT DEFAULT 0;
   DECLARE v_AdminId INT DEFAULT 0;
   SELECT nCategoryId, nWAUserId INTO v_AdminCategory, v_AdminId FROM tbl_WAUser
     WHERE sLoginUserId = p_LoginId AND sLoginGroupId = p_GroupId LIMIT 1;

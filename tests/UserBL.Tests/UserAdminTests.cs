@@ -38,6 +38,8 @@ namespace UserBL.Tests
             DataTable dtBranch = (DataTable)User.GetUserList(100, objAdmin, "BRADMIN", "BR01", "I8U0", "", "", "", "32", "0", "S", 0, "", "", "", "", "", "", "").ResponseObject;
             Assert.Equal(new[] { "I8U01", "I8U02" }, new[] { dtBranch.Rows[0]["sUserId"], dtBranch.Rows[1]["sUserId"] });
             Assert.Equal(2, dtBranch.Rows.Count);
+            // An acting admin the database does not know sees no user.
+            Assert.Empty(((DataTable)User.GetUserList(100, objAdmin, "NOSUCH", "HO", "I8U0", "", "", "", "0", "0", "S", 0, "", "", "", "", "", "", "").ResponseObject).Rows);
             GenericResponse objStatus = User.GetUsersForChangeUserStatus("ADMIN", "HO", "I8U01", "G1", GenericConfigManager.WEBADMIN_CONN_STRING);
             Assert.True(objStatus.ResponseStatus);
             Assert.Equal(1, ((DataTable)objStatus.ResponseObject).Rows[0]["nStatus"]);
