@@ -72,7 +72,19 @@ BEGIN
     AND (IFNULL(p_ToDate, '') = '' OR u.dtEnteredOn < STR_TO_DATE(p_ToDate, '%d/%m/%Y') + INTERVAL 1 DAY)
   ORDER BY u.sLoginUserId LIMIT p_MaxRecords;
 
-  IF IFNULL(p_FormatType, 0) IN (0, 1) THEN
+  IF IFNULL(p_FormatType, 0) = 0 THEN
+    SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
+      u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
+      u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
+      u.sFatherHusbandName, u.sOccupation, u.sTaxStatus, u.nKYCCompleted, u.nForm60Submitted,
+      NULL AS sMF2ndAppFirstName, NULL AS sMF2ndAppLastName, NULL AS sMF2ndAppPANNo, NULL AS nMF2ndApplForm60Status,
+      NULL AS sMF3rdAppFirstName, NULL AS sMF3rdAppLastName, NULL AS sMF3rdAppPANNo, NULL AS nMF3rdApplForm60Status,
+      NULL AS sMFGuardianFirstName, NULL AS sMFGuardianLastName, NULL AS sMFGuardianPANNo, NULL AS sMFGuardianDOB,
+      NULL AS nMFGuardianForm60Status, NULL AS sMFGuardianAddress, NULL AS sMFNomineeFirstName, NULL AS sMFNomineeLastName,
+      NULL AS sMFNomineeDOB, NULL AS sMFNomineeRelation, NULL AS sMFNomineeAddress, NULL AS sMFKarvyPaymentMode,
+      NULL AS sMFKarvyPaymentCode, NULL AS sMFCAMSPaymentMode, u.sClientTypeCode, NULL AS sMFHoldingMode, u.sBrokerCode, u.sSubBrokerCodeMF
+    FROM tmp_WAUserList t JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId ORDER BY u.sLoginUserId;
+  ELSEIF p_FormatType = 1 THEN
     SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
       u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
       u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
@@ -88,8 +100,8 @@ BEGIN
       d.sThirdHolderFirstName, d.sThirdHolderLastName, d.sThirdHolderDOB, d.sThirdHolderPANNo,
       b.sBankId, b.sBankBranchName, b.sBankBranchCity, b.sAccountNo, b.sIFSC, b.sCustomerId, b.nAccountTypeId, b.bDefault, b.sProductType
     FROM tmp_WAUserList t JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId
-    LEFT JOIN tbl_WAUserDPDetails d ON p_FormatType = 1 AND d.nWAUserId = u.nWAUserId
-    LEFT JOIN tbl_WAUserBankDetails b ON p_FormatType = 1 AND b.nWAUserId = u.nWAUserId
+    LEFT JOIN tbl_WAUserDPDetails d ON d.nWAUserId = u.nWAUserId
+    LEFT JOIN tbl_WAUserBankDetails b ON b.nWAUserId = u.nWAUserId
     ORDER BY u.sLoginUserId;
   ELSEIF p_FormatType = 2 THEN
     SELECT u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId, d.bDefaultDP, d.sDPId, d.sClientBeneficiaryId,
