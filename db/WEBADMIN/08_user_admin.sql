@@ -40,8 +40,8 @@ CREATE TABLE tbl_PHOENIXGuestUser (
 DELIMITER $$
 -- The user search. Callers: GetUserList (format 0), GetUserDetailsForExport (formats 0-6) and
 -- GetUsersForChangeUserStatus. p_LoginId/p_GroupId are the acting admin (a non-super admin sees
--- its mapped branches only); p_ClientId/p_BranchId the searched user and group (exact with
--- p_Criteria 1, else prefix); category and status "0" or empty = all; p_UserIdXml
+-- its mapped branches only, an unknown one no user); p_ClientId/p_BranchId the searched user and
+-- group (exact with p_Criteria 1, else prefix); category and status "0" or empty = all; p_UserIdXml
 -- <Users><UserId>..</UserId>..</Users> limits to those ids (anything not XML is no filter);
 -- p_ODINCategory -1/empty = all, 0 non-ODIN, 1 ODIN users; dates dd/MM/yyyy on dtEnteredOn.
 CREATE PROCEDURE stp_WAGetUserList(IN p_MaxRecords INT, IN p_LoginId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_ClientId VARCHAR(20),
@@ -50,7 +50,7 @@ CREATE PROCEDURE stp_WAGetUserList(IN p_MaxRecords INT, IN p_LoginId VARCHAR(20)
   IN p_FromDate VARCHAR(20), IN p_ToDate VARCHAR(20), IN p_FormatType INT, IN p_ODINCategory VARCHAR(10), IN p_ProductId VARCHAR(10),
   IN p_Notification TINYINT)
 BEGIN
-  DECLARE v_AdminCategory INT DEFAULT 1;
+  DECLARE v_AdminCategory INT DEFAULT 0;
   DECLARE v_AdminId INT DEFAULT 0;
   SELECT nCategoryId, nWAUserId INTO v_AdminCategory, v_AdminId FROM tbl_WAUser
     WHERE sLoginUserId = p_LoginId AND sLoginGroupId = p_GroupId LIMIT 1;
@@ -72,7 +72,19 @@ BEGIN
     AND (IFNULL(p_ToDate, '') = '' OR u.dtEnteredOn < STR_TO_DATE(p_ToDate, '%d/%m/%Y') + INTERVAL 1 DAY)
   ORDER BY u.sLoginUserId LIMIT p_MaxRecords;
 
-  IF IFNULL(p_FormatType, 0) IN (0, 1) THEN
+  IF IFNULL(p_FormatType, 0) = 0 THEN
+    SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
+      u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
+      u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
+      u.sFatherHusbandName, u.sOccupation, u.sTaxStatus, u.nKYCCompleted, u.nForm60Submitted,
+      NULL AS sMF2ndAppFirstName, NULL AS sMF2ndAppLastName, NULL AS sMF2ndAppPANNo, NULL AS nMF2ndApplForm60Status,
+      NULL AS sMF3rdAppFirstName, NULL AS sMF3rdAppLastName, NULL AS sMF3rdAppPANNo, NULL AS nMF3rdApplForm60Status,
+      NULL AS sMFGuardianFirstName, NULL AS sMFGuardianLastName, NULL AS sMFGuardianPANNo, NULL AS sMFGuardianDOB,
+      NULL AS nMFGuardianForm60Status, NULL AS sMFGuardianAddress, NULL AS sMFNomineeFirstName, NULL AS sMFNomineeLastName,
+      NULL AS sMFNomineeDOB, NULL AS sMFNomineeRelation, NULL AS sMFNomineeAddress, NULL AS sMFKarvyPaymentMode,
+      NULL AS sMFKarvyPaymentCode, NULL AS sMFCAMSPaymentMode, u.sClientTypeCode, NULL AS sMFHoldingMode, u.sBrokerCode, u.sSubBrokerCodeMF
+    FROM tmp_WAUserList t JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId ORDER BY u.sLoginUserId;
+  ELSEIF p_FormatType = 1 THEN
     SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
       u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
       u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
@@ -88,8 +100,8 @@ BEGIN
       d.sThirdHolderFirstName, d.sThirdHolderLastName, d.sThirdHolderDOB, d.sThirdHolderPANNo,
       b.sBankId, b.sBankBranchName, b.sBankBranchCity, b.sAccountNo, b.sIFSC, b.sCustomerId, b.nAccountTypeId, b.bDefault, b.sProductType
     FROM tmp_WAUserList t JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId
-    LEFT JOIN tbl_WAUserDPDetails d ON p_FormatType = 1 AND d.nWAUserId = u.nWAUserId
-    LEFT JOIN tbl_WAUserBankDetails b ON p_FormatType = 1 AND b.nWAUserId = u.nWAUserId
+    LEFT JOIN tbl_WAUserDPDetails d ON d.nWAUserId = u.nWAUserId
+    LEFT JOIN tbl_WAUserBankDetails b ON b.nWAUserId = u.nWAUserId
     ORDER BY u.sLoginUserId;
   ELSEIF p_FormatType = 2 THEN
     SELECT u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId, d.bDefaultDP, d.sDPId, d.sClientBeneficiaryId,
