@@ -3,8 +3,7 @@
 
 ALTER TABLE tbl_WAUser ADD COLUMN IF NOT EXISTS sManagerIP VARCHAR(50);
 
--- Password requests waiting for the mailer service, one row per user and batch. The mailer sets
--- the new password (and, for a reset, the login attempts and status) when it sends the mail.
+-- Password requests waiting for the mailer service, one row per user and batch.
 CREATE TABLE tbl_WAMailerServiceRequest (
   nId INT AUTO_INCREMENT PRIMARY KEY,
   nWAUserId INT NOT NULL,
@@ -174,20 +173,29 @@ BEGIN
   WHERE FIND_IN_SET(nWAUserId, REPLACE(p_Users, ' ', '')) > 0 ORDER BY nWAUserId;
 END$$
 
--- Queues the new password, login attempts and status for the mailer (one row: the caller wants exactly 1).
+-- A password reset by an admin: the user gets the new password, login attempts and status, and
+-- the trigger below queues the mail. MariaDB does not count a trigger's insert in the CALL's
+-- affected rows, so one reset reports 1 and an unknown user 0, as the caller wants.
 CREATE PROCEDURE stp_WAResetPwdAndUpdateStatus(IN p_ClientId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Password VARCHAR(200),
   IN p_EnteredBy VARCHAR(20), IN p_LoginAttempts INT, IN p_Status INT, IN p_BatchId VARCHAR(60))
 BEGIN
-  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nLoginAttempts, nUserStatus, nSendMode, sBatchId, sEnteredBy)
-  SELECT nWAUserId, 1, p_Password, p_LoginAttempts, p_Status, 0, p_BatchId, p_EnteredBy FROM tbl_WAUser WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
+  CALL stp_WAResetPwdAndUpdateStatusForPM(p_ClientId, p_GroupId, p_Password, p_EnteredBy, p_LoginAttempts, p_Status, p_BatchId, 0);
 END$$
 
 CREATE PROCEDURE stp_WAResetPwdAndUpdateStatusForPM(IN p_ClientId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Password VARCHAR(200),
   IN p_EnteredBy VARCHAR(20), IN p_LoginAttempts INT, IN p_Status INT, IN p_BatchId VARCHAR(60), IN p_SendMode INT)
 BEGIN
-  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nLoginAttempts, nUserStatus, nSendMode, sBatchId, sEnteredBy)
-  SELECT nWAUserId, 1, p_Password, p_LoginAttempts, p_Status, p_SendMode, p_BatchId, p_EnteredBy FROM tbl_WAUser WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
+  SET @WAResetBatchId = p_BatchId, @WAResetEnteredBy = p_EnteredBy, @WAResetSendMode = p_SendMode;
+  UPDATE tbl_WAUser SET sPassword = p_Password, nLoginAttempts = p_LoginAttempts, nStatus = p_Status, dtPasswordChanged = NOW()
+  WHERE sLoginUserId = p_ClientId AND sLoginGroupId = p_GroupId;
+  SET @WAResetBatchId = NULL;
 END$$
+
+CREATE TRIGGER trg_WAUserPasswordReset AFTER UPDATE ON tbl_WAUser FOR EACH ROW
+IF @WAResetBatchId IS NOT NULL THEN
+  INSERT INTO tbl_WAMailerServiceRequest (nWAUserId, nRequestType, sPassword, nLoginAttempts, nUserStatus, nSendMode, sBatchId, sEnteredBy)
+  VALUES (NEW.nWAUserId, 1, NEW.sPassword, NEW.nLoginAttempts, NEW.nStatus, @WAResetSendMode, @WAResetBatchId, @WAResetEnteredBy);
+END IF$$
 
 CREATE PROCEDURE stp_WAInsertSingleMailerServiceReqForPM(IN p_WAUserId INT, IN p_RequestType INT, IN p_EnteredBy VARCHAR(20),
   IN p_Reserved1 INT, IN p_Status INT, IN p_BatchId VARCHAR(60), IN p_SendMode INT, IN p_Password VARCHAR(200))

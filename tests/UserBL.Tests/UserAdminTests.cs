@@ -21,6 +21,13 @@ namespace UserBL.Tests
             objAdmin = new AdminUser("ADMIN", "HO");
         }
 
+        private static int Login(string strUserId, string strPassword)
+        {
+            AdminUser objUser = new AdminUser();
+            objUser.AuthenticateUser(strUserId, strPassword, "", "G1", "10.0.0.8", Guid.NewGuid().ToString("N"), true, true, false, "");
+            return objUser.AuthMsgCode;
+        }
+
         private static string WAUserId(string strUserId)
         {
             return Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nWAUserId FROM tbl_WAUser WHERE sLoginUserId = '" + strUserId + "'").Rows[0][0].ToString();
@@ -89,10 +96,13 @@ namespace UserBL.Tests
         [Fact]
         public void PasswordRequests_LandInTheMailerTableWithTheirBatch()
         {
+            // A reset unlocks a locked user, who then signs in with the new password.
+            WebAdmin("UPDATE tbl_WAUser SET nLoginAttempts = 3 WHERE sLoginUserId = 'I8U01'");
             GenericResponse objReset = User.ResetUserPassword(objAdmin, "I8U01", "G1", "New@8001");
             Assert.True(objReset.ResponseStatus);
             Assert.Equal(MsgManager.GetMsgCodeValue("WA296"), objReset.Messages[0]);
             Assert.True(User.ResetUserPasswordForPM(objAdmin, "I8U01", "G1", "New@8002", 2).ResponseStatus);
+            Assert.Equal(10000, Login("I8U01", "New@8002"));
             Assert.True(User.ChangeUserPasswordForPM(objAdmin, WAUserId("I8U01"), "New@8003", 3).ResponseStatus);
             string strXml = "<Users BatchId=\"I8BATCH\" EnteredBy=\"ADMIN\"><User><UserId>I8U01</UserId><GroupId>G1</GroupId><Password>Multi@81</Password><SendMode>1</SendMode></User>"
                 + "<User><UserId>I8U02</UserId><GroupId>G1</GroupId><Password>Multi@82</Password><SendMode>2</SendMode></User></Users>";
