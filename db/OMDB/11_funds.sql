@@ -52,7 +52,7 @@ CREATE TABLE tbl_OMFundWithdrawalRequest (
 
 DELIMITER $$
 -- Books the forwarded allocation batch for the clients the manager knows; table 0 lists the rows
--- it could not book.
+-- it could not book. The batch then leaves the staging table.
 CREATE PROCEDURE stp_WAUploadODINFundDetails(IN p_TransactionId VARCHAR(50), IN p_EnteredBy VARCHAR(20))
 BEGIN
   SELECT b.sClientId AS ClientId, b.sGroupId AS GroupId, 'Client not found in the order manager' AS ErrorMessage
@@ -64,6 +64,7 @@ BEGIN
     FROM tbl_WABulkODINFundUpload b
     WHERE b.sTransactionId = p_TransactionId
       AND EXISTS (SELECT 1 FROM tbl_OMClientFunds f WHERE f.sClientId = b.sClientId AND f.sGroupId = b.sGroupId);
+  DELETE FROM tbl_WABulkODINFundUpload WHERE sTransactionId = p_TransactionId;
 END$$
 
 -- Funds of a client per periodicity: nPeriodicity, then the available balance (column 1).

@@ -101,6 +101,7 @@ CREATE TABLE tbl_PGNFTRTGSDetails (
 DELIMITER $$
 -- Books a staged allocation batch: a reference per row, the balances and the ledger. Table 0
 -- holds the rows not booked (none here, or the "nothing staged" row); table 1 the booked rows.
+-- The booked rows leave the staging table, so a later upload with the same key books only its own.
 CREATE PROCEDURE stp_WAUploadPGFundDetails(IN p_TransactionId VARCHAR(50), IN p_EnteredBy VARCHAR(20))
 BEGIN
   UPDATE tbl_WABulkPGFundUpload SET sTxnRefNo = CONCAT('FA', nId) WHERE sTransactionId = p_TransactionId;
@@ -115,6 +116,7 @@ BEGIN
     WHERE NOT EXISTS (SELECT 1 FROM tbl_WABulkPGFundUpload WHERE sTransactionId = p_TransactionId);
   SELECT sTransactionId, sClientId, sGroupId, nProductCode, nAmount, sEnteredBy, sTxnRefNo FROM tbl_WABulkPGFundUpload
     WHERE sTransactionId = p_TransactionId;
+  DELETE FROM tbl_WABulkPGFundUpload WHERE sTransactionId = p_TransactionId;
 END$$
 
 CREATE PROCEDURE stp_GetUniqueID(IN p_IdType INT)

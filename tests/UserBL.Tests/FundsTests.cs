@@ -58,6 +58,9 @@ namespace UserBL.Tests
         public void AllocationUpload_ODINUsers_BooksInPGAndManagerAndReportsRejectedRows()
         {
             AdminUser objAdmin = new AdminUser("ADMIN", "HO");
+            // Both uploads below start in one second, so they share the batch key.
+            while (DateTime.Now.Millisecond > 100)
+                System.Threading.Thread.Sleep(10);
             GenericResponse objResponse = FundUpload.SaveUploadedData("1", Upload(
                 new[] { "I11OD1", "I11G", "mf", "250" },
                 new[] { "I11OD2", "I11G", "IPO", "100" },
@@ -69,6 +72,11 @@ namespace UserBL.Tests
             Assert.Equal("Client not found in the order manager", Error(objResponse, "I11OD2"));
             Assert.Equal(1250m, Convert.ToDecimal(Scalar(GenericConfigManager.PG_CONN_STRING, "SELECT nBalance FROM tbl_PGClientBalance WHERE sClientId = 'I11OD1' AND nProductCode = 8")));
             Assert.Equal(250m, Convert.ToDecimal(Scalar(ManagerConn, "SELECT SUM(nAmount) FROM tbl_OMFundAllocation WHERE sClientId = 'I11OD1' AND sTransType = 'FA'")));
+
+            // A second upload by the same admin in that second books only its own row.
+            FundUpload.SaveUploadedData("1", Upload(new[] { "I11OD1", "I11G", "MF", "20" }), objAdmin, Result(), ManagerConn, ManagerIP);
+            Assert.Equal(1270m, Convert.ToDecimal(Scalar(GenericConfigManager.PG_CONN_STRING, "SELECT nBalance FROM tbl_PGClientBalance WHERE sClientId = 'I11OD1' AND nProductCode = 8")));
+            Assert.Equal(270m, Convert.ToDecimal(Scalar(ManagerConn, "SELECT SUM(nAmount) FROM tbl_OMFundAllocation WHERE sClientId = 'I11OD1' AND sTransType = 'FA'")));
         }
 
         [Fact]
