@@ -103,12 +103,13 @@ BEGIN
   ORDER BY u.sLoginUserId;
 END$$
 
--- Summary (T0) and error rows (T1, columns as SaveUploadedData's result table) of a batch.
+-- Summary (T0) and error rows (T1, columns as SaveUploadedData's result table) of a batch; the
+-- generated client ids of a user upload (type USERID) are listed in T1 but not counted as errors.
 CREATE PROCEDURE stp_GetErrorLogs(IN p_TransactionId VARCHAR(100), IN p_EnteredBy VARCHAR(20))
 BEGIN
   DECLARE v_Errors INT DEFAULT 0;
   DECLARE v_Type VARCHAR(20) DEFAULT '';
-  SELECT COUNT(*) INTO v_Errors FROM tbl_WAUploadErrorLog WHERE sTransactionId = p_TransactionId AND sEnteredBy = p_EnteredBy;
+  SELECT COUNT(*) INTO v_Errors FROM tbl_WAUploadErrorLog WHERE sTransactionId = p_TransactionId AND sEnteredBy = p_EnteredBy AND sUploadType <> 'USERID';
   SELECT IFNULL(MAX(sUploadType), '') INTO v_Type FROM tbl_WAUploadSummary WHERE sTransactionId = p_TransactionId;
   SELECT IFNULL(s.nInserted, 0) AS InsertedRecords, IFNULL(s.nModified, 0) AS ModifiedRecords, v_Errors AS ErrorRecords,
          IFNULL(s.nDeleted, 0) AS DeletedRecords, IFNULL(s.nTotalInsertModify, 0) AS TotalInsertModifyRecords,
@@ -141,11 +142,14 @@ END$$
 
 -- Creates or updates the staged users of a batch (all three user uploads). A row fails when the
 -- uploading admin may not manage its category, or when the user exists under another category.
+-- A row with a blank id (client id auto-generation) gets the next number above every numeric id
+-- in use or in the batch, reported in the result rows.
 CREATE PROCEDURE stp_WAUploadUsers(IN p_TransactionId VARCHAR(100), IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20),
   IN p_SendPwdForNewUser VARCHAR(1), IN p_NoOfSuperAdminAllowed VARCHAR(10))
 BEGIN
   DECLARE v_Inserted INT DEFAULT 0;
   DECLARE v_Modified INT DEFAULT 0;
+  DECLARE v_LastId BIGINT DEFAULT 0;
   CALL stp_WAUploadBegin(p_TransactionId, p_UserId, 'USER');
   UPDATE tbl_WABulkUserDetails b SET b.nError = 1
   WHERE b.sTransactionId = p_TransactionId AND NOT EXISTS (SELECT 1 FROM tbl_WAUserCategoryMapping m
@@ -153,6 +157,14 @@ BEGIN
   INSERT INTO tbl_WAUploadErrorLog (sTransactionId, sEnteredBy, sUploadType, sUserId, sGroupId, sErrorMessage)
   SELECT p_TransactionId, p_UserId, 'USER', sUserId, sGroupId, 'Not allowed to upload users of this category | '
   FROM tbl_WABulkUserDetails WHERE sTransactionId = p_TransactionId AND nError = 1;
+  SELECT IFNULL(MAX(CAST(i.sId AS UNSIGNED)), 0) INTO v_LastId FROM (SELECT sLoginUserId AS sId FROM tbl_WAUser
+    UNION ALL SELECT sUserId FROM tbl_WABulkUserDetails WHERE sTransactionId = p_TransactionId) i WHERE i.sId REGEXP '^[0-9]+$';
+  SET @nNextUserId = v_LastId;
+  UPDATE tbl_WABulkUserDetails SET sUserId = (@nNextUserId := @nNextUserId + 1)
+  WHERE sTransactionId = p_TransactionId AND nError = 0 AND sUserId = '' ORDER BY nId;
+  INSERT INTO tbl_WAUploadErrorLog (sTransactionId, sEnteredBy, sUploadType, sUserId, sGroupId, sErrorMessage)
+  SELECT p_TransactionId, p_UserId, 'USERID', sUserId, sGroupId, 'Client Id generated | '
+  FROM tbl_WABulkUserDetails WHERE sTransactionId = p_TransactionId AND nError = 0 AND sUserId REGEXP '^[0-9]+$' AND CAST(sUserId AS UNSIGNED) > v_LastId;
   UPDATE tbl_WABulkUserDetails b JOIN tbl_WAUser u ON u.sLoginUserId = b.sUserId AND u.sLoginGroupId = b.sGroupId
   SET b.nError = 2 WHERE b.sTransactionId = p_TransactionId AND b.nError = 0 AND u.nCategoryId <> b.nCategory;
   IF p_NoOfSuperAdminAllowed REGEXP '^[0-9]+$' THEN
