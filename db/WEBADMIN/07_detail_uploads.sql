@@ -299,9 +299,13 @@ BEGIN
 END$$
 
 -- User - dealer mapping: a retail user (category 32) to a dealer (an admin); nAction 0 removes the
--- mapping, any other value maps with the default products (MF 2, IPO 4).
+-- mapping, any other value maps with the default products (MF 2, IPO 4). The summary counts the
+-- mappings inserted, modified and deleted.
 CREATE PROCEDURE stp_WAUploadUserDealerMapping(IN p_TransactionId VARCHAR(100), IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Category VARCHAR(20))
 BEGIN
+  DECLARE v_Inserted INT DEFAULT 0;
+  DECLARE v_Modified INT DEFAULT 0;
+  DECLARE v_Deleted INT DEFAULT 0;
   CALL stp_WAUploadBegin(p_TransactionId, p_UserId, 'USERMAPPING');
   UPDATE tbl_WAUserDealerMappingTemp t SET t.nStatus = 1 WHERE t.sTransactionId = p_TransactionId
     AND NOT EXISTS (SELECT 1 FROM tbl_WAUser u WHERE u.sLoginUserId = t.sUserId AND u.sLoginGroupId = t.sGroupId AND u.nCategoryId = 32);
@@ -310,6 +314,11 @@ BEGIN
   INSERT INTO tbl_WAUploadErrorLog (sTransactionId, sEnteredBy, sUploadType, sUserId, sGroupId, sErrorMessage)
   SELECT p_TransactionId, p_UserId, 'USERMAPPING', sUserId, sGroupId, IF(nStatus = 1, 'Retail user does not exist | ', 'Dealer does not exist | ')
   FROM tbl_WAUserDealerMappingTemp WHERE sTransactionId = p_TransactionId AND nStatus > 0;
+  SELECT COUNT(m.nWAUserId), COUNT(*) - COUNT(m.nWAUserId) INTO v_Modified, v_Inserted FROM tbl_WAUserDealerMappingTemp t
+  JOIN tbl_WAUser u ON u.sLoginUserId = t.sUserId AND u.sLoginGroupId = t.sGroupId AND u.nCategoryId = 32
+  JOIN tbl_WAUser d ON d.sLoginUserId = t.sDealerId AND d.nCategoryId <> 32
+  LEFT JOIN tbl_WAUserDealerMapping m ON m.nWAUserId = u.nWAUserId AND m.nDealerId = d.nWAUserId
+  WHERE t.sTransactionId = p_TransactionId AND t.nStatus = 0 AND IFNULL(t.nAction, 1) <> 0;
   INSERT INTO tbl_WAUserDealerMapping (nWAUserId, nDealerId, nDefaultProduct, sEnteredBy)
   SELECT u.nWAUserId, d.nWAUserId, IFNULL(t.nDefaultProduct, 0), t.sEnteredBy FROM tbl_WAUserDealerMappingTemp t
   JOIN tbl_WAUser u ON u.sLoginUserId = t.sUserId AND u.sLoginGroupId = t.sGroupId AND u.nCategoryId = 32
@@ -320,6 +329,8 @@ BEGIN
   JOIN tbl_WAUser u ON u.nWAUserId = m.nWAUserId JOIN tbl_WAUser d ON d.nWAUserId = m.nDealerId
   JOIN tbl_WAUserDealerMappingTemp t ON t.sUserId = u.sLoginUserId AND t.sGroupId = u.sLoginGroupId AND t.sDealerId = d.sLoginUserId
   WHERE t.sTransactionId = p_TransactionId AND t.nStatus = 0 AND t.nAction = 0;
+  SET v_Deleted = ROW_COUNT();
+  UPDATE tbl_WAUploadSummary SET nInserted = v_Inserted, nModified = v_Modified, nDeleted = v_Deleted WHERE sTransactionId = p_TransactionId;
   DELETE FROM tbl_WAUserDealerMappingTemp WHERE sTransactionId = p_TransactionId;
 END$$
 

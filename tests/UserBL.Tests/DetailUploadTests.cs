@@ -156,6 +156,8 @@ namespace UserBL.Tests
 
             Assert.Equal("2", objResponse.Messages[0]);
             Assert.Equal("UserUploadMappingRes", objResponse.ResponseDataset.Tables[1].TableName);
+            DataRow drSummary = objResponse.ResponseDataset.Tables[1].Rows[0];
+            Assert.Equal("1|0|0", drSummary["InsertedRecords"] + "|" + drSummary["ModifiedRecords"] + "|" + drSummary["DeletedRecords"]);
             DataRow[] arrErrors = objResponse.ResponseDataset.Tables[0].Select("ClientId = 'I7C02'", "ErrorMessage");
             Assert.Equal("Dealer does not exist | ", arrErrors[0]["ErrorMessage"]);
             Assert.Contains("MF Default should be either 'Y' or 'N'", Convert.ToString(arrErrors[1]["ErrorMessage"]));
