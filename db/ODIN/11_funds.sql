@@ -1,4 +1,4 @@
--- Funds (issue 11): the ODIN side: client limits and funds views, margin segments, dealer and
+-- Funds: the ODIN side: client limits and funds views, margin segments, dealer and
 -- group codes, RMS recalculation requests (answered by stubs/RmsManager), balances and limits.
 
 -- A client's funds per periodicity and product.
@@ -110,8 +110,3 @@ BEGIN
   UPDATE tbl_ODINClientBalance SET nLimit = nBalance WHERE nProductCode = p_ProductCode AND (p_ClientId = '' OR sClientId = p_ClientId);
 END$$
 DELIMITER ;
-
-INSERT INTO tbl_ODINClientFunds VALUES ('I11OD1', 'I11G', 1, 'Daily', 5000.00, 0, 1000.00, 1200.00), ('I11OD1', 'I11G', 2, 'Expiry', 3000.00, 0, 0, 0);
-INSERT INTO tbl_ODINClientSegment VALUES ('I11OD1', 'I11G', 1, 'NSE Cash'), ('I11OD1', 'I11G', 2, 'NSE Derivatives');
-INSERT INTO tbl_ODINDealerCode VALUES ('I11OD1', 'I11G', 'DL11', 'GC11');
-INSERT INTO tbl_ODINClientBalance VALUES ('I11OD1', 'I11G', 8, 1000.00, 0);

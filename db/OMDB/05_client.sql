@@ -1,4 +1,4 @@
--- ODIN order-manager database (issue 5): the manager version and the ODIN user's profile copy
+-- ODIN order-manager database: the manager version and the ODIN user's profile copy
 -- that the web admin updates when it saves an ODIN client.
 
 CREATE TABLE tbl_OMManagerVersion (
@@ -25,8 +25,6 @@ CREATE TABLE tbl_OMUserProfile (
 );
 
 INSERT INTO tbl_OMManagerVersion VALUES ('10.0.0.1');
-INSERT INTO tbl_OMUserProfile (sUserId, sGroupId, nCategoryId, nProductAllowed, sFirstName, sLastName, sPANNo, sCity)
-  VALUES ('ODIN01', 'G1', 32, 15, 'Odin', 'Client', 'ABCDE1234F', 'Mumbai');
 
 DELIMITER $$
 CREATE FUNCTION fn_OMXmlText(p_Xml LONGTEXT, p_Path VARCHAR(500)) RETURNS TEXT

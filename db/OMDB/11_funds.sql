@@ -1,4 +1,4 @@
--- Funds (issue 11): the order manager's side of fund allocation and withdrawal: the allocation
+-- Funds: the order manager's side of fund allocation and withdrawal: the allocation
 -- upload, client funds per periodicity, withdrawal requests and the allocation ledger.
 
 -- Allocation rows forwarded by FundUpload (mode 1) from the payment gateway; nAmount in paisa.
@@ -101,7 +101,3 @@ BEGIN
   UPDATE tbl_OMFundWithdrawalRequest SET sStatus = p_Status, nAdminUser = p_AdminUser WHERE sClientId = p_ClientId AND sTxnRefNo = p_TxnRefNo;
 END$$
 DELIMITER ;
-
-INSERT INTO tbl_OMClientFunds VALUES ('I11OD1', 'I11G', 1, 5000.00), ('I11OD1', 'I11G', 2, 3000.00);
-INSERT INTO tbl_OMFundWithdrawalRequest (sTxnRefNo, nFromProductId, nToProductId, sClientId, sGroupId, nAmount, bViaODIN, sStatus, sEnteredBy) VALUES
-  ('W11SEED', 1, 1, 'I11OD1', 'I11G', -100.00, 1, 'P', 'ADMIN');

@@ -1,4 +1,4 @@
--- Funds (issue 11): the payment gateway's client balances and limits, fund allocation and
+-- Funds: the payment gateway's client balances and limits, fund allocation and
 -- withdrawal, the withdrawal products, periodicities and cut-offs, reports. Amounts of the
 -- balances and the ledger are in rupees; the upload and withdrawal procedures get paisa.
 
@@ -284,13 +284,3 @@ DELIMITER ;
 INSERT INTO tbl_PGWithdrawProductMaster (nFromProductId, sProductName) VALUES (1, 'Equity'), (7, 'IPO'), (8, 'Mutual Fund');
 INSERT INTO tbl_PGPeriodicityMapping (nProductId, sManagerVersion, nPGPeriodicityId) VALUES (1, '', 1), (1, '', 2), (7, '', 7), (8, '', 8);
 INSERT INTO tbl_PGFundWithdrawConfig VALUES ('1', '15:30'), ('7', '17:00'), ('8', '17:00');
-INSERT INTO tbl_PGClientBalance (sClientId, sGroupId, nProductCode, nBalance, nLimit) VALUES
-  ('I11OD1', 'I11G', 8, 1000.00, 0), ('I11NO1', 'I11G', 8, 2000.00, 0),
-  ('I11RP1', 'I11G', 7, 150.00, 0), ('I11RP1', 'I11G', 8, 2000.00, 0);
--- I11RP1: a client whose rows only the reports read.
-INSERT INTO tbl_PGTransaction (sTxnRefNo, sClientId, sGroupId, nProductCode, nAmount, sTransType, sBankId, sBankRefNo, sEnteredBy) VALUES
-  ('FT11001', 'I11RP1', 'I11G', 8, 2000.00, 'FT', 'HDFC', 'HDFC11001', 'I11RP1');
-INSERT INTO tbl_PGNFTRTGSDetails (sClientId, sGroupId, sMode, sUTRNo, sBankId, nAmount, sStatus, dtTransferDate) VALUES
-  ('I11RP1', 'I11G', 'N', 'UTR11001', 'HDFC', 2000.00, 'Success', NOW());
-INSERT INTO tbl_PGFundWithdrawalRequest (sTxnRefNo, nFromProductId, nToProductId, sClientId, sGroupId, nAmount, bViaODIN, sStatus, sEnteredBy) VALUES
-  ('W11SEED', 1, 1, 'I11OD1', 'I11G', -100.00, 1, 'P', 'ADMIN');

@@ -1,8 +1,8 @@
 -- Web admin database: the tables every job shares, and the procedures of the shared libraries
 -- (UserInfo, SSOUser, message templates, country of a registration).
 -- Passwords are kept in the form GenericMethods.EncryptPassword gives (AES, ENCRYPTION_KEY
--- "test-key" of the test and example settings); the seed passwords are Admin@123, Branch@123,
--- Client@123.
+-- "test-key" of the test and example settings); the seed passwords are Admin@123 and
+-- Branch@123.
 
 CREATE TABLE tbl_WAUser (
   nWAUserId INT AUTO_INCREMENT PRIMARY KEY,
@@ -154,19 +154,7 @@ BEGIN
 END$$
 DELIMITER ;
 
--- Seed: a super admin (category 1), a branch admin (category 4), an ODIN client, a non-ODIN
--- client and a client with MF details (category 32).
+-- Seed: the head-office super admin (category 1) and the branch admin of BR01 (category 4).
 INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId, sACL) VALUES
   ('ADMIN', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Super', 'Admin', NULL, NULL),
   ('BRADMIN', 'BR01', 'NROgs10fcirNNsmMzypCgg==', 4, 0, 'Branch', 'Admin', 'BR01', NULL);
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName,
-  sDOB, sGender, sPANNo, sAddress1, sAddress2, sCity, sState, sCountry, sPincode, sBranchId, nKYCCompleted, sOccupation, sTaxStatus) VALUES
-  ('ODIN01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 1, 1, 'G1', 15, 'Odin', 'Client', '01/01/1980', 'M', 'ABCDE1234F', 'Line 1', 'Line 2', 'Mumbai', 'Maharashtra', 'India', '400001', 'BR01', 1, '01', '01'),
-  ('CLIENT01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 0, 0, NULL, 2, 'Plain', 'Client', '02/02/1985', 'F', 'BCDEF2345G', 'Line 1', 'Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01'),
-  ('MFCLIENT', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 0, 0, NULL, 6, 'Fund', 'Client', '03/03/1975', 'M', 'CDEFG3456H', 'Line 1', 'Line 2', 'Delhi', 'Delhi', 'India', '110001', 'BR01', 1, '01', '01');
-INSERT INTO tbl_WAUserODINDBDetails (nWAUserId, sDBIP, sDBName, sDBLoginId, sDBPassword, sOCProfileDBName)
-  SELECT nWAUserId, '127.0.0.1,14330', 'OMDB', 'sa', 'VUHEPfmVPXYTvFRfGZAKtQ==', 'OMDB' FROM tbl_WAUser WHERE sLoginUserId = 'ODIN01';
-INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, nAccountTypeId, bDefault)
-  SELECT nWAUserId, 'HDFC', 'HDFC Bank', 'Fort', 'Mumbai', '000111222333', 'HDFC0000001', 1, 1 FROM tbl_WAUser WHERE sLoginUserId IN ('ODIN01', 'CLIENT01', 'MFCLIENT');
-INSERT INTO tbl_WAUserDPDetails (nWAUserId, sDPId, sClientBeneficiaryId, sHoldingType, bDefaultDP, sFirstHolderFirstName, sFirstHolderLastName)
-  SELECT nWAUserId, 'IN300001', '10000001', 'SI', 1, sFirstName, sLastName FROM tbl_WAUser WHERE sLoginUserId IN ('ODIN01', 'MFCLIENT');

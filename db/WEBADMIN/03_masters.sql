@@ -207,10 +207,3 @@ INSERT INTO tbl_WAForgotPwdParamsMaster VALUES (1, 'Date of Birth'), (2, 'PAN'),
 INSERT INTO tbl_WAForgotPwdParams VALUES (1, 1, 'Date of Birth', 2, 'PAN', 0, '', 'OFF', '', 'ON', '@#$', 'ADMIN', NOW(6));
 INSERT INTO tbl_WAFundTransParamsMaster VALUES (1, 'Email Id'), (2, 'Mobile No'), (3, 'PAN');
 INSERT INTO tbl_WAFundTransParams VALUES (1, 1, 'Email Id', 2, 'Mobile No', 'Transfers are processed on working days.', 'ADMIN', NOW(6));
-
--- A client for the offline fund-transfer check: email i3u01@example.com and mobile 9876500301,
--- stored as GenericMethods.Compress gives them.
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, sFirstName, sLastName, sPANNo, sEmail, sMobileNo) VALUES
-  ('I3U01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 'Offline', 'Transfer', 'DEFGH4567J',
-   0x1F8B0800000000000003CB342E35307448AD48CC2DC849D54BCECF0500E38F90AA11000000,
-   0x1F8B0800000000000003B3B4303733353030363004007BD2360B0A000000);

@@ -1,4 +1,4 @@
--- Admin sign-in, sessions and the admin's scope (issue 4, AdminUser): sessions, connection log,
+-- Admin sign-in, sessions and the admin's scope (AdminUser): sessions, connection log,
 -- ODIN categories, recommendation tags, and the procedures of the login, logout, session checks
 -- and scope lookups.
 -- Login codes (stp_WAAuthenticateUser, texts in Messages.xml): 10000 success, 10001 wrong password,
@@ -213,34 +213,3 @@ DELIMITER ;
 
 INSERT INTO tbl_WAODINCategoryMaster VALUES (1, 'Normal'), (2, 'HNI'), (3, 'Dealer Client'), (4, 'NRI');
 INSERT INTO tbl_WARecommendationTag (sTagName, bPremium) VALUES ('Intraday', 0), ('Positional', 0), ('Long Term', 0), ('Premium Picks', 1);
-
--- Issue 4's own users (password Admin@123 / Branch@123 / Client@123): super admins for the login,
--- session and log tests, a locked, an expired, an expiring, an ODIN and a reset one, an SSO user, a branch admin of BR02 with a
--- dealer and two retail users of BR02 (one by group, one deleted).
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName) VALUES
-  ('I4ADM', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Admin'),
-  ('I4SES', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Session'),
-  ('I4FRC', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Force'),
-  ('I4WRG', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Wrong'),
-  ('I4PWD', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Password'),
-  ('I4SSO', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'SSO'),
-  ('I4LOG', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 'Issue4', 'Log');
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nLoginAttempts, dtPasswordChanged, sFirstName, sLastName) VALUES
-  ('I4LOCK', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 3, NOW(), 'Issue4', 'Locked'),
-  ('I4EXP', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, NOW() - INTERVAL 200 DAY, 'Issue4', 'Expired'),
-  ('I4SOON', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, NOW() - INTERVAL 85 DAY, 'Issue4', 'Expiring');
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, bODINUser, bLoginThruODIN, bChangePwdOnLogin, sFirstName, sLastName) VALUES
-  ('I4ODN', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 1, 1, 0, 'Issue4', 'ODIN'),
-  ('I4CHG', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 1, 0, 0, 1, 'Issue4', 'Reset');
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nStatus, nProductAllowed, sFirstName, sLastName, sBranchId) VALUES
-  ('I4BR', 'BR02', 'NROgs10fcirNNsmMzypCgg==', 4, 1, 0, 'Issue4', 'Branch', 'BR02'),
-  ('I4DLR', 'BR02', 'NROgs10fcirNNsmMzypCgg==', 16, 1, 0, 'Issue4', 'Dealer', 'BR02'),
-  ('I4C01', 'BR02', '/R8AytJ+bgmEyf/h+iO98A==', 32, 1, 2, 'Issue4', 'Client', NULL),
-  ('I4C02', 'G4', '/R8AytJ+bgmEyf/h+iO98A==', 32, 3, 2, 'Issue4', 'Deleted', 'BR02');
-UPDATE tbl_WAUser u JOIN tbl_WAUser a ON a.sLoginUserId = 'ADMIN' SET u.sACL = a.sACL WHERE u.sLoginUserId LIKE 'I4%' AND u.nCategoryId = 1;
-UPDATE tbl_WAUser u JOIN tbl_WAUser a ON a.sLoginUserId = 'BRADMIN' SET u.sACL = a.sACL WHERE u.sLoginUserId = 'I4BR';
-INSERT INTO tbl_WAUserCategoryMapping SELECT u.nWAUserId, c.nCategoryId FROM tbl_WAUser u, tbl_WACategoryMaster c WHERE u.sLoginUserId LIKE 'I4%' AND u.nCategoryId = 1;
-INSERT INTO tbl_WAUserBranchMapping SELECT u.nWAUserId, b.sBranchId FROM tbl_WAUser u, tbl_WABranchMaster b WHERE u.sLoginUserId LIKE 'I4%' AND u.nCategoryId = 1;
-INSERT INTO tbl_WAUserCategoryMapping SELECT nWAUserId, 32 FROM tbl_WAUser WHERE sLoginUserId = 'I4BR';
-INSERT INTO tbl_WAUserBranchMapping SELECT nWAUserId, 'BR02' FROM tbl_WAUser WHERE sLoginUserId = 'I4BR';
-INSERT INTO tbl_WASSOUser (nWAUserId, bSSOEnabled, sAPPId, sInstanceId) SELECT nWAUserId, 1, 'WEBADMIN', 'ADMIN' FROM tbl_WAUser WHERE sLoginUserId = 'I4SSO';

@@ -1,7 +1,6 @@
--- Client profile (issue 5): the client tables beyond 00_core.sql, their seed rows, and the
+-- Client profile: the client tables beyond 00_core.sql, their masters, and the
 -- procedures of the User class's load, save and checks.
--- Contact fields (sPhone, sMobileNo, sEmail) hold GenericMethods.Compress(text) (gzip); the seed
--- values below are the bytes Compress gives under Mono.
+-- Contact fields (sPhone, sMobileNo, sEmail) hold GenericMethods.Compress(text) (gzip).
 
 -- Profile columns the User class reads and saves.
 ALTER TABLE tbl_WAUser
@@ -110,36 +109,9 @@ CREATE TABLE tbl_WAUserAlternateAddress (
   sAlternatePincode VARCHAR(10)
 );
 
--- Seed: masters, contact details, 2FA for ODIN01, MF details for MFCLIENT.
+-- Seed: occupation and tax-status masters.
 INSERT INTO tbl_WAOccupationMaster VALUES ('01', 'Business'), ('02', 'Service'), ('03', 'Professional'), ('04', 'Retired'), ('05', 'Student');
 INSERT INTO tbl_WATaxStatusMaster VALUES ('01', 'Individual', 'I'), ('02', 'On behalf of minor', 'I'), ('11', 'NRI - Repatriable', 'NI'), ('21', 'NRE', 'NI');
-
-UPDATE tbl_WAUser SET sMobileNo = 0x1F8B0800000000000003B3B4303200034300CFC68D720A000000,
-  sEmail = 0x1F8B0800000000000003CB4FC9CC33307448AD48CC2DC849D54BCECF0500C03512A112000000,
-  sManagerIP = '127.0.0.1', nODINCategoryId = 1 WHERE sLoginUserId = 'ODIN01';
-UPDATE tbl_WAUser SET sMobileNo = 0x1F8B0800000000000003B3B4303200032300759784EB0A000000,
-  sEmail = 0x1F8B08000000000000034BCEC94CCD2B31307448AD48CC2DC849D54BCECF0500663B7A9514000000 WHERE sLoginUserId = 'CLIENT01';
-UPDATE tbl_WAUser SET sMobileNo = 0x1F8B0800000000000003B3B4303200036300E3A7839C0A000000,
-  sEmail = 0x1F8B0800000000000003CB4D4BCEC94CCD2B7148AD48CC2DC849D54BCECF0500502AF6CE14000000,
-  nMFExchangeAllowed = 7, sPAYMEC = 'DC', sPAYMECCode = 'DC', sCAMSPAYMEC = 'DC', sMFHoldingMode = 'SI', sClientTypeCode = 'IND'
-  WHERE sLoginUserId = 'MFCLIENT';
-
-INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nTokenState, nLoginLevelStatus, nTransLevelStatus)
-  SELECT nWAUserId, 'TOKEN01', 1, 1, 1, 1, 0 FROM tbl_WAUser WHERE sLoginUserId = 'ODIN01';
-
-INSERT INTO tbl_WAUserMFApplicants (nWAUserId, sApplicantCode, sFirstName, sLastName, sPANNo, sDOB, bForm60, sRelation, sAddress)
-  SELECT nWAUserId, 'MF-2', 'Second', 'Holder', 'DEFGH4567J', '', 0, '', '' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT'
-  UNION ALL SELECT nWAUserId, 'MF-N', 'Nominee', 'Person', '', '04/04/2000', 0, 'Son', 'Line 1 Delhi' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
-INSERT INTO tbl_WAUserMFExchangeDetails (nWAUserId, sBSEUCC, nBSETransactionMode, nBSEUCCMode, sNSEUCC, sNSEUCCSecondHolder, sNSEUCCThirdHolder)
-  SELECT nWAUserId, 'BSE0001', 1, 1, 'NSE0001', '', '' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
-INSERT INTO tbl_WAUserMFAdditionalDetails (nWAUserId, sPlaceBirth1, sCountryBirth1, sTaxRes1, sTaxResID1, sFormType, sSCFlag,
-  sFinStatus1, sNetWorth1, dtNetDateJ1, sPEP1, sForexMCS, sGameGable, sLSMLPA)
-  SELECT nWAUserId, 'Delhi', 'India', 'India', 'CDEFG3456H', 'N', 'Y', '01', '100000', '01/04/2023', 'N', 'N', 'N', 'N' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
-INSERT INTO tbl_WAUserAlternateAddress (nWAUserId, sAlternateAddress1, sAlternateCity, sAlternateState, sAlternateCountry, sAlternatePincode)
-  SELECT nWAUserId, 'Alt Line 1', 'Delhi', 'Delhi', 'India', '110002' FROM tbl_WAUser WHERE sLoginUserId = 'MFCLIENT';
-UPDATE tbl_WAUser SET sPhone = 0x1F8B08000000000000033330020203103004000934BB280B000000 WHERE sLoginUserId IN ('ODIN01', 'CLIENT01', 'MFCLIENT');
-UPDATE tbl_WAUserDPDetails SET sDPType = 'NSDL';
-UPDATE tbl_WAUserBankDetails b JOIN tbl_WAUser u ON u.nWAUserId = b.nWAUserId SET b.sProductType = '0' WHERE u.sLoginUserId = 'MFCLIENT';
 
 DELIMITER $$
 -- Text of one node of an XML document (ExtractValue leaves entities as they are).

@@ -1,7 +1,7 @@
--- Bulk user upload and password/PTN reset upload (issue 6): the staging tables SaveUploadedData /
+-- Bulk user upload and password/PTN reset upload: the staging tables SaveUploadedData /
 -- SaveUploadedPwdPTNData bulk-copy into, the procedures that apply a batch (sTransactionId), the
 -- batch error log and summary read by stp_GetErrorLogs, and stp_WAGetAllMappedAdminUsers.
--- The error log and summary tables are shared by every upload of issue 7 (07_detail_uploads.sql).
+-- The error log and summary tables are shared by the detail uploads (07_detail_uploads.sql).
 
 -- Errors of a batch: sUserId/sGroupId are the client (or branch code/name for the branch upload).
 CREATE TABLE tbl_WAUploadErrorLog (
@@ -291,7 +291,3 @@ BEGIN
   DELETE FROM tbl_WABulkUserPwdPTNDetails WHERE sTransactionId = p_TransactionId;
 END$$
 DELIMITER ;
-
--- Seed: a retail client whose password/PTN the reset upload test resets.
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId)
-  VALUES ('I6P01', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 0, 'Reset', 'Client', 'BR01');

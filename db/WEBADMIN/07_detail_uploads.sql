@@ -1,4 +1,4 @@
--- Bulk uploads of client details (issue 7): staging tables and the procedures that apply a batch
+-- Bulk uploads of client details: staging tables and the procedures that apply a batch
 -- to the client tables, logging failed rows in tbl_WAUploadErrorLog and the totals in
 -- tbl_WAUploadSummary (06_user_upload.sql) for stp_GetErrorLogs. The DP and bank staging tables
 -- are in 06_user_upload.sql; the dealer mapping tables in 13_mappings.sql; the 2FA, MF additional
@@ -371,11 +371,3 @@ BEGIN
   DELETE FROM tbl_WABulkBranchUpload WHERE sTransactionId = p_TransactionId;
 END$$
 DELIMITER ;
-
--- Seed: two retail clients and a dealer the detail upload tests change; a bank account to delete.
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId) VALUES
-  ('I7C01', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Detail', 'One', 'BR01'),
-  ('I7C02', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Detail', 'Two', 'BR01'),
-  ('I7D01', 'BR01', 'NROgs10fcirNNsmMzypCgg==', 16, 6, 'Detail', 'Dealer', 'BR01');
-INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sAccountNo, nAccountTypeId, bDefault)
-  SELECT nWAUserId, 'HDFC', 'HDFC Bank', '999000111', 1, 1 FROM tbl_WAUser WHERE sLoginUserId = 'I7C02';

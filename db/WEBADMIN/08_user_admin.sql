@@ -354,20 +354,3 @@ BEGIN
   SELECT v_Result AS nResult;
 END$$
 DELIMITER ;
-
--- Seed: helper i8's own users (changes and deletions), a guest and group G1's default password.
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sBranchId, sManagerIP) VALUES
-  ('I8U01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Status', 'Client', 'BR01', NULL),
-  ('I8U02', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 2, 'Bank', 'Client', 'BR01', NULL),
-  ('I8U03', 'G8', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Sync', 'Client', NULL, '10.8.8.8'),
-  ('I8DLR', 'HO', 'MA9OpEUPM4S1kSgEh7xJaw==', 8, 0, 'Eight', 'Dealer', NULL, NULL);
-INSERT INTO tbl_WASSOUser (nWAUserId, bSSOEnabled, sAPPId, sInstanceId) SELECT nWAUserId, 1, 'WA', 'I8' FROM tbl_WAUser WHERE sLoginUserId = 'I8U01';
-INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sAccountNo, nAccountTypeId, bDefault, sProductType)
-  SELECT nWAUserId, 'HDFC', 'HDFC Bank', '800000000001', 1, 1, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I8U02';
-INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sAccountNo, nAccountTypeId, bDefault, sProductType)
-  SELECT nWAUserId, 'ICICI', 'ICICI Bank', '800000000002', 2, 0, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I8U02';
-INSERT INTO tbl_WAUserDPDetails (nWAUserId, sDPId, sClientBeneficiaryId, sHoldingType, bDefaultDP)
-  SELECT nWAUserId, 'IN300008', '80000001', 'SI', 1 FROM tbl_WAUser WHERE sLoginUserId = 'I8U02';
-INSERT INTO tbl_PHOENIXGuestUser (sUserId, sName, sMobile, sEmail, sUserType, bStatus) VALUES
-  ('GUEST81', 'Eight Guest', '9800000081', 'guest81@example.com', 'G', 0);
-INSERT INTO tbl_WAGroupDefaultPassword VALUES ('G1', 'Welcome@1');

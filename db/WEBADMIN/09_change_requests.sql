@@ -1,4 +1,4 @@
--- Client change requests and their approval (issue 9).
+-- Client change requests and their approval.
 -- User.12: a client's pending personal/contact and MF guardian/nominee changes
 -- (nRequestStatus 0 pending, 1 accepted, 2 rejected); an accepted change is copied into tbl_WAUser
 -- and tbl_WAUserMFApplicants (05_client.sql).
@@ -488,29 +488,10 @@ BEGIN
 END$$
 DELIMITER ;
 
--- Seed: the change-request types, MF schemes, and clients of this issue's tests (I9C01 … I9C08),
--- I9C04 with two bank accounts, I9C07 with unit holdings; none has a phone, mobile or e-mail on file.
+-- Seed: the change-request types and MF schemes.
 INSERT INTO tbl_WANCTMaster VALUES (1, 'Holding Mode'), (2, 'Dividend Option'), (3, 'Default Bank'), (4, 'Nomination'), (5, 'Contact Details');
 INSERT INTO tbl_WANCTSchemeMaster VALUES
   (101, 'Alpha Equity Fund - Growth', 'AMC1', 'AEF', 'G', 'Growth'),
   (102, 'Alpha Equity Fund - Dividend Payout', 'AMC1', 'AEF', 'DP', 'Dividend Payout'),
   (103, 'Alpha Equity Fund - Dividend Reinvestment', 'AMC1', 'AEF', 'DR', 'Dividend Reinvestment'),
   (201, 'Beta Bond Fund - Growth', 'AMC2', 'BBF', 'G', 'Growth');
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nProductAllowed, sFirstName, sLastName, sDOB, sGender, sPANNo,
-  sAddress1, sAddress2, sCity, sState, sCountry, sPincode, sBranchId, nKYCCompleted, sOccupation, sTaxStatus, sMFHoldingMode) VALUES
-  ('I9C01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'One', '01/01/1980', 'M', 'IJKLM1111A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C02', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Two', '01/01/1980', 'M', 'IJKLM2222A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C03', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Three', '01/01/1980', 'M', 'IJKLM3333A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C04', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Four', '01/01/1980', 'M', 'IJKLM4444A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C05', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Five', '01/01/1980', 'M', 'IJKLM5555A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C06', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Six', '01/01/1980', 'M', 'IJKLM6666A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C07', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Seven', '01/01/1980', 'M', 'IJKLM7777A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI'),
-  ('I9C08', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 32, 6, 'Nine', 'Eight', '01/01/1980', 'M', 'IJKLM8888A', 'Old Line 1', 'Old Line 2', 'Pune', 'Maharashtra', 'India', '411001', 'BR01', 1, '01', '01', 'SI');
-INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, nAccountTypeId, bDefault, sProductType)
-  SELECT nWAUserId, 'HDFC', 'HDFC Bank', 'Fort', 'Mumbai', '900000000041', 'HDFC0000001', 1, 1, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I9C04'
-  UNION ALL SELECT nWAUserId, 'ICIC', 'ICICI Bank', 'Camp', 'Pune', '900000000042', 'ICIC0000002', 1, 0, '0' FROM tbl_WAUser WHERE sLoginUserId = 'I9C04';
-INSERT INTO tbl_WAUserMFApplicants (nWAUserId, sApplicantCode, sFirstName, sLastName, sPANNo, sDOB, bForm60, sRelation, sAddress)
-  SELECT nWAUserId, 'MF-N', 'Old', 'Nominee', '', '04/04/2000', 0, 'Son', 'Old Line 1 Pune' FROM tbl_WAUser WHERE sLoginUserId IN ('I9C02', 'I9C05');
-INSERT INTO tbl_WANCTUnitHoldings (nWAUserId, nSchemeCode, nExchCode, sFolioNo, nUnits)
-  SELECT nWAUserId, 102, 1, 'F9070001', 125.5 FROM tbl_WAUser WHERE sLoginUserId = 'I9C07'
-  UNION ALL SELECT nWAUserId, 201, 1, 'F9070002', 40 FROM tbl_WAUser WHERE sLoginUserId = 'I9C07';

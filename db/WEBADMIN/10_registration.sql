@@ -1,5 +1,5 @@
 -- New-user registration, activation GUID, OTP, secret questions, password settings and forgot
--- password (issue 10). A registration is a tbl_WAUser row with sNewUserRegsId set (column from
+-- password. A registration is a tbl_WAUser row with sNewUserRegsId set (column from
 -- 05_client.sql) and nStatus 2 (pending) until it is activated (GUID link) or accepted (1) or
 -- rejected by an admin. Mobile and e-mail are GenericMethods.Compress(text) bytes, compared as
 -- bytes. Dates from the pages are dd/MM/yyyy.

@@ -1,5 +1,5 @@
--- Funds (issue 11): staging of the fund uploads and the user-template bank mapping upload, the
--- order managers (status, dealer id), and test users I11OD1, I11OD2 (ODIN) and I11NO1 (non-ODIN).
+-- Funds: staging of the fund uploads and the user-template bank mapping upload, the
+-- order managers (status, dealer id).
 
 -- Fund upload rows staged for the user check (FundUpload.ValidateUserDetails); nAmount in paisa.
 CREATE TABLE tbl_WABulkUserFundDetails (
@@ -81,9 +81,3 @@ BEGIN
   SELECT sDealerId FROM tbl_WAManagerDetails WHERE sManagerIP = p_ManagerIP;
 END$$
 DELIMITER ;
-
-INSERT INTO tbl_WAManagerDetails VALUES ('10.11.0.1', 'GW11', '0'), ('10.11.0.2', 'GW12', '1');
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId, nProductAllowed, sFirstName, sLastName, sBranchId) VALUES
-  ('I11OD1', 'I11G', '/R8AytJ+bgmEyf/h+iO98A==', 32, 1, 1, 'I11G', 15, 'Funds', 'Odin', 'BR01'),
-  ('I11OD2', 'I11G', '/R8AytJ+bgmEyf/h+iO98A==', 32, 1, 1, 'I11G', 15, 'Funds', 'Odin Two', 'BR01'),
-  ('I11NO1', 'I11G', '/R8AytJ+bgmEyf/h+iO98A==', 32, 0, 0, NULL, 6, 'Funds', 'Plain', 'BR01');

@@ -89,19 +89,3 @@ BEGIN
   FROM tbl_WAUserECipherDetails WHERE nWAUserId = p_WAUserId;
 END$$
 DELIMITER ;
-
--- I12U01: an ODIN client with template T12, 2FA by vendor 4 (ECipher), an MPIN and a PTN; its
--- ODIN password (Odin@123) is in OMDB. Email i12u01@example.com, mobile 9876501201 (compressed).
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, sPTN, nCategoryId, bODINUser, bLoginThruODIN, sODINGroupId,
-  nProductAllowed, sFirstName, sLastName, sDOB, sPANNo, sEmail, sMobileNo) VALUES
-  ('I12U01', 'G1', '/R8AytJ+bgmEyf/h+iO98A==', 'PTN1201', 32, 1, 1, 'G1', 15, 'Cache', 'Client', '12/12/1990', 'EFGHI5678K',
-   0x1F8B0800000000000003CB34342A35307448AD48CC2DC849D54BCECF05002843C31912000000,
-   0x1F8B0800000000000003B3B43037333530343230040029DF48B20A000000);
-INSERT INTO tbl_WAUserSecondLevelAuth (nWAUserId, sTokenId, nVendorId, nAuthStatus, nLoginAttempts, nTokenState, nLoginLevelStatus, nTransLevelStatus, nRegenCipherCount)
-  SELECT nWAUserId, 'TOK1201', 4, 1, 0, 1, 1, 0, 2 FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';
-INSERT INTO tbl_WAUserECipherDetails (nWAUserId, sCipherCode, sChallenge, nExpired, nTimeValidity, dtModifiedDate)
-  SELECT nWAUserId, 'CIPHER1201', 'A1B2C3', 0, 300, '2026-01-15 10:00:00' FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';
-INSERT INTO tbl_WAVEUserMPINDetails (nWAUserId, sMPIN, sOldMPIN, sUDID, nMPINInvalidAttempt, nMPINSkipped, dMPINCreatedTime, dMPINUpdatedTime)
-  SELECT nWAUserId, 'MPIN1201', '', 'UDID-1201', 1, 0, '2026-01-10 09:30:00', '2026-01-11 18:45:00' FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';
-INSERT INTO tbl_WAUserTemplateMapping (nWAUserId, sTemplateId) SELECT nWAUserId, 'T12' FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';
-INSERT INTO tbl_WAVEUserPreference (nWAUserId, bBannedScripSetting) SELECT nWAUserId, 1 FROM tbl_WAUser WHERE sLoginUserId = 'I12U01';

@@ -78,9 +78,3 @@ BEGIN
   END IF;
 END$$
 DELIMITER ;
-
--- Seed: retail users of branch BR01 (their group is the branch) for the mapped-user checks; I8M02 is deleted.
-INSERT INTO tbl_WAUser (sLoginUserId, sLoginGroupId, sPassword, nCategoryId, nStatus, bODINUser, nProductAllowed, sFirstName, sLastName, sBranchId) VALUES
-  ('I8M01', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 1, 1, 2, 'Mapped', 'Client', 'BR01'),
-  ('I8M02', 'BR01', '/R8AytJ+bgmEyf/h+iO98A==', 32, 3, 0, 2, 'Deleted', 'Client', 'BR01');
-UPDATE tbl_WAUser SET sManagerIP = '10.8.8.1' WHERE sLoginUserId = 'I8M01';

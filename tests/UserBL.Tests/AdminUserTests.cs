@@ -10,7 +10,7 @@ using static UserBL.Tests.TestHost;
 namespace UserBL.Tests
 {
     /// <summary>
-    /// Admin sign-in, sessions and the admin's scope (AdminUser), with issue 4's own users I4*.
+    /// Admin sign-in, sessions and the admin's scope (AdminUser), with their own users I4*.
     /// </summary>
     public class AdminUserTests
     {

@@ -14,7 +14,7 @@ namespace UserBL.Tests
 {
     /// <summary>
     /// Users' login data read cache-first through the cache service, with the database behind it
-    /// (issue 12). The cache service keeps what it is given for as long as it runs, so the
+    /// The cache service keeps what it is given for as long as it runs, so the
     /// cold-cache tests copy the seed user I12U01 under a new id first.
     /// </summary>
     public class CacheTests

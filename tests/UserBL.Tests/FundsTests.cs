@@ -12,7 +12,7 @@ namespace UserBL.Tests
 {
     /// <summary>
     /// Fund uploads, the PG allocation helper and the order manager's queue, balances, reports,
-    /// funds views and RMS requests (issue 11). Users I11OD1, I11OD2 (ODIN), I11NO1 and, for the reports, I11RP1.
+    /// funds views and RMS requests. Users I11OD1, I11OD2 (ODIN), I11NO1 and, for the reports, I11RP1.
     /// </summary>
     public class FundsTests
     {

@@ -7,7 +7,7 @@ using static UserBL.Tests.TestHost;
 namespace UserBL.Tests
 {
     /// <summary>
-    /// Dealer–user mappings and mapped-user checks (issue 13). The dealer is I8DLR.
+    /// Dealer–user mappings and mapped-user checks. The dealer is I8DLR.
     /// </summary>
     public class MappingTests
     {

@@ -10,7 +10,7 @@ namespace UserBL.Tests
 {
     /// <summary>
     /// Master data and its web cache, forgot-password and fund-transfer settings, the offline
-    /// fund-transfer check and the IPO member master (issue 3).
+    /// fund-transfer check and the IPO member master.
     /// </summary>
     public class MastersTests
     {

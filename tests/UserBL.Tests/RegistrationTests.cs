@@ -11,7 +11,7 @@ namespace UserBL.Tests
 {
     /// <summary>
     /// New-user registration and activation, VTS messages, OTP, the admin side of registrations
-    /// and forgot password (issue 10).
+    /// and forgot password.
     /// </summary>
     public class RegistrationTests
     {

@@ -8,7 +8,7 @@ using static UserBL.Tests.TestHost;
 namespace UserBL.Tests
 {
     /// <summary>
-    /// User administration (issue 8): lists, export, password requests, status, XML saves,
+    /// User administration: lists, export, password requests, status, XML saves,
     /// deletions and templates. Changes touch only the I8… users.
     /// </summary>
     public class UserAdminTests
