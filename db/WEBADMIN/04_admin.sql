@@ -160,26 +160,27 @@ BEGIN
 END$$
 
 -- Retail users (category 32) of the admin's branches (the user's branch or group is a mapped
--- branch) and those mapped to the admin as dealer, deleted users left out. p_Mode is not used.
-CREATE PROCEDURE stp_WAGetAllMappedRetailUsers(IN p_AdminId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Mode INT)
+-- branch) and those mapped to the admin as dealer; p_AllStatuses 0 leaves deleted users out.
+CREATE PROCEDURE stp_WAGetMappedRetailUsers(IN p_AdminId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_AllStatuses INT)
 BEGIN
   SELECT DISTINCT r.nWAUserId, r.sLoginUserId, r.sLoginGroupId, r.bODINUser, r.sManagerIP, r.nProductAllowed, r.nStatus, r.sFirstName, r.sLastName, r.sBranchId
   FROM tbl_WAUser a LEFT JOIN tbl_WAUserBranchMapping m ON m.nWAUserId = a.nWAUserId
   JOIN tbl_WAUser r ON r.sBranchId = m.sBranchId OR r.sLoginGroupId = m.sBranchId
     OR EXISTS (SELECT 1 FROM tbl_WAUserDealerMapping d WHERE d.nDealerId = a.nWAUserId AND d.nWAUserId = r.nWAUserId)
-  WHERE a.sLoginUserId = p_AdminId AND a.sLoginGroupId = p_GroupId AND r.nCategoryId = 32 AND r.nStatus <> 3
+  WHERE a.sLoginUserId = p_AdminId AND a.sLoginGroupId = p_GroupId AND r.nCategoryId = 32 AND (p_AllStatuses = 1 OR r.nStatus <> 3)
   ORDER BY r.sLoginUserId;
 END$$
 
--- As stp_WAGetAllMappedRetailUsers, with the users of every status.
+-- The admin's retail users without the deleted ones. p_Mode is not used.
+CREATE PROCEDURE stp_WAGetAllMappedRetailUsers(IN p_AdminId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Mode INT)
+BEGIN
+  CALL stp_WAGetMappedRetailUsers(p_AdminId, p_GroupId, 0);
+END$$
+
+-- The admin's retail users of every status. p_Mode is not used.
 CREATE PROCEDURE stp_WAGetAllMappedRetailUsersWithStatus(IN p_AdminId VARCHAR(20), IN p_GroupId VARCHAR(20), IN p_Mode INT)
 BEGIN
-  SELECT DISTINCT r.nWAUserId, r.sLoginUserId, r.sLoginGroupId, r.bODINUser, r.sManagerIP, r.nProductAllowed, r.nStatus, r.sFirstName, r.sLastName, r.sBranchId
-  FROM tbl_WAUser a LEFT JOIN tbl_WAUserBranchMapping m ON m.nWAUserId = a.nWAUserId
-  JOIN tbl_WAUser r ON r.sBranchId = m.sBranchId OR r.sLoginGroupId = m.sBranchId
-    OR EXISTS (SELECT 1 FROM tbl_WAUserDealerMapping d WHERE d.nDealerId = a.nWAUserId AND d.nWAUserId = r.nWAUserId)
-  WHERE a.sLoginUserId = p_AdminId AND a.sLoginGroupId = p_GroupId AND r.nCategoryId = 32
-  ORDER BY r.sLoginUserId;
+  CALL stp_WAGetMappedRetailUsers(p_AdminId, p_GroupId, 1);
 END$$
 
 -- One ODIN category, or all of them when p_CategoryId is empty or 0.
