@@ -254,8 +254,8 @@ BEGIN
   UPDATE tbl_WAUserBankDetails k JOIN tbl_WAUser u ON u.nWAUserId = k.nWAUserId
   JOIN tbl_WABulkUserDetails b ON b.sUserId = u.sLoginUserId AND b.sGroupId = u.sLoginGroupId AND b.sTransactionId = p_TransactionId AND b.nError = 0
   SET k.bDefault = 0;
-  INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId, bDefault, sProductType, sProductTypeDesc)
-  SELECT u.nWAUserId, k.sBankId, k.sBankBranchName, k.sBankBranchCity, k.sAccountNo, k.sIFSC, k.sCustomerId, k.nAccountTypeId, 1, k.sProductType, k.sProductTypeDesc
+  INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId, bDefault, sProductType, sProductTypeDesc)
+  SELECT u.nWAUserId, k.sBankId, (SELECT m.sBankName FROM tbl_WABankMaster m WHERE m.sBankId = k.sBankId), k.sBankBranchName, k.sBankBranchCity, k.sAccountNo, k.sIFSC, k.sCustomerId, k.nAccountTypeId, 1, k.sProductType, k.sProductTypeDesc
   FROM tbl_WABulkUserBankDetails k
   JOIN tbl_WABulkUserDetails b ON b.sTransactionId = k.sTransactionId AND b.sUserId = k.sUserId AND b.sGroupId = k.sGroupId AND b.nError = 0
   JOIN tbl_WAUser u ON u.sLoginUserId = k.sUserId AND u.sLoginGroupId = k.sGroupId

@@ -127,9 +127,9 @@ BEGIN
       k.nAccountTypeId = b.nAccountTypeId, k.bDefault = b.bDefault, k.bWithdrawAllowed = b.bWithdrawAllowed,
       k.sProductType = b.sProductType, k.sProductTypeDesc = b.sProductTypeDesc
   WHERE b.sTransactionId = p_TransactionId AND b.nError = 0 AND IFNULL(b.nAction, '1') IN ('1', '');
-  INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId,
+  INSERT INTO tbl_WAUserBankDetails (nWAUserId, sBankId, sBankName, sBankBranchName, sBankBranchCity, sAccountNo, sIFSC, sCustomerId, nAccountTypeId,
     bDefault, bWithdrawAllowed, sProductType, sProductTypeDesc)
-  SELECT u.nWAUserId, b.sBankId, b.sBankBranchName, b.sBankBranchCity, b.sAccountNo, b.sIFSC, b.sCustomerId, b.nAccountTypeId,
+  SELECT u.nWAUserId, b.sBankId, (SELECT m.sBankName FROM tbl_WABankMaster m WHERE m.sBankId = b.sBankId), b.sBankBranchName, b.sBankBranchCity, b.sAccountNo, b.sIFSC, b.sCustomerId, b.nAccountTypeId,
     b.bDefault, b.bWithdrawAllowed, b.sProductType, b.sProductTypeDesc
   FROM tbl_WABulkUserBankDetails b JOIN tbl_WAUser u ON u.sLoginUserId = b.sUserId AND u.sLoginGroupId = b.sGroupId
   WHERE b.sTransactionId = p_TransactionId AND b.nError = 0 AND IFNULL(b.nAction, '1') IN ('1', '')

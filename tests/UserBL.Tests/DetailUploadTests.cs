@@ -46,6 +46,7 @@ namespace UserBL.Tests
             DataRow drSummary = objResponse.ResponseDataset.Tables[1].Rows[0];
             Assert.Equal("1|1|3|1", drSummary["InsertedRecords"] + "|" + drSummary["DeletedRecords"] + "|" + drSummary["TotalInsertModifyRecords"] + "|" + drSummary["TotalDeletedRecords"]);
             Assert.Equal("1|EQUITY|1", WebAdmin("SELECT CONCAT(t.bDefault + 0, '|', t.sProductTypeDesc, '|', t.sProductType) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C01' AND t.sBankId = 'SBI'").ToString().ToUpper());
+            Assert.Equal("State Bank of India", new User("I7C01", "BR01").BankDetails.Find(b => b.BankId == "SBI").BankName);
             Assert.Equal(0L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUserBankDetails t" + USER_OF + "'I7C02'")));
 
             // Nothing staged: the synthesized summary must not count the local reject a second time.

@@ -111,6 +111,7 @@ namespace UserBL.Tests
             User objUser = new User("I6E02", "BR01");
             Assert.Equal("12345678", objUser.ClientDPList[0].DPId);
             Assert.Equal("ICICI", objUser.BankDetails[0].BankId);
+            Assert.Equal("ICICI Bank", objUser.BankDetails[0].BankName);
             Assert.Equal(0L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUser WHERE sLoginUserId = 'I6E03'")));
         }
 
