@@ -36,6 +36,20 @@ CREATE TABLE tbl_PHOENIXGuestUser (
   dtEnteredOn DATETIME DEFAULT CURRENT_TIMESTAMP
 );
 
+-- The user columns of stp_WAGetUserList's formats 0 and 1 (format 1 adds the DP and bank columns).
+CREATE VIEW v_WAUserListColumns AS
+  SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
+    u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
+    u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
+    u.sFatherHusbandName, u.sOccupation, u.sTaxStatus, u.nKYCCompleted, u.nForm60Submitted,
+    NULL AS sMF2ndAppFirstName, NULL AS sMF2ndAppLastName, NULL AS sMF2ndAppPANNo, NULL AS nMF2ndApplForm60Status,
+    NULL AS sMF3rdAppFirstName, NULL AS sMF3rdAppLastName, NULL AS sMF3rdAppPANNo, NULL AS nMF3rdApplForm60Status,
+    NULL AS sMFGuardianFirstName, NULL AS sMFGuardianLastName, NULL AS sMFGuardianPANNo, NULL AS sMFGuardianDOB,
+    NULL AS nMFGuardianForm60Status, NULL AS sMFGuardianAddress, NULL AS sMFNomineeFirstName, NULL AS sMFNomineeLastName,
+    NULL AS sMFNomineeDOB, NULL AS sMFNomineeRelation, NULL AS sMFNomineeAddress, NULL AS sMFKarvyPaymentMode,
+    NULL AS sMFKarvyPaymentCode, NULL AS sMFCAMSPaymentMode, u.sClientTypeCode, NULL AS sMFHoldingMode, u.sBrokerCode, u.sSubBrokerCodeMF
+  FROM tbl_WAUser u;
+
 DELIMITER $$
 -- The user search. Callers: GetUserList (format 0), GetUserDetailsForExport (formats 0-6) and
 -- GetUsersForChangeUserStatus. p_LoginId/p_GroupId are the acting admin (a non-super admin sees
@@ -72,36 +86,16 @@ BEGIN
   ORDER BY u.sLoginUserId LIMIT p_MaxRecords;
 
   IF IFNULL(p_FormatType, 0) = 0 THEN
-    SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
-      u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
-      u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
-      u.sFatherHusbandName, u.sOccupation, u.sTaxStatus, u.nKYCCompleted, u.nForm60Submitted,
-      NULL AS sMF2ndAppFirstName, NULL AS sMF2ndAppLastName, NULL AS sMF2ndAppPANNo, NULL AS nMF2ndApplForm60Status,
-      NULL AS sMF3rdAppFirstName, NULL AS sMF3rdAppLastName, NULL AS sMF3rdAppPANNo, NULL AS nMF3rdApplForm60Status,
-      NULL AS sMFGuardianFirstName, NULL AS sMFGuardianLastName, NULL AS sMFGuardianPANNo, NULL AS sMFGuardianDOB,
-      NULL AS nMFGuardianForm60Status, NULL AS sMFGuardianAddress, NULL AS sMFNomineeFirstName, NULL AS sMFNomineeLastName,
-      NULL AS sMFNomineeDOB, NULL AS sMFNomineeRelation, NULL AS sMFNomineeAddress, NULL AS sMFKarvyPaymentMode,
-      NULL AS sMFKarvyPaymentCode, NULL AS sMFCAMSPaymentMode, u.sClientTypeCode, NULL AS sMFHoldingMode, u.sBrokerCode, u.sSubBrokerCodeMF
-    FROM tmp_WAUserList t JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId ORDER BY u.sLoginUserId;
+    SELECT v.* FROM tmp_WAUserList t JOIN v_WAUserListColumns v ON v.nWAUserId = t.nWAUserId ORDER BY v.sUserId;
   ELSEIF p_FormatType = 1 THEN
-    SELECT u.nWAUserId, u.nStatus, u.bODINUser, u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId,
-      u.sRoleName, u.sFirstName, u.sLastName, u.sDOB, u.sGender, u.sPANNo AS sPANCardNo, u.sAddress1, u.sAddress2, u.sAddress3,
-      u.sCity, u.sState, u.sPincode, u.sPhone, u.sMobileNo AS sMobile, u.sFax, u.sEmail, u.nCommunicationMode, u.nProductAllowed,
-      u.sFatherHusbandName, u.sOccupation, u.sTaxStatus, u.nKYCCompleted, u.nForm60Submitted,
-      NULL AS sMF2ndAppFirstName, NULL AS sMF2ndAppLastName, NULL AS sMF2ndAppPANNo, NULL AS nMF2ndApplForm60Status,
-      NULL AS sMF3rdAppFirstName, NULL AS sMF3rdAppLastName, NULL AS sMF3rdAppPANNo, NULL AS nMF3rdApplForm60Status,
-      NULL AS sMFGuardianFirstName, NULL AS sMFGuardianLastName, NULL AS sMFGuardianPANNo, NULL AS sMFGuardianDOB,
-      NULL AS nMFGuardianForm60Status, NULL AS sMFGuardianAddress, NULL AS sMFNomineeFirstName, NULL AS sMFNomineeLastName,
-      NULL AS sMFNomineeDOB, NULL AS sMFNomineeRelation, NULL AS sMFNomineeAddress, NULL AS sMFKarvyPaymentMode,
-      NULL AS sMFKarvyPaymentCode, NULL AS sMFCAMSPaymentMode, u.sClientTypeCode, NULL AS sMFHoldingMode, u.sBrokerCode, u.sSubBrokerCodeMF,
-      d.sDPId, d.sClientBeneficiaryId, d.sHoldingType, d.bDefaultDP, d.sRemark, d.sGuardianFirstName, d.sGuardianLastName,
+    SELECT v.*, d.sDPId, d.sClientBeneficiaryId, d.sHoldingType, d.bDefaultDP, d.sRemark, d.sGuardianFirstName, d.sGuardianLastName,
       d.sGuardianDOB, d.sGuardianPANNo, d.sSecondHolderFirstName, d.sSecondHolderLastName, d.sSecondHolderDOB, d.sSecondHolderPANNo,
       d.sThirdHolderFirstName, d.sThirdHolderLastName, d.sThirdHolderDOB, d.sThirdHolderPANNo,
       b.sBankId, b.sBankBranchName, b.sBankBranchCity, b.sAccountNo, b.sIFSC, b.sCustomerId, b.nAccountTypeId, b.bDefault, b.sProductType
-    FROM tmp_WAUserList t JOIN tbl_WAUser u ON u.nWAUserId = t.nWAUserId
-    LEFT JOIN tbl_WAUserDPDetails d ON d.nWAUserId = u.nWAUserId
-    LEFT JOIN tbl_WAUserBankDetails b ON b.nWAUserId = u.nWAUserId
-    ORDER BY u.sLoginUserId;
+    FROM tmp_WAUserList t JOIN v_WAUserListColumns v ON v.nWAUserId = t.nWAUserId
+    LEFT JOIN tbl_WAUserDPDetails d ON d.nWAUserId = v.nWAUserId
+    LEFT JOIN tbl_WAUserBankDetails b ON b.nWAUserId = v.nWAUserId
+    ORDER BY v.sUserId;
   ELSEIF p_FormatType = 2 THEN
     SELECT u.nCategoryId AS nCategory, u.sLoginUserId AS sUserId, u.sLoginGroupId AS sGroupId, d.bDefaultDP, d.sDPId, d.sClientBeneficiaryId,
       d.sHoldingType, d.sGuardianFirstName, d.sGuardianLastName, d.sGuardianDOB, d.sGuardianPANNo, d.sSecondHolderFirstName,

@@ -13,7 +13,7 @@ using static UserBL.Tests.TestHost;
 namespace UserBL.Tests
 {
     /// <summary>
-    /// Users' login data read cache-first through the cache service, with the database behind it
+    /// Users' login data read cache-first through the cache service, with the database behind it.
     /// The cache service keeps what it is given for as long as it runs, so the
     /// cold-cache tests copy the seed user I12U01 under a new id first.
     /// </summary>
