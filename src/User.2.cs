@@ -578,8 +578,8 @@ namespace LORVETRO.UserBL
         /// <param name="strGroupId"></param>
         public User(string strClientId, string strGroupId)
         {
-            // Loads all profile data from the database at construction time. Any failure inside is
-            // swallowed, so the object can come back partly filled.
+            // Loads all profile data from the database at construction time. A failure inside is
+            // logged and thrown to the caller.
             GetUserDetails(strClientId, strGroupId);
         }
         #endregion
@@ -742,7 +742,8 @@ namespace LORVETRO.UserBL
             }
             catch (Exception ex)
             {
-
+                ErrorLog.WriteLog("User.cs", "GetUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
         }
 

@@ -28,6 +28,8 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception objError)
                 {
+                    ErrorLog.WriteLog("User.cs", "UpdateOdinConnectDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, objError);
+                    throw;
                 }
             }
         }
@@ -106,8 +108,11 @@ namespace LORVETRO.UserBL
             }
             catch (Exception objError)
             {
+                ErrorLog.WriteLog("User.cs", "SaveUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, objError);
+                objGenericResponse.ResponseStatus = false;
+                objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("WA5"));
             }
-            // If anything above throws, the response comes back with an empty Messages list and no
+            // If anything above throws, the response comes back as a failure with no
             // ResponseDataset.
             return objGenericResponse;
         }
