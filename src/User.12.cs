@@ -417,12 +417,13 @@ namespace LORVETRO.UserBL
             }
             // The same three conditions as the first SSO block, so objSSOUser was created there
             // and is not null when this line runs. It runs only for users whose SSO record reports
-            // SSOEnabled false. The call's result does not change the return value.
+            // SSOEnabled false, under their client id. The call's result does not change the
+            // return value.
             if (GenericConfigManager.IS_SSO_ENABLED && GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN && 
                 (Convert.ToInt32(strStatus) == 1 || Convert.ToInt32(strStatus) == 3)
                 && !objSSOUser.SSOEnabled)
             {
-                SSOResponse result = SSO.ChangeUserStatus(strUserId, objSSOUser.APPId, objSSOUser.InstanceId, Convert.ToInt32(strStatus), GenericConfigManager.SSO_HOST_IP_ADDRESS);
+                SSOResponse result = SSO.ChangeUserStatus(strClientId, objSSOUser.APPId, objSSOUser.InstanceId, Convert.ToInt32(strStatus), GenericConfigManager.SSO_HOST_IP_ADDRESS);
             }
             return bActualSetUserStatusStatus;
         }

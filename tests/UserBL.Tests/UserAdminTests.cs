@@ -164,6 +164,26 @@ namespace UserBL.Tests
         }
 
         [Fact]
+        public void SetUserStatus_OfAUserWithoutSSO_TellsTheGatewayTheClientId()
+        {
+            string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
+            bool bOldSSO = GenericConfigManager.IS_SSO_ENABLED, bOldUpdate = GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN;
+            GenericConfigManager.IS_SSO_ENABLED = true;
+            GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = true;
+            try
+            {
+                int iU02 = SSOCalls("I8U02");
+                Assert.True(User.SetUserStatus("3", WAUserId("I8U02"), strConn, "I8U02", "G1"));
+                Assert.Equal(iU02 + 1, SSOCalls("I8U02"));
+            }
+            finally
+            {
+                GenericConfigManager.IS_SSO_ENABLED = bOldSSO;
+                GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = bOldUpdate;
+            }
+        }
+
+        [Fact]
         public void SSOStatusAndGroupSynchronization_AreStored()
         {
             Assert.True(User.SetUserSSOStatus(WAUserId("I8U03"), "1", WAUserId("ADMIN")));
