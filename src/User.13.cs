@@ -676,7 +676,8 @@ namespace LORVETRO.UserBL
                 oUser.OdinUser = true;
 
                 oUser.FirstName = strReceivedName[0].Trim().ToUpper();
-                oUser.LastName = strReceivedName[1].Trim().ToUpper();
+                // A name of one word has no last name.
+                oUser.LastName = strReceivedName.Length > 1 ? strReceivedName[1].Trim().ToUpper() : string.Empty;
                 oUser.DateOfBirth = "";
                 oUser.Gender = "NA";
                 oUser.FatherHusbandName = string.Empty;

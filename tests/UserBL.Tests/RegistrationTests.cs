@@ -130,6 +130,17 @@ namespace UserBL.Tests
         }
 
         [Fact]
+        public void CreateUser_WithAOneWordName_IsFilledToTheEnd()
+        {
+            User oUser = User.CreateUser("1", "0", new[] { "", "i10r04", "G1", "Ramesh", "Pass@123", "", "A", "B", "Pune", "411001", "9100000004", "", "i10r04@example.com" });
+            Assert.Equal("RAMESH", oUser.FirstName);
+            Assert.Equal("", oUser.LastName);
+            Assert.Equal("411001", oUser.PINCode);
+            Assert.Equal("Pass@123", oUser.Password);
+            Assert.False(string.IsNullOrEmpty(oUser.ActivationGUID));
+        }
+
+        [Fact]
         public void SaveCheckAndDeleteOTP_ChecksRightAndWrong()
         {
             Assert.True(User.SaveCheckAndDeleteOTP("9110000001", "123456", 1).ResponseStatus);
