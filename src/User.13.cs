@@ -25,9 +25,11 @@ namespace LORVETRO.UserBL
             {
                 objResults.ResponseDataset = objdb.ExecuteDataSet("stp_WAGetConnectedUsersList", Convert.ToInt32(strUserId), iCategoryId);
             }
-            catch
+            catch (Exception ex)
             {
                 objResults.ResponseDataset = null;
+                objResults.ResponseStatus = false;
+                ErrorLog.WriteLog("User.cs", "GetConnectedUsers", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return objResults;
         }
@@ -248,9 +250,11 @@ namespace LORVETRO.UserBL
             {
                 objResults.ResponseDataset = objDb.ExecuteDataSet("stp_WAGetClientAndGroupId", Convert.ToInt32(strWAUserId));
             }
-            catch
+            catch (Exception ex)
             {
                 objResults.ResponseDataset = null;
+                objResults.ResponseStatus = false;
+                ErrorLog.WriteLog("User.cs", "GetClientAndGroupId", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return objResults;
         }
