@@ -479,6 +479,7 @@ namespace LORVETRO.UserBL
         public static GenericResponse ExportCSVFile(DataTable dtDirectExport, String strFilePath)
         {
             GenericResponse objResults = new GenericResponse();
+            System.IO.StreamWriter sb = null;
             try
             {
                 string strSep = ",";
@@ -487,7 +488,7 @@ namespace LORVETRO.UserBL
                 string strIPO = string.Empty;
                 string strMF = string.Empty;
 
-                System.IO.StreamWriter sb = System.IO.File.CreateText(strFilePath);
+                sb = System.IO.File.CreateText(strFilePath);
                 sb.WriteLine(CSVColGroupId + strSep + CSVColClientId + strSep + "IPO" + strSep + "MF" + strSep);
 
                 for (int i = 0; i < dtDirectExport.Rows.Count; i++)
@@ -504,11 +505,16 @@ namespace LORVETRO.UserBL
                 }
 
                 if (!objResults.ResponseStatus) objResults.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
-                sb.Close();
             }
             catch (Exception ex)
             {
+                objResults.ResponseStatus = false;
                 ErrorLog.WriteLog("User.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
+            finally
+            {
+                if (sb != null)
+                    sb.Close();
             }
             return objResults;
         }
