@@ -600,7 +600,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendActivationLink", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
             }
         }
 
@@ -623,7 +623,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendVTSWelcomeMail", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
             }
         }
 
@@ -636,7 +636,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendOTPForVTS", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
             }
 
         }
@@ -863,7 +863,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception ex)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendMailToUser", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
         }
         #endregion
