@@ -95,7 +95,8 @@ namespace LORVETRO.UserBL
                         ErrorLog.WriteLog("User.cs", "GetGuestList", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                     }
                     oGenericResponse.ResponseObject = dsResult.Tables["GuestList"];
-                    oGenericResponse.ResponseStatus = true;
+                    // The table is missing when copying the rows failed above.
+                    oGenericResponse.ResponseStatus = oGenericResponse.ResponseObject != null;
                 }
                 else
                 {
@@ -553,7 +554,10 @@ namespace LORVETRO.UserBL
                 iReturnValue = oDatabase.ExecuteNonQuery("stp_WAResetPwdAndUpdateStatus", strClientId, strGroupId, strNewPassword,
                                                 objUser.UserId, 0, 1, sBatchId);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("User.cs", "ResetUserPassword", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
             // ExecuteNonQuery returns the number of affected rows. Success requires exactly one:
             // zero rows, several rows, or a procedure that suppresses row counts all report
             // failure.
@@ -589,7 +593,10 @@ namespace LORVETRO.UserBL
                 iReturnValue = oDatabase.ExecuteNonQuery("stp_WAResetPwdAndUpdateStatusForPM", strClientId, strGroupId, strNewPassword,
                                                 objUser.UserId, 0, 1, sBatchId, iSendMode);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("User.cs", "ResetUserPasswordForPM", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
             if (iReturnValue == 1)
             {
                 oGenericResponse.ResponseStatus = true;
@@ -622,7 +629,10 @@ namespace LORVETRO.UserBL
                 iReturnValue = oDatabase.ExecuteNonQuery("stp_WAInsertSingleMailerServiceReqForPM", strWAUserId, 10,
                                                 objUser.UserId, 0, 0, sBatchId, iSendMode, strNewPassword);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ErrorLog.WriteLog("User.cs", "ChangeUserPasswordForPM", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
             // As with the resets, only exactly one affected row counts as success.
             if (iReturnValue == 1)
             {
