@@ -939,9 +939,8 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("Valid values as 1 for Activate, 2 for deactivate and 3 for unlock | ");
                     bStatus = false;
                 }
-                // Status is compared untrimmed here but trimmed above. A value like " 1" passes
-                // the earlier check and escapes this one for vendors 1 and 2.
-                if ((Status == "1" || Status == "2" || Status == "3") && (vendor == "1" || vendor == "2"))
+                // Status is compared trimmed, as above, so " 1" is refused for vendors 1 and 2 too.
+                if ((Status.Trim() == "1" || Status.Trim() == "2" || Status.Trim() == "3") && (vendor == "1" || vendor == "2"))
                 {
                     sbErrorReport.Append("Status field should be blank for 3rd Party Vendors | ");
                     bStatus = false;
