@@ -9,6 +9,7 @@ using System.Text;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Web;
 
 namespace LORVETRO.UserBL
 {
@@ -693,16 +694,16 @@ namespace LORVETRO.UserBL
                     sCountryName = Convert.ToString(objresponse.ResponseDataset.Tables[0].Rows[0][0]);
 
                 StringBuilder objDetails = new StringBuilder();
-                objDetails.Append("UserId=" + Convert.ToString(objUser.NewUserRegistrationId) + "&");
-                objDetails.Append("FirstName=" + Convert.ToString(objUser.FirstName) + "&");
-                objDetails.Append("LastName=" + Convert.ToString(objUser.LastName) + "&");
-                // Email and mobile are stored compressed and are uncompressed here. Values are not
-                // URL-encoded, so a value containing "&" or "=" splits into extra fields.
-                objDetails.Append("EmailId=" + GenericMethods.UnCompress(objUser.EMailId) + "&");
-                objDetails.Append("MobileNo=" + GenericMethods.UnCompress(objUser.MobileNo) + "&");
-                objDetails.Append("Country=" + sCountryName + "&");
-                objDetails.Append("State=" + Convert.ToString(objUser.State) + "&");
-                objDetails.Append("City=" + Convert.ToString(objUser.City));
+                objDetails.Append("UserId=" + HttpUtility.UrlEncode(Convert.ToString(objUser.NewUserRegistrationId)) + "&");
+                objDetails.Append("FirstName=" + HttpUtility.UrlEncode(Convert.ToString(objUser.FirstName)) + "&");
+                objDetails.Append("LastName=" + HttpUtility.UrlEncode(Convert.ToString(objUser.LastName)) + "&");
+                // Email and mobile are stored compressed and are uncompressed here. Values are
+                // URL-encoded, so a value containing "&" or "=" stays one field.
+                objDetails.Append("EmailId=" + HttpUtility.UrlEncode(GenericMethods.UnCompress(objUser.EMailId)) + "&");
+                objDetails.Append("MobileNo=" + HttpUtility.UrlEncode(GenericMethods.UnCompress(objUser.MobileNo)) + "&");
+                objDetails.Append("Country=" + HttpUtility.UrlEncode(sCountryName) + "&");
+                objDetails.Append("State=" + HttpUtility.UrlEncode(Convert.ToString(objUser.State)) + "&");
+                objDetails.Append("City=" + HttpUtility.UrlEncode(Convert.ToString(objUser.City)));
                 string sParameters = objDetails.ToString();
                 byte[] output = System.Text.Encoding.UTF8.GetBytes(sParameters.ToString());
                 objVTSRequest.ContentLength = output.Length;

@@ -147,14 +147,14 @@ static class Program
                     return VtsRequests.DeepClone();
                 if ((post || get) && Is(s[1], "userdetails"))
                 {
-                    // The client posts "UserId=..&FirstName=..&.." unencoded; a browser may also open the URL with the query.
+                    // The client posts "UserId=..&FirstName=..&.." form-encoded; a browser may also open the URL with the query.
                     string query = req.Url.Query.TrimStart('?');
                     var fields = new JsonObject();
                     foreach (string pair in (query + "&" + raw).Split('&', StringSplitOptions.RemoveEmptyEntries))
                     {
                         int eq = pair.IndexOf('=');
-                        string name = Uri.UnescapeDataString(eq < 0 ? pair : pair[..eq]);
-                        fields[name] = eq < 0 ? "" : Uri.UnescapeDataString(pair[(eq + 1)..]);
+                        string name = Uri.UnescapeDataString((eq < 0 ? pair : pair[..eq]).Replace('+', ' '));
+                        fields[name] = eq < 0 ? "" : Uri.UnescapeDataString(pair[(eq + 1)..].Replace('+', ' '));
                     }
                     VtsRequests.Add(new JsonObject
                     {
