@@ -25,9 +25,11 @@ namespace LORVETRO.UserBL
             {
                 objResults.ResponseDataset = objdb.ExecuteDataSet("stp_WAGetConnectedUsersList", Convert.ToInt32(strUserId), iCategoryId);
             }
-            catch
+            catch (Exception ex)
             {
                 objResults.ResponseDataset = null;
+                objResults.ResponseStatus = false;
+                ErrorLog.WriteLog("User.cs", "GetConnectedUsers", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return objResults;
         }
@@ -44,19 +46,18 @@ namespace LORVETRO.UserBL
             string strEnteredBy = dtMappingDealerDetails.Rows[0][DBColEnteredBy].ToString();
             string strTransactionId = dtMappingDealerDetails.Rows[0][DBColTransactionId].ToString();
 
-            SqlBulkCopy objbulkcopy = new SqlBulkCopy(strConn);
-            objbulkcopy.DestinationTableName = "dbo.tbl_WAUserDealerMappingTemp";
-            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 1));
-            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 2));
-            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 3));
-            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 4));
-            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 8));
-            objbulkcopy.BulkCopyTimeout = 0;
-            objbulkcopy.BatchSize = 5000;
-            objbulkcopy.WriteToServer(dtMappingDealerDetails);//Upload data in temporary data in Table(dbo.tbl_WAUserDealerMappingTemp)
-            objbulkcopy.Close();
-
-            objbulkcopy = null;
+            using (SqlBulkCopy objbulkcopy = new SqlBulkCopy(strConn))
+            {
+                objbulkcopy.DestinationTableName = "dbo.tbl_WAUserDealerMappingTemp";
+                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 1));
+                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 2));
+                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 3));
+                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 4));
+                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 8));
+                objbulkcopy.BulkCopyTimeout = 0;
+                objbulkcopy.BatchSize = 5000;
+                objbulkcopy.WriteToServer(dtMappingDealerDetails);//Upload data in temporary data in Table(dbo.tbl_WAUserDealerMappingTemp)
+            }
 
             SqlConnection objConn = null;
             SqlCommand objCmd = null;
@@ -249,9 +250,11 @@ namespace LORVETRO.UserBL
             {
                 objResults.ResponseDataset = objDb.ExecuteDataSet("stp_WAGetClientAndGroupId", Convert.ToInt32(strWAUserId));
             }
-            catch
+            catch (Exception ex)
             {
                 objResults.ResponseDataset = null;
+                objResults.ResponseStatus = false;
+                ErrorLog.WriteLog("User.cs", "GetClientAndGroupId", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return objResults;
         }
@@ -476,6 +479,7 @@ namespace LORVETRO.UserBL
         public static GenericResponse ExportCSVFile(DataTable dtDirectExport, String strFilePath)
         {
             GenericResponse objResults = new GenericResponse();
+            System.IO.StreamWriter sb = null;
             try
             {
                 string strSep = ",";
@@ -484,7 +488,7 @@ namespace LORVETRO.UserBL
                 string strIPO = string.Empty;
                 string strMF = string.Empty;
 
-                System.IO.StreamWriter sb = System.IO.File.CreateText(strFilePath);
+                sb = System.IO.File.CreateText(strFilePath);
                 sb.WriteLine(CSVColGroupId + strSep + CSVColClientId + strSep + "IPO" + strSep + "MF" + strSep);
 
                 for (int i = 0; i < dtDirectExport.Rows.Count; i++)
@@ -501,11 +505,16 @@ namespace LORVETRO.UserBL
                 }
 
                 if (!objResults.ResponseStatus) objResults.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
-                sb.Close();
             }
             catch (Exception ex)
             {
+                objResults.ResponseStatus = false;
                 ErrorLog.WriteLog("User.cs", "ExportFile", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            }
+            finally
+            {
+                if (sb != null)
+                    sb.Close();
             }
             return objResults;
         }
@@ -591,7 +600,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendActivationLink", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
             }
         }
 
@@ -614,7 +623,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendVTSWelcomeMail", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
             }
         }
 
@@ -627,7 +636,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendOTPForVTS", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
             }
 
         }
@@ -677,7 +686,8 @@ namespace LORVETRO.UserBL
                 oUser.OdinUser = true;
 
                 oUser.FirstName = strReceivedName[0].Trim().ToUpper();
-                oUser.LastName = strReceivedName[1].Trim().ToUpper();
+                // A name of one word has no last name.
+                oUser.LastName = strReceivedName.Length > 1 ? strReceivedName[1].Trim().ToUpper() : string.Empty;
                 oUser.DateOfBirth = "";
                 oUser.Gender = "NA";
                 oUser.FatherHusbandName = string.Empty;
@@ -853,7 +863,7 @@ namespace LORVETRO.UserBL
             }
             catch (Exception ex)
             {
-
+                ErrorLog.WriteLog("User.cs", "SendMailToUser", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
         }
         #endregion
