@@ -115,8 +115,8 @@ namespace LORVETRO.UserBL
 
         /// <summary>
         /// Parameters are cached in the application cache under "ForgotPwdParams" with no
-        /// expiration, so changes saved in the database are not seen until the entry is evicted or
-        /// the app restarts. This method needs a live HttpContext.
+        /// expiration; UpdateForgotPwdParams removes the entry when it saves, so the next call reads
+        /// the database again. This method needs a live HttpContext.
         /// </summary>
         public static GenericResponse GetForgotPasswordParamList()
         {
@@ -160,7 +160,7 @@ namespace LORVETRO.UserBL
 
         /// <summary>
         /// The argument order must match the parameters of stp_WAUpdateForgotPwdParams. A
-        /// successful save does not refresh the cached "ForgotPwdParams" entry.
+        /// successful save removes the cached "ForgotPwdParams" entry.
         /// </summary>
         public GenericResponse UpdateForgotPwdParams()
         {
@@ -175,6 +175,7 @@ namespace LORVETRO.UserBL
             {
                 objResponse.ResponseStatus = true;
                 objResponse.Messages.Add("Settings Saved Sucessfully");
+                HttpRuntime.Cache.Remove("ForgotPwdParams");
             }
             else
             {

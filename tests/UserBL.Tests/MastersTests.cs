@@ -103,9 +103,8 @@ namespace UserBL.Tests
             Assert.True(objSave.ResponseStatus);
             Assert.Equal("Settings Saved Sucessfully", objSave.Messages.Single());
 
-            // The cached list stays as it was until the entry is removed.
-            Assert.Same(objList.ResponseDataset, ForgotPwdSettings.GetForgotPasswordParamList().ResponseDataset);
-            UserMaster.RemoveCacheObject("ForgotPwdParams");
+            // The save drops the cached list: the next read gives the saved settings.
+            Assert.Null(HttpContext.Current.Cache["ForgotPwdParams"]);
             DataRow drSaved = ForgotPwdSettings.GetForgotPasswordParamList().ResponseDataset.Tables[0].Rows[0];
             Assert.Equal("PAN", drSaved["sDisplayName1"]);
             Assert.Equal("Secret question", drSaved["sDisplayNameSec"]);
