@@ -20,8 +20,7 @@ namespace LORVETRO.UserBL
 				Database database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 				try
 				{
-					// Errors from the stored-procedure call are swallowed and never logged; only
-					// failures in creating the database are logged.
+					// A failed stored-procedure call is passed to the outer catch, which logs it.
 					result = database.ExecuteDataSet("stp_WAGetAdminMasters", new object[]
 					{
 						iCacheItemId
@@ -30,6 +29,7 @@ namespace LORVETRO.UserBL
 				catch
 				{
 					result = null;
+					throw;
 				}
 			}
 			catch (Exception ex)
@@ -55,6 +55,7 @@ namespace LORVETRO.UserBL
 				catch
 				{
 					result = null;
+					throw;
 				}
 			}
 			catch (Exception ex)
@@ -70,8 +71,8 @@ namespace LORVETRO.UserBL
 			{
 				string text = "stp_ODINGetScripMasterForCollatral";
 				Database database = DatabaseFactory.CreateDatabase(GenericConfigManager.ODIN_CONN_STRING, true);
-				// Unlike the other two loaders, there is no inner catch here, so a failed
-				// procedure call is logged below and the method returns null.
+				// There is no inner catch here; a failed procedure call is logged below and the
+				// method returns null, as in the other two loaders.
 				result = database.ExecuteDataSet(text, new object[]
 				{
 					null,
