@@ -755,8 +755,7 @@ namespace LORVETRO.UserBL
         }
 
         /// <summary>
-        /// The list is rebuilt on each call. Any failure, including a null DataSet, is swallowed,
-        /// and the list keeps the PANs added before the failure.
+        /// The list is rebuilt on each call. A failure is logged and rethrown to the caller.
         /// </summary>
         public void SetSpecialPANs()
         {
@@ -774,8 +773,10 @@ namespace LORVETRO.UserBL
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exPANs)
             {
+                ErrorLog.WriteLog("AdminUser.cs", "SetSpecialPANs", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exPANs);
+                throw;
             }
         }
         /// <summary>
@@ -1529,8 +1530,8 @@ namespace LORVETRO.UserBL
         }
         /// <summary>
         /// This loads the user without checking a password and marks them logged in whenever the
-        /// procedure returns a DataSet. Every exception is swallowed, so a failed load leaves a
-        /// partly filled object with LoggedIn false.
+        /// procedure returns a DataSet. Every exception is logged and leaves a partly filled object
+        /// with LoggedIn false.
         /// </summary>
         private void GetUserDetails(string strClientId, string strGroupId)
         {
@@ -1566,8 +1567,10 @@ namespace LORVETRO.UserBL
                 }                
             }
 
-            catch (Exception)
+            catch (Exception exUser)
             {
+                ErrorLog.WriteLog("AdminUser.cs", "GetUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exUser);
+                LoggedIn = false;
             }
         }
 
