@@ -472,6 +472,7 @@ namespace LORVETRO.UserBL.Redis
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("User.cs", "GetUserMPINDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             return userMPIN;
         }
