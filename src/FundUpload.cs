@@ -52,10 +52,13 @@ namespace LORVETRO.UserBL
         private const string CSVColTemplateId = "TemplateId";
 
         /// <summary>
-        /// Shared by the bank-mapping upload. SaveUploaded recreates it, and
-        /// ValidateUserBankMapping appends to it, so the two must run in that order.
+        /// Shared by the bank-mapping upload within one thread, so that uploads running at the same
+        /// time keep their own results. SaveUploaded recreates it, and ValidateUserBankMapping
+        /// appends to it, so the two must run in that order.
         /// </summary>
+        [ThreadStatic]
         private static DataTable dtUploadResult;
+        [ThreadStatic]
         private static System.Text.StringBuilder sbErrorReport = null;
 
         /// <summary>

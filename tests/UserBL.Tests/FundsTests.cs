@@ -180,6 +180,28 @@ namespace UserBL.Tests
         }
 
         [Fact]
+        public void BankMappingUpload_TwoAdminsAtOnce_EachGetsItsOwnResult()
+        {
+            DataTable dtFirst = Sheet(new[] { "UserId", "GroupId", "TemplateId" },
+                new[] { "UserId=I11OD1", "GroupId=I11G", "TemplateId=TPL11" },
+                new[] { "UserId=I11RP1", "GroupId=I11G", "TemplateId=TPL-A" },
+                new[] { "UserId=I11ZA", "GroupId=I11G", "TemplateId=TPL11" });
+            DataTable dtSecond = Sheet(new[] { "UserId", "GroupId", "TemplateId" },
+                new[] { "UserId=I11OD2", "GroupId=I11G", "TemplateId=TPL11" },
+                new[] { "UserId=I11NO1", "GroupId=I11G", "TemplateId=TPL-B" },
+                new[] { "UserId=I11ZB", "GroupId=I11G", "TemplateId=TPL11" });
+            AdminUser objFirst = new AdminUser("ADMIN", "HO"), objSecond = new AdminUser("BRADMIN", "BR01");
+            System.Threading.Barrier objStart = new System.Threading.Barrier(2);
+
+            var tskFirst = System.Threading.Tasks.Task.Run(() => { objStart.SignalAndWait(); return FundUpload.SaveUploaded("3", dtFirst, objFirst); });
+            var tskSecond = System.Threading.Tasks.Task.Run(() => { objStart.SignalAndWait(); return FundUpload.SaveUploaded("3", dtSecond, objSecond); });
+
+            // Each admin's report holds its own two rejected rows and none of the other's.
+            Assert.Equal(new[] { "I11RP1", "I11ZA" }, tskFirst.Result.ResponseDataset.Tables[0].Select("", "ClientId").Select(r => r["ClientId"].ToString()));
+            Assert.Equal(new[] { "I11NO1", "I11ZB" }, tskSecond.Result.ResponseDataset.Tables[0].Select("", "ClientId").Select(r => r["ClientId"].ToString()));
+        }
+
+        [Fact]
         public void PGFundAllocation_ReferenceRequestsAndStatusInPGAndManager()
         {
             clsPGFundAllocation objAllocation = new clsPGFundAllocation();
