@@ -745,28 +745,30 @@ namespace LORVETRO.UserBL
                         }
 
                         string strQuery = "";
-
-                        // Each row gets its own transaction on the PG database, and also on the
-                        // manager database for ODIN users. A failure in one row is rolled back
-                        // without touching the other rows.
-                        if (bODINUser)
-                        {
-                            ODINConnection.ConnectionString = strManagerConn;
-                            ODINConnection.Open();
-                            ODINTransaction = ODINConnection.BeginTransaction();
-                            ODINCommand.Connection = ODINConnection;
-                            ODINCommand.CommandTimeout = 0;
-                            ODINCommand.Transaction = ODINTransaction;
-                        }
-                        PGConnection.ConnectionString = GenericConfigManager.PG_CONN_STRING;
-                        PGConnection.Open();
-                        PGTransaction = PGConnection.BeginTransaction();
-                        PGCommand.Connection = PGConnection;
-                        PGCommand.CommandTimeout = 0;
-                        PGCommand.Transaction = PGTransaction;
+                        bool bPGCommitted = false;
 
                         try
                         {
+                            // Each row gets its own transaction on the PG database, and also on the
+                            // manager database for ODIN users. A failure in one row, including
+                            // opening its connections, is rolled back without touching the other
+                            // rows.
+                            if (bODINUser)
+                            {
+                                ODINConnection.ConnectionString = strManagerConn;
+                                ODINConnection.Open();
+                                ODINTransaction = ODINConnection.BeginTransaction();
+                                ODINCommand.Connection = ODINConnection;
+                                ODINCommand.CommandTimeout = 0;
+                                ODINCommand.Transaction = ODINTransaction;
+                            }
+                            PGConnection.ConnectionString = GenericConfigManager.PG_CONN_STRING;
+                            PGConnection.Open();
+                            PGTransaction = PGConnection.BeginTransaction();
+                            PGCommand.Connection = PGConnection;
+                            PGCommand.CommandTimeout = 0;
+                            PGCommand.Transaction = PGTransaction;
+
                             // Reference number 12 from stp_GetUniqueID becomes the row's
                             // sTxnRefNo. It keys every insert, the OMS message, the status updates
                             // and the notice.
@@ -894,10 +896,11 @@ namespace LORVETRO.UserBL
 
                             // The manager transaction is committed before the PG transaction. If
                             // the PG commit then fails, the catch below rolls back what is not yet
-                            // committed.
+                            // committed and reports the row.
                             if (bODINUser)
                                 ODINTransaction.Commit();
                             PGTransaction.Commit();
+                            bPGCommitted = true;
 
                             // The status is set to "P" and the notice is sent only after the
                             // commits. For ODIN users, the manager copy is updated only if the PG
@@ -932,17 +935,20 @@ namespace LORVETRO.UserBL
                         }
                         catch (Exception)
                         {
-                            // A failure before the commits rolls back both transactions and
-                            // records a generic error for that client. A committed transaction
-                            // has no connection left; a failure after the PG commit leaves the row
-                            // booked.
-                            if (bODINUser && ODINTransaction.Connection != null)
+                            // A failure before the PG commit rolls back what is still open and
+                            // records a generic error for that client. A committed (or an earlier
+                            // row's) transaction has no connection left; a failure after the PG
+                            // commit leaves the row booked.
+                            if (bODINUser && ODINTransaction?.Connection != null)
                             {
                                 ODINTransaction.Rollback();
                             }
-                            if (PGTransaction.Connection != null)
+                            if (PGTransaction?.Connection != null)
                             {
                                 PGTransaction.Rollback();
+                            }
+                            if (!bPGCommitted)
+                            {
                                 dtUploadResult.Rows.Add(strUserId, strGroupId, "Error occurred, while Withdrawing Funds");
                             }
                         }
