@@ -271,27 +271,39 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "stp_WAUploadPGFundDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
+            }
+            finally
+            {
+                PGAdapter?.Dispose();
+                if (PGConnection != null && PGConnection.State != ConnectionState.Closed)
+                {
+                    PGConnection.Close();
+                    PGConnection.Dispose();
+                }
             }
 
             // The manager copy depends on table 1 from the PG call, so the PG procedure must run
             // first.
             DataTable dtUploadToOms = dsOmsUploadResponse.Tables[1];
 
-            copy = new SqlBulkCopy(strManagerConn);
-            copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTransactionId, DBColTransactionId));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColGroupId, DBColGroupId));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductCode, DBColProductCode));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAmount, DBColAmount));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
-            // Only the manager copy carries the reference number, which comes out of the PG
-            // procedure's result.
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTxnRefNo, DBColTxnRefNo));
-            copy.BulkCopyTimeout = 0;
-            copy.BatchSize = 5000;
-            copy.WriteToServer(dtUploadToOms);
-            copy.Close();
+            using (copy = new SqlBulkCopy(strManagerConn))
+            {
+                copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTransactionId, DBColTransactionId));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColGroupId, DBColGroupId));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductCode, DBColProductCode));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAmount, DBColAmount));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                // Only the manager copy carries the reference number, which comes out of the PG
+                // procedure's result.
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTxnRefNo, DBColTxnRefNo));
+                copy.BulkCopyTimeout = 0;
+                copy.BatchSize = 5000;
+                copy.WriteToServer(dtUploadToOms);
+                copy.Close();
+            }
             copy = null;
 
             try
@@ -312,18 +324,12 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "stp_WAUploadODINFundDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             finally
             {
-                PGAdapter.Dispose();
-                if (PGConnection.State != ConnectionState.Closed)
-                {
-                    PGConnection.Close();
-                    PGConnection.Dispose();
-                }
-
-                managerAdapter.Dispose();
-                if (managerConnection.State != ConnectionState.Closed)
+                managerAdapter?.Dispose();
+                if (managerConnection != null && managerConnection.State != ConnectionState.Closed)
                 {
                     managerConnection.Close();
                     managerConnection.Dispose();
@@ -396,11 +402,12 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "UploadNonODINUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             finally
             {
-                PGAdapter.Dispose();
-                if (PGConnection.State != ConnectionState.Closed)
+                PGAdapter?.Dispose();
+                if (PGConnection != null && PGConnection.State != ConnectionState.Closed)
                 {
                     PGConnection.Close();
                     PGConnection.Dispose();
@@ -1201,11 +1208,12 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "ValidateUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             finally
             {
-                adapter.Dispose();
-                if (connection.State != ConnectionState.Closed)
+                adapter?.Dispose();
+                if (connection != null && connection.State != ConnectionState.Closed)
                 {
                     connection.Close();
                     connection.Dispose();
@@ -1363,11 +1371,12 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserMappingDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
-                    waAdapter.Dispose();
-                    if (waConnection.State != ConnectionState.Closed)
+                    waAdapter?.Dispose();
+                    if (waConnection != null && waConnection.State != ConnectionState.Closed)
                     {
                         waConnection.Close();
                         waConnection.Dispose();
