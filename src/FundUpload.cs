@@ -430,12 +430,16 @@ namespace LORVETRO.UserBL
                 response = database.ExecuteDataSet("stp_PGGetWithdrawProductMaster", "A");
                 if (response != null && response.Tables.Count > 0)
                 {
-                    foreach (DataRow row in response.Tables[0].Rows)
+                    // Uploads running at the same time load the shared map one after the other.
+                    lock (dcFundWithdrawProducts)
                     {
-                        // The id is checked first because Dictionary.Add throws on a duplicate
-                        // key, and the map survives across calls.
-                        if (!dcFundWithdrawProducts.ContainsKey(Convert.ToInt32(row["nFromProductId"])))
-                            dcFundWithdrawProducts.Add(Convert.ToInt32(row["nFromProductId"]), Convert.ToString(row["sProductName"]).ToUpper());
+                        foreach (DataRow row in response.Tables[0].Rows)
+                        {
+                            // The id is checked first because Dictionary.Add throws on a duplicate
+                            // key, and the map survives across calls.
+                            if (!dcFundWithdrawProducts.ContainsKey(Convert.ToInt32(row["nFromProductId"])))
+                                dcFundWithdrawProducts.Add(Convert.ToInt32(row["nFromProductId"]), Convert.ToString(row["sProductName"]).ToUpper());
+                        }
                     }
                 }
             }
@@ -473,7 +477,7 @@ namespace LORVETRO.UserBL
 
                 DataSet response = null;
                 // If no periodicity rows came back, the string is empty and Remove(-1) throws. The
-                // catch below then sets the balance to 0.
+                // catch below then logs it and sets the balance to 0.
                 strPeriodicity = strPeriodicity.Remove(strPeriodicity.Length - 1);
 
                 // Products other than 7 and 8 take their balance from the manager's RMS fund view
@@ -524,8 +528,9 @@ namespace LORVETRO.UserBL
                 }
                 response.Dispose();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorLog.WriteLog("FundUpload.cs", "GetBalanceAmount", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 dAmount = 0;
             }
 
