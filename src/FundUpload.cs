@@ -52,10 +52,13 @@ namespace LORVETRO.UserBL
         private const string CSVColTemplateId = "TemplateId";
 
         /// <summary>
-        /// Shared by the bank-mapping upload. SaveUploaded recreates it, and
-        /// ValidateUserBankMapping appends to it, so the two must run in that order.
+        /// Shared by the bank-mapping upload within one thread, so that uploads running at the same
+        /// time keep their own results. SaveUploaded recreates it, and ValidateUserBankMapping
+        /// appends to it, so the two must run in that order.
         /// </summary>
+        [ThreadStatic]
         private static DataTable dtUploadResult;
+        [ThreadStatic]
         private static System.Text.StringBuilder sbErrorReport = null;
 
         /// <summary>
@@ -268,27 +271,39 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "stp_WAUploadPGFundDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
+            }
+            finally
+            {
+                PGAdapter?.Dispose();
+                if (PGConnection != null && PGConnection.State != ConnectionState.Closed)
+                {
+                    PGConnection.Close();
+                    PGConnection.Dispose();
+                }
             }
 
             // The manager copy depends on table 1 from the PG call, so the PG procedure must run
             // first.
             DataTable dtUploadToOms = dsOmsUploadResponse.Tables[1];
 
-            copy = new SqlBulkCopy(strManagerConn);
-            copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTransactionId, DBColTransactionId));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColGroupId, DBColGroupId));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductCode, DBColProductCode));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAmount, DBColAmount));
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
-            // Only the manager copy carries the reference number, which comes out of the PG
-            // procedure's result.
-            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTxnRefNo, DBColTxnRefNo));
-            copy.BulkCopyTimeout = 0;
-            copy.BatchSize = 5000;
-            copy.WriteToServer(dtUploadToOms);
-            copy.Close();
+            using (copy = new SqlBulkCopy(strManagerConn))
+            {
+                copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTransactionId, DBColTransactionId));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColGroupId, DBColGroupId));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductCode, DBColProductCode));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAmount, DBColAmount));
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+                // Only the manager copy carries the reference number, which comes out of the PG
+                // procedure's result.
+                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTxnRefNo, DBColTxnRefNo));
+                copy.BulkCopyTimeout = 0;
+                copy.BatchSize = 5000;
+                copy.WriteToServer(dtUploadToOms);
+                copy.Close();
+            }
             copy = null;
 
             try
@@ -309,18 +324,12 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "stp_WAUploadODINFundDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             finally
             {
-                PGAdapter.Dispose();
-                if (PGConnection.State != ConnectionState.Closed)
-                {
-                    PGConnection.Close();
-                    PGConnection.Dispose();
-                }
-
-                managerAdapter.Dispose();
-                if (managerConnection.State != ConnectionState.Closed)
+                managerAdapter?.Dispose();
+                if (managerConnection != null && managerConnection.State != ConnectionState.Closed)
                 {
                     managerConnection.Close();
                     managerConnection.Dispose();
@@ -393,11 +402,12 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "UploadNonODINUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             finally
             {
-                PGAdapter.Dispose();
-                if (PGConnection.State != ConnectionState.Closed)
+                PGAdapter?.Dispose();
+                if (PGConnection != null && PGConnection.State != ConnectionState.Closed)
                 {
                     PGConnection.Close();
                     PGConnection.Dispose();
@@ -420,12 +430,16 @@ namespace LORVETRO.UserBL
                 response = database.ExecuteDataSet("stp_PGGetWithdrawProductMaster", "A");
                 if (response != null && response.Tables.Count > 0)
                 {
-                    foreach (DataRow row in response.Tables[0].Rows)
+                    // Uploads running at the same time load the shared map one after the other.
+                    lock (dcFundWithdrawProducts)
                     {
-                        // The id is checked first because Dictionary.Add throws on a duplicate
-                        // key, and the map survives across calls.
-                        if (!dcFundWithdrawProducts.ContainsKey(Convert.ToInt32(row["nFromProductId"])))
-                            dcFundWithdrawProducts.Add(Convert.ToInt32(row["nFromProductId"]), Convert.ToString(row["sProductName"]).ToUpper());
+                        foreach (DataRow row in response.Tables[0].Rows)
+                        {
+                            // The id is checked first because Dictionary.Add throws on a duplicate
+                            // key, and the map survives across calls.
+                            if (!dcFundWithdrawProducts.ContainsKey(Convert.ToInt32(row["nFromProductId"])))
+                                dcFundWithdrawProducts.Add(Convert.ToInt32(row["nFromProductId"]), Convert.ToString(row["sProductName"]).ToUpper());
+                        }
                     }
                 }
             }
@@ -463,7 +477,7 @@ namespace LORVETRO.UserBL
 
                 DataSet response = null;
                 // If no periodicity rows came back, the string is empty and Remove(-1) throws. The
-                // catch below then sets the balance to 0.
+                // catch below then logs it and sets the balance to 0.
                 strPeriodicity = strPeriodicity.Remove(strPeriodicity.Length - 1);
 
                 // Products other than 7 and 8 take their balance from the manager's RMS fund view
@@ -514,8 +528,9 @@ namespace LORVETRO.UserBL
                 }
                 response.Dispose();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ErrorLog.WriteLog("FundUpload.cs", "GetBalanceAmount", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
                 dAmount = 0;
             }
 
@@ -742,28 +757,30 @@ namespace LORVETRO.UserBL
                         }
 
                         string strQuery = "";
-
-                        // Each row gets its own transaction on the PG database, and also on the
-                        // manager database for ODIN users. A failure in one row is rolled back
-                        // without touching the other rows.
-                        if (bODINUser)
-                        {
-                            ODINConnection.ConnectionString = strManagerConn;
-                            ODINConnection.Open();
-                            ODINTransaction = ODINConnection.BeginTransaction();
-                            ODINCommand.Connection = ODINConnection;
-                            ODINCommand.CommandTimeout = 0;
-                            ODINCommand.Transaction = ODINTransaction;
-                        }
-                        PGConnection.ConnectionString = GenericConfigManager.PG_CONN_STRING;
-                        PGConnection.Open();
-                        PGTransaction = PGConnection.BeginTransaction();
-                        PGCommand.Connection = PGConnection;
-                        PGCommand.CommandTimeout = 0;
-                        PGCommand.Transaction = PGTransaction;
+                        bool bPGCommitted = false;
 
                         try
                         {
+                            // Each row gets its own transaction on the PG database, and also on the
+                            // manager database for ODIN users. A failure in one row, including
+                            // opening its connections, is rolled back without touching the other
+                            // rows.
+                            if (bODINUser)
+                            {
+                                ODINConnection.ConnectionString = strManagerConn;
+                                ODINConnection.Open();
+                                ODINTransaction = ODINConnection.BeginTransaction();
+                                ODINCommand.Connection = ODINConnection;
+                                ODINCommand.CommandTimeout = 0;
+                                ODINCommand.Transaction = ODINTransaction;
+                            }
+                            PGConnection.ConnectionString = GenericConfigManager.PG_CONN_STRING;
+                            PGConnection.Open();
+                            PGTransaction = PGConnection.BeginTransaction();
+                            PGCommand.Connection = PGConnection;
+                            PGCommand.CommandTimeout = 0;
+                            PGCommand.Transaction = PGTransaction;
+
                             // Reference number 12 from stp_GetUniqueID becomes the row's
                             // sTxnRefNo. It keys every insert, the OMS message, the status updates
                             // and the notice.
@@ -891,10 +908,11 @@ namespace LORVETRO.UserBL
 
                             // The manager transaction is committed before the PG transaction. If
                             // the PG commit then fails, the catch below rolls back what is not yet
-                            // committed.
+                            // committed and reports the row.
                             if (bODINUser)
                                 ODINTransaction.Commit();
                             PGTransaction.Commit();
+                            bPGCommitted = true;
 
                             // The status is set to "P" and the notice is sent only after the
                             // commits. For ODIN users, the manager copy is updated only if the PG
@@ -929,17 +947,20 @@ namespace LORVETRO.UserBL
                         }
                         catch (Exception)
                         {
-                            // A failure before the commits rolls back both transactions and
-                            // records a generic error for that client. A committed transaction
-                            // has no connection left; a failure after the PG commit leaves the row
-                            // booked.
-                            if (bODINUser && ODINTransaction.Connection != null)
+                            // A failure before the PG commit rolls back what is still open and
+                            // records a generic error for that client. A committed (or an earlier
+                            // row's) transaction has no connection left; a failure after the PG
+                            // commit leaves the row booked.
+                            if (bODINUser && ODINTransaction?.Connection != null)
                             {
                                 ODINTransaction.Rollback();
                             }
-                            if (PGTransaction.Connection != null)
+                            if (PGTransaction?.Connection != null)
                             {
                                 PGTransaction.Rollback();
+                            }
+                            if (!bPGCommitted)
+                            {
                                 dtUploadResult.Rows.Add(strUserId, strGroupId, "Error occurred, while Withdrawing Funds");
                             }
                         }
@@ -1192,11 +1213,12 @@ namespace LORVETRO.UserBL
             catch (Exception ex)
             {
                 ErrorLog.WriteLog("FundUpload.cs", "ValidateUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                throw;
             }
             finally
             {
-                adapter.Dispose();
-                if (connection.State != ConnectionState.Closed)
+                adapter?.Dispose();
+                if (connection != null && connection.State != ConnectionState.Closed)
                 {
                     connection.Close();
                     connection.Dispose();
@@ -1354,11 +1376,12 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserMappingDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
-                    waAdapter.Dispose();
-                    if (waConnection.State != ConnectionState.Closed)
+                    waAdapter?.Dispose();
+                    if (waConnection != null && waConnection.State != ConnectionState.Closed)
                     {
                         waConnection.Close();
                         waConnection.Dispose();
