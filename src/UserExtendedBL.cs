@@ -231,10 +231,10 @@ namespace LORVETRO.UserBL
                     blnValidation = false;
                 }
                 // For Ext, arbitration, branch and sub-broker users, the group must be one of the
-                // uploader's mapped branches. The check runs only when a User Id is present and
-                // MappedBranches is not null. When MappedBranches is null, any Group Id is
-                // accepted.
-                if (strClientId.Length > 0)
+                // uploader's mapped branches. The check runs when a User Id is present or left to
+                // auto-generation, and MappedBranches is not null. When MappedBranches is null,
+                // any Group Id is accepted.
+                if (strClientId.Length > 0 || !validateMobileNo)
                 {
                     if (strUploadCategoryId == (Convert.ToString((int)UserCategories.eBuzzEXTUser)) ||
                         strUploadCategoryId == (Convert.ToString((int)UserCategories.eBuzzARBUSER))

@@ -194,10 +194,10 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("This category users cannot have group id | ");
                     isUserValidated = false;
                 }
-                // Group Id is matched against the uploader's mapped branches only when a User Id
-                // is given and the category is one of the four listed. A null MappedBranches skips
-                // the match.
-                if (strUserId.Length > 0)
+                // Group Id is matched against the uploader's mapped branches when a User Id is
+                // given or left to auto-generation, and the category is one of the four listed. A
+                // null MappedBranches skips the match.
+                if (strUserId.Length > 0 || !isClientIdAutoGenerationOn)
                 {
                     if (strUploadCatId == Convert.ToString((Int32)AdminUserCategory.Level1) || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.BrokerTrader)
                         || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.CorporateAndRetail) || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.OldATMTrader))
