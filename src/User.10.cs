@@ -178,6 +178,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserMappingDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -288,6 +289,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserStatus", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -398,6 +400,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserContactDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -507,6 +510,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadProductsAllowedDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -639,6 +643,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadSecondLevelAuthDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -804,6 +809,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserMCTChannelMapping", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

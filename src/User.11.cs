@@ -19,8 +19,8 @@ namespace LORVETRO.UserBL
         /// <summary>
         /// Stages the valid rows of an uploaded sheet, bulk-loads them under one transaction id,
         /// runs the server-side processing and returns the error log for that id. The result is an
-        /// empty DataSet with no tables when no row passes validation or when either procedure call
-        /// fails.
+        /// empty DataSet with no tables when no row passes validation; a failing procedure call
+        /// throws to the caller.
         /// </summary>
         private DataSet UploadMFAdditionalDetails(AdminUser objUser, string strWAConnection, DataTable dtDetails, string strUploadIdentifier, string strTransactionId, string strEnteredBy)
         {
@@ -310,10 +310,10 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception ex)
                 {
-                    // Errors from either procedure are logged and swallowed. The caller receives
-                    // whatever tables were filled before the failure, which may be none, and gets
-                    // no separate failure signal.
+                    // Errors from either procedure are logged and rethrown, so the caller sees the
+                    // failure.
                     GenericBL.ErrorLog.WriteLog("User.cs", "UploadMFAdditionalDetails", GenConfig.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

@@ -89,6 +89,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedData", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objResponse.ResponseStatus = false;
                 }
             }
             else if (strUploadIdentifier.Equals(((int)UploadIdentifiers.BankDetails).ToString()))
@@ -361,6 +362,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedPwdPTNData", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objResponse.ResponseStatus = false;
                 }
             }
 
@@ -521,9 +523,9 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are logged and not rethrown. dsResult then holds whatever was
-                    // filled, possibly nothing.
+                    // Exceptions are logged and rethrown, so the caller reports the upload as failed.
                     GenericBL.ErrorLog.WriteLog("User.cs", "UploadPwdPTNDetails", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

@@ -30,8 +30,8 @@ namespace LORVETRO.UserBL
         {
             #region Init
 
-            // Stays empty if the procedure or the error-log fetch throws, because the catch below
-            // only logs. Callers cannot tell a failure from a batch with no errors.
+            // Filled by the error-log fetch. If the procedure or the fetch throws, the catch below
+            // logs and rethrows, so the caller reports the failure.
             DataSet paramDSOutput = new DataSet();
             // A single staging table feeds all three bulk copies. Each copy maps only its own
             // columns, so columns meant for another table are ignored rather than rejected. A
@@ -541,8 +541,7 @@ namespace LORVETRO.UserBL
 
                 #endregion
                 // Only the procedure call and the error-log fetch are inside this try block.
-                // Exceptions here are logged and swallowed, and the method still returns
-                // paramDSOutput.
+                // Exceptions here are logged and rethrown to the caller.
                 SqlConnection oSqlConn = null;
 
                 SqlCommand oSqlCmd = null;
@@ -617,6 +616,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

@@ -156,8 +156,8 @@ namespace LORVETRO.UserBL
             } // Bulk Insert into the Working Area
 
             // The bulk copy sits outside the try block, so a failure while writing to the staging
-            // table propagates to the caller. Only failures in the procedure calls are caught and
-            // logged.
+            // table propagates to the caller. Failures in the procedure calls are logged, then
+            // rethrown.
             if (dtUploadDetails.Rows.Count > 0)
             {
                 // Initialise the SqlBulkCopy
@@ -236,10 +236,10 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception err)
                 {
-                    // The exception is logged and not rethrown. The caller then gets a DataSet
-                    // that is empty or only partly filled, and the rows may already be staged or
-                    // processed.
+                    // The exception is logged and rethrown, so the caller sees the failure; the
+                    // rows may already be staged or processed.
                     ErrorLog.WriteLog(@"User.cs", "UploadBankDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                    throw;
                 }
                 finally
                 {
@@ -409,6 +409,7 @@ namespace LORVETRO.UserBL
                 catch (Exception err)
                 {
                     ErrorLog.WriteLog(@"User.cs", "UploadBranchDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                    throw;
                 }
                 finally
                 {
@@ -586,6 +587,7 @@ namespace LORVETRO.UserBL
                 catch (Exception err)
                 {
                     ErrorLog.WriteLog(@"User.cs", "UploadDPDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                    throw;
                 }
                 finally
                 {
