@@ -137,9 +137,14 @@ namespace LORVETRO.UserBL
 
                 // The bulk copy runs outside the try block, so a failure here propagates to the
                 // caller. It is not logged, and the procedure never runs.
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -255,9 +260,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -363,9 +373,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -475,9 +490,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -609,9 +629,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -775,9 +800,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;

@@ -267,8 +267,14 @@ namespace LORVETRO.UserBL
                 // Rows are sent in batches of 5000. With no internal transaction, batches already
                 // sent stay in the staging table if a later batch fails.
                 objbulkcopy.BatchSize = 5000;
-                objbulkcopy.WriteToServer(dt);
-                objbulkcopy.Close();
+                try
+                {
+                    objbulkcopy.WriteToServer(dt);
+                }
+                finally
+                {
+                    objbulkcopy.Close();
+                }
                 objbulkcopy = null;
                 SqlConnection objWAConnection = null;
                 SqlCommand objWACommand = null;

@@ -476,10 +476,16 @@ namespace LORVETRO.UserBL
                 sbc.BulkCopyTimeout = 0;//no timeout
                 sbc.BatchSize = 5000;
 
-                sbc.WriteToServer(dtTemp);
                 // The staged rows must be fully written before the procedure runs, because it
-                // reads them by transaction id.
-                sbc.Close();
+                // reads them by transaction id. The bulk copy is closed even if the write fails.
+                try
+                {
+                    sbc.WriteToServer(dtTemp);
+                }
+                finally
+                {
+                    sbc.Close();
+                }
 
                 sbc = null;
 

@@ -468,8 +468,14 @@ namespace LORVETRO.UserBL
                 // copy itself. Rows go to the server in batches of 5000.
                 dataInsert.BulkCopyTimeout = 0;
                 dataInsert.BatchSize = 5000;
-                dataInsert.WriteToServer(param_dtNewRow);
-                dataInsert.Close();
+                try
+                {
+                    dataInsert.WriteToServer(param_dtNewRow);
+                }
+                finally
+                {
+                    dataInsert.Close();
+                }
                 dataInsert = null;
 
 
@@ -509,8 +515,14 @@ namespace LORVETRO.UserBL
                     dataInsert_DP.BatchSize = 5000;
                     // Writes every staged row. All rows belong to category "100" here because the
                     // category is constant for the batch.
-                    dataInsert_DP.WriteToServer(param_dtNewRow);
-                    dataInsert_DP.Close();
+                    try
+                    {
+                        dataInsert_DP.WriteToServer(param_dtNewRow);
+                    }
+                    finally
+                    {
+                        dataInsert_DP.Close();
+                    }
                     dataInsert_DP = null;
 
                     SqlBulkCopy dataInsert_Bank = new SqlBulkCopy(strWAConnection);
@@ -533,8 +545,14 @@ namespace LORVETRO.UserBL
                     dataInsert_Bank.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductTypeDesc, DBColProductTypeDesc));
                     dataInsert_Bank.BulkCopyTimeout = 0;
                     dataInsert_Bank.BatchSize = 5000;
-                    dataInsert_Bank.WriteToServer(param_dtNewRow);
-                    dataInsert_Bank.Close();
+                    try
+                    {
+                        dataInsert_Bank.WriteToServer(param_dtNewRow);
+                    }
+                    finally
+                    {
+                        dataInsert_Bank.Close();
+                    }
                     dataInsert_Bank = null;
 
                 }

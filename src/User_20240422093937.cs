@@ -190,8 +190,14 @@ namespace LORVETRO.UserBL
                 // Rows are sent in batches of 5000. Without an internal transaction, batches
                 // already committed stay in the staging table if a later batch fails.
                 sqlBKWAUploadDetails.BatchSize = 5000;
-                sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
-                sqlBKWAUploadDetails.Close();
+                try
+                {
+                    sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
+                }
+                finally
+                {
+                    sqlBKWAUploadDetails.Close();
+                }
 
                 sqlBKWAUploadDetails = null;
 
@@ -551,8 +557,14 @@ namespace LORVETRO.UserBL
                 sqlBKWAUploadDetails.ColumnMappings.Add(new System.Data.SqlClient.SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));                
                 sqlBKWAUploadDetails.BulkCopyTimeout = 0;
                 sqlBKWAUploadDetails.BatchSize = 5000;
-                sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
-                sqlBKWAUploadDetails.Close();
+                try
+                {
+                    sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
+                }
+                finally
+                {
+                    sqlBKWAUploadDetails.Close();
+                }
 
                 sqlBKWAUploadDetails = null;
 
