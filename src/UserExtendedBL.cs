@@ -285,8 +285,8 @@ namespace LORVETRO.UserBL
                 }
                 else
                 {
-                    // A conversion failure is caught and ignored. In that case iProductsAllowed1
-                    // stays 0 and no product error is added for this step.
+                    // A number too large for Int32 makes the conversion throw, and the row is
+                    // reported with the same message as any other value not accepted.
                     try
                     {
 
@@ -311,6 +311,8 @@ namespace LORVETRO.UserBL
                     }
                     catch (Exception ex)
                     {
+                        sbErrorReport.Append("Products Allowed is Invalid | ");
+                        blnValidation = false;
                     }
                 }
             }

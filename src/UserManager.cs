@@ -235,8 +235,8 @@ namespace LORVETRO.UserBL
                 }
                 else
                 {
-                    // If the conversion throws, intProductsAllowed stays 0 and no message is
-                    // added. Later logic then treats the row as having no products.
+                    // A number too large for Int32 makes the conversion throw, and the row is
+                    // reported with the same message as any other value not accepted.
                     try
                     {
                         intProductsAllowed = Convert.ToInt32(strProductsAllowed);
@@ -251,6 +251,8 @@ namespace LORVETRO.UserBL
                     }
                     catch (Exception)
                     {
+                        sbErrorReport.Append("Products Allowed is Invalid | ");
+                        isUserValidated = false;
                     }
                 }
             }
