@@ -51,10 +51,10 @@ namespace LORVETRO.UserBL
 
 
             string strTransactionId = objUser.UserId;
-            // The user id plus a timestamp to the second is used as the transaction id that tags
-            // staged rows, and as the key passed to the Redis call. Two uploads by the same user
-            // within one second would share this value.
-            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmss");
+            // The user id plus a timestamp to the millisecond is used as the transaction id that
+            // tags staged rows, and as the key passed to the Redis call, so two uploads by the same
+            // user within one second keep their rows and error logs apart.
+            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmssfff");
 
             strLiveConnection = GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
             Dictionary<String, String> uploadAdminMappedBranches = objUser.MappedBranches;
@@ -336,7 +336,7 @@ namespace LORVETRO.UserBL
             dtUploadResult.Columns.Add(new DataColumn("ErrorMessage", typeof(String)));
 
             string strTransactionId = objUser.UserId;
-            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmss");
+            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmssfff");
 
             strLiveConnection = GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
             Dictionary<String, String> uploadAdminMappedBranches = objUser.MappedBranches;
