@@ -137,9 +137,14 @@ namespace LORVETRO.UserBL
 
                 // The bulk copy runs outside the try block, so a failure here propagates to the
                 // caller. It is not logged, and the procedure never runs.
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -178,6 +183,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserMappingDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -254,9 +260,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -288,6 +299,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserStatus", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -361,9 +373,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -398,6 +415,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserContactDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -472,9 +490,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -507,6 +530,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadProductsAllowedDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -605,9 +629,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -639,6 +668,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadSecondLevelAuthDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {
@@ -770,9 +800,14 @@ namespace LORVETRO.UserBL
                 objBulkCopyInsertData.BulkCopyTimeout = 0;
                 objBulkCopyInsertData.BatchSize = 5000;
 
-                objBulkCopyInsertData.WriteToServer(dtTempData);
-
-                objBulkCopyInsertData.Close();
+                try
+                {
+                    objBulkCopyInsertData.WriteToServer(dtTempData);
+                }
+                finally
+                {
+                    objBulkCopyInsertData.Close();
+                }
                 objBulkCopyInsertData = null;
 
                 SqlConnection objSqlConnection = null;
@@ -804,6 +839,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserMCTChannelMapping", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

@@ -51,10 +51,10 @@ namespace LORVETRO.UserBL
 
 
             string strTransactionId = objUser.UserId;
-            // The user id plus a timestamp to the second is used as the transaction id that tags
-            // staged rows, and as the key passed to the Redis call. Two uploads by the same user
-            // within one second would share this value.
-            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmss");
+            // The user id plus a timestamp to the millisecond is used as the transaction id that
+            // tags staged rows, and as the key passed to the Redis call, so two uploads by the same
+            // user within one second keep their rows and error logs apart.
+            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmssfff");
 
             strLiveConnection = GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
             Dictionary<String, String> uploadAdminMappedBranches = objUser.MappedBranches;
@@ -89,6 +89,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedData", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objResponse.ResponseStatus = false;
                 }
             }
             else if (strUploadIdentifier.Equals(((int)UploadIdentifiers.BankDetails).ToString()))
@@ -335,7 +336,7 @@ namespace LORVETRO.UserBL
             dtUploadResult.Columns.Add(new DataColumn("ErrorMessage", typeof(String)));
 
             string strTransactionId = objUser.UserId;
-            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmss");
+            String strFileName = strTransactionId + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmssfff");
 
             strLiveConnection = GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
             Dictionary<String, String> uploadAdminMappedBranches = objUser.MappedBranches;
@@ -361,6 +362,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     GenericBL.ErrorLog.WriteLog("User.cs", "SaveUploadedPwdPTNData", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    objResponse.ResponseStatus = false;
                 }
             }
 
@@ -474,10 +476,16 @@ namespace LORVETRO.UserBL
                 sbc.BulkCopyTimeout = 0;//no timeout
                 sbc.BatchSize = 5000;
 
-                sbc.WriteToServer(dtTemp);
                 // The staged rows must be fully written before the procedure runs, because it
-                // reads them by transaction id.
-                sbc.Close();
+                // reads them by transaction id. The bulk copy is closed even if the write fails.
+                try
+                {
+                    sbc.WriteToServer(dtTemp);
+                }
+                finally
+                {
+                    sbc.Close();
+                }
 
                 sbc = null;
 
@@ -521,9 +529,9 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are logged and not rethrown. dsResult then holds whatever was
-                    // filled, possibly nothing.
+                    // Exceptions are logged and rethrown, so the caller reports the upload as failed.
                     GenericBL.ErrorLog.WriteLog("User.cs", "UploadPwdPTNDetails", GenericBL.GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

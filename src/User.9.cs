@@ -30,8 +30,8 @@ namespace LORVETRO.UserBL
         {
             #region Init
 
-            // Stays empty if the procedure or the error-log fetch throws, because the catch below
-            // only logs. Callers cannot tell a failure from a batch with no errors.
+            // Filled by the error-log fetch. If the procedure or the fetch throws, the catch below
+            // logs and rethrows, so the caller reports the failure.
             DataSet paramDSOutput = new DataSet();
             // A single staging table feeds all three bulk copies. Each copy maps only its own
             // columns, so columns meant for another table are ignored rather than rejected. A
@@ -468,8 +468,14 @@ namespace LORVETRO.UserBL
                 // copy itself. Rows go to the server in batches of 5000.
                 dataInsert.BulkCopyTimeout = 0;
                 dataInsert.BatchSize = 5000;
-                dataInsert.WriteToServer(param_dtNewRow);
-                dataInsert.Close();
+                try
+                {
+                    dataInsert.WriteToServer(param_dtNewRow);
+                }
+                finally
+                {
+                    dataInsert.Close();
+                }
                 dataInsert = null;
 
 
@@ -509,8 +515,14 @@ namespace LORVETRO.UserBL
                     dataInsert_DP.BatchSize = 5000;
                     // Writes every staged row. All rows belong to category "100" here because the
                     // category is constant for the batch.
-                    dataInsert_DP.WriteToServer(param_dtNewRow);
-                    dataInsert_DP.Close();
+                    try
+                    {
+                        dataInsert_DP.WriteToServer(param_dtNewRow);
+                    }
+                    finally
+                    {
+                        dataInsert_DP.Close();
+                    }
                     dataInsert_DP = null;
 
                     SqlBulkCopy dataInsert_Bank = new SqlBulkCopy(strWAConnection);
@@ -533,16 +545,21 @@ namespace LORVETRO.UserBL
                     dataInsert_Bank.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductTypeDesc, DBColProductTypeDesc));
                     dataInsert_Bank.BulkCopyTimeout = 0;
                     dataInsert_Bank.BatchSize = 5000;
-                    dataInsert_Bank.WriteToServer(param_dtNewRow);
-                    dataInsert_Bank.Close();
+                    try
+                    {
+                        dataInsert_Bank.WriteToServer(param_dtNewRow);
+                    }
+                    finally
+                    {
+                        dataInsert_Bank.Close();
+                    }
                     dataInsert_Bank = null;
 
                 }
 
                 #endregion
                 // Only the procedure call and the error-log fetch are inside this try block.
-                // Exceptions here are logged and swallowed, and the method still returns
-                // paramDSOutput.
+                // Exceptions here are logged and rethrown to the caller.
                 SqlConnection oSqlConn = null;
 
                 SqlCommand oSqlCmd = null;
@@ -617,6 +634,7 @@ namespace LORVETRO.UserBL
                 catch (Exception ex)
                 {
                     ErrorLog.WriteLog("User.cs", "UploadUserDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+                    throw;
                 }
                 finally
                 {

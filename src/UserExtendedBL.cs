@@ -231,10 +231,10 @@ namespace LORVETRO.UserBL
                     blnValidation = false;
                 }
                 // For Ext, arbitration, branch and sub-broker users, the group must be one of the
-                // uploader's mapped branches. The check runs only when a User Id is present and
-                // MappedBranches is not null. When MappedBranches is null, any Group Id is
-                // accepted.
-                if (strClientId.Length > 0)
+                // uploader's mapped branches. The check runs when a User Id is present or left to
+                // auto-generation, and MappedBranches is not null. When MappedBranches is null,
+                // any Group Id is accepted.
+                if (strClientId.Length > 0 || !validateMobileNo)
                 {
                     if (strUploadCategoryId == (Convert.ToString((int)UserCategories.eBuzzEXTUser)) ||
                         strUploadCategoryId == (Convert.ToString((int)UserCategories.eBuzzARBUSER))
@@ -285,8 +285,8 @@ namespace LORVETRO.UserBL
                 }
                 else
                 {
-                    // A conversion failure is caught and ignored. In that case iProductsAllowed1
-                    // stays 0 and no product error is added for this step.
+                    // A number too large for Int32 makes the conversion throw, and the row is
+                    // reported with the same message as any other value not accepted.
                     try
                     {
 
@@ -311,6 +311,8 @@ namespace LORVETRO.UserBL
                     }
                     catch (Exception ex)
                     {
+                        sbErrorReport.Append("Products Allowed is Invalid | ");
+                        blnValidation = false;
                     }
                 }
             }

@@ -194,10 +194,10 @@ namespace LORVETRO.UserBL
                     sbErrorReport.Append("This category users cannot have group id | ");
                     isUserValidated = false;
                 }
-                // Group Id is matched against the uploader's mapped branches only when a User Id
-                // is given and the category is one of the four listed. A null MappedBranches skips
-                // the match.
-                if (strUserId.Length > 0)
+                // Group Id is matched against the uploader's mapped branches when a User Id is
+                // given or left to auto-generation, and the category is one of the four listed. A
+                // null MappedBranches skips the match.
+                if (strUserId.Length > 0 || !isClientIdAutoGenerationOn)
                 {
                     if (strUploadCatId == Convert.ToString((Int32)AdminUserCategory.Level1) || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.BrokerTrader)
                         || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.CorporateAndRetail) || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.OldATMTrader))
@@ -235,8 +235,8 @@ namespace LORVETRO.UserBL
                 }
                 else
                 {
-                    // If the conversion throws, intProductsAllowed stays 0 and no message is
-                    // added. Later logic then treats the row as having no products.
+                    // A number too large for Int32 makes the conversion throw, and the row is
+                    // reported with the same message as any other value not accepted.
                     try
                     {
                         intProductsAllowed = Convert.ToInt32(strProductsAllowed);
@@ -251,6 +251,8 @@ namespace LORVETRO.UserBL
                     }
                     catch (Exception)
                     {
+                        sbErrorReport.Append("Products Allowed is Invalid | ");
+                        isUserValidated = false;
                     }
                 }
             }

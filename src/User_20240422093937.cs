@@ -156,8 +156,8 @@ namespace LORVETRO.UserBL
             } // Bulk Insert into the Working Area
 
             // The bulk copy sits outside the try block, so a failure while writing to the staging
-            // table propagates to the caller. Only failures in the procedure calls are caught and
-            // logged.
+            // table propagates to the caller. Failures in the procedure calls are logged, then
+            // rethrown.
             if (dtUploadDetails.Rows.Count > 0)
             {
                 // Initialise the SqlBulkCopy
@@ -190,8 +190,14 @@ namespace LORVETRO.UserBL
                 // Rows are sent in batches of 5000. Without an internal transaction, batches
                 // already committed stay in the staging table if a later batch fails.
                 sqlBKWAUploadDetails.BatchSize = 5000;
-                sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
-                sqlBKWAUploadDetails.Close();
+                try
+                {
+                    sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
+                }
+                finally
+                {
+                    sqlBKWAUploadDetails.Close();
+                }
 
                 sqlBKWAUploadDetails = null;
 
@@ -236,10 +242,10 @@ namespace LORVETRO.UserBL
                 }
                 catch (Exception err)
                 {
-                    // The exception is logged and not rethrown. The caller then gets a DataSet
-                    // that is empty or only partly filled, and the rows may already be staged or
-                    // processed.
+                    // The exception is logged and rethrown, so the caller sees the failure; the
+                    // rows may already be staged or processed.
                     ErrorLog.WriteLog(@"User.cs", "UploadBankDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                    throw;
                 }
                 finally
                 {
@@ -409,6 +415,7 @@ namespace LORVETRO.UserBL
                 catch (Exception err)
                 {
                     ErrorLog.WriteLog(@"User.cs", "UploadBranchDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                    throw;
                 }
                 finally
                 {
@@ -550,8 +557,14 @@ namespace LORVETRO.UserBL
                 sqlBKWAUploadDetails.ColumnMappings.Add(new System.Data.SqlClient.SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));                
                 sqlBKWAUploadDetails.BulkCopyTimeout = 0;
                 sqlBKWAUploadDetails.BatchSize = 5000;
-                sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
-                sqlBKWAUploadDetails.Close();
+                try
+                {
+                    sqlBKWAUploadDetails.WriteToServer(dtUploadDetails);
+                }
+                finally
+                {
+                    sqlBKWAUploadDetails.Close();
+                }
 
                 sqlBKWAUploadDetails = null;
 
@@ -586,6 +599,7 @@ namespace LORVETRO.UserBL
                 catch (Exception err)
                 {
                     ErrorLog.WriteLog(@"User.cs", "UploadDPDetails", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                    throw;
                 }
                 finally
                 {
