@@ -297,6 +297,10 @@ namespace LORVETRO.UserBL
                     }
                 }
             }
+            // When no row passed the local checks, no procedure ran and the count is the local
+            // rejects alone.
+            else
+                objResponse.Messages.Add(Convert.ToString(dtUploadResult.Rows.Count));
             // The response always starts with the error-row table. The bank summary comes next
             // when present, then the mapping result, so table positions depend on the upload type.
             dsResult = new DataSet();
@@ -394,6 +398,9 @@ namespace LORVETRO.UserBL
                     }
                 }
             }
+            // As in SaveUploadedData, the count is the local rejects alone when no row was staged.
+            else
+                objResponse.Messages.Add(Convert.ToString(dtUploadResult.Rows.Count));
             dsResult = new DataSet();
             dsResult.Tables.Add(dtUploadResult);
             objResponse.ResponseDataset = dsResult;

@@ -64,6 +64,9 @@ namespace UserBL.Tests
                 Assert.Equal(32, Convert.ToInt32(WebAdmin("SELECT nCategoryId FROM tbl_WAUser WHERE sLoginUserId = 'I6R02'")));
                 Assert.Equal(0L, Convert.ToInt64(WebAdmin("SELECT COUNT(*) FROM tbl_WAUser WHERE sLoginUserId = 'I6R03'")));
                 Assert.Contains("\"UploadType\":\"User\"", StandIn("scheduler/requests").Replace(" ", ""));
+                // A sheet whose every row fails the local checks still reports its error count.
+                Assert.Equal("1", new User().SaveUploadedData("1", Sheet(USER_COLUMNS, Person("I6R04", "BR01", "Email=not-an-email")),
+                    new AdminUser("ADMIN", "HO"), null, "32", false, false).Messages[0]);
             }
             finally
             {
@@ -167,6 +170,8 @@ namespace UserBL.Tests
             DataRow[] arrErrors = objResponse.ResponseDataset.Tables[0].Select("", "ErrorMessage");
             Assert.Equal("Sending Mode can have values between 1 to 7 | ", arrErrors[0]["ErrorMessage"]);
             Assert.Equal("User does not exist | ", arrErrors[1]["ErrorMessage"]);
+            Assert.Equal("1", new User().SaveUploadedPwdPTNData(Sheet(arrColumns, new[] { "Client Id=I6P01", "Group Id=BR01", "Operation Type=1",
+                "Sending Mode=9" }), new AdminUser("ADMIN", "HO"), null).Messages[0]);
             Assert.Equal("3|2", WebAdmin("SELECT CONCAT(r.nOperationType, '|', r.nSendingMode) FROM tbl_WAPwdPTNResetRequest r JOIN tbl_WAUser u ON u.nWAUserId = r.nWAUserId WHERE u.sLoginUserId = 'I6P01'"));
         }
     }
