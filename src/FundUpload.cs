@@ -241,8 +241,14 @@ namespace LORVETRO.UserBL
             // A timeout of 0 means the copy never times out. Rows are sent in batches of 5000.
             copy.BulkCopyTimeout = 0;
             copy.BatchSize = 5000;
-            copy.WriteToServer(dtUploadData);
-            copy.Close();
+            try
+            {
+                copy.WriteToServer(dtUploadData);
+            }
+            finally
+            {
+                copy.Close();
+            }
             copy = null;
             SqlConnection PGConnection = null;
             SqlCommand PGCommand = null;
@@ -379,8 +385,14 @@ namespace LORVETRO.UserBL
             copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
             copy.BulkCopyTimeout = 0;
             copy.BatchSize = 5000;
-            copy.WriteToServer(dtUploadData);
-            copy.Close();
+            try
+            {
+                copy.WriteToServer(dtUploadData);
+            }
+            finally
+            {
+                copy.Close();
+            }
             copy = null;
             SqlConnection PGConnection = null;
             SqlCommand PGCommand = null;
@@ -1186,8 +1198,14 @@ namespace LORVETRO.UserBL
             copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
             copy.BulkCopyTimeout = 0;
             copy.BatchSize = 5000;
-            copy.WriteToServer(dtUploadData);
-            copy.Close();
+            try
+            {
+                copy.WriteToServer(dtUploadData);
+            }
+            finally
+            {
+                copy.Close();
+            }
             copy = null;
             SqlConnection connection = null;
             SqlCommand command = null;
@@ -1343,8 +1361,14 @@ namespace LORVETRO.UserBL
                 copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
                 copy.BulkCopyTimeout = 0;
                 copy.BatchSize = 5000;
-                copy.WriteToServer(dtUploadData);
-                copy.Close();
+                try
+                {
+                    copy.WriteToServer(dtUploadData);
+                }
+                finally
+                {
+                    copy.Close();
+                }
                 copy = null;
 
                 SqlConnection waConnection = null;
