@@ -293,21 +293,25 @@ namespace LORVETRO.UserBL
             // first.
             DataTable dtUploadToOms = dsOmsUploadResponse.Tables[1];
 
-            using (copy = new SqlBulkCopy(strManagerConn))
+            copy = new SqlBulkCopy(strManagerConn);
+            copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTransactionId, DBColTransactionId));
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColGroupId, DBColGroupId));
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductCode, DBColProductCode));
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAmount, DBColAmount));
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+            // Only the manager copy carries the reference number, which comes out of the PG
+            // procedure's result.
+            copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTxnRefNo, DBColTxnRefNo));
+            copy.BulkCopyTimeout = 0;
+            copy.BatchSize = 5000;
+            try
             {
-                copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTransactionId, DBColTransactionId));
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColClientId, DBColClientId));
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColGroupId, DBColGroupId));
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColProductCode, DBColProductCode));
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColAmount, DBColAmount));
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
-                // Only the manager copy carries the reference number, which comes out of the PG
-                // procedure's result.
-                copy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColTxnRefNo, DBColTxnRefNo));
-                copy.BulkCopyTimeout = 0;
-                copy.BatchSize = 5000;
                 copy.WriteToServer(dtUploadToOms);
+            }
+            finally
+            {
                 copy.Close();
             }
             copy = null;

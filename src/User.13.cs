@@ -46,18 +46,25 @@ namespace LORVETRO.UserBL
             string strEnteredBy = dtMappingDealerDetails.Rows[0][DBColEnteredBy].ToString();
             string strTransactionId = dtMappingDealerDetails.Rows[0][DBColTransactionId].ToString();
 
-            using (SqlBulkCopy objbulkcopy = new SqlBulkCopy(strConn))
+            SqlBulkCopy objbulkcopy = new SqlBulkCopy(strConn);
+            objbulkcopy.DestinationTableName = "dbo.tbl_WAUserDealerMappingTemp";
+            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 1));
+            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 2));
+            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 3));
+            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 4));
+            objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 8));
+            objbulkcopy.BulkCopyTimeout = 0;
+            objbulkcopy.BatchSize = 5000;
+            try
             {
-                objbulkcopy.DestinationTableName = "dbo.tbl_WAUserDealerMappingTemp";
-                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(0, 1));
-                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(1, 2));
-                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(2, 3));
-                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(3, 4));
-                objbulkcopy.ColumnMappings.Add(new SqlBulkCopyColumnMapping(4, 8));
-                objbulkcopy.BulkCopyTimeout = 0;
-                objbulkcopy.BatchSize = 5000;
                 objbulkcopy.WriteToServer(dtMappingDealerDetails);//Upload data in temporary data in Table(dbo.tbl_WAUserDealerMappingTemp)
             }
+            finally
+            {
+                objbulkcopy.Close();
+            }
+
+            objbulkcopy = null;
 
             SqlConnection objConn = null;
             SqlCommand objCmd = null;

@@ -268,26 +268,32 @@ namespace LORVETRO.UserBL
             if (dtInsert.Rows.Count > 0)
             {
                 //insert records to temporary server table using Bulk Insert
-                using (SqlBulkCopy objBCP = new SqlBulkCopy(strWAConnection))
+                SqlBulkCopy objBCP = new SqlBulkCopy(strWAConnection);
+                objBCP.DestinationTableName = "dbo.tbl_MUBulkTPACodeMapping";
+
+                //Create required Column Mapping
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSegmentName, DBColSegmentName));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMarketSegmentId, DBColMarketSegmentId));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColInternalCode, DBColInternalCode));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColVendorName, DBColVendorName));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColVendorCode, DBColVendorCode));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColStatus, DBColStatus));
+                objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
+
+                // A timeout of 0 means no timeout, so large uploads are not cut off; rows are sent
+                // in batches of 5000.
+                objBCP.BulkCopyTimeout = 0;
+                objBCP.BatchSize = 5000;
+                try
                 {
-                    objBCP.DestinationTableName = "dbo.tbl_MUBulkTPACodeMapping";
-
-                    //Create required Column Mapping
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSegmentName, DBColSegmentName));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColMarketSegmentId, DBColMarketSegmentId));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColSymbol, DBColSymbol));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColInternalCode, DBColInternalCode));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColVendorName, DBColVendorName));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColVendorCode, DBColVendorCode));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColStatus, DBColStatus));
-                    objBCP.ColumnMappings.Add(new SqlBulkCopyColumnMapping(DBColEnteredBy, DBColEnteredBy));
-
-                    // A timeout of 0 means no timeout, so large uploads are not cut off; rows are sent
-                    // in batches of 5000.
-                    objBCP.BulkCopyTimeout = 0;
-                    objBCP.BatchSize = 5000;
                     objBCP.WriteToServer(dtInsert);
                 }
+                finally
+                {
+                    objBCP.Close();
+                }
+                objBCP = null;
 
                 #region Upload for all Vendors
                 //Execute Upload Stored Procedure
