@@ -140,7 +140,7 @@ namespace UserBL.Tests
         }
 
         [Fact]
-        public void SetUserStatus_TellsTheSSOGatewayOnceForAnSSOUser()
+        public void SetUserStatus_TellsTheSSOGatewayOnceUnderEachClientId()
         {
             string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
             bool bOldSSO = GenericConfigManager.IS_SSO_ENABLED, bOldUpdate = GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN;
@@ -148,10 +148,12 @@ namespace UserBL.Tests
             GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = true;
             try
             {
-                int iU01 = SSOCalls("I8U01");
+                int iU01 = SSOCalls("I8U01"), iU02 = SSOCalls("I8U02");
                 Assert.True(User.SetUserStatus("3", WAUserId("I8U01"), strConn, "I8U01", "G1"));
                 Assert.True(User.SetUserStatus("3", WAUserId("I8U02"), strConn, "I8U02", "G1"));
                 Assert.Equal(iU01 + 1, SSOCalls("I8U01"));
+                // A user without an enabled SSO record is told to the gateway under the client id too.
+                Assert.Equal(iU02 + 1, SSOCalls("I8U02"));
                 Assert.Equal(3, Query(GenericConfigManager.WEBADMIN_CONN_STRING, "SELECT nStatus FROM tbl_WAUser WHERE sLoginUserId = 'I8U02'").Rows[0][0]);
             }
             finally
@@ -161,26 +163,6 @@ namespace UserBL.Tests
             }
             Assert.True(User.SetUserStatus("1", WAUserId("I8U01"), strConn, "I8U01", "G1"));
             Assert.False(User.SetUserStatus("1", "999999", strConn, "NOSUCH", "G1"));
-        }
-
-        [Fact]
-        public void SetUserStatus_OfAUserWithoutSSO_TellsTheGatewayTheClientId()
-        {
-            string strConn = GenericConfigManager.WEBADMIN_CONN_STRING;
-            bool bOldSSO = GenericConfigManager.IS_SSO_ENABLED, bOldUpdate = GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN;
-            GenericConfigManager.IS_SSO_ENABLED = true;
-            GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = true;
-            try
-            {
-                int iU02 = SSOCalls("I8U02");
-                Assert.True(User.SetUserStatus("3", WAUserId("I8U02"), strConn, "I8U02", "G1"));
-                Assert.Equal(iU02 + 1, SSOCalls("I8U02"));
-            }
-            finally
-            {
-                GenericConfigManager.IS_SSO_ENABLED = bOldSSO;
-                GenericConfigManager.IS_SSO_UPDATE_FROM_WEBADMIN = bOldUpdate;
-            }
         }
 
         [Fact]
