@@ -243,8 +243,15 @@ namespace LORVETRO.UserBL
                 DataTable dtManagerStatus = new DataTable();
 
                 strQuery = "Exec stp_GetManagerStatus " + "'" + EscapeSqlText(strManagerIp) + "'";
-                dtManagerStatus = dfFetch.ExecuteTable(strQuery, ref intRetVal, ref strErrMsg, 0);
-                dfFetch.CloseConnection();
+                try
+                {
+                    dtManagerStatus = dfFetch.ExecuteTable(strQuery, ref intRetVal, ref strErrMsg, 0);
+                }
+                finally
+                {
+                    if (dfFetch != null && dfFetch.IsConnected)
+                        dfFetch.CloseConnection();
+                }
 
                 if (intRetVal == 0)
                 {
@@ -324,6 +331,8 @@ namespace LORVETRO.UserBL
                 try
                 {
                     dtFundRequests = dfFetch.ExecuteTable(sQuery, ref iRet, ref sErrMsg, 0);
+                    if (iRet != 0)
+                        throw new Exception(sErrMsg);
                 }
                 finally
                 {
@@ -334,7 +343,8 @@ namespace LORVETRO.UserBL
             }
             catch (Exception err)
             {
-                return dtFundRequests;
+                ErrorLog.WriteLog("clsPGFundAllocation.cs", "GetFundWithdrawalRequests", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, err);
+                throw;
             }
         }
 
