@@ -1,4 +1,4 @@
--- ODIN database: third-party (vendor) codes of scrips (TPA code mapping upload, User.14
+-- ODIN database: third-party (vendor) codes of scrips (TPA code mapping upload, User.OTPAndSSO
 -- UploadTPACodeMapping): the scrips stp_IsValidScrip checks, the staging table, the mapping table
 -- and the upload procedure. nMarketSegmentId is the mapped segment (Common.ConvertToMappedSegmentId).
 

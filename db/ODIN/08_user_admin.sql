@@ -1,4 +1,4 @@
--- ODIN user templates (User.12 GetUserTemplates).
+-- ODIN user templates (User.ChangeRequests GetUserTemplates).
 CREATE TABLE tbl_ODINUserTemplate (
   nTemplateId INT AUTO_INCREMENT PRIMARY KEY,
   sTemplateName VARCHAR(50) NOT NULL,

@@ -29,7 +29,7 @@ CREATE TABLE tbl_WAUploadSummary (
   nTotalOther INT DEFAULT 0
 );
 
--- Staged users (User.9 UploadUserDetails); phone, mobile and email are GenericMethods.Compress bytes.
+-- Staged users (User.UserUpload UploadUserDetails); phone, mobile and email are GenericMethods.Compress bytes.
 CREATE TABLE tbl_WABulkUserDetails (
   nId INT AUTO_INCREMENT PRIMARY KEY,
   sTransactionId VARCHAR(100), sUserId VARCHAR(20), sGroupId VARCHAR(20), cMode CHAR(1), nCategory INT,
@@ -48,7 +48,7 @@ CREATE TABLE tbl_WABulkUserDetails (
   nError INT NOT NULL DEFAULT 0
 );
 
--- Staged DP accounts (extended user upload and the DP upload, User_20240422093937 UploadDPDetails).
+-- Staged DP accounts (extended user upload and the DP upload, User.BankBranchDPUpload UploadDPDetails).
 CREATE TABLE tbl_WABulkUserDPDetails (
   nId INT AUTO_INCREMENT PRIMARY KEY,
   sTransactionId VARCHAR(100), sUserId VARCHAR(20), sGroupId VARCHAR(20), nStatus INT, cMode CHAR(1),

@@ -81,7 +81,7 @@ CREATE TABLE tbl_WAUserStatusTemp (
   nError INT NOT NULL DEFAULT 0
 );
 
--- Copied by ordinal (User_20240422093937 UploadBranchDetails): the column order is the contract.
+-- Copied by ordinal (User.BankBranchDPUpload UploadBranchDetails): the column order is the contract.
 CREATE TABLE tbl_WABulkBranchUpload (
   nIsPhoenix INT, sTransactionId VARCHAR(100), sEnteredBy VARCHAR(20), sBranchId VARCHAR(20), sBranchName VARCHAR(100),
   nGroupAdminId INT, nStatus INT, sAddress VARCHAR(200), sLongitude VARCHAR(30), sLatitude VARCHAR(30), sCity VARCHAR(50),
@@ -291,7 +291,7 @@ BEGIN
   DELETE FROM tbl_WABulkMFAdditionalDetails WHERE sTransactionId = p_TransactionId;
 END$$
 
--- Occupation codes (User.14 GetOccupationMaster / ValidateOccupation); an empty code gives all.
+-- Occupation codes (User.OTPAndSSO GetOccupationMaster / ValidateOccupation); an empty code gives all.
 CREATE PROCEDURE stp_WAGetOccupationMaster(IN p_OccupationCode VARCHAR(10))
 BEGIN
   SELECT sOccupationCode, sOccupationDesc FROM tbl_WAOccupationMaster

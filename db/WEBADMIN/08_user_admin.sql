@@ -1,4 +1,5 @@
--- User administration (User.6/7/11/12/13/14): user lists and export, password requests queued
+-- User administration (User.StatusMappingValidation, ListsAndPasswords, MFUploadAndPasswords,
+-- ChangeRequests, DealersAndBalances, OTPAndSSO): user lists and export, password requests queued
 -- for the mailer, status, XML saves and deletions of bank / DP entries.
 
 ALTER TABLE tbl_WAUser ADD COLUMN IF NOT EXISTS sManagerIP VARCHAR(50);

@@ -1,5 +1,5 @@
 -- Client change requests and their approval.
--- User.12: a client's pending personal/contact and MF guardian/nominee changes
+-- User.ChangeRequests: a client's pending personal/contact and MF guardian/nominee changes
 -- (nRequestStatus 0 pending, 1 accepted, 2 rejected); an accepted change is copied into tbl_WAUser
 -- and tbl_WAUserMFApplicants (05_client.sql).
 -- UserNCTDetails: change requests by type (tbl_WANCTMaster: 1 holding mode, 2 dividend option,
@@ -135,7 +135,7 @@ CREATE TABLE tbl_WANCTUnitHoldings (
 );
 
 DELIMITER $$
--- ---------------------------------------------------------------- User.12
+-- ---------------------------------------------------------------- User.ChangeRequests
 CREATE PROCEDURE stp_WAInsertUpdateModifyPersonalDetails(IN p_UserId VARCHAR(20), IN p_GroupId VARCHAR(20),
   IN p_Occupation VARCHAR(10), IN p_TaxStatus VARCHAR(10), IN p_AddressLine1 VARCHAR(200), IN p_AddressLine2 VARCHAR(200),
   IN p_AddressLine3 VARCHAR(200), IN p_City VARCHAR(40), IN p_State VARCHAR(40), IN p_Country VARCHAR(40),

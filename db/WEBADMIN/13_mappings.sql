@@ -1,8 +1,8 @@
--- Dealer–user mappings (User.13, User.10 upload): the staging table both paths bulk-copy into,
+-- Dealer–user mappings (User.DealersAndBalances, User.DetailUpload upload): the staging table both paths bulk-copy into,
 -- the mapping table, and the procedures that save and read mappings.
 
 -- Staging rows. SaveUserDealerMappings copies by ordinal (source 0..4 → columns 1, 2, 3, 4, 8);
--- the sheet upload (User.10 UploadUserMappingDetails) copies by name.
+-- the sheet upload (User.DetailUpload UploadUserMappingDetails) copies by name.
 CREATE TABLE tbl_WAUserDealerMappingTemp (
   nId INT AUTO_INCREMENT PRIMARY KEY,
   sTransactionId VARCHAR(100),

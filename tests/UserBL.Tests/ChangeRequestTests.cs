@@ -8,7 +8,7 @@ using static UserBL.Tests.TestHost;
 namespace UserBL.Tests
 {
     /// <summary>
-    /// Client change requests and their approval: User.12 (personal/contact and MF guardian/nominee
+    /// Client change requests and their approval: User.ChangeRequests (personal/contact and MF guardian/nominee
     /// changes) and UserNCTDetails (change requests by type). Each test uses its own I9 client.
     /// </summary>
     public class ChangeRequestTests
