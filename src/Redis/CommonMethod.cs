@@ -620,12 +620,12 @@ namespace LORVETRO.UserBL.Redis
                 if (dsResult != null && dsResult.Tables.Count > 0 && dsResult.Tables[0].Rows.Count > 0)
                 {
                     bool bPasswordInTDS = Convert.ToBoolean(dsResult.Tables[0].Rows[0]["bPasswordInTDS"]);
-                    var sODINPassword = (byte[])dsResult.Tables[0].Rows[0]["sODINPassword"];
+                    var byODINPassword = (byte[])dsResult.Tables[0].Rows[0]["sODINPassword"];
                     if (bPasswordInTDS)
-                        sODINTDSPassword = GenericMethods.ConvertODINPwdToBase64(sODINPassword);
+                        sODINTDSPassword = GenericMethods.ConvertODINPwdToBase64(byODINPassword);
                     else
                     {
-                        sODINTDSPassword = Crypto.FTCrypto.UnCompressDataXceedZip(sODINPassword);
+                        sODINTDSPassword = Crypto.FTCrypto.UnCompressDataXceedZip(byODINPassword);
                         if (!string.IsNullOrEmpty(sODINTDSPassword))
                             sODINTDSPassword = GenericMethods.EncryptPasswordToTDES(sODINTDSPassword);
                     }
