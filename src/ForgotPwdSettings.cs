@@ -98,10 +98,10 @@ namespace LORVETRO.UserBL
             GenericResponse objResponse = new GenericResponse();
             objResponse.Messages = new List<string>();
 
-            Database d = null;
-            d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database dbConn = null;
+            dbConn = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
-            objResponse.ResponseDataset = d.ExecuteDataSet("stp_WAGetForgotPwdParamsMaster");
+            objResponse.ResponseDataset = dbConn.ExecuteDataSet("stp_WAGetForgotPwdParamsMaster");
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
@@ -137,10 +137,10 @@ namespace LORVETRO.UserBL
             }
             if (fromDB)
             {
-                Database d = null;
-                d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+                Database dbConn = null;
+                dbConn = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
-                dsCached = d.ExecuteDataSet("stp_WAGetForgotPwdParams");
+                dsCached = dbConn.ExecuteDataSet("stp_WAGetForgotPwdParams");
 
                 // Store the record in the cache
                 HttpContext.Current.Cache.Add("ForgotPwdParams", dsCached, null,
@@ -165,11 +165,11 @@ namespace LORVETRO.UserBL
         public GenericResponse UpdateForgotPwdParams()
         {
             GenericResponse objResponse = new GenericResponse();
-            Database d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database dbConn = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             objResponse.Messages = new List<string>();
 
             string sMsg = string.Empty;
-            int nRowAffected = d.ExecuteNonQuery("stp_WAUpdateForgotPwdParams", _nParameter1, _sDisplayName1, _nParameter2, _sDisplayName2,
+            int nRowAffected = dbConn.ExecuteNonQuery("stp_WAUpdateForgotPwdParams", _nParameter1, _sDisplayName1, _nParameter2, _sDisplayName2,
                 _nParameter3, _sDisplayName3, _sSecretQuStatus, _sDisplayNameSec, _sCaptchaStatus, _sAllowedChar, _sEnteredBy);
             if (nRowAffected > 0)
             {
