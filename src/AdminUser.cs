@@ -783,7 +783,7 @@ namespace LORVETRO.UserBL
         /// This overload looks up the SSO details for the given user instead of using this object's
         /// state. The gateway result is not checked, and the session is deleted either way.
         /// </summary>
-        public GenericResponse LogoutUser(string strWAUserId, string strClientManagerIP, string strUserId, string GroupId)
+        public GenericResponse LogoutUser(string strWAUserId, string strClientManagerIP, string strUserId, string strGroupId)
         {
             GenericResponse objResponse = new GenericResponse();
 
@@ -792,7 +792,7 @@ namespace LORVETRO.UserBL
             Database obAD = DatabaseFactory.CreateDatabase(this.UserInfo.WEBADMINConString, true);
             if (GenericConfigManager.IS_SSO_ENABLED)
             {
-                SSOUser objSSOUser = new SSOUser(strUserId, GroupId);
+                SSOUser objSSOUser = new SSOUser(strUserId, strGroupId);
                 if (objSSOUser.SSOEnabled)
                 {
                     SSOResponse objLogoutResponse = SSO.LogoutInstance(strUserId,
@@ -1496,10 +1496,9 @@ namespace LORVETRO.UserBL
         }
 
         /// <summary>
-        /// Failures are only logged, and nothing is returned. The UserUniqueId parameter shadows the
-        /// inherited property.
+        /// Failures are only logged, and nothing is returned.
         /// </summary>
-        public void LogoutUser(string UserUniqueId, string strClientManagerIP, bool bSkipLogoffToSSO)
+        public void LogoutUser(string strWAUserId, string strClientManagerIP, bool bSkipLogoffToSSO)
         {
             try
             {
@@ -1514,7 +1513,7 @@ namespace LORVETRO.UserBL
                                                                     SSOInstanceId,
                                                                     GenericConfigManager.SSO_HOST_IP_ADDRESS);
                 }
-                obAD.ExecuteNonQuery("stp_WADeleteSession", UserUniqueId, strClientManagerIP, strOCToken);
+                obAD.ExecuteNonQuery("stp_WADeleteSession", strWAUserId, strClientManagerIP, strOCToken);
         }
             catch (Exception exLogOut)
             {
