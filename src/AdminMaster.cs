@@ -69,11 +69,10 @@ namespace LORVETRO.UserBL
 			DataSet result = null;
 			try
 			{
-				string text = "stp_ODINGetScripMasterForCollatral";
 				Database database = DatabaseFactory.CreateDatabase(GenericConfigManager.ODIN_CONN_STRING, true);
 				// There is no inner catch here; a failed procedure call is logged below and the
 				// method returns null, as in the other two loaders.
-				result = database.ExecuteDataSet(text, new object[]
+				result = database.ExecuteDataSet("stp_ODINGetScripMasterForCollatral", new object[]
 				{
 					null,
 					"",

@@ -1093,7 +1093,7 @@ namespace LORVETRO.UserBL
 
                     if (!string.IsNullOrEmpty(strTranReqID.Trim()))
                     {
-                        string strRMSLPQueuStatus = WriteRMSQSQueueMarginReport(strUserId,
+                        strRetVal = WriteRMSQSQueueMarginReport(strUserId,
                                                                   strGroupId,
                                                                   strDealerCode,
                                                                   strGroupCode,
@@ -1104,7 +1104,6 @@ namespace LORVETRO.UserBL
                                                                   strManagerVersion,
                                                                   intReportType,
                                                                   intMarketSegmentId);
-                        strRetVal = strRMSLPQueuStatus;
 
                     }
                 }

@@ -36,8 +36,7 @@ namespace LORVETRO.UserBL.Redis
 
                     if (bFillMPIN)
                     {
-                        MPINData obj2FAMPIN = FillMPINFromDataRow(dr);
-                        objUserData.MPIN = obj2FAMPIN;
+                        objUserData.MPIN = FillMPINFromDataRow(dr);
                     }
                     objUserData.TemplateId = dr["sTemplateId"] != DBNull.Value ? Convert.ToString(dr["sTemplateId"]) : string.Empty;
                     objUserData.Col178 = dr["sODINPassword"] != DBNull.Value ? GenericMethods.ConvertODINPwdToBase64((byte[])dr["sODINPassword"]) : string.Empty;
