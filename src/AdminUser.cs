@@ -688,8 +688,8 @@ namespace LORVETRO.UserBL
                     // with an empty piece from a trailing "|". The exception is not caught here.
                     sACLObjects = sPage.Split("=".ToCharArray());
 
-                    page = sACLObjects[0].ToString();
-                    acl = sACLObjects[1].ToString();
+                    page = sACLObjects[0];
+                    acl = sACLObjects[1];
 
                     // The UserCategory entry must carry the user's own Category. Category must
                     // therefore be set before this method runs, and both callers assign it first.
@@ -1158,17 +1158,17 @@ namespace LORVETRO.UserBL
 
                 byMessageFixLength = System.Text.Encoding.ASCII.GetBytes(sMessageFixLength);
                 byUserIdFixLength = System.Text.Encoding.ASCII.GetBytes(sUserIdFixLength);
-                bySeqNetFixLength = System.BitConverter.GetBytes(Convert.ToInt32(iSeqNetFixLength));
+                bySeqNetFixLength = System.BitConverter.GetBytes(iSeqNetFixLength);
                 byAlgorithmIdFixLength = System.Text.Encoding.ASCII.GetBytes(sAlgorithmIdFixLength);
                 byHashMacFixLength = System.Text.Encoding.ASCII.GetBytes(sHashMacFixLength);
                 // BitConverter.GetBytes on an Int32 always yields 4 bytes, whatever width the
                 // comments above give. The copy below therefore writes 4 bytes even where the
                 // pointer then moves by 2, and the next copy overwrites the overlap.
-                byMessageSizeFixLength = System.BitConverter.GetBytes(Convert.ToInt32(iMessageSizeFixLength));
-                byMarketSegmentIdFixLength = System.BitConverter.GetBytes(Convert.ToInt32(intMarketSegmentId));
+                byMessageSizeFixLength = System.BitConverter.GetBytes(iMessageSizeFixLength);
+                byMarketSegmentIdFixLength = System.BitConverter.GetBytes(intMarketSegmentId);
                 byDealerCodeFixLength = System.Text.Encoding.ASCII.GetBytes(strDealerCode);
-                byReportTypeFixLength = System.BitConverter.GetBytes(Convert.ToInt32(iReportTypeFixLength));
-                byHashMacAlgoFixLength = System.BitConverter.GetBytes(Convert.ToInt32(iHashMacAlgoFixLength));
+                byReportTypeFixLength = System.BitConverter.GetBytes(iReportTypeFixLength);
+                byHashMacAlgoFixLength = System.BitConverter.GetBytes(iHashMacAlgoFixLength);
 
                 // The frame is fixed at 38 bytes, the same value written into the message-size
                 // field. Each block is copied at iCurrentPtr, and the pointer then advances by the
