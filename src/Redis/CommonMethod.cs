@@ -248,11 +248,11 @@ namespace LORVETRO.UserBL.Redis
         /// </summary>
         /// <param name="strUserId">UserId</param>
         /// <param name="strGroupId">GroupId</param>
-        /// <param name="intPorductCode">ProductCode</param>
+        /// <param name="intProductCode">ProductCode</param>
         /// <param name="bFetchMPINDetails">MPIN Fetching Status</param>
         /// <param name="funcGetSITemplateObject">Template Object Manager Function</param>
         /// <returns>UserRedisData Details</returns>
-        public static async Task<UserRedisData> GetUserRedisDataForLogin(string strUserId, string strGroupId, int intPorductCode, bool bFetchMPINDetails, Func<string, SITemplate> funcGetSITemplateObject)
+        public static async Task<UserRedisData> GetUserRedisDataForLogin(string strUserId, string strGroupId, int intProductCode, bool bFetchMPINDetails, Func<string, SITemplate> funcGetSITemplateObject)
         {
             UserRedisData objUserRedisData = new UserRedisData();
             bool bFetchWaveBannedScripDts = false;
@@ -297,7 +297,7 @@ namespace LORVETRO.UserBL.Redis
                         , new object[] { strUserId
                         , strGroupId
                         , ConfigManager.CONST_SECONDLEVEL_AUTH_STATUS
-                        , intPorductCode
+                        , intProductCode
                         , bFetchMPINDetails
                         , bFetchWaveBannedScripDts
                         , ConfigManager.XPLAZA_ACTIVE_STATUS
