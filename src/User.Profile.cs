@@ -597,13 +597,13 @@ namespace LORVETRO.UserBL
             DataTable dtData = new DataTable();
             try
             {
-                Database odinClientDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING);
+                Database dbWebadmin = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING);
                 // The procedure returns several result sets in a fixed order. 0 is the user row, 1
                 // the applicants, 2 and 3 the DP list and its holders, 4 bank accounts, 5 ODIN
                 // database details, 6 MF exchange codes, 7 additional MF details. Each block below
                 // is guarded by the table count, so a shorter result only skips the later
                 // sections.
-                DataSet dsUserDetails = odinClientDb.ExecuteDataSet("stp_WAGetUser", _strClientId.Trim(), _strGroupId.Trim());
+                DataSet dsUserDetails = dbWebadmin.ExecuteDataSet("stp_WAGetUser", _strClientId.Trim(), _strGroupId.Trim());
 
                 int iTotCount = dsUserDetails.Tables.Count;
 
@@ -1327,13 +1327,13 @@ namespace LORVETRO.UserBL
             // Update ODIN DB
             if (bOdinUser && !string.IsNullOrEmpty(UserInfo.OMConString))
             {
-                Database dbWebadmin1 = DatabaseFactory.CreateDatabase(UserInfo.OMConString);
+                Database dbOdin = DatabaseFactory.CreateDatabase(UserInfo.OMConString);
 
                 try
                 {
                     // A failure in the ODIN update is swallowed, so it never changes the response
                     // of the main save.
-                    dbWebadmin1.ExecuteNonQuery("stp_ODINUpdateUserDetails", strUserDetailsXML);
+                    dbOdin.ExecuteNonQuery("stp_ODINUpdateUserDetails", strUserDetailsXML);
                 }
                 catch (Exception ex)
                 {
