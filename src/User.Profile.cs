@@ -799,8 +799,8 @@ namespace LORVETRO.UserBL
             {
                 RiskProfile = "Not Available";
             }
-            var RiskUpdatedDateTime = drColl[0][DBColRiskdatetime].ToString();
-            if (!string.IsNullOrEmpty(RiskUpdatedDateTime))
+            var strRiskUpdatedDateTime = drColl[0][DBColRiskdatetime].ToString();
+            if (!string.IsNullOrEmpty(strRiskUpdatedDateTime))
             {
                 RiskUpdateddatetime = drColl[0][DBColRiskdatetime].ToString();
             }
