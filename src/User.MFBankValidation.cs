@@ -267,27 +267,27 @@ namespace LORVETRO.UserBL
                         // first holder when the tax status is "I".
                         if (blfranklinMFPurchaseOldValidateStatus && TaxStatusType.Trim() == "I")
                         {
-                            string TaxRes1 = Convert.ToString(dr[DBColPlaceBirth1]);
-                            string TaxRes2 = Convert.ToString(dr[DBColCountryBirth1]);
-                            string TaxRes3 = Convert.ToString(dr[DBColTaxRes1]);
-                            string TaxRes4 = Convert.ToString(dr[DBColTaxResID1]);
+                            string placeBirth1 = Convert.ToString(dr[DBColPlaceBirth1]);
+                            string countryBirth1 = Convert.ToString(dr[DBColCountryBirth1]);
+                            string taxRes1 = Convert.ToString(dr[DBColTaxRes1]);
+                            string taxResID1 = Convert.ToString(dr[DBColTaxResID1]);
 
-                            if (string.IsNullOrEmpty(TaxRes1.Trim()))
+                            if (string.IsNullOrEmpty(placeBirth1.Trim()))
                             {
                                 missingfields.Add(CSVColPlaceBirth1);
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
-                            if (string.IsNullOrEmpty(TaxRes2.Trim()))
+                            if (string.IsNullOrEmpty(countryBirth1.Trim()))
                             {
                                 missingfields.Add(CSVColCountryBirth1);
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
-                            if (string.IsNullOrEmpty(TaxRes3.Trim()))
+                            if (string.IsNullOrEmpty(taxRes1.Trim()))
                             {
                                 missingfields.Add(CSVColTaxRes1);
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
-                            if (string.IsNullOrEmpty(TaxRes4.Trim()))
+                            if (string.IsNullOrEmpty(taxResID1.Trim()))
                             {
                                 missingfields.Add(CSVColTaxResID1);
                                 blPurchaseSIPNFOValidateStatus = false;
@@ -297,27 +297,27 @@ namespace LORVETRO.UserBL
                             // fields are also required.
                             if (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS"))
                             {
-                                string TaxResM1 = Convert.ToString(dr[DBColPlaceBirth2]);
-                                string TaxResM2 = Convert.ToString(dr[DBColCountryBirth2]);
-                                string TaxResM3 = Convert.ToString(dr[DBColTaxRes2]);
-                                string TaxResM4 = Convert.ToString(dr[DBColTaxResID2]);
+                                string placeBirth2 = Convert.ToString(dr[DBColPlaceBirth2]);
+                                string countryBirth2 = Convert.ToString(dr[DBColCountryBirth2]);
+                                string taxRes2 = Convert.ToString(dr[DBColTaxRes2]);
+                                string taxResID2 = Convert.ToString(dr[DBColTaxResID2]);
 
-                                if (string.IsNullOrEmpty(TaxResM1.Trim()))
+                                if (string.IsNullOrEmpty(placeBirth2.Trim()))
                                 {
                                     missingfields.Add(CSVColPlaceBirth2);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
-                                if (string.IsNullOrEmpty(TaxResM2.Trim()))
+                                if (string.IsNullOrEmpty(countryBirth2.Trim()))
                                 {
                                     missingfields.Add(CSVColCountryBirth2);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
-                                if (string.IsNullOrEmpty(TaxResM3.Trim()))
+                                if (string.IsNullOrEmpty(taxRes2.Trim()))
                                 {
                                     missingfields.Add(CSVColTaxRes2);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
-                                if (string.IsNullOrEmpty(TaxResM4.Trim()))
+                                if (string.IsNullOrEmpty(taxResID2.Trim()))
                                 {
                                     missingfields.Add(CSVColTaxResID2);
                                     blPurchaseSIPNFOValidateStatus = false;
@@ -326,31 +326,31 @@ namespace LORVETRO.UserBL
 
                             if (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS"))
                             {
-                                string TaxResM1 = Convert.ToString(dr[DBColPlaceBirth3]);
-                                string TaxResM2 = Convert.ToString(dr[DBColCountryBirth3]);
-                                string TaxResM3 = Convert.ToString(dr[DBColTaxRes3]);
-                                string TaxResM4 = Convert.ToString(dr[DBColTaxResID3]);
+                                string placeBirth3 = Convert.ToString(dr[DBColPlaceBirth3]);
+                                string countryBirth3 = Convert.ToString(dr[DBColCountryBirth3]);
+                                string taxRes3 = Convert.ToString(dr[DBColTaxRes3]);
+                                string taxResID3 = Convert.ToString(dr[DBColTaxResID3]);
 
                                 // Third-holder tax fields are required only when a third applicant
                                 // first name is present.
                                 if (!string.IsNullOrEmpty(MFThirdApplicant.ApplicantFirstName))
                                 {
-                                    if (string.IsNullOrEmpty(TaxResM1.Trim()))
+                                    if (string.IsNullOrEmpty(placeBirth3.Trim()))
                                     {
                                         missingfields.Add(CSVColPlaceBirth3);
                                         blPurchaseSIPNFOValidateStatus = false;
                                     }
-                                    if (string.IsNullOrEmpty(TaxResM2.Trim()))
+                                    if (string.IsNullOrEmpty(countryBirth3.Trim()))
                                     {
                                         missingfields.Add(CSVColCountryBirth3);
                                         blPurchaseSIPNFOValidateStatus = false;
                                     }
-                                    if (string.IsNullOrEmpty(TaxResM3.Trim()))
+                                    if (string.IsNullOrEmpty(taxRes3.Trim()))
                                     {
                                         missingfields.Add(CSVColTaxRes3);
                                         blPurchaseSIPNFOValidateStatus = false;
                                     }
-                                    if (string.IsNullOrEmpty(TaxResM4.Trim()))
+                                    if (string.IsNullOrEmpty(taxResID3.Trim()))
                                     {
                                         missingfields.Add(CSVColTaxResID3);
                                         blPurchaseSIPNFOValidateStatus = false;
