@@ -459,24 +459,24 @@ namespace LORVETRO.UserBL
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
                             }
-                            string finStatus4 = Convert.ToString(dr[DBColFinStatusG]);
-                            string netWorth4 = Convert.ToString(dr[DBColNetWorthG]);
-                            string PEP4 = Convert.ToString(dr[DBColPEPg]);
+                            string finStatusG = Convert.ToString(dr[DBColFinStatusG]);
+                            string netWorthG = Convert.ToString(dr[DBColNetWorthG]);
+                            string PEPG = Convert.ToString(dr[DBColPEPg]);
                             // Guardian financial values are required only when the DOB marks the
                             // investor as a minor.
                             if (GenericMethods.IsMinorUser(strDOB.Trim()))
                             {
-                                if (string.IsNullOrEmpty(finStatus4.Trim()))
+                                if (string.IsNullOrEmpty(finStatusG.Trim()))
                                 {
                                     missingfields.Add(CSVColFinStatusG);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
-                                if (string.IsNullOrEmpty(netWorth4.Trim()))
+                                if (string.IsNullOrEmpty(netWorthG.Trim()))
                                 {
                                     missingfields.Add(CSVColNetWorthG);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
-                                if (string.IsNullOrEmpty(PEP4.Trim()))
+                                if (string.IsNullOrEmpty(PEPG.Trim()))
                                 {
                                     missingfields.Add(CSVColPEPg);
                                     blPurchaseSIPNFOValidateStatus = false;
