@@ -488,32 +488,32 @@ namespace LORVETRO.UserBL
                         // rules apply as above.
                         if (blkarvyMFPurchaseOldValidateStatus)
                         {
-                            string applicant1 = Convert.ToString(dr[DBColNetDateJ1]);
-                            if (string.IsNullOrEmpty(applicant1.Trim()))
+                            string netDateJ1 = Convert.ToString(dr[DBColNetDateJ1]);
+                            if (string.IsNullOrEmpty(netDateJ1.Trim()))
                             {
                                 missingfields.Add(CSVColNetDateJ1);
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
-                            string applicant2 = Convert.ToString(dr[DBColNetDateJ2]);
+                            string netDateJ2 = Convert.ToString(dr[DBColNetDateJ2]);
                             if (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS"))
                             {
-                                if (string.IsNullOrEmpty(applicant2.Trim()))
+                                if (string.IsNullOrEmpty(netDateJ2.Trim()))
                                 {
                                     missingfields.Add(CSVColNetDateJ2);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
                             }
-                            string applicant3 = Convert.ToString(dr[DBColNetDateJ3]);
+                            string netDateJ3 = Convert.ToString(dr[DBColNetDateJ3]);
                             if (!string.IsNullOrEmpty(MFThirdApplicant.ApplicantFirstName) && (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS")))
                             {
-                                if (string.IsNullOrEmpty(applicant3.Trim()))
+                                if (string.IsNullOrEmpty(netDateJ3.Trim()))
                                 {
                                     missingfields.Add(CSVColNetDateJ3);
                                     blPurchaseSIPNFOValidateStatus = false;
                                 }
                             }
-                            string guardian = Convert.ToString(dr[DBColNetDateG]);
-                            if (GenericMethods.IsMinorUser(this.strDOB) && string.IsNullOrEmpty(guardian.Trim()))
+                            string netDateG = Convert.ToString(dr[DBColNetDateG]);
+                            if (GenericMethods.IsMinorUser(this.strDOB) && string.IsNullOrEmpty(netDateG.Trim()))
                             {
                                 missingfields.Add(CSVColNetDateG);
                                 blPurchaseSIPNFOValidateStatus = false;
