@@ -548,21 +548,21 @@ namespace LORVETRO.UserBL
 
                         if (strRTACode.Equals("FRANKLIN") && MFConfigManager.MF_FRANKLIN_OLD == "OFF")
                         {
-                            string second = Convert.ToString(dr[DBColOCCCOD2]);
-                            string third = Convert.ToString(dr[DBColOCCCOD3]);
-                            string guardian = Convert.ToString(dr[DBColOCCCODG]);
+                            string occCode2 = Convert.ToString(dr[DBColOCCCOD2]);
+                            string occCode3 = Convert.ToString(dr[DBColOCCCOD3]);
+                            string occCodeG = Convert.ToString(dr[DBColOCCCODG]);
 
-                            if (string.IsNullOrEmpty(second.Trim()) && (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS")))
+                            if (string.IsNullOrEmpty(occCode2.Trim()) && (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS")))
                             {
                                 missingfields.Add(CSVColOCCCOD2);
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
-                            if (!string.IsNullOrEmpty(MFThirdApplicant.ApplicantFirstName) && string.IsNullOrEmpty(third.Trim()) && (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS")))
+                            if (!string.IsNullOrEmpty(MFThirdApplicant.ApplicantFirstName) && string.IsNullOrEmpty(occCode3.Trim()) && (strMFHoldingMode.Equals("JO") || strMFHoldingMode.Equals("AS")))
                             {
                                 missingfields.Add(CSVColOCCCOD3);
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
-                            if (GenericMethods.IsMinorUser(this.strDOB.Trim()) && string.IsNullOrEmpty(guardian.Trim()))
+                            if (GenericMethods.IsMinorUser(this.strDOB.Trim()) && string.IsNullOrEmpty(occCodeG.Trim()))
                             {
                                 missingfields.Add(CSVColOCCCODG);
                                 blPurchaseSIPNFOValidateStatus = false;
