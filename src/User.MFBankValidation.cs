@@ -524,7 +524,7 @@ namespace LORVETRO.UserBL
                         if (blkarvyMFPurchaseOldValidateStatus)
                         {
                             string forexMCS = Convert.ToString(dr[DBColForexMCS]);
-                            string gamehable = Convert.ToString(dr[DBColGameGable]);
+                            string gameGable = Convert.ToString(dr[DBColGameGable]);
                             string lSMLPA = Convert.ToString(dr[DBColLSMLPA]);
 
                             if (string.IsNullOrEmpty(forexMCS.Trim()))
@@ -533,7 +533,7 @@ namespace LORVETRO.UserBL
                                 blPurchaseSIPNFOValidateStatus = false;
                             }
 
-                            if (string.IsNullOrEmpty(gamehable.Trim()))
+                            if (string.IsNullOrEmpty(gameGable.Trim()))
                             {
                                 missingfields.Add(CSVColGameGable);
                                 blPurchaseSIPNFOValidateStatus = false;
