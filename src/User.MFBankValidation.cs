@@ -911,14 +911,14 @@ namespace LORVETRO.UserBL
         /// Sends the row to the validator for the upload type. Unknown types pass as valid. Failed
         /// rows are copied into dtUploadResult together with the error text.
         /// </summary>
-        private bool ValidateDetails(AdminUser objUser, DataRow drUploadDetails, string strUploadType, Dictionary<int, string> dc = null)
+        private bool ValidateDetails(AdminUser objUser, DataRow drUploadDetails, string strUploadType, Dictionary<int, string> dcProductType = null)
         {
             bool blValidData = true;
             // sUploadType is stored before dispatch so the validators can read it.
             sUploadType = strUploadType;
             if (strUploadType.Equals("2"))
             {
-                blValidData = ValidateBankDetails(objUser, drUploadDetails,dc);
+                blValidData = ValidateBankDetails(objUser, drUploadDetails,dcProductType);
             }
             else if (strUploadType.Equals("3"))
             {
