@@ -932,11 +932,11 @@ namespace LORVETRO.UserBL
             {
                 blValidData = ValidateProductsAllowedDetails(objUser, drUploadDetails);
             }
-            else if (strUploadType.Equals(14.ToString()))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.SecondLevelAuth).ToString()))
             {
                 blValidData = ValidateSecondLevelAuthDetails(objUser, drUploadDetails);
             }
-            else if (strUploadType.Equals(16.ToString()))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.UserMCTMapping).ToString()))
             {
                 blValidData = ValidateUserMCTChannelMappingDetails(objUser, drUploadDetails);
             }
