@@ -141,51 +141,51 @@ namespace LORVETRO.UserBL
             Boolean bStatus = true;
 
             #region Variable Declaration
-            string UserId = Convert.ToString(drUploadDetails[CSVColUserId]);
-            string GroupId = Convert.ToString(drUploadDetails[CSVColGroupId]);
-            string TemplateName = Convert.ToString(drUploadDetails[CSVColMsgCatTemplateName]);
-            string Status = Convert.ToString(drUploadDetails["Status"]);
-            string Action = Convert.ToString(drUploadDetails["Action"]);
-            string Channel = Convert.ToString(drUploadDetails[CSVColChannelName]);
+            string strUserId = Convert.ToString(drUploadDetails[CSVColUserId]);
+            string strGroupId = Convert.ToString(drUploadDetails[CSVColGroupId]);
+            string strTemplateName = Convert.ToString(drUploadDetails[CSVColMsgCatTemplateName]);
+            string strStatus = Convert.ToString(drUploadDetails["Status"]);
+            string strAction = Convert.ToString(drUploadDetails["Action"]);
+            string strChannel = Convert.ToString(drUploadDetails[CSVColChannelName]);
             #endregion Variable Declaration
 
             #region Validations
             // UserId
-            if (UserId.Trim().Length == 0)
+            if (strUserId.Trim().Length == 0)
             {
                 sbErrorReport.Append("User id is not provided | ");
                 bStatus = false;
             }
-            else if (UserId.Length > 10)
+            else if (strUserId.Length > 10)
             {
                 sbErrorReport.Append("User Id cannot be of more than " + 10 + " characters | ");
                 bStatus = false;
             }
-            else if (!GenericMethods.IsAlphaAndNumeric(UserId))
+            else if (!GenericMethods.IsAlphaAndNumeric(strUserId))
             {
                 sbErrorReport.Append("User Id should contain only alphanumeric characters | ");
                 bStatus = false;
             }
 
             // GroupId
-            if (GroupId.Trim().Length == 0)
+            if (strGroupId.Trim().Length == 0)
             {
                 sbErrorReport.Append("Group id is not provided | ");
                 bStatus = false;
             }
-            else if (GroupId.Length > 10)
+            else if (strGroupId.Length > 10)
             {
                 sbErrorReport.Append("Group Id cannot be of more than " + 10 + " characters | ");
                 bStatus = false;
             }
-            else if (!GenericMethods.IsAlphaAndNumeric(GroupId))
+            else if (!GenericMethods.IsAlphaAndNumeric(strGroupId))
             {
                 sbErrorReport.Append("Group Id should contain only alphanumeric characters | ");
                 bStatus = false;
             }
             else if (objUser.MappedBranches != null)
             {
-                if (!objUser.MappedBranches.ContainsKey(GroupId))
+                if (!objUser.MappedBranches.ContainsKey(strGroupId))
                 {
                     sbErrorReport.Append("Invalid Group Id | ");
                     bStatus = false;
@@ -193,58 +193,58 @@ namespace LORVETRO.UserBL
             }
 
             // TemplateName
-            if (TemplateName.Trim().Length == 0)
+            if (strTemplateName.Trim().Length == 0)
             {
                 sbErrorReport.Append("Message Category Template Name is not provided | ");
                 bStatus = false;
             }
-            else if (TemplateName.Length > 20)
+            else if (strTemplateName.Length > 20)
             {
                 sbErrorReport.Append("Message Category Template Name cannot be of more than " + 20 + " characters | ");
                 bStatus = false;
             }
-            else if (!GenericMethods.IsAlphaAndNumericWithUnderScroll(TemplateName))
+            else if (!GenericMethods.IsAlphaAndNumericWithUnderScroll(strTemplateName))
             {
                 sbErrorReport.Append("Message Category Template Name contains invalid characters | ");
                 bStatus = false;
             }
 
             // Channel
-            if (Channel.Trim().Length == 0)
+            if (strChannel.Trim().Length == 0)
             {
                 sbErrorReport.Append("Channel Name is not provided | ");
                 bStatus = false;
             }
-            else if (Channel.Length > 20)
+            else if (strChannel.Length > 20)
             {
                 sbErrorReport.Append("Channel Name cannot be of more than " + 20 + " characters | ");
                 bStatus = false;
             }
-            else if (!GenericMethods.IsAlphaAndNumeric(Channel, true))
+            else if (!GenericMethods.IsAlphaAndNumeric(strChannel, true))
             {
                 sbErrorReport.Append("Channel Name contains invalid characters | ");
                 bStatus = false;
             }
 
             // Status
-            if (Status.Trim().Length == 0)
+            if (strStatus.Trim().Length == 0)
             {
                 sbErrorReport.Append("Status is not provided | ");
                 bStatus = false;
             }
-            else if (Status != "0" && Status != "1")
+            else if (strStatus != "0" && strStatus != "1")
             {
                 sbErrorReport.Append("Status is Invalid | ");
                 bStatus = false;
             }
 
             // Action
-            if (Action.Trim().Length == 0)
+            if (strAction.Trim().Length == 0)
             {
                 sbErrorReport.Append("Action is not provided | ");
                 bStatus = false;
             }
-            else if (Action != "0" && Action != "1")
+            else if (strAction != "0" && strAction != "1")
             {
                 sbErrorReport.Append("Action is Invalid | ");
                 bStatus = false;
