@@ -828,8 +828,8 @@ namespace LORVETRO.UserBL
             string token = Convert.ToString(drUploadDetails[CSVColToken]);
             string LoginLevel = Convert.ToString(drUploadDetails[CSVColLoginLevelStatus]);
             string TransLevel = Convert.ToString(drUploadDetails[CSVColTransLevelStatus]);
-            string ApplicationAmount = Convert.ToString(drUploadDetails[CSVColApplicationAllowed]);
-            string Status="";
+            string applicationAllowed = Convert.ToString(drUploadDetails[CSVColApplicationAllowed]);
+            string status="";
             bool statusFlag= false;
             // The Status column is read only when the upload has exactly 8 columns. Uploads
             // without it skip the status rules below entirely, so adding or removing any other
@@ -837,7 +837,7 @@ namespace LORVETRO.UserBL
             if (drUploadDetails.Table.Columns.Count == 8)
             {
                 statusFlag = true;
-                Status = Convert.ToString(drUploadDetails["Status"]);
+                status = Convert.ToString(drUploadDetails["Status"]);
             }
 
             // UserId
@@ -913,19 +913,19 @@ namespace LORVETRO.UserBL
 
 
             // Application Allowed
-            if (ApplicationAmount.Trim().Length == 0)
+            if (applicationAllowed.Trim().Length == 0)
             {
                 sbErrorReport.Append("Application Allowed is not provided | ");
                 bStatus = false;
             }
-            else if (!GenericMethods.IsNumeric(ApplicationAmount))
+            else if (!GenericMethods.IsNumeric(applicationAllowed))
             {
                 sbErrorReport.Append("Application Allowed should be numeric | ");
                 bStatus = false;
             }
             else
             {
-                if (Convert.ToInt32(ApplicationAmount) > 15)
+                if (Convert.ToInt32(applicationAllowed) > 15)
                 {
                     sbErrorReport.Append("Application allowed can not be greater than 15 | ");
                     bStatus = false;
@@ -934,18 +934,18 @@ namespace LORVETRO.UserBL
             // Status
             if (statusFlag)
             {
-                if (Status.Trim() != "1" && Status.Trim() != "2" && Status.Trim() != "3" && Status.Trim() != "")
+                if (status.Trim() != "1" && status.Trim() != "2" && status.Trim() != "3" && status.Trim() != "")
                 {
                     sbErrorReport.Append("Valid values as 1 for Activate, 2 for deactivate and 3 for unlock | ");
                     bStatus = false;
                 }
                 // Status is compared trimmed, as above, so " 1" is refused for vendors 1 and 2 too.
-                if ((Status.Trim() == "1" || Status.Trim() == "2" || Status.Trim() == "3") && (vendor == "1" || vendor == "2"))
+                if ((status.Trim() == "1" || status.Trim() == "2" || status.Trim() == "3") && (vendor == "1" || vendor == "2"))
                 {
                     sbErrorReport.Append("Status field should be blank for 3rd Party Vendors | ");
                     bStatus = false;
                 }
-                if (Status.Trim() == "" && (vendor == "3" || vendor=="4"))
+                if (status.Trim() == "" && (vendor == "3" || vendor=="4"))
                 {
                     // This writes back into the caller's row, so a blank Status for vendor 3 or 4
                     // is stored as "1". It runs after the checks and whatever bStatus says, so a
