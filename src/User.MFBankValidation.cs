@@ -26,7 +26,7 @@ namespace LORVETRO.UserBL
 
             // The IPO/MF order check runs only when the config value is not "NO VALIDATIONS",
             // compared in upper case.
-            if(Convert.ToString(GenericConfigManager.VALIDATE_IPO_MF_ORDERS).ToUpper() != "NO VALIDATIONS")
+            if(GenericConfigManager.VALIDATE_IPO_MF_ORDERS.ToUpper() != "NO VALIDATIONS")
             {
                 // Skipped once bMFIPOOrdersValidationStatus is already set on this user.
                 if(!this.bMFIPOOrdersValidationStatus)
@@ -35,7 +35,7 @@ namespace LORVETRO.UserBL
                     // order. The upper-cased config value is passed on as the validation mode.
                     if (UserId != strEnteredBy)
                     {
-                        objRetVal.ResponseStatus = ValidationforIPOMFordersfromWebAdminDealer(Convert.ToInt32(this.UserUniqueId), Convert.ToString(GenericConfigManager.VALIDATE_IPO_MF_ORDERS).ToUpper());
+                        objRetVal.ResponseStatus = ValidationforIPOMFordersfromWebAdminDealer(Convert.ToInt32(this.UserUniqueId), GenericConfigManager.VALIDATE_IPO_MF_ORDERS.ToUpper());
                         if (!objRetVal.ResponseStatus)
                         {
                             objRetVal.Messages.Add(MsgManager.GetMsgCodeValue("WA373"));

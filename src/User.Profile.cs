@@ -784,7 +784,7 @@ namespace LORVETRO.UserBL
             // market risk changes
             if (drColl[0][DBColScore] != null && Convert.ToString(drColl[0][DBColScore]) != String.Empty && Convert.ToString(drColl[0][DBColScore]) != "")
             {
-                RiskScore = Convert.ToString(drColl[0][DBColScore].ToString());
+                RiskScore = drColl[0][DBColScore].ToString();
             }
             else
             {

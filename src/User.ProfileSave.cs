@@ -128,7 +128,7 @@ namespace LORVETRO.UserBL
             // CreateElementXML calls ToString on it.
             Dictionary<string, string> objNodeVal = new Dictionary<string, string>();
             objNodeVal.Add("ID",strIncrementalId);
-            objNodeVal.Add("Password", System.Convert.ToString(this.Password));
+            objNodeVal.Add("Password", this.Password);
             objNodeVal.Add("CategoryId", System.Convert.ToString(this.Category));
             objNodeVal.Add("RoleId", this.Role);
             objNodeVal.Add("BrokerCode", this.BrokerCode);
@@ -166,7 +166,7 @@ namespace LORVETRO.UserBL
             // Keys taken from CSVCol members must not equal any literal key in this dictionary, or
             // Add throws.
             objNodeVal.Add(CSVColGender,strGender);
-            objNodeVal.Add(CSVColFatherHusbandName.ToString(), strFatherHusbandName);
+            objNodeVal.Add(CSVColFatherHusbandName, strFatherHusbandName);
             objNodeVal.Add("PanNo",strPANNo);
             objNodeVal.Add("Address1",strAddressLine1);
             objNodeVal.Add("Address2",strAddressLine2);
@@ -440,7 +440,7 @@ namespace LORVETRO.UserBL
             foreach (KeyValuePair<string, string> kpElement in dcNodeValuePair)
             {
                 // Each key must be a valid XML element name, or CreateElement throws.
-                xmlNode = xmlDoc.CreateElement(kpElement.Key.ToString());
+                xmlNode = xmlDoc.CreateElement(kpElement.Key);
                 // InnerText escapes the value as element text.
                 xmlNode.InnerText = kpElement.Value.ToString();
                 xmlRoot.AppendChild(xmlNode);

@@ -777,7 +777,7 @@ namespace LORVETRO.UserBL
             }
             // The Y/N check is skipped for empty values so a blank field gets only the "not
             // provided" message.
-            if (sMFAllowed.Length > 0 && sMFAllowed.ToString().ToUpper() != "N" && sMFAllowed.ToString().ToUpper() != "Y")
+            if (sMFAllowed.Length > 0 && sMFAllowed.ToUpper() != "N" && sMFAllowed.ToUpper() != "Y")
             {
                 sbErrorReport.Append("MF Allowed should be Y or N | ");
                 bStatus = false;
@@ -787,7 +787,7 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("IPO Allowed is not provided | ");
                 bStatus = false;
             }
-            if (sIPOAllowed.Length > 0 && sIPOAllowed.ToString().ToUpper() != "N" && sIPOAllowed.ToString().ToUpper() != "Y")
+            if (sIPOAllowed.Length > 0 && sIPOAllowed.ToUpper() != "N" && sIPOAllowed.ToUpper() != "Y")
             {
                 sbErrorReport.Append("IPO Allowed should be Y or N | ");
                 bStatus = false;
@@ -797,14 +797,14 @@ namespace LORVETRO.UserBL
                 sbErrorReport.Append("Bond Allowed is not provided | ");
                 bStatus = false;
             }
-            if (sBondAllowed.Length > 0 && sBondAllowed.ToString().ToUpper() != "N" && sBondAllowed.ToString().ToUpper() != "Y")
+            if (sBondAllowed.Length > 0 && sBondAllowed.ToUpper() != "N" && sBondAllowed.ToUpper() != "Y")
             {
                 sbErrorReport.Append("Bond Allowed should be Y or N | ");
                 bStatus = false;
             }
             // Bond depends on IPO, compared case-insensitively. A blank IPO value is not "N", so
             // this rule stays silent and the missing-value message above reports it instead.
-            if (sBondAllowed.ToString().ToUpper() == "Y" && sIPOAllowed.ToString().ToUpper() == "N")
+            if (sBondAllowed.ToUpper() == "Y" && sIPOAllowed.ToUpper() == "N")
             {
                 sbErrorReport.Append("Bond is allowed only if IPO is allowed | ");
                 bStatus = false;
