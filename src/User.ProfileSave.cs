@@ -327,14 +327,9 @@ namespace LORVETRO.UserBL
         /// <returns></returns>
         private string CreateIPODetailsXml()
         {
-            string strReturn = string.Empty;
-            
             // The IPO element carries only attributes and has no children.
-            strReturn = "<IPO ID=\"" + AttrValue(strIncrementalId) + "\" ApplicationCategory=\"" + AttrValue(strApplicationCategory) +
+            return "<IPO ID=\"" + AttrValue(strIncrementalId) + "\" ApplicationCategory=\"" + AttrValue(strApplicationCategory) +
                 "\" ClientType=\"" + AttrValue(strClientType) + "\"></IPO>";
-           
-
-            return strReturn;
         }
 
         /// <summary>
