@@ -210,8 +210,8 @@ namespace LORVETRO.UserBL
                     // role. Only their extra depository and bank rows tell them apart.
                     if (strSubUploadCatId == "100")
                     {
-                        myrow[DBColCategory] = Convert.ToInt32(32);
-                        myrow[DBColRoleName] = "RETAILS".ToString();
+                        myrow[DBColCategory] = 32;
+                        myrow[DBColRoleName] = "RETAILS";
                     }
                     else
                     {
