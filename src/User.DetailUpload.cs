@@ -749,17 +749,17 @@ namespace LORVETRO.UserBL
                         if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINEP))
                         {
                             dtDataRow[DBColChannelName] = C_S_ONLINE;
-                            dtDataRow[DBColOnlineOption] = 3;
+                            dtDataRow[DBColOnlineOption] = C_V_ONLINEP;
                         }
                         else if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINEB))
                         {
                             dtDataRow[DBColChannelName] = C_S_ONLINE;
-                            dtDataRow[DBColOnlineOption] = 6;
+                            dtDataRow[DBColOnlineOption] = C_V_ONLINEB;
                         }
                         else if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINEPB))
                         {
                             dtDataRow[DBColChannelName] = C_S_ONLINE;
-                            dtDataRow[DBColOnlineOption] = 9;
+                            dtDataRow[DBColOnlineOption] = C_V_ONLINEPB;
                         }
                         else if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINE))
                         {
