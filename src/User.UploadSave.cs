@@ -33,7 +33,7 @@ namespace LORVETRO.UserBL
 
             // Upload "26" reports errors per branch rather than per client, so its result table
             // has branch columns.
-            if (strUploadIdentifier.Equals("26"))
+            if (strUploadIdentifier.Equals(((int)UploadIdentifiers.BranchDetails).ToString()))
             {
                 dtUploadResult = new DataTable();
                 dtUploadResult.Columns.Add(new DataColumn("BranchCode", typeof(String)));
