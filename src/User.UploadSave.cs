@@ -272,8 +272,7 @@ namespace LORVETRO.UserBL
 
                 int log = dtUploadResult.Rows.Count;
 
-                string errorrec = Convert.ToString(errorRecords + log);
-                objResponse.Messages.Add(errorrec);
+                objResponse.Messages.Add(Convert.ToString(errorRecords + log));
 
 
 
@@ -379,8 +378,7 @@ namespace LORVETRO.UserBL
 
                 int log = dtUploadResult.Rows.Count;
 
-                string errorrec = Convert.ToString(errorRecords + log);
-                objResponse.Messages.Add(errorrec);
+                objResponse.Messages.Add(Convert.ToString(errorRecords + log));
 
                 // The "NO USERS FOUND" row is handled the same way as in SaveUploadedData.
                 if (dsResult.Tables[1].Rows.Count > 0)
