@@ -270,9 +270,9 @@ namespace LORVETRO.UserBL
                 if (dsResult.Tables[0].Rows.Count > 0)
                     errorRecords = Convert.ToInt32(dsResult.Tables[0].Rows[0]["ErrorRecords"].ToString());
 
-                int log = dtUploadResult.Rows.Count;
+                int localErrorRecords = dtUploadResult.Rows.Count;
 
-                objResponse.Messages.Add(Convert.ToString(errorRecords + log));
+                objResponse.Messages.Add(Convert.ToString(errorRecords + localErrorRecords));
 
 
 
@@ -376,9 +376,9 @@ namespace LORVETRO.UserBL
                 if (dsResult.Tables[0].Rows.Count > 0)
                     errorRecords = Convert.ToInt32(dsResult.Tables[0].Rows[0]["ErrorRecords"].ToString());
 
-                int log = dtUploadResult.Rows.Count;
+                int localErrorRecords = dtUploadResult.Rows.Count;
 
-                objResponse.Messages.Add(Convert.ToString(errorRecords + log));
+                objResponse.Messages.Add(Convert.ToString(errorRecords + localErrorRecords));
 
                 // The "NO USERS FOUND" row is handled the same way as in SaveUploadedData.
                 if (dsResult.Tables[1].Rows.Count > 0)
