@@ -59,7 +59,7 @@ namespace LORVETRO.UserBL
             strLiveConnection = GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING;
             Dictionary<String, String> uploadAdminMappedBranches = objUser.MappedBranches;
 
-            DataTable dtData0 = null;
+            DataTable dtBankSummary = null;
             DataTable adminUserMappingRes = null;
             if (strUploadIdentifier.Equals(((int)UploadIdentifiers.User).ToString()))
             {
@@ -113,7 +113,7 @@ namespace LORVETRO.UserBL
                 }
                 //added for showing on web ui
                 if (dsResult.Tables.Count > 0)
-                    dtData0 = dsResult.Tables[0].Copy();
+                    dtBankSummary = dsResult.Tables[0].Copy();
                 else
                 {
                     // When the bank upload returned no tables (for example, when no row passed
@@ -133,7 +133,7 @@ namespace LORVETRO.UserBL
                     // An empty second table keeps the shape of two tables, summary and error rows,
                     // that the code below reads from.
                     dsResult.Tables.Add(new DataTable("Table1"));
-                    dtData0 = dsResult.Tables[0].Copy();
+                    dtBankSummary = dsResult.Tables[0].Copy();
                 }
 
             }
@@ -305,8 +305,8 @@ namespace LORVETRO.UserBL
             dsResult = new DataSet();
             dsResult.Tables.Add(dtUploadResult);
             //added extra table for second result on web ui
-            if(dtData0!= null)
-            dsResult.Tables.Add(dtData0);
+            if(dtBankSummary!= null)
+            dsResult.Tables.Add(dtBankSummary);
             // The mapping result is added only for the user mapping upload, after the error table
             // and any summary table.
             if (strUploadIdentifier.Equals(((int)UploadIdentifiers.UserMapping).ToString()) && dsResult != null && adminUserMappingRes != null)
