@@ -23,16 +23,16 @@ namespace LORVETRO.UserBL
             // An empty ODIN category becomes -1, which means no ODIN filter. Any other value must
             // be an integer string, or Convert.ToInt32 throws a FormatException before the query
             // runs.
-            int strType = -1;
+            int iODINCategory = -1;
             if (String.IsNullOrEmpty(strODINCategory))
-                strType = -1;
+                iODINCategory = -1;
             else
-                strType = Convert.ToInt32(strODINCategory);
+                iODINCategory = Convert.ToInt32(strODINCategory);
             // The user list always passes a format type of 0 and an empty product id. Only the
             // notification flag is sent as a byte, 0 or 1.
             DataSet dsResult = oDatabase.ExecuteDataSet("stp_WAGetUserList", nMaxRecords, strLoginId, strGroupId, strClientId,
                                                         strBranchId, strFirstName, strLastName, strCategory, strStatus,
-                                                        strMode, iCriteria, strUserIdXml, strMobileNo, strEmailId, strManagerIp, strFromDate, strToDate, 0, strType, String.Empty, Convert.ToByte(bNotificationSelected));
+                                                        strMode, iCriteria, strUserIdXml, strMobileNo, strEmailId, strManagerIp, strFromDate, strToDate, 0, iODINCategory, String.Empty, Convert.ToByte(bNotificationSelected));
             // A null DataSet is the only case reported as "No Records found!". An empty first
             // table still returns status true, with zero rows.
             if (dsResult != null)
