@@ -382,9 +382,9 @@ namespace LORVETRO.UserBL
                             // yields 0 from FirstOrDefault, the same as a blank one. For example,
                             // if the map holds {4, "EQUITY"}, an upload of "equity" stages 4 and
                             // keeps "equity" as the description.
-                            int strbitMapping = (from p in oPGProductList where p.Value == strProductType.ToUpper() select p.Key).FirstOrDefault();
+                            int iProductTypeBit = (from p in oPGProductList where p.Value == strProductType.ToUpper() select p.Key).FirstOrDefault();
 
-                            myrow[DBColProductType] = strbitMapping;
+                            myrow[DBColProductType] = iProductTypeBit;
                         }
                     }
 
