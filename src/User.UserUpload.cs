@@ -32,7 +32,7 @@ namespace LORVETRO.UserBL
 
             // Filled by the error-log fetch. If the procedure or the fetch throws, the catch below
             // logs and rethrows, so the caller reports the failure.
-            DataSet paramDSOutput = new DataSet();
+            DataSet dsResult = new DataSet();
             // A single staging table feeds all three bulk copies. Each copy maps only its own
             // columns, so columns meant for another table are ignored rather than rejected. A
             // column added here reaches the database only if a mapping is added to the matching
@@ -629,7 +629,7 @@ namespace LORVETRO.UserBL
 
                     oSqlAdapter = new SqlDataAdapter(oSqlCmd);
                     // Fill adds one table for each result set the log procedure returns.
-                    oSqlAdapter.Fill(paramDSOutput);
+                    oSqlAdapter.Fill(dsResult);
                 }
                 catch (Exception ex)
                 {
@@ -651,7 +651,7 @@ namespace LORVETRO.UserBL
                     }
                 }
             }
-            return paramDSOutput;
+            return dsResult;
         }
         #endregion
     }
