@@ -32,7 +32,7 @@ namespace LORVETRO.UserBL
             String strClientId = Convert.ToString(drUploadDetails[CSVColClientId]);
             String strGroupId = Convert.ToString(drUploadDetails[CSVColGroupId]);
             String strOperationType = Convert.ToString(drUploadDetails[CSVColOperationType]);
-            string SendingMode = Convert.ToString(drUploadDetails[CSVColSendingMode]);
+            string strSendingMode = Convert.ToString(drUploadDetails[CSVColSendingMode]);
 
             bool bBroking = true;
             bool bDemat = false;
@@ -126,19 +126,19 @@ namespace LORVETRO.UserBL
             }
             // The sending mode follows the same pattern: a single numeric character, validated
             // before conversion.
-            if (SendingMode.Length == 0)
+            if (strSendingMode.Length == 0)
             {
                 sbErrorReport.Append("Sending Mode is not provided | ");
                 bValid = false;
             }
-            else if (SendingMode.Length > 1)
+            else if (strSendingMode.Length > 1)
             {
                 sbErrorReport.Append("Sending Mode cannot be of more than " + 1 + " characters | ");
                 bValid = false;
             }
             else
             {
-                if (!GenericMethods.IsNumeric(SendingMode))
+                if (!GenericMethods.IsNumeric(strSendingMode))
                 {
                     sbErrorReport.Append("Sending Mode should contain only numeric characters | ");
                     bValid = false;
@@ -147,7 +147,7 @@ namespace LORVETRO.UserBL
                 {
                     // Since a single digit gives 0..9, only 1 to 7 pass. For example, "8" is
                     // rejected.
-                    Int32 iModeType = Convert.ToInt32(SendingMode);
+                    Int32 iModeType = Convert.ToInt32(strSendingMode);
                     if (iModeType < 1 || iModeType > 7)
                     {
                         sbErrorReport.Append("Sending Mode can have values between 1 to 7 | ");
