@@ -115,12 +115,12 @@ namespace LORVETRO.UserBL
             return objResponse;
         }
 
-        public static GenericResponse GetDealerUserMappings(string strConn, string nDealerId, string strIndicator)
+        public static GenericResponse GetDealerUserMappings(string strConn, string strDealerId, string strIndicator)
         {
             GenericResponse objResponse = new GenericResponse();
             Database objdb = DatabaseFactory.CreateDatabase(strConn);
 
-            objResponse.ResponseDataset = objdb.ExecuteDataSet("stp_WAGetDealerUserMappings", nDealerId, strIndicator);
+            objResponse.ResponseDataset = objdb.ExecuteDataSet("stp_WAGetDealerUserMappings", strDealerId, strIndicator);
             if (objResponse.ResponseDataset == null)
                 objResponse.ResponseStatus = false;
             return objResponse;
@@ -529,16 +529,16 @@ namespace LORVETRO.UserBL
         #endregion
 
         #region User Limit
-        public static GenericResponse AllUserLimitUpdate(String nProductCode, string strClientId, string strODINConnString, string strPGConnString)
+        public static GenericResponse AllUserLimitUpdate(String strProductCode, string strClientId, string strODINConnString, string strPGConnString)
         {
             GenericResponse objResults = new GenericResponse();
             objResults.Messages = new List<string>();
 
             Database objODINDatabase = DatabaseFactory.CreateDatabase(strODINConnString);
-            int nODINResult = objODINDatabase.ExecuteNonQuery("stp_PGUpdateAllUserLimit", nProductCode, strClientId);
+            int nODINResult = objODINDatabase.ExecuteNonQuery("stp_PGUpdateAllUserLimit", strProductCode, strClientId);
 
             Database objDatabase = DatabaseFactory.CreateDatabase(strPGConnString);
-            int nResult = objDatabase.ExecuteNonQuery("stp_PGUpdateAllUserLimit", nProductCode, strClientId);
+            int nResult = objDatabase.ExecuteNonQuery("stp_PGUpdateAllUserLimit", strProductCode, strClientId);
             if (nResult == -1)
             {
                 objResults.ResponseStatus = true;

@@ -579,7 +579,7 @@ namespace LORVETRO.UserBL
         }
 
         //SSO Related changes
-        public static bool SetUserSSOStatus(string nWAUserId, string strStatus, string nModifiedByWAUserId)
+        public static bool SetUserSSOStatus(string strWAUserId, string strStatus, string strModifiedByWAUserId)
         {
             bool blnResult = false;
             Database objDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
@@ -587,7 +587,7 @@ namespace LORVETRO.UserBL
 
              // Success means the procedure reported at least one affected row; strStatus must
              // parse as an int or this throws.
-             iTransaction = objDb.ExecuteNonQuery("stp_WAUpdateUserSSOStatus", nWAUserId, Convert.ToInt32(strStatus), nModifiedByWAUserId);
+             iTransaction = objDb.ExecuteNonQuery("stp_WAUpdateUserSSOStatus", strWAUserId, Convert.ToInt32(strStatus), strModifiedByWAUserId);
 
                 if (iTransaction >= 1)
                 {
