@@ -225,19 +225,19 @@ namespace LORVETRO.UserBL
 
         public static String ValidateClientIdAndProductAllowed(String strClientId, String strGroupId, Int32 intProductId, DataTable dtMappedUsers)
         {
-            bool boolClientIdExists = false, boolProductNotAllowed = false, boolUserInactive = false;
+            bool boolClientIdExists = false, boolProductAllowed = false, boolUserInactive = false;
             String strProductAllowed = string.Empty, strUserStatus = string.Empty, strErrorCode = string.Empty;
             DataRow[] rowCheckUser = dtMappedUsers.Select("sLoginUserId ='" + EscapeFilterValue(strClientId) + "' and sLoginGroupId ='" + EscapeFilterValue(strGroupId) + "'");
             if (rowCheckUser.Length != 0 && rowCheckUser != null)
             {
                 boolClientIdExists = true;
                 strProductAllowed = rowCheckUser[0]["nProductAllowed"].ToString();
-                if (Convert.ToBoolean(Convert.ToInt32(strProductAllowed) & intProductId)) boolProductNotAllowed = true;
+                if (Convert.ToBoolean(Convert.ToInt32(strProductAllowed) & intProductId)) boolProductAllowed = true;
                 strUserStatus = rowCheckUser[0][DBColStatus].ToString();
                 if (strUserStatus == ((int)AdminUser.USER_STATUS.DELETE).ToString()) boolUserInactive = true;
             }
             if (!boolClientIdExists) strErrorCode = "-1";
-            else if (!boolProductNotAllowed) strErrorCode = "-2";
+            else if (!boolProductAllowed) strErrorCode = "-2";
             else if (boolUserInactive) strErrorCode = "-3";
             else strErrorCode = "0";
 
