@@ -445,11 +445,11 @@ namespace LORVETRO.UserBL
             GenericResponse objResults = new GenericResponse();
             Database objDb = DatabaseFactory.CreateDatabase(strConnString);
 
-            DataSet rsBalList = objDb.ExecuteDataSet("stp_PGGetLedgerReport", new object[] { strClientId, strGroupId, strTransaction, strCondition,
+            DataSet rsLedgerReport = objDb.ExecuteDataSet("stp_PGGetLedgerReport", new object[] { strClientId, strGroupId, strTransaction, strCondition,
                                                                                             dbAmount, strFromDate, strToDate, nProductCode });
-            if (rsBalList != null)
+            if (rsLedgerReport != null)
             {
-                objResults.ResponseObject = rsBalList;
+                objResults.ResponseObject = rsLedgerReport;
                 objResults.ResponseStatus = true;
             }
             else
@@ -486,7 +486,7 @@ namespace LORVETRO.UserBL
         public static GenericResponse ExportCSVFile(DataTable dtDirectExport, String strFilePath)
         {
             GenericResponse objResults = new GenericResponse();
-            System.IO.StreamWriter sb = null;
+            System.IO.StreamWriter objWriter = null;
             try
             {
                 string strSep = ",";
@@ -495,8 +495,8 @@ namespace LORVETRO.UserBL
                 string strIPO = string.Empty;
                 string strMF = string.Empty;
 
-                sb = System.IO.File.CreateText(strFilePath);
-                sb.WriteLine(CSVColGroupId + strSep + CSVColClientId + strSep + "IPO" + strSep + "MF" + strSep);
+                objWriter = System.IO.File.CreateText(strFilePath);
+                objWriter.WriteLine(CSVColGroupId + strSep + CSVColClientId + strSep + "IPO" + strSep + "MF" + strSep);
 
                 for (int i = 0; i < dtDirectExport.Rows.Count; i++)
                 {
@@ -508,7 +508,7 @@ namespace LORVETRO.UserBL
                     if (strIPO == "0") strIPO = "NA";
                     if (strMF == "0") strMF = "NA";
 
-                    sb.WriteLine(strGroupId + strSep + strClientId + strSep + strIPO + strSep + strMF);
+                    objWriter.WriteLine(strGroupId + strSep + strClientId + strSep + strIPO + strSep + strMF);
                 }
 
                 if (!objResults.ResponseStatus) objResults.Messages.Add(MsgManager.GetMsgCodeValue("IPO13"));
@@ -520,8 +520,8 @@ namespace LORVETRO.UserBL
             }
             finally
             {
-                if (sb != null)
-                    sb.Close();
+                if (objWriter != null)
+                    objWriter.Close();
             }
             return objResults;
         }
