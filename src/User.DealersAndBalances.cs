@@ -575,13 +575,13 @@ namespace LORVETRO.UserBL
 
             DataTable dtProd = dsAllProdStatMaster.Tables[0];
 
-            Dictionary<int, string> _dictAllProducts = new Dictionary<int, string>();
+            Dictionary<int, string> dictAllProducts = new Dictionary<int, string>();
             for (int j = 0; j < dtProd.Rows.Count; j++)
             {
-                if (!_dictAllProducts.ContainsKey(Convert.ToInt32(dtProd.Rows[j]["sProductId"])) && Convert.ToInt32(dtProd.Rows[j]["sProductId"]) > 0)
-                    _dictAllProducts.Add(Convert.ToInt32(dtProd.Rows[j]["sProductId"]), dtProd.Rows[j]["sProductName"].ToString());
+                if (!dictAllProducts.ContainsKey(Convert.ToInt32(dtProd.Rows[j]["sProductId"])) && Convert.ToInt32(dtProd.Rows[j]["sProductId"]) > 0)
+                    dictAllProducts.Add(Convert.ToInt32(dtProd.Rows[j]["sProductId"]), dtProd.Rows[j]["sProductName"].ToString());
             }
-            return _dictAllProducts;
+            return dictAllProducts;
         }
 
         public static void SendActivationLink(string strActGuid, DataTable dtTemplate, string strEmailId, string strMobNo)
@@ -654,7 +654,7 @@ namespace LORVETRO.UserBL
             User oUser = new User();
             try
             {
-                string[] strReceivedName = arrUploadData[3].Split(' ');
+                string[] arrReceivedName = arrUploadData[3].Split(' ');
                 oUser.IncrementalId = "1";
                 oUser.ProductsAllowed = 0;
                 oUser.UserId = "";
@@ -692,9 +692,9 @@ namespace LORVETRO.UserBL
                 oUser.LoginThroughOdin = true;
                 oUser.OdinUser = true;
 
-                oUser.FirstName = strReceivedName[0].Trim().ToUpper();
+                oUser.FirstName = arrReceivedName[0].Trim().ToUpper();
                 // A name of one word has no last name.
-                oUser.LastName = strReceivedName.Length > 1 ? strReceivedName[1].Trim().ToUpper() : string.Empty;
+                oUser.LastName = arrReceivedName.Length > 1 ? arrReceivedName[1].Trim().ToUpper() : string.Empty;
                 oUser.DateOfBirth = "";
                 oUser.Gender = "NA";
                 oUser.FatherHusbandName = string.Empty;
