@@ -196,7 +196,7 @@ namespace LORVETRO.UserBL
         private static String GetMappedBranches(AdminUser objUser)
         {
             StringBuilder strMappedBranches = new StringBuilder();
-            String strGroupidDictionary = string.Empty;
+            String strMappedBranchList = string.Empty;
             Dictionary<string, string> dict = objUser.MappedBranches != null ? objUser.MappedBranches : new Dictionary<string, string>();
             int i = 1;
 
@@ -215,9 +215,9 @@ namespace LORVETRO.UserBL
                 }
                 i++;
             }
-            strGroupidDictionary = strMappedBranches.ToString();
+            strMappedBranchList = strMappedBranches.ToString();
 
-            return strGroupidDictionary;
+            return strMappedBranchList;
         }
         #endregion
 
