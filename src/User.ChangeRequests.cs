@@ -463,16 +463,16 @@ namespace LORVETRO.UserBL
         }
 
         public static GenericResponse CheckAndDeleteBankDetails(string strClientId, string strGroupId, string strBankId, string strProductType, string strAccountNo) {
-            int iRowsAffected = 0;
+            int iResult = 0;
             GenericResponse objResponse = new GenericResponse();
             Database objDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             // The array order is account number before product type, which differs from this
             // method's parameter order. The array must follow the procedure's order.
             object objsResult = objDb.ExecuteScalar("stp_MFCheckAndDeleteBankDetails", new object[] { strClientId, strGroupId, strBankId, strAccountNo, strProductType });
-            iRowsAffected = Convert.ToInt32(objsResult);
+            iResult = Convert.ToInt32(objsResult);
             // ResponseStatus is set only when the scalar is 1, and then to false. Any other result
             // leaves it at the GenericResponse default. A null scalar converts to 0.
-            if (iRowsAffected == 1) {
+            if (iResult == 1) {
                 objResponse.ResponseStatus = false;
             }
             return objResponse;
