@@ -470,10 +470,10 @@ namespace LORVETRO.UserBL
             if (strSegmentId.Length > 0 && strCode.Length > 0 && strSymbol.Length > 0)
             {
                 Database objDb = DatabaseFactory.CreateDatabase(strBhavCopyDBConnStr, true);
-                object obj = objDb.ExecuteScalar("stp_IsValidScrip", Common.ConvertToMappedSegmentId(strSegmentId), strCode, strSymbol.ToUpper());
+                object objResult = objDb.ExecuteScalar("stp_IsValidScrip", Common.ConvertToMappedSegmentId(strSegmentId), strCode, strSymbol.ToUpper());
                 // A null or DBNull result converts to an empty string, which counts as a valid
                 // scrip; only "0" is invalid.
-                if (Convert.ToString(obj) == "0") blnValidScrip = false;
+                if (Convert.ToString(objResult) == "0") blnValidScrip = false;
                 else blnValidScrip = true;
             }
 
@@ -850,10 +850,10 @@ namespace LORVETRO.UserBL
                 }
 
                 bool bAllowed = false;
-                int nFlag = 0;
-                nFlag = objUserDetails.ProductsAllowed;
+                int nProductsAllowed = 0;
+                nProductsAllowed = objUserDetails.ProductsAllowed;
                 // Bit 2 of ProductsAllowed must be set for the user to place MF orders.
-                bAllowed = ((nFlag & 2) == 2) ? true : false;
+                bAllowed = ((nProductsAllowed & 2) == 2) ? true : false;
 
                 if (!bAllowed)
                 {
@@ -911,12 +911,12 @@ namespace LORVETRO.UserBL
                     objresponse.Messages.Add("No Records found!");
                 }
             }
-            catch (Exception exX)
+            catch (Exception ex)
             {
                 objresponse.ResponseStatus = false;
                 objresponse.ResponseStatus = false;
                 objresponse.Messages.Add("Error occured while fetching the details.");
-                ErrorLog.WriteLog("User.cs", "GetFundTransferReportDtls", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, exX);
+                ErrorLog.WriteLog("User.cs", "GetFundTransferReportDtls", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
             }
             return objresponse;
         }
