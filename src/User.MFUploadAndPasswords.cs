@@ -96,9 +96,9 @@ namespace LORVETRO.UserBL
             dt.Columns.Add(new DataColumn(DBColJH1DOB, typeof(string)));
             dt.Columns.Add(new DataColumn(DBColJH2DOB, typeof(string)));
             dt.Columns.Add(new DataColumn(DBColEnteredBy, typeof(string)));
-            for (int i = dtDetails.Rows.Count, j = 0; j < i; j++)
+            for (int iRowCount = dtDetails.Rows.Count, iIndex = 0; iIndex < iRowCount; iIndex++)
             {
-                drRow = dtDetails.Rows[j];
+                drRow = dtDetails.Rows[iIndex];
 
                 // Only rows that pass ValidateDetails reach the staging table. Rejected rows are
                 // never sent to the server, so they cannot show up in the error log read below.
