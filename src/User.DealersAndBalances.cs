@@ -852,9 +852,9 @@ namespace LORVETRO.UserBL
                 string strActGuid = oUser.ActivationGUID;
                 String strEmailId = GenericMethods.UnCompress(oUser.EMailId);
                 String strMobNo = GenericMethods.UnCompress(oUser.MobileNo);
-                String strID = Convert.ToString(oUser.NewUserRegistrationId);
+                String strID = oUser.NewUserRegistrationId;
                 if (string.IsNullOrEmpty(strID))//adding client id value if NewUserRegistration id is not provided.
-                    strID = Convert.ToString(oUser.UserId);
+                    strID = oUser.UserId;
 
                 DataTable dtTemplate = null;
                 if (ConfigManager.VTS_ACTIVATION == "ON" & bSendActivationLink)//Activation flow as per requirement

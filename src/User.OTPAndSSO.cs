@@ -562,7 +562,7 @@ namespace LORVETRO.UserBL
                     // product-specific row ahead of the "0" row for most codes, so the common
                     // default is used only when no product default exists.
                     objUserBank = this.BankDetails.Where(x => ((x.ProductType == strProduct && x.IsDefault == true)
-                                                            || (Convert.ToString(x.ProductType) == "0" && x.IsDefault == true))
+                                                            || (x.ProductType == "0" && x.IsDefault == true))
                                                             ).OrderByDescending(x => x.ProductType).FirstOrDefault();
                 }
             }
@@ -700,18 +700,18 @@ namespace LORVETRO.UserBL
                     sCountryName = Convert.ToString(objresponse.ResponseDataset.Tables[0].Rows[0][0]);
 
                 StringBuilder objDetails = new StringBuilder();
-                objDetails.Append("UserId=" + HttpUtility.UrlEncode(Convert.ToString(objUser.NewUserRegistrationId)) + "&");
-                objDetails.Append("FirstName=" + HttpUtility.UrlEncode(Convert.ToString(objUser.FirstName)) + "&");
-                objDetails.Append("LastName=" + HttpUtility.UrlEncode(Convert.ToString(objUser.LastName)) + "&");
+                objDetails.Append("UserId=" + HttpUtility.UrlEncode(objUser.NewUserRegistrationId) + "&");
+                objDetails.Append("FirstName=" + HttpUtility.UrlEncode(objUser.FirstName) + "&");
+                objDetails.Append("LastName=" + HttpUtility.UrlEncode(objUser.LastName) + "&");
                 // Email and mobile are stored compressed and are uncompressed here. Values are
                 // URL-encoded, so a value containing "&" or "=" stays one field.
                 objDetails.Append("EmailId=" + HttpUtility.UrlEncode(GenericMethods.UnCompress(objUser.EMailId)) + "&");
                 objDetails.Append("MobileNo=" + HttpUtility.UrlEncode(GenericMethods.UnCompress(objUser.MobileNo)) + "&");
                 objDetails.Append("Country=" + HttpUtility.UrlEncode(sCountryName) + "&");
-                objDetails.Append("State=" + HttpUtility.UrlEncode(Convert.ToString(objUser.State)) + "&");
-                objDetails.Append("City=" + HttpUtility.UrlEncode(Convert.ToString(objUser.City)));
+                objDetails.Append("State=" + HttpUtility.UrlEncode(objUser.State) + "&");
+                objDetails.Append("City=" + HttpUtility.UrlEncode(objUser.City));
                 string sParameters = objDetails.ToString();
-                byte[] output = System.Text.Encoding.UTF8.GetBytes(sParameters.ToString());
+                byte[] output = System.Text.Encoding.UTF8.GetBytes(sParameters);
                 objVTSRequest.ContentLength = output.Length;
                 objVTSRequest.AllowAutoRedirect = true;
 
@@ -762,7 +762,7 @@ namespace LORVETRO.UserBL
             
                 // Saves the ODIN details for the newly registered user, with the VTS manager IP
                 // and the "VTS" tag.
-                objresponse.ResponseDataset = objDb.ExecuteDataSet("stp_WASaveUserODINDetailsForVTS", NewUserRegistrationId, GroupId, Convert.ToString(ConfigManager.VTS_MANAGER_IP), "VTS");
+                objresponse.ResponseDataset = objDb.ExecuteDataSet("stp_WASaveUserODINDetailsForVTS", NewUserRegistrationId, GroupId, ConfigManager.VTS_MANAGER_IP, "VTS");
     
                 if (objresponse.ResponseDataset != null)
                     objresponse.ResponseStatus = true;
