@@ -680,7 +680,7 @@ namespace LORVETRO.UserBL
                 else if (strOpcode == "2" && strSuccess != "1")
                 {
                     oUser.Mode = "M";
-                    oUser.Status = 1;//User is Active
+                    oUser.Status = (int)AdminUser.USER_STATUS.ACTIVE;//User is Active
                     oUser.NewUserRegistrationId = "";
                     oUser.UserId = arrUploadData[1].Trim().ToUpper();
                 }
