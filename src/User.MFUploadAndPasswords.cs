@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
 using GenConfig = LORVETRO.GenericBL.GenericConfigManager;
-using System.Linq;
 using Newtonsoft.Json;
 using System.Web;
 using Newtonsoft.Json.Linq;
