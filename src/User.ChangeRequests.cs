@@ -468,8 +468,7 @@ namespace LORVETRO.UserBL
             Database objDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             // The array order is account number before product type, which differs from this
             // method's parameter order. The array must follow the procedure's order.
-            object objsResult = objDb.ExecuteScalar("stp_MFCheckAndDeleteBankDetails", new object[] { strClientId, strGroupId, strBankId, strAccountNo, strProductType });
-            iResult = Convert.ToInt32(objsResult);
+            iResult = Convert.ToInt32(objDb.ExecuteScalar("stp_MFCheckAndDeleteBankDetails", new object[] { strClientId, strGroupId, strBankId, strAccountNo, strProductType }));
             // ResponseStatus is set only when the scalar is 1, and then to false. Any other result
             // leaves it at the GenericResponse default. A null scalar converts to 0.
             if (iResult == 1) {
@@ -483,8 +482,7 @@ namespace LORVETRO.UserBL
             int int_Result = 0;
             GenericResponse objResponse = new GenericResponse();
             Database objDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            object objsResult = objDb.ExecuteScalar("stp_WACheckUserIdAvailability", strUserId);
-            int_Result = Convert.ToInt32(objsResult);
+            int_Result = Convert.ToInt32(objDb.ExecuteScalar("stp_WACheckUserIdAvailability", strUserId));
             // A result of 1 means the identifier is free, so true here means available and not
             // that it exists.
             if (int_Result == 1)
@@ -505,8 +503,7 @@ namespace LORVETRO.UserBL
             int int_Result = 0;
             GenericResponse objResponse = new GenericResponse();
             Database objDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            object objsResult = objDb.ExecuteScalar("stp_WACheckNewUserRegsIdAvailability", strUserId);
-            int_Result = Convert.ToInt32(objsResult);
+            int_Result = Convert.ToInt32(objDb.ExecuteScalar("stp_WACheckNewUserRegsIdAvailability", strUserId));
             // This follows the same rule as CheckUserIdAvailability: 1 means available. The check
             // runs against new registration identifiers.
             if (int_Result == 1)
@@ -527,8 +524,7 @@ namespace LORVETRO.UserBL
             int int_Result = 0;
             GenericResponse objResponse = new GenericResponse();
             Database objDb = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-            object objsResult = objDb.ExecuteScalar("stp_WACheckNewUserMobileNoAvailability", bitMobileNo);
-            int_Result = Convert.ToInt32(objsResult);
+            int_Result = Convert.ToInt32(objDb.ExecuteScalar("stp_WACheckNewUserMobileNoAvailability", bitMobileNo));
             // The mobile number is matched as the same byte-array form in which it is stored, not
             // as text.
             if (int_Result == 1)
