@@ -63,10 +63,10 @@ namespace LORVETRO.UserBL
             GenericResponse objResponse = new GenericResponse();
             objResponse.Messages = new List<string>();
 
-            Database d = null;
-            d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database database = null;
+            database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
-            objResponse.ResponseDataset = d.ExecuteDataSet("stp_WAGetFundTransParamsMaster");
+            objResponse.ResponseDataset = database.ExecuteDataSet("stp_WAGetFundTransParamsMaster");
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
@@ -83,10 +83,10 @@ namespace LORVETRO.UserBL
             GenericResponse objResponse = new GenericResponse();
             objResponse.Messages = new List<string>();
 
-            Database d = null;
-            d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database database = null;
+            database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
-            objResponse.ResponseDataset = d.ExecuteDataSet("stp_WAGetFundTransParams");
+            objResponse.ResponseDataset = database.ExecuteDataSet("stp_WAGetFundTransParams");
             if (objResponse.ResponseDataset == null)
             {
                 objResponse.ResponseStatus = false;
@@ -105,10 +105,10 @@ namespace LORVETRO.UserBL
         public GenericResponse UpdateFundTransParams()
         {
             GenericResponse objResponse = new GenericResponse();
-            Database d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
             objResponse.Messages = new List<string>();
             string sMsg = string.Empty;
-            int nRowAffected = d.ExecuteNonQuery("stp_WAUpdateFundTransParams", _nParameter1, _sDisplayName1, _nParameter2, _sDisplayName2,
+            int nRowAffected = database.ExecuteNonQuery("stp_WAUpdateFundTransParams", _nParameter1, _sDisplayName1, _nParameter2, _sDisplayName2,
                 _sDisclaimer, _sEnteredBy);
             // Zero affected rows counts as a failure. If the procedure runs SET NOCOUNT ON, a
             // successful save also returns -1 and is reported as failed.
@@ -137,14 +137,14 @@ namespace LORVETRO.UserBL
 
             int nRetVal = 0;
             string strRetMsg = string.Empty;
-            Database d = null;
-            d = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
+            Database database = null;
+            database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
             try
             {
                 // A null or non-int scalar makes the cast throw, which ends in the generic failure
                 // message.
-                nRetVal = (int)d.ExecuteScalar("stp_WAValidateDataForOfflineFundTrans", strUserId, strGroupId, GenericMethods.Compress(strEmail), GenericMethods.Compress(strMobile), strPAN);
+                nRetVal = (int)database.ExecuteScalar("stp_WAValidateDataForOfflineFundTrans", strUserId, strGroupId, GenericMethods.Compress(strEmail), GenericMethods.Compress(strMobile), strPAN);
 
                 if (nRetVal == 1)
                 {
