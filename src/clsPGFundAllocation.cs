@@ -94,7 +94,7 @@ namespace LORVETRO.UserBL
                 bytClientRmsNo = Encoding.ASCII.GetBytes(ClientRmsNo);
                 bytGWRmsNo = Encoding.ASCII.GetBytes(GWRmsNo);
                 bytAmount = BitConverter.GetBytes(Amount);
-                bytUtilAmount = BitConverter.GetBytes(Convert.ToDouble(UtilizedAmount));
+                bytUtilAmount = BitConverter.GetBytes(UtilizedAmount);
                 // Any ASCII string field that is still null makes Encoding.ASCII.GetBytes throw;
                 // SendDataToOMS then returns false.
                 bytErrMessage = Encoding.ASCII.GetBytes(strErrMessage);
@@ -128,7 +128,7 @@ namespace LORVETRO.UserBL
                 bytClientRmsNo = Encoding.ASCII.GetBytes(ClientRmsNo);
                 bytGWRmsNo = Encoding.ASCII.GetBytes(GWRmsNo);
                 bytAmount = BitConverter.GetBytes(Amount);
-                bytUtilAmount = BitConverter.GetBytes(Convert.ToDouble(UtilizedAmount));
+                bytUtilAmount = BitConverter.GetBytes(UtilizedAmount);
                 bytErrMessage = Encoding.ASCII.GetBytes(strErrMessage);
                 bytPosMessage = new Byte[443];
                 Buffer.BlockCopy(bytManagerId, 0, bytPosMessage, 0, bytManagerId.Length);
@@ -152,11 +152,11 @@ namespace LORVETRO.UserBL
                 bytDealerId = Encoding.ASCII.GetBytes(DealerId);
                 bytSegment = Encoding.ASCII.GetBytes(GroupId);
                 bytDealerCode = Encoding.ASCII.GetBytes(DealerCode);
-                bytPeriodicity = BitConverter.GetBytes(Convert.ToInt64(Periodicity));
+                bytPeriodicity = BitConverter.GetBytes(Periodicity);
                 bytClientRmsNo = Encoding.ASCII.GetBytes(ClientRmsNo);
                 bytGWRmsNo = Encoding.ASCII.GetBytes(GWRmsNo);
                 bytAmount = BitConverter.GetBytes(Amount);
-                bytUtilAmount = BitConverter.GetBytes(Convert.ToDouble(UtilizedAmount));
+                bytUtilAmount = BitConverter.GetBytes(UtilizedAmount);
                 bytErrMessage = Encoding.ASCII.GetBytes(strErrMessage);
                 bytPosMessage = new Byte[447];
 
@@ -185,7 +185,7 @@ namespace LORVETRO.UserBL
                 bytClientRmsNo = Encoding.ASCII.GetBytes(ClientRmsNo);
                 bytGWRmsNo = Encoding.ASCII.GetBytes(GWRmsNo);
                 bytAmount = BitConverter.GetBytes(Amount);
-                bytUtilAmount = BitConverter.GetBytes(Convert.ToDouble(UtilizedAmount));
+                bytUtilAmount = BitConverter.GetBytes(UtilizedAmount);
                 bytErrMessage = Encoding.ASCII.GetBytes(strErrMessage);
                 bytPosMessage = new Byte[441];
                 Buffer.BlockCopy(bytManagerId, 0, bytPosMessage, 0, bytManagerId.Length);
