@@ -218,8 +218,8 @@ namespace LORVETRO.UserBL
                 string strQPath = PGConfigManager.PG_MSMQ_PATH;
 
                 // Writes the raw byte array to the configured MSMQ path using binary formatting.
-                OrdrEQueuewriter q = new OrdrEQueuewriter(strQPath, MSMQHandler.MessageFormat.Binary);
-                q.WriteMessage(bytPosMessage);
+                OrdrEQueuewriter objQueueWriter = new OrdrEQueuewriter(strQPath, MSMQHandler.MessageFormat.Binary);
+                objQueueWriter.WriteMessage(bytPosMessage);
 
                 return true;
             }
