@@ -232,14 +232,14 @@ namespace LORVETRO.UserBL
         /// <summary>
         /// This function will retrieve the PG Manager Status 
         /// </summary>
-        /// <param name="strPGConnection">PG DB Connection</param>
+        /// <param name="strWAConnection">Web Admin DB Connection</param>
         /// <param name="strManagerIp">Manager Long IP</param>
         /// <returns>string</returns>
-        public string GetManagerStatus(string strPGConnection, string strManagerIp)
+        public string GetManagerStatus(string strWAConnection, string strManagerIp)
         {
             try
             {
-                DataFetcher dfFetch = new DataFetcher(strPGConnection);
+                DataFetcher dfFetch = new DataFetcher(strWAConnection);
                 DataTable dtManagerStatus = new DataTable();
 
                 strQuery = "Exec stp_GetManagerStatus " + "'" + EscapeSqlText(strManagerIp) + "'";
@@ -314,9 +314,9 @@ namespace LORVETRO.UserBL
         /// <param name="nFromDate">From Date</param>
         /// <param name="nToDate">To Date</param>
         /// <param name="strStatus">Status Code</param>
-        /// <param name="bAdminUser">Admin User Flag</param>
+        /// <param name="nAdminUser">Admin User Flag</param>
         /// <returns>DataTable</returns>
-        public DataTable GetFundWithdrawalRequests(string strPGConnection, string strClientId, string strGroupId, long nFromDate, long nToDate, string strStatus, int bAdminUser)
+        public DataTable GetFundWithdrawalRequests(string strPGConnection, string strClientId, string strGroupId, long nFromDate, long nToDate, string strStatus, int nAdminUser)
         {
             DataTable dtFundRequests = new DataTable();
             string sQuery = string.Empty;
@@ -326,7 +326,7 @@ namespace LORVETRO.UserBL
             {
                 DataFetcher dfFetch = new DataFetcher(strPGConnection);
 
-                sQuery = "Exec stp_PGGetFundsWithdrawalRequests '" + EscapeSqlText(strClientId) + "','" + EscapeSqlText(strGroupId) + "'," + nFromDate + "," + nToDate + ",'" + EscapeSqlText(strStatus) + "', " + bAdminUser;
+                sQuery = "Exec stp_PGGetFundsWithdrawalRequests '" + EscapeSqlText(strClientId) + "','" + EscapeSqlText(strGroupId) + "'," + nFromDate + "," + nToDate + ",'" + EscapeSqlText(strStatus) + "', " + nAdminUser;
 
                 try
                 {
