@@ -686,8 +686,8 @@ namespace LORVETRO.UserBL
                     }
                 }
 
-                DataSet ds = GetFundWithdrawConfig().ResponseDataset;
-                if (ds != null && ds.Tables.Count > 0)
+                DataSet dsWithdrawConfig = GetFundWithdrawConfig().ResponseDataset;
+                if (dsWithdrawConfig != null && dsWithdrawConfig.Tables.Count > 0)
                 {
                     SqlConnection ODINConnection = new SqlConnection();
                     SqlCommand ODINCommand = new SqlCommand();
@@ -704,9 +704,9 @@ namespace LORVETRO.UserBL
                     if (bODINUser)
                     {
                         Database database = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-                        Object x = database.ExecuteScalar("stp_GetManagerDealerID", strManagerIP);
-                        if (x != null)
-                            strDealerID = Convert.ToString(x);
+                        Object objDealerId = database.ExecuteScalar("stp_GetManagerDealerID", strManagerIP);
+                        if (objDealerId != null)
+                            strDealerID = Convert.ToString(objDealerId);
                     }
 
                     foreach (DataRow row in dtUploadData.Rows)
@@ -726,7 +726,7 @@ namespace LORVETRO.UserBL
                         // processed.
                         if (PGConfigManager.PRODUCTWISE_FUND_WITHDRAWAL_CUTOFF == "ON")
                         {
-                            DataView dvFilteredData = ds.Tables[0].DefaultView;
+                            DataView dvFilteredData = dsWithdrawConfig.Tables[0].DefaultView;
                             // sProductId is compared as a quoted string, so the id is matched as
                             // text.
                             dvFilteredData.RowFilter = "sProductId in ('" + intProductId.ToString() + "')";
