@@ -476,12 +476,12 @@ namespace LORVETRO.UserBL
             double dAmount = 0;
             try
             {
-                Database PGdatabase = null;
-                PGdatabase = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true);
+                Database database = null;
+                database = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true);
                 // The periodicity ids mapped to this product and manager version are collected
                 // into a comma list. For example, ids 1 and 3 become "1,3," and the trailing comma
                 // is stripped below.
-                var periodicityResponse = PGdatabase.ExecuteDataSet("stp_GetMappedPeriodicity", intProductId, strManagerVersion);
+                var periodicityResponse = database.ExecuteDataSet("stp_GetMappedPeriodicity", intProductId, strManagerVersion);
                 string strPeriodicity = string.Empty;
                 if (periodicityResponse != null)
                 {
@@ -501,13 +501,13 @@ namespace LORVETRO.UserBL
                 // instead.
                 if (intProductId != 7 && intProductId != 8)
                 {
-                    PGdatabase = DatabaseFactory.CreateDatabase(strManagerConn, true);
-                    response = PGdatabase.ExecuteDataSet("stp_RMSBasedFundsViewForAll", strUserId, strGroupId);
+                    database = DatabaseFactory.CreateDatabase(strManagerConn, true);
+                    response = database.ExecuteDataSet("stp_RMSBasedFundsViewForAll", strUserId, strGroupId);
                 }
                 else
                 {
-                    PGdatabase = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true);
-                    response = PGdatabase.ExecuteDataSet("stp_PGGetAvailableProductBalanceForMFIPO", strUserId, strGroupId, intProductId);
+                    database = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING, true);
+                    response = database.ExecuteDataSet("stp_PGGetAvailableProductBalanceForMFIPO", strUserId, strGroupId, intProductId);
                     // For MF/IPO, the rows are filtered on the product id itself rather than on
                     // the periodicity list.
                     strPeriodicity = intProductId.ToString();
