@@ -563,9 +563,9 @@ namespace LORVETRO.UserBL
         /// If reserve block is enabled, Block the given percentage (in the config)
         /// amount from prodcut's available balance
         /// </summary>
-        /// <param name="TradingAvaliableFund"></param>
+        /// <param name="dTradingAvailableFund"></param>
         /// <returns>Generic response type call</returns>
-        private static GenericResponse TradingReserveBlockBalance(double TradingAvaliableFund)
+        private static GenericResponse TradingReserveBlockBalance(double dTradingAvailableFund)
         {
             GenericResponse response = new GenericResponse();
 
@@ -575,7 +575,7 @@ namespace LORVETRO.UserBL
             double dReserveBlockPercentage = 0;
             int iReserveBlockAbsolute = 0;
             double dReserveBlockPercentageWorth = 0;
-            double availableBalance = TradingAvaliableFund;
+            double availableBalance = dTradingAvailableFund;
             if (strReserveBlockPercentage.Length != 0)
             {
                 dReserveBlockPercentage = Convert.ToDouble(strReserveBlockPercentage);
