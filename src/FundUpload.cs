@@ -226,7 +226,7 @@ namespace LORVETRO.UserBL
         private static DataSet UploadODINUserDetails(string strPGConnection, DataTable dtUploadData, string strTransactionId, string strEnteredBy, DataTable dtUploadResult, string strManagerConn)
         {
             DataSet dsUploadStatus = new DataSet();
-            DataSet dsOmsUploadResponse = new DataSet();
+            DataSet dsPGUploadResponse = new DataSet();
 
             // First stage: the rows are staged in the PG database under this batch's transaction
             // id.
@@ -272,7 +272,7 @@ namespace LORVETRO.UserBL
                 PGCommand.Parameters.AddWithValue("@sTransactionId", strTransactionId ?? string.Empty);
                 PGCommand.Parameters.AddWithValue("@sEnteredBy", strEnteredBy ?? string.Empty);
                 PGAdapter = new SqlDataAdapter(PGCommand);
-                PGAdapter.Fill(dsOmsUploadResponse);
+                PGAdapter.Fill(dsPGUploadResponse);
             }
             catch (Exception ex)
             {
@@ -291,7 +291,7 @@ namespace LORVETRO.UserBL
 
             // The manager copy depends on table 1 from the PG call, so the PG procedure must run
             // first.
-            DataTable dtUploadToOms = dsOmsUploadResponse.Tables[1];
+            DataTable dtUploadToOms = dsPGUploadResponse.Tables[1];
 
             copy = new SqlBulkCopy(strManagerConn);
             copy.DestinationTableName = "dbo.tbl_WABulkODINFundUpload";
@@ -348,17 +348,17 @@ namespace LORVETRO.UserBL
 
             // The PG status rows are merged into the manager status only when both calls returned
             // at least one table and at least one status row.
-            if (dsOmsUploadResponse != null && dsOmsUploadResponse.Tables.Count > 0 && dsUploadStatus != null && dsUploadStatus.Tables.Count > 0)
+            if (dsPGUploadResponse != null && dsPGUploadResponse.Tables.Count > 0 && dsUploadStatus != null && dsUploadStatus.Tables.Count > 0)
             {
-                if (dsUploadStatus.Tables[0].Rows.Count > 0 && dsOmsUploadResponse.Tables[0].Rows.Count > 0)
+                if (dsUploadStatus.Tables[0].Rows.Count > 0 && dsPGUploadResponse.Tables[0].Rows.Count > 0)
                 {
-                    if (dsUploadStatus.Tables[0].Rows.Count == 1 && dsOmsUploadResponse.Tables[0].Rows.Count == 1)
+                    if (dsUploadStatus.Tables[0].Rows.Count == 1 && dsPGUploadResponse.Tables[0].Rows.Count == 1)
                     {
-                        dsUploadStatus.Merge(dsOmsUploadResponse.Tables[0]);
+                        dsUploadStatus.Merge(dsPGUploadResponse.Tables[0]);
                     }
                     else
                     {
-                        dsUploadStatus.Merge(dsOmsUploadResponse.Tables[0]);
+                        dsUploadStatus.Merge(dsPGUploadResponse.Tables[0]);
                     }
                 }
             }
