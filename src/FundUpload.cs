@@ -569,8 +569,8 @@ namespace LORVETRO.UserBL
         {
             GenericResponse response = new GenericResponse();
 
-            string strReserveBlockPercentage = ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE.ToString().Trim();
-            string strReserveBlockAbsolute = ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE.ToString().Trim();
+            string strReserveBlockPercentage = ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_PERCENTAGE.Trim();
+            string strReserveBlockAbsolute = ConfigManager.RESERVE_BLOCK_FROM_ALLOCATION_FUND_SETTINGS_ABSOLUTE.Trim();
 
             double dReserveBlockPercentage = 0;
             int iReserveBlockAbsolute = 0;
