@@ -803,8 +803,7 @@ namespace LORVETRO.UserBL
                             strQuery = "Exec stp_GetUniqueID 12";
                             PGCommand.CommandType = CommandType.Text;
                             PGCommand.CommandText = strQuery;
-                            Object objUniqueId = PGCommand.ExecuteScalar();
-                            string strTxnRefNo = objUniqueId.ToString();
+                            string strTxnRefNo = PGCommand.ExecuteScalar().ToString();
                             // The same parameters are loaded on both commands so that either one
                             // can run the shared query text. They are cleared first because the
                             // command objects are reused.
