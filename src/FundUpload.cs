@@ -821,7 +821,7 @@ namespace LORVETRO.UserBL
                             // booked as -1200.
                             dFundAmount = -1 * dAmount;
                             string strResult = string.Empty;
-                            bool bFlag = false;
+                            bool bSuccess = false;
 
                             var periodicityResponse = PGdatabase.ExecuteDataSet("stp_GetMappedPeriodicity", intProductId, strManagerVersion);
                             if (intProductId != 7 && intProductId != 8)
@@ -870,14 +870,14 @@ namespace LORVETRO.UserBL
                                         }
 
                                         // When withdrawal through ODIN is allowed, each
-                                        // periodicity is sent to OMS and bFlag keeps the last
+                                        // periodicity is sent to OMS and bSuccess keeps the last
                                         // result. Otherwise a negative fund allocation is booked
                                         // locally for each periodicity.
                                         if (ConfigManager.DISALLOW_WITHDRAWAL_FROM_ODIN == null || ConfigManager.DISALLOW_WITHDRAWAL_FROM_ODIN == "OFF")
-                                            bFlag = objFundWithdrawal.SendDataToOMS(strManagerVersion);
+                                            bSuccess = objFundWithdrawal.SendDataToOMS(strManagerVersion);
                                         else
                                         {
-                                            bFlag = true;
+                                            bSuccess = true;
                                             strQuery = "Exec stp_PGInsertFundAllocationRequest " + intProd + ", @sUserId, ";
                                             strQuery += dFundAmount + ", @sTxnRefNo, 'FA', ";
                                             strQuery += "@sEnteredBy, @sGroupId, " + objFundWithdrawal.Periodicity + ", 0";
@@ -895,7 +895,7 @@ namespace LORVETRO.UserBL
                             else
                             {
                                 // MF/IPO withdrawals do not go to OMS. The request is inserted and
-                                // the funds are moved in the same transaction, so bFlag is always
+                                // the funds are moved in the same transaction, so bSuccess is always
                                 // true on this path.
                                 strQuery = "Exec stp_PGInsertFundWithdrawalRequest " + intProd + ", " + intProd + ", ";
                                 strQuery += "@sUserId, " + dFundAmount + ", @sTxnRefNo, ";
@@ -918,7 +918,7 @@ namespace LORVETRO.UserBL
                                     ODINCommand.CommandText = strQuery;
                                     ODINCommand.ExecuteNonQuery();
                                 }
-                                bFlag = true;
+                                bSuccess = true;
                             }
 
                             // The manager transaction is committed before the PG transaction. If
@@ -932,7 +932,7 @@ namespace LORVETRO.UserBL
                             // The status is set to "P" and the notice is sent only after the
                             // commits. For ODIN users, the manager copy is updated only if the PG
                             // update succeeded.
-                            if (bFlag)
+                            if (bSuccess)
                             {
                                 if (bODINUser)
                                 {
