@@ -37,110 +37,110 @@ namespace LORVETRO.UserBL
             // columns, so columns meant for another table are ignored rather than rejected. A
             // column added here reaches the database only if a mapping is added to the matching
             // copy.
-            DataTable param_dtNewRow = new DataTable();
+            DataTable dtUploadDetails = new DataTable();
 
-            DataRow drow1 = null;
-            DataRow myrow = null;
+            DataRow drUploadCSVFile = null;
+            DataRow drUploadNewRow = null;
             bool status = false;
             // Stored on the instance before the validators run, so anything that reads
             // sSubUploadCatId sees this batch's category.
             sSubUploadCatId = strSubUploadCatId;
-            param_dtNewRow.Columns.Add(new DataColumn(DBColTransactionId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColUserId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColGroupId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColTransactionId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColUserId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColGroupId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMode, System.Type.GetType("System.String")));
             // Int32 columns convert the string values assigned below when the value is set.
             // Non-numeric text throws an ArgumentException at that point, outside the try block,
             // so the whole call fails.
-            param_dtNewRow.Columns.Add(new DataColumn(DBColCategory, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColRoleName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBrokerCode, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColSubBrokerCode, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn("nProductAllowed", System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn("sFirstName", System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColLastName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColCategory, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColRoleName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBrokerCode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColSubBrokerCode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn("nProductAllowed", System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn("sFirstName", System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColLastName, System.Type.GetType("System.String")));
 
 
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDOB, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColGender, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColFatherHusbandName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColPANCardNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColAddress1, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColAddress2, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColAddress3, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColCity, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColState, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColCountry, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColPincode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDOB, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColGender, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColFatherHusbandName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColPANCardNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColAddress1, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColAddress2, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColAddress3, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColCity, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColState, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColCountry, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColPincode, System.Type.GetType("System.String")));
             // Phone, mobile and email are stored as compressed bytes rather than text, so these
             // three columns are byte arrays.
-            param_dtNewRow.Columns.Add(new DataColumn(DBColPhone, System.Type.GetType("System.Byte[]")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMobile, System.Type.GetType("System.Byte[]")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColFax, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColEmail, System.Type.GetType("System.Byte[]")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColOccupation, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColTaxStatus, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColKYCCompleted, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColForm60Submitted, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF2ndAppFirstName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF2ndAppLastName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF2ndAppPANNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF2ndApplForm60Status, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF3rdAppFirstName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF3rdAppLastName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF3rdAppPANNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMF3rdApplForm60Status, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFGuardianFirstName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFGuardianLastName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFGuardianPANNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFGuardianDOB, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFGuardianForm60Status, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFGuardianAddress, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFNomineeFirstName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFNomineeLastName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFNomineeDOB, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFNomineeRelation, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFNomineeAddress, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFKarvyPaymentMode, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFKarvyPaymentCode, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFCAMSPaymentMode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColPhone, System.Type.GetType("System.Byte[]")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMobile, System.Type.GetType("System.Byte[]")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColFax, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColEmail, System.Type.GetType("System.Byte[]")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColOccupation, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColTaxStatus, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColKYCCompleted, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColForm60Submitted, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF2ndAppFirstName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF2ndAppLastName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF2ndAppPANNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF2ndApplForm60Status, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF3rdAppFirstName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF3rdAppLastName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF3rdAppPANNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMF3rdApplForm60Status, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFGuardianFirstName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFGuardianLastName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFGuardianPANNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFGuardianDOB, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFGuardianForm60Status, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFGuardianAddress, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFNomineeFirstName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFNomineeLastName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFNomineeDOB, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFNomineeRelation, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFNomineeAddress, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFKarvyPaymentMode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFKarvyPaymentCode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFCAMSPaymentMode, System.Type.GetType("System.String")));
 
-            param_dtNewRow.Columns.Add(new DataColumn(DBColAppCategoryCode, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColClientTypeCode, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColCommunicationMode, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColEnteredBy, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColMFHoldingMode, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColStatus, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPClientBenId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPHoldingType, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPDefault, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPRemark, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPGuardianFName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPGuardianLName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPGuardianDOB, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDPGuardianPANNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP1stHolderAdd, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP2ndHolderFName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP2ndHolderLName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP2ndHolderDOB, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP2ndHolderPANNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP2ndHolderAdd, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP3rdHolderFName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP3rdHolderLName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP3rdHolderDOB, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP3rdHolderPANNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColDP3rdHolderAdd, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankBranchName, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankBranchCity, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankAccountNo, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankIFSC, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankCustomerId, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankAccountTypeId, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColBankDefault, System.Type.GetType("System.Int32")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColProductType, System.Type.GetType("System.String")));
-            param_dtNewRow.Columns.Add(new DataColumn(DBColProductTypeDesc, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColAppCategoryCode, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColClientTypeCode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColCommunicationMode, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColEnteredBy, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColMFHoldingMode, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColStatus, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPClientBenId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPHoldingType, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPDefault, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPRemark, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPGuardianFName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPGuardianLName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPGuardianDOB, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDPGuardianPANNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP1stHolderAdd, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP2ndHolderFName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP2ndHolderLName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP2ndHolderDOB, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP2ndHolderPANNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP2ndHolderAdd, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP3rdHolderFName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP3rdHolderLName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP3rdHolderDOB, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP3rdHolderPANNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColDP3rdHolderAdd, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankBranchName, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankBranchCity, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankAccountNo, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankIFSC, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankCustomerId, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankAccountTypeId, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColBankDefault, System.Type.GetType("System.Int32")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColProductType, System.Type.GetType("System.String")));
+            dtUploadDetails.Columns.Add(new DataColumn(DBColProductTypeDesc, System.Type.GetType("System.String")));
 
             int iUserCount = dtDetails.Rows.Count;
             // Maps bit value to product name. Bank rows below look names up here to turn the
@@ -155,30 +155,30 @@ namespace LORVETRO.UserBL
             for (int jCount = 0; jCount < iUserCount; jCount++)
             {
 
-                drow1 = dtDetails.Rows[jCount];
+                drUploadCSVFile = dtDetails.Rows[jCount];
 
                 // IDs are upper-cased before validation, so checks and the staged rows both see
                 // the same case-folded value.
-                drow1[CSVColClientId] = drow1[CSVColClientId].ToString().ToUpper();
-                drow1[CSVColGroupId] = drow1[CSVColGroupId].ToString().ToUpper();
+                drUploadCSVFile[CSVColClientId] = drUploadCSVFile[CSVColClientId].ToString().ToUpper();
+                drUploadCSVFile[CSVColGroupId] = drUploadCSVFile[CSVColGroupId].ToString().ToUpper();
                 // Defaults are filled only for category "32". In a category "100" row, a blank KYC
                 // or Form 60 cell skips the guarded assignments below and stays DBNull.
                 // DBNull.ToString() is "", so missing cells are defaulted here the same as empty
                 // ones.
                 if (strSubUploadCatId == "32")
                 {
-                    if (drow1[CSVColProductsAllowed].ToString() == "") { drow1[CSVColProductsAllowed] = "0"; }
-                    if (drow1[CSVColKYCCompleted].ToString() == "") { drow1[CSVColKYCCompleted] = "0"; }
-                    if (drow1[CSVColForm60Submitted].ToString() == "") { drow1[CSVColForm60Submitted] = "0"; }
-                    if (drow1[CSVColMF2ndApplForm60Status].ToString() == "") { drow1[CSVColMF2ndApplForm60Status] = "0"; }
-                    if (drow1[CSVColMF3rdApplForm60Status].ToString() == "") { drow1[CSVColMF3rdApplForm60Status] = "0"; }
-                    if (drow1[CSVColMFGuardianForm60Status].ToString() == "") { drow1[CSVColMFGuardianForm60Status] = "0"; }
+                    if (drUploadCSVFile[CSVColProductsAllowed].ToString() == "") { drUploadCSVFile[CSVColProductsAllowed] = "0"; }
+                    if (drUploadCSVFile[CSVColKYCCompleted].ToString() == "") { drUploadCSVFile[CSVColKYCCompleted] = "0"; }
+                    if (drUploadCSVFile[CSVColForm60Submitted].ToString() == "") { drUploadCSVFile[CSVColForm60Submitted] = "0"; }
+                    if (drUploadCSVFile[CSVColMF2ndApplForm60Status].ToString() == "") { drUploadCSVFile[CSVColMF2ndApplForm60Status] = "0"; }
+                    if (drUploadCSVFile[CSVColMF3rdApplForm60Status].ToString() == "") { drUploadCSVFile[CSVColMF3rdApplForm60Status] = "0"; }
+                    if (drUploadCSVFile[CSVColMFGuardianForm60Status].ToString() == "") { drUploadCSVFile[CSVColMFGuardianForm60Status] = "0"; }
                     // Holding mode falls back to "SI" when left blank.
-                    if (drow1[CSVColMFHoldingMode].ToString() == "") { drow1[CSVColMFHoldingMode] = "SI"; }
+                    if (drUploadCSVFile[CSVColMFHoldingMode].ToString() == "") { drUploadCSVFile[CSVColMFHoldingMode] = "SI"; }
                     // Payment modes are trimmed and upper-cased before validation, so the
                     // validator and the staged row see the same normalised code.
-                    drow1[CSVColMFKarvyPaymentMode] = drow1[CSVColMFKarvyPaymentMode].ToString().Trim().ToUpper();
-                    drow1[CSVColMFCAMSPaymentMode] = drow1[CSVColMFCAMSPaymentMode].ToString().Trim().ToUpper();
+                    drUploadCSVFile[CSVColMFKarvyPaymentMode] = drUploadCSVFile[CSVColMFKarvyPaymentMode].ToString().Trim().ToUpper();
+                    drUploadCSVFile[CSVColMFCAMSPaymentMode] = drUploadCSVFile[CSVColMFCAMSPaymentMode].ToString().Trim().ToUpper();
 
                 }
 
@@ -187,11 +187,11 @@ namespace LORVETRO.UserBL
                 // checks. A row that fails validation is not staged at all.
                 if (!bStartsfromService)
                 {
-                    status = ValidateUserDetails(objUser, drow1, strSubUploadCatId, oPGProductList);
+                    status = ValidateUserDetails(objUser, drUploadCSVFile, strSubUploadCatId, oPGProductList);
                 }
                 else
                 {
-                    status = ValidateUserDetailsExtendedUser(objUser, drow1, strSubUploadCatId, oPGProductList);
+                    status = ValidateUserDetailsExtendedUser(objUser, drUploadCSVFile, strSubUploadCatId, oPGProductList);
 
                 }
 
@@ -199,31 +199,31 @@ namespace LORVETRO.UserBL
                 if (status == true)
                 {
 
-                    myrow = param_dtNewRow.NewRow();
-                    myrow[DBColTransactionId] = strTransactionId;
-                    myrow[DBColUserId] = drow1[CSVColClientId];
-                    myrow[DBColGroupId] = drow1[CSVColGroupId];
+                    drUploadNewRow = dtUploadDetails.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = drUploadCSVFile[CSVColClientId];
+                    drUploadNewRow[DBColGroupId] = drUploadCSVFile[CSVColGroupId];
                     // Every staged row uses mode "A". The DP and bank copies map this same column.
-                    myrow[DBColMode] = "A";
+                    drUploadNewRow[DBColMode] = "A";
 
                     // Extended users (category "100") are created as category 32 with the RETAILS
                     // role. Only their extra depository and bank rows tell them apart.
                     if (strSubUploadCatId == "100")
                     {
-                        myrow[DBColCategory] = 32;
-                        myrow[DBColRoleName] = "RETAILS";
+                        drUploadNewRow[DBColCategory] = 32;
+                        drUploadNewRow[DBColRoleName] = "RETAILS";
                     }
                     else
                     {
                         // Convert.ToInt32 throws a FormatException for a non-numeric category.
-                        myrow[DBColCategory] = Convert.ToInt32(strSubUploadCatId);
+                        drUploadNewRow[DBColCategory] = Convert.ToInt32(strSubUploadCatId);
                         // The role comes from the file only for admin categories. Category 32 is
                         // always RETAILS.
-                        myrow[DBColRoleName] = Convert.ToInt32(strSubUploadCatId) == 32 ? "RETAILS" : drow1[CSVColRoleName];
+                        drUploadNewRow[DBColRoleName] = Convert.ToInt32(strSubUploadCatId) == 32 ? "RETAILS" : drUploadCSVFile[CSVColRoleName];
                     }
                     if (strSubUploadCatId=="32" || strSubUploadCatId == "100")
                     {
-                        myrow["nProductAllowed"] = drow1[CSVColProductsAllowed];
+                        drUploadNewRow["nProductAllowed"] = drUploadCSVFile[CSVColProductsAllowed];
 
                     }
                     else
@@ -231,83 +231,83 @@ namespace LORVETRO.UserBL
                         // Admin uploads get a fixed nProductAllowed of 6 regardless of the file.
                         // Client uploads take the value from the file, which is "0" when left
                         // blank for category "32".
-                        myrow["nProductAllowed"] = "6";
+                        drUploadNewRow["nProductAllowed"] = "6";
                     }
 
-                    myrow["sFirstName"] = drow1[CSVColFirstName];
-                    myrow[DBColLastName] = drow1[CSVColLastName];
+                    drUploadNewRow["sFirstName"] = drUploadCSVFile[CSVColFirstName];
+                    drUploadNewRow[DBColLastName] = drUploadCSVFile[CSVColLastName];
 
-                    myrow[DBColDOB] = drow1[CSVColDateOfBirth];
-                    myrow[DBColGender] = drow1[CSVColGender];
+                    drUploadNewRow[DBColDOB] = drUploadCSVFile[CSVColDateOfBirth];
+                    drUploadNewRow[DBColGender] = drUploadCSVFile[CSVColGender];
 
-                    myrow[DBColPANCardNo] = drow1[CSVColPANCardNo];
-                    myrow[DBColAddress1] = drow1[CSVColAddress1];
-                    myrow[DBColAddress2] = drow1[CSVColAddress2];
-                    myrow[DBColAddress3] = drow1[CSVColAddress3];
-                    myrow[DBColCity] = drow1[CSVColCity];
-                    myrow[DBColState] = drow1["State"];
+                    drUploadNewRow[DBColPANCardNo] = drUploadCSVFile[CSVColPANCardNo];
+                    drUploadNewRow[DBColAddress1] = drUploadCSVFile[CSVColAddress1];
+                    drUploadNewRow[DBColAddress2] = drUploadCSVFile[CSVColAddress2];
+                    drUploadNewRow[DBColAddress3] = drUploadCSVFile[CSVColAddress3];
+                    drUploadNewRow[DBColCity] = drUploadCSVFile[CSVColCity];
+                    drUploadNewRow[DBColState] = drUploadCSVFile["State"];
                     // Country is always staged as an empty string, whatever the file holds.
-                    myrow[DBColCountry] = "";
-                    myrow[DBColPincode] = drow1["Pincode"];
+                    drUploadNewRow[DBColCountry] = "";
+                    drUploadNewRow[DBColPincode] = drUploadCSVFile["Pincode"];
 
-                    myrow[DBColPhone] = GenericMethods.Compress(drow1[CSVColPhone].ToString());
-                    myrow[DBColMobile] = GenericMethods.Compress(drow1[CSVColMobile].ToString());
-                    myrow[DBColFax] = drow1[CSVColFax];
+                    drUploadNewRow[DBColPhone] = GenericMethods.Compress(drUploadCSVFile[CSVColPhone].ToString());
+                    drUploadNewRow[DBColMobile] = GenericMethods.Compress(drUploadCSVFile[CSVColMobile].ToString());
+                    drUploadNewRow[DBColFax] = drUploadCSVFile[CSVColFax];
                     // Email is lower-cased before compression. Phone and mobile are compressed as
                     // written.
-                    myrow[DBColEmail] = GenericMethods.Compress(drow1[CSVColEmail].ToString().ToLower());
+                    drUploadNewRow[DBColEmail] = GenericMethods.Compress(drUploadCSVFile[CSVColEmail].ToString().ToLower());
 
-                    myrow[DBColCommunicationMode] = drow1[CSVColCommunicationMode];
+                    drUploadNewRow[DBColCommunicationMode] = drUploadCSVFile[CSVColCommunicationMode];
                     // Records the uploader passed in, not a column of the file.
-                    myrow[DBColEnteredBy] = strEnteredBy;
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
 
                     // Personal and mutual-fund details are staged only for client categories.
                     // Admin rows instead carry broker codes, so each kind leaves the other's
                     // columns DBNull.
                     if (strSubUploadCatId == "32" || strSubUploadCatId== "100")
                     {
-                        myrow[DBColFatherHusbandName] = drow1[CSVColFatherHusbandName];
-                        myrow[DBColOccupation] = drow1[CSVColOccupation];
-                        myrow[DBColTaxStatus] = drow1[CSVColTaxStatus];
+                        drUploadNewRow[DBColFatherHusbandName] = drUploadCSVFile[CSVColFatherHusbandName];
+                        drUploadNewRow[DBColOccupation] = drUploadCSVFile[CSVColOccupation];
+                        drUploadNewRow[DBColTaxStatus] = drUploadCSVFile[CSVColTaxStatus];
 
                         // For category "32" these cells were defaulted to "0" above, so these
                         // guards only matter for category "100". There a blank value leaves the
                         // column DBNull instead of throwing on the Int32 conversion.
-                        if (drow1[CSVColKYCCompleted].ToString() != "") myrow[DBColKYCCompleted] = drow1[CSVColKYCCompleted];
-                        if (drow1[CSVColForm60Submitted].ToString() != "") myrow[DBColForm60Submitted] = drow1[CSVColForm60Submitted];
-                        myrow[DBColMF2ndAppFirstName] = drow1[CSVColMF2ndAppFirstName];
-                        myrow[DBColMF2ndAppLastName] = drow1[CSVColMF2ndAppLastName];
-                        myrow[DBColMF2ndAppPANNo] = drow1[CSVColMF2ndAppPANNo];
-                        if (drow1[CSVColMF2ndApplForm60Status].ToString() != "") myrow[DBColMF2ndApplForm60Status] = drow1[CSVColMF2ndApplForm60Status];
-                        myrow[DBColMF3rdAppFirstName] = drow1[CSVColMF3rdAppFirstName];
-                        myrow[DBColMF3rdAppLastName] = drow1[CSVColMF3rdAppLastName];
-                        myrow[DBColMF3rdAppPANNo] = drow1[CSVColMF3rdAppPANNo];
-                        if (drow1[CSVColMF3rdApplForm60Status].ToString() != "") myrow[DBColMF3rdApplForm60Status] = drow1[CSVColMF3rdApplForm60Status];
+                        if (drUploadCSVFile[CSVColKYCCompleted].ToString() != "") drUploadNewRow[DBColKYCCompleted] = drUploadCSVFile[CSVColKYCCompleted];
+                        if (drUploadCSVFile[CSVColForm60Submitted].ToString() != "") drUploadNewRow[DBColForm60Submitted] = drUploadCSVFile[CSVColForm60Submitted];
+                        drUploadNewRow[DBColMF2ndAppFirstName] = drUploadCSVFile[CSVColMF2ndAppFirstName];
+                        drUploadNewRow[DBColMF2ndAppLastName] = drUploadCSVFile[CSVColMF2ndAppLastName];
+                        drUploadNewRow[DBColMF2ndAppPANNo] = drUploadCSVFile[CSVColMF2ndAppPANNo];
+                        if (drUploadCSVFile[CSVColMF2ndApplForm60Status].ToString() != "") drUploadNewRow[DBColMF2ndApplForm60Status] = drUploadCSVFile[CSVColMF2ndApplForm60Status];
+                        drUploadNewRow[DBColMF3rdAppFirstName] = drUploadCSVFile[CSVColMF3rdAppFirstName];
+                        drUploadNewRow[DBColMF3rdAppLastName] = drUploadCSVFile[CSVColMF3rdAppLastName];
+                        drUploadNewRow[DBColMF3rdAppPANNo] = drUploadCSVFile[CSVColMF3rdAppPANNo];
+                        if (drUploadCSVFile[CSVColMF3rdApplForm60Status].ToString() != "") drUploadNewRow[DBColMF3rdApplForm60Status] = drUploadCSVFile[CSVColMF3rdApplForm60Status];
 
-                        myrow[DBColMFGuardianFirstName] = drow1[CSVColMFGuardianFirstName];
-                        myrow[DBColMFGuardianLastName] = drow1[CSVColMFGuardianLastName];
-                        myrow[DBColMFGuardianPANNo] = drow1[CSVColMFGuardianPANNo];
-                        myrow[DBColMFGuardianDOB] = drow1[CSVColMFGuardianDOB];
-                        if (drow1[CSVColMFGuardianForm60Status].ToString() != "") myrow[DBColMFGuardianForm60Status] = drow1[CSVColMFGuardianForm60Status];
-                        myrow[DBColMFGuardianAddress] = drow1[CSVColMFGuardianAddress];
+                        drUploadNewRow[DBColMFGuardianFirstName] = drUploadCSVFile[CSVColMFGuardianFirstName];
+                        drUploadNewRow[DBColMFGuardianLastName] = drUploadCSVFile[CSVColMFGuardianLastName];
+                        drUploadNewRow[DBColMFGuardianPANNo] = drUploadCSVFile[CSVColMFGuardianPANNo];
+                        drUploadNewRow[DBColMFGuardianDOB] = drUploadCSVFile[CSVColMFGuardianDOB];
+                        if (drUploadCSVFile[CSVColMFGuardianForm60Status].ToString() != "") drUploadNewRow[DBColMFGuardianForm60Status] = drUploadCSVFile[CSVColMFGuardianForm60Status];
+                        drUploadNewRow[DBColMFGuardianAddress] = drUploadCSVFile[CSVColMFGuardianAddress];
 
-                        myrow[DBColMFNomineeFirstName] = drow1[CSVColMFNomineeFirstName];
-                        myrow[DBColMFNomineeLastName] = drow1[CSVColMFNomineeLastName];
-                        myrow[DBColMFNomineeDOB] = drow1[CSVColMFNomineeDOB];
-                        myrow[DBColMFNomineeRelation] = drow1[CSVColMFNomineeRelation];
-                        myrow[DBColMFNomineeAddress] = drow1[CSVColMFNomineeAddress];
+                        drUploadNewRow[DBColMFNomineeFirstName] = drUploadCSVFile[CSVColMFNomineeFirstName];
+                        drUploadNewRow[DBColMFNomineeLastName] = drUploadCSVFile[CSVColMFNomineeLastName];
+                        drUploadNewRow[DBColMFNomineeDOB] = drUploadCSVFile[CSVColMFNomineeDOB];
+                        drUploadNewRow[DBColMFNomineeRelation] = drUploadCSVFile[CSVColMFNomineeRelation];
+                        drUploadNewRow[DBColMFNomineeAddress] = drUploadCSVFile[CSVColMFNomineeAddress];
 
-                        myrow[DBColMFKarvyPaymentMode] = drow1[CSVColMFKarvyPaymentMode];
-                        myrow[DBColMFKarvyPaymentCode] = drow1[CSVColMFKarvyPaymentCode];
-                        myrow[DBColMFCAMSPaymentMode] = drow1[CSVColMFCAMSPaymentMode];
+                        drUploadNewRow[DBColMFKarvyPaymentMode] = drUploadCSVFile[CSVColMFKarvyPaymentMode];
+                        drUploadNewRow[DBColMFKarvyPaymentCode] = drUploadCSVFile[CSVColMFKarvyPaymentCode];
+                        drUploadNewRow[DBColMFCAMSPaymentMode] = drUploadCSVFile[CSVColMFCAMSPaymentMode];
 
-                        myrow[DBColClientTypeCode] = drow1[CSVColClientType];
-                        myrow[DBColMFHoldingMode] = drow1[CSVColMFHoldingMode];
+                        drUploadNewRow[DBColClientTypeCode] = drUploadCSVFile[CSVColClientType];
+                        drUploadNewRow[DBColMFHoldingMode] = drUploadCSVFile[CSVColMFHoldingMode];
                     }
                     else
                     {
-                        myrow[DBColBrokerCode] = drow1[CSVColBrokerCode];
-                        myrow[DBColSubBrokerCode] = drow1[CSVColSubBrokerCode];
+                        drUploadNewRow[DBColBrokerCode] = drUploadCSVFile[CSVColBrokerCode];
+                        drUploadNewRow[DBColSubBrokerCode] = drUploadCSVFile[CSVColSubBrokerCode];
 
                     }
 
@@ -316,64 +316,64 @@ namespace LORVETRO.UserBL
                     if (strSubUploadCatId == "100")
                     {
                         // Status 1 is written to both the DP and the bank staging tables.
-                        myrow[DBColStatus] = 1;
-                        myrow[DBColDPId] = drow1[CSVColDPId];
-                        myrow[DBColDPClientBenId] = drow1[CSVColDPClientBeneId];
-                        myrow[DBColDPHoldingType] = drow1[CSVColDPHoldingType];
+                        drUploadNewRow[DBColStatus] = 1;
+                        drUploadNewRow[DBColDPId] = drUploadCSVFile[CSVColDPId];
+                        drUploadNewRow[DBColDPClientBenId] = drUploadCSVFile[CSVColDPClientBeneId];
+                        drUploadNewRow[DBColDPHoldingType] = drUploadCSVFile[CSVColDPHoldingType];
                         // Each uploaded depository account and bank account is marked as the
                         // default, because a row carries only one of each.
-                        myrow[DBColDPDefault] = "1";
-                        myrow[DBColDPRemark] = drow1[CSVColDPRemark];
-                        myrow[DBColDPGuardianFName] = drow1[CSVColDPGuardianFName];
-                        myrow[DBColDPGuardianLName] = drow1[CSVColDPGuardianLName];
-                        myrow[DBColDPGuardianDOB] = drow1[CSVColDPGuardianDOB];
-                        myrow[DBColDPGuardianPANNo] = drow1[CSVColDPGuardianPAN];
-                        myrow[DBColDP2ndHolderFName] = drow1[CSVColDP2ndHolderFName];
-                        myrow[DBColDP2ndHolderLName] = drow1[CSVColDP2ndHolderLName];
-                        myrow[DBColDP2ndHolderDOB] = drow1[CSVColDP2ndHolderDOB];
-                        myrow[DBColDP2ndHolderPANNo] = drow1[CSVColDP2ndHolderPAN];
+                        drUploadNewRow[DBColDPDefault] = "1";
+                        drUploadNewRow[DBColDPRemark] = drUploadCSVFile[CSVColDPRemark];
+                        drUploadNewRow[DBColDPGuardianFName] = drUploadCSVFile[CSVColDPGuardianFName];
+                        drUploadNewRow[DBColDPGuardianLName] = drUploadCSVFile[CSVColDPGuardianLName];
+                        drUploadNewRow[DBColDPGuardianDOB] = drUploadCSVFile[CSVColDPGuardianDOB];
+                        drUploadNewRow[DBColDPGuardianPANNo] = drUploadCSVFile[CSVColDPGuardianPAN];
+                        drUploadNewRow[DBColDP2ndHolderFName] = drUploadCSVFile[CSVColDP2ndHolderFName];
+                        drUploadNewRow[DBColDP2ndHolderLName] = drUploadCSVFile[CSVColDP2ndHolderLName];
+                        drUploadNewRow[DBColDP2ndHolderDOB] = drUploadCSVFile[CSVColDP2ndHolderDOB];
+                        drUploadNewRow[DBColDP2ndHolderPANNo] = drUploadCSVFile[CSVColDP2ndHolderPAN];
                         // Holder addresses for the 2nd and 3rd holders are always empty, and the
                         // 1st holder address column is never set.
-                        myrow[DBColDP2ndHolderAdd] = "";
-                        myrow[DBColDP3rdHolderFName] = drow1[CSVColDP3rdHolderFName];
-                        myrow[DBColDP3rdHolderLName] = drow1[CSVColDP3rdHolderLName];
-                        myrow[DBColDP3rdHolderDOB] = drow1[CSVColDP3rdHolderDOB];
-                        myrow[DBColDP3rdHolderPANNo] = drow1[CSVColDP3rdHolderPAN];
-                        myrow[DBColDP3rdHolderAdd] = "";
-                        myrow[DBColEnteredBy] = strEnteredBy;
-                        myrow[DBColBankId] = drow1[CSVColBankId];
-                        myrow[DBColBankBranchName] = drow1[CSVColBankBranchName];
-                        myrow[DBColBankBranchCity] = drow1[CSVColBankBranchCity];
-                        myrow[DBColBankAccountNo] = drow1[CSVColBankAccountNo];
+                        drUploadNewRow[DBColDP2ndHolderAdd] = "";
+                        drUploadNewRow[DBColDP3rdHolderFName] = drUploadCSVFile[CSVColDP3rdHolderFName];
+                        drUploadNewRow[DBColDP3rdHolderLName] = drUploadCSVFile[CSVColDP3rdHolderLName];
+                        drUploadNewRow[DBColDP3rdHolderDOB] = drUploadCSVFile[CSVColDP3rdHolderDOB];
+                        drUploadNewRow[DBColDP3rdHolderPANNo] = drUploadCSVFile[CSVColDP3rdHolderPAN];
+                        drUploadNewRow[DBColDP3rdHolderAdd] = "";
+                        drUploadNewRow[DBColEnteredBy] = strEnteredBy;
+                        drUploadNewRow[DBColBankId] = drUploadCSVFile[CSVColBankId];
+                        drUploadNewRow[DBColBankBranchName] = drUploadCSVFile[CSVColBankBranchName];
+                        drUploadNewRow[DBColBankBranchCity] = drUploadCSVFile[CSVColBankBranchCity];
+                        drUploadNewRow[DBColBankAccountNo] = drUploadCSVFile[CSVColBankAccountNo];
                         // Exactly one bank identifier is kept, chosen by configuration. When IFSC
                         // is "ON", the IFSC code is staged and the customer ID is blanked.
                         // Otherwise the reverse happens. The other column is an empty string, not
                         // DBNull.
                         if (ConfigManager.IFSC == "ON")
                         {
-                            myrow[DBColBankIFSC] = drow1[CSVColBankIFSC];
-                            myrow[DBColBankCustomerId] = "";
+                            drUploadNewRow[DBColBankIFSC] = drUploadCSVFile[CSVColBankIFSC];
+                            drUploadNewRow[DBColBankCustomerId] = "";
                         }
                         else
                         {
-                            myrow[DBColBankCustomerId] = drow1[CSVColBankCustomerId];
-                            myrow[DBColBankIFSC] = "";
+                            drUploadNewRow[DBColBankCustomerId] = drUploadCSVFile[CSVColBankCustomerId];
+                            drUploadNewRow[DBColBankIFSC] = "";
                         }
-                        myrow[DBColBankAccountTypeId] = drow1[CSVColBankAccountType];
-                        myrow[DBColBankDefault] = 1;
-                        myrow[DBColEnteredBy] = strEnteredBy;
-                        myrow[DBColProductType] = drow1[CSVColProductType];
+                        drUploadNewRow[DBColBankAccountTypeId] = drUploadCSVFile[CSVColBankAccountType];
+                        drUploadNewRow[DBColBankDefault] = 1;
+                        drUploadNewRow[DBColEnteredBy] = strEnteredBy;
+                        drUploadNewRow[DBColProductType] = drUploadCSVFile[CSVColProductType];
 
                         // The text as uploaded is kept in the description column before the
                         // product-type column is overwritten with its bit value.
-                        string strProductType =  Convert.ToString(myrow[DBColProductType]);
+                        string strProductType =  Convert.ToString(drUploadNewRow[DBColProductType]);
 
-                        myrow[DBColProductTypeDesc] = strProductType;
+                        drUploadNewRow[DBColProductTypeDesc] = strProductType;
 
                         // A blank product type is staged as "0".
                         if (strProductType == string.Empty)
                         {
-                            myrow[DBColProductType] = "0";
+                            drUploadNewRow[DBColProductType] = "0";
                         }
                         else
                         {
@@ -384,16 +384,16 @@ namespace LORVETRO.UserBL
                             // keeps "equity" as the description.
                             int iProductTypeBit = (from p in oPGProductList where p.Value == strProductType.ToUpper() select p.Key).FirstOrDefault();
 
-                            myrow[DBColProductType] = iProductTypeBit;
+                            drUploadNewRow[DBColProductType] = iProductTypeBit;
                         }
                     }
 
-                    param_dtNewRow.Rows.Add(myrow);
+                    dtUploadDetails.Rows.Add(drUploadNewRow);
                 }
             }
 
             // The check skips the database entirely when no row passed validation.
-            if (param_dtNewRow.Rows.Count > 0)
+            if (dtUploadDetails.Rows.Count > 0)
             {
 
                 #region Table based bulk insert
@@ -470,7 +470,7 @@ namespace LORVETRO.UserBL
                 dataInsert.BatchSize = 5000;
                 try
                 {
-                    dataInsert.WriteToServer(param_dtNewRow);
+                    dataInsert.WriteToServer(dtUploadDetails);
                 }
                 finally
                 {
@@ -517,7 +517,7 @@ namespace LORVETRO.UserBL
                     // category is constant for the batch.
                     try
                     {
-                        dataInsert_DP.WriteToServer(param_dtNewRow);
+                        dataInsert_DP.WriteToServer(dtUploadDetails);
                     }
                     finally
                     {
@@ -547,7 +547,7 @@ namespace LORVETRO.UserBL
                     dataInsert_Bank.BatchSize = 5000;
                     try
                     {
-                        dataInsert_Bank.WriteToServer(param_dtNewRow);
+                        dataInsert_Bank.WriteToServer(dtUploadDetails);
                     }
                     finally
                     {
