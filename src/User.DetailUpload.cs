@@ -35,7 +35,7 @@ namespace LORVETRO.UserBL
         {
             DataSet dsReturn = new DataSet();
             DataTable dtTempData = new DataTable();
-            DataRow dtDataRow = null;
+            DataRow drUploadNewRow = null;
             DataRow dataRow = null;
 
             dtTempData.Columns.Add(new DataColumn(DBColTransactionId, typeof(string)));
@@ -56,12 +56,12 @@ namespace LORVETRO.UserBL
                 dataRow = dtDetails.Rows[i];
                 if (ValidateUserMappingDetails(objUser, dataRow))
                 {
-                    dtDataRow = dtTempData.NewRow();
-                    dtDataRow[DBColTransactionId] = strTransactionId;
-                    dtDataRow[DBColUserId] = dataRow[CSVColRetailUserId];
-                    dtDataRow[DBColDealerId] = dataRow[CSVColDealerId];
-                    dtDataRow[DBColGroupId] = dataRow[CSVColGroupId];
-                    dtDataRow[DBColEnteredBy] = strEnteredBy;
+                    drUploadNewRow = dtTempData.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = dataRow[CSVColRetailUserId];
+                    drUploadNewRow[DBColDealerId] = dataRow[CSVColDealerId];
+                    drUploadNewRow[DBColGroupId] = dataRow[CSVColGroupId];
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
 
                     /*
                     Column to define the default product for name mapping
@@ -80,19 +80,19 @@ namespace LORVETRO.UserBL
                     {
                         // MF and IPO defaults are encoded as bit flags: MF adds 2, IPO adds 4, so
                         // both Y gives 2 + 4 = 6.
-                        dtDataRow[DBColDefaultProduct] = "0";
+                        drUploadNewRow[DBColDefaultProduct] = "0";
                     }
                     else
                     {
                         if (dataRow[CSVColMFDefault].ToString() == "Y" && dataRow[CSVColIPODefault].ToString() == "N")
                         {
-                            dtDataRow[DBColDefaultProduct] = "2";
+                            drUploadNewRow[DBColDefaultProduct] = "2";
                         }
                         else
                         {
                             if (dataRow[CSVColMFDefault].ToString() == "N" && dataRow[CSVColIPODefault].ToString() == "Y")
                             {
-                                dtDataRow[DBColDefaultProduct] = "4";
+                                drUploadNewRow[DBColDefaultProduct] = "4";
                             }
                             else
                             {
@@ -101,7 +101,7 @@ namespace LORVETRO.UserBL
                                 // null in the staged row.
                                 if (dataRow[CSVColMFDefault].ToString() == "Y" && dataRow[CSVColIPODefault].ToString() == "Y")
                                 {
-                                    dtDataRow[DBColDefaultProduct] = "6";
+                                    drUploadNewRow[DBColDefaultProduct] = "6";
                                 }
                             }
                         }
@@ -109,8 +109,8 @@ namespace LORVETRO.UserBL
                     // A blank Action defaults to 1; any other text passes through unchanged as a
                     // string. Line 54 guarantees the column exists, so sheets without an Action
                     // column always stage 1.
-                    if (dataRow["Action"].ToString() == "") dtDataRow["nAction"] = 1; else dtDataRow["nAction"] = dataRow["Action"].ToString();
-                    dtTempData.Rows.Add(dtDataRow);
+                    if (dataRow["Action"].ToString() == "") drUploadNewRow["nAction"] = 1; else drUploadNewRow["nAction"] = dataRow["Action"].ToString();
+                    dtTempData.Rows.Add(drUploadNewRow);
                 }
             }
             // When no row is valid, nothing is staged and no procedure runs, so the caller gets an
@@ -215,7 +215,7 @@ namespace LORVETRO.UserBL
         {
             DataSet dsReturn = new DataSet();
             DataTable dtTempData = new DataTable();
-            DataRow dtDataRow = null;
+            DataRow drUploadNewRow = null;
             DataRow dataRow = null;
 
             dtTempData.Columns.Add(new DataColumn(DBColTransactionId, typeof(string)));
@@ -235,16 +235,16 @@ namespace LORVETRO.UserBL
                 dataRow[CSVColGroupId] = dataRow[CSVColGroupId].ToString().ToUpper();
                 if (ValidateUserStatusDetails(objUser, dataRow))
                 {
-                    dtDataRow = dtTempData.NewRow();
-                    dtDataRow[DBColTransactionId] = strTransactionId;
-                    dtDataRow[DBColUserId] = dataRow[CSVColClientId];
-                    dtDataRow[DBColGroupId] = dataRow[CSVColGroupId];
+                    drUploadNewRow = dtTempData.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = dataRow[CSVColClientId];
+                    drUploadNewRow[DBColGroupId] = dataRow[CSVColGroupId];
                     // Status is copied as text and is not converted here. Its allowed values
                     // depend on ValidateUserStatusDetails.
-                    dtDataRow[DBColStatus] = dataRow["Status"];
-                    dtDataRow[DBColEnteredBy] = strEnteredBy;
+                    drUploadNewRow[DBColStatus] = dataRow["Status"];
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
 
-                    dtTempData.Rows.Add(dtDataRow);
+                    dtTempData.Rows.Add(drUploadNewRow);
                 }
             }
             if (dtTempData.Rows.Count > 0)
@@ -329,7 +329,7 @@ namespace LORVETRO.UserBL
         {
             DataSet dsReturn = new DataSet();
             DataTable dtTempData = new DataTable();
-            DataRow dtDataRow = null;
+            DataRow drUploadNewRow = null;
             DataRow dataRow = null;
 
             dtTempData.Columns.Add(new DataColumn(DBColTransactionId, typeof(string)));
@@ -347,16 +347,16 @@ namespace LORVETRO.UserBL
                 dataRow = dtDetails.Rows[i];
                 if (ValidateDetails(objUser, dataRow, strUploadIdentifier))
                 {
-                    dtDataRow = dtTempData.NewRow();
-                    dtDataRow[DBColTransactionId] = strTransactionId;
-                    dtDataRow[DBColUserId] = dataRow[CSVColUserId];
-                    dtDataRow[DBColGroupId] = dataRow[CSVColGroupId];
+                    drUploadNewRow = dtTempData.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = dataRow[CSVColUserId];
+                    drUploadNewRow[DBColGroupId] = dataRow[CSVColGroupId];
                     // Email is lower-cased before compression so the same address always yields
                     // the same stored bytes. Mobile is stored as entered.
-                    dtDataRow[DBColEmail] = GenericMethods.Compress(dataRow[CSVColContactEmailId].ToString().ToLower());
-                    dtDataRow[DBColMobile] = GenericMethods.Compress(dataRow[CSVColContactMobileId].ToString());
-                    dtDataRow[DBColEnteredBy] = strEnteredBy;
-                    dtTempData.Rows.Add(dtDataRow);
+                    drUploadNewRow[DBColEmail] = GenericMethods.Compress(dataRow[CSVColContactEmailId].ToString().ToLower());
+                    drUploadNewRow[DBColMobile] = GenericMethods.Compress(dataRow[CSVColContactMobileId].ToString());
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
+                    dtTempData.Rows.Add(drUploadNewRow);
                 }
             }
             if (dtTempData.Rows.Count > 0)
@@ -444,7 +444,7 @@ namespace LORVETRO.UserBL
         {
             DataSet dsReturn = new DataSet();
             DataTable dtTempData = new DataTable();
-            DataRow dtDataRow = null;
+            DataRow drUploadNewRow = null;
             DataRow dataRow = null;
 
             dtTempData.Columns.Add(new DataColumn(DBColTransactionId, typeof(string)));
@@ -461,18 +461,18 @@ namespace LORVETRO.UserBL
                 dataRow = dtDetails.Rows[i];
                 if (ValidateDetails(objUser, dataRow, strUploadIdentifier))
                 {
-                    dtDataRow = dtTempData.NewRow();
-                    dtDataRow[DBColTransactionId] = strTransactionId;
-                    dtDataRow[DBColUserId] = dataRow[CSVColUserId];
-                    dtDataRow[DBColGroupId] = dataRow[CSVColGroupId];
+                    drUploadNewRow = dtTempData.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = dataRow[CSVColUserId];
+                    drUploadNewRow[DBColGroupId] = dataRow[CSVColGroupId];
                     // Product permissions are read by literal sheet headers, so renaming a header
                     // in the template breaks this line with an ArgumentException.
-                    dtDataRow[DBMFAllowed] = dataRow["MF Allowed"];
-                    dtDataRow[DBIPOAllowed] = dataRow["IPO Allowed"];
-                    dtDataRow[DBBondAllowed] = dataRow["Bond Allowed"];
-                    dtDataRow[DBColEnteredBy] = strEnteredBy;
+                    drUploadNewRow[DBMFAllowed] = dataRow["MF Allowed"];
+                    drUploadNewRow[DBIPOAllowed] = dataRow["IPO Allowed"];
+                    drUploadNewRow[DBBondAllowed] = dataRow["Bond Allowed"];
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
 
-                    dtTempData.Rows.Add(dtDataRow);
+                    dtTempData.Rows.Add(drUploadNewRow);
                 }
             }
             if (dtTempData.Rows.Count > 0)
@@ -560,7 +560,7 @@ namespace LORVETRO.UserBL
         {
             DataSet dsReturn = new DataSet();
             DataTable dtTempData = new DataTable();
-            DataRow dtDataRow = null;
+            DataRow drUploadNewRow = null;
             DataRow dataRow = null;
 
             dtTempData.Columns.Add(new DataColumn(DBColTransactionId, typeof(string)));
@@ -585,26 +585,26 @@ namespace LORVETRO.UserBL
                 dataRow = dtDetails.Rows[i];
                 if (ValidateDetails(objUser, dataRow, strUploadIdentifier))
                 {
-                    dtDataRow = dtTempData.NewRow();
-                    dtDataRow[DBColTransactionId] = strTransactionId;
-                    dtDataRow[DBColUserId] = dataRow[CSVColUserId];
-                    dtDataRow[DBColGroupId] = dataRow[CSVColGroupId];
-                    dtDataRow[DBColTokenId] = dataRow[CSVColToken];
+                    drUploadNewRow = dtTempData.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = dataRow[CSVColUserId];
+                    drUploadNewRow[DBColGroupId] = dataRow[CSVColGroupId];
+                    drUploadNewRow[DBColTokenId] = dataRow[CSVColToken];
                     // Vendor and the three status fields go into int columns. Text that does not
                     // convert throws inside the loop, and that exception is not caught here.
-                    dtDataRow[DBColVendorId] = dataRow[CSVColVendor];
-                    dtDataRow[DBColAuthStatus] = dataRow[CSVColApplicationAllowed];
-                    dtDataRow[DBColLoginLevelStatus] = dataRow[CSVColLoginLevelStatus];
-                    dtDataRow[DBColTransactionLevelStatus] = dataRow[CSVColTransLevelStatus];
-                    dtDataRow[DBColEnteredBy] = strEnteredBy;
+                    drUploadNewRow[DBColVendorId] = dataRow[CSVColVendor];
+                    drUploadNewRow[DBColAuthStatus] = dataRow[CSVColApplicationAllowed];
+                    drUploadNewRow[DBColLoginLevelStatus] = dataRow[CSVColLoginLevelStatus];
+                    drUploadNewRow[DBColTransactionLevelStatus] = dataRow[CSVColTransLevelStatus];
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
                     if (cols == 8)
                     {
                         // A blank Status leaves the staged column null rather than failing the int
                         // conversion.
                         if (Convert.ToString(dataRow["Status"]) != "")
-                            dtDataRow[DBColStatus] = dataRow["Status"];
+                            drUploadNewRow[DBColStatus] = dataRow["Status"];
                     }
-                    dtTempData.Rows.Add(dtDataRow);
+                    dtTempData.Rows.Add(drUploadNewRow);
                 }
             }
 
@@ -698,7 +698,7 @@ namespace LORVETRO.UserBL
         {
             DataSet dsReturn = new DataSet();
             DataTable dtTempData = new DataTable();
-            DataRow dtDataRow = null;
+            DataRow drUploadNewRow = null;
             DataRow dataRow = null;
 
             dtTempData.Columns.Add(new DataColumn(DBColTransactionId, typeof(string)));
@@ -734,53 +734,53 @@ namespace LORVETRO.UserBL
 
                 if (ValidateDetails(objUser, dataRow, strUploadIdentifier))
                 {
-                    dtDataRow = dtTempData.NewRow();
-                    dtDataRow[DBColTransactionId] = strTransactionId;
-                    dtDataRow[DBColUserId] = dataRow[CSVColUserId];
-                    dtDataRow[DBColGroupId] = dataRow[CSVColGroupId];
-                    dtDataRow[DBColMsgCatTemplateName] = dataRow[CSVColMsgCatTemplateName];
-                    dtDataRow[DBColChannelName] = dataRow[CSVColChannelName];
+                    drUploadNewRow = dtTempData.NewRow();
+                    drUploadNewRow[DBColTransactionId] = strTransactionId;
+                    drUploadNewRow[DBColUserId] = dataRow[CSVColUserId];
+                    drUploadNewRow[DBColGroupId] = dataRow[CSVColGroupId];
+                    drUploadNewRow[DBColMsgCatTemplateName] = dataRow[CSVColMsgCatTemplateName];
+                    drUploadNewRow[DBColChannelName] = dataRow[CSVColChannelName];
                     // Channel names containing the online constant are folded into that single
                     // channel name. The variant becomes an online option code: 3, 6 or 9 for the
                     // three named variants and 0 otherwise. Channels without that text leave the
                     // option null.
-                    if (dtDataRow[DBColChannelName].ToString().Contains(C_S_ONLINE))
+                    if (drUploadNewRow[DBColChannelName].ToString().Contains(C_S_ONLINE))
                     {
-                        if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINEP))
+                        if (drUploadNewRow[DBColChannelName].ToString().Equals(C_S_ONLINEP))
                         {
-                            dtDataRow[DBColChannelName] = C_S_ONLINE;
-                            dtDataRow[DBColOnlineOption] = C_V_ONLINEP;
+                            drUploadNewRow[DBColChannelName] = C_S_ONLINE;
+                            drUploadNewRow[DBColOnlineOption] = C_V_ONLINEP;
                         }
-                        else if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINEB))
+                        else if (drUploadNewRow[DBColChannelName].ToString().Equals(C_S_ONLINEB))
                         {
-                            dtDataRow[DBColChannelName] = C_S_ONLINE;
-                            dtDataRow[DBColOnlineOption] = C_V_ONLINEB;
+                            drUploadNewRow[DBColChannelName] = C_S_ONLINE;
+                            drUploadNewRow[DBColOnlineOption] = C_V_ONLINEB;
                         }
-                        else if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINEPB))
+                        else if (drUploadNewRow[DBColChannelName].ToString().Equals(C_S_ONLINEPB))
                         {
-                            dtDataRow[DBColChannelName] = C_S_ONLINE;
-                            dtDataRow[DBColOnlineOption] = C_V_ONLINEPB;
+                            drUploadNewRow[DBColChannelName] = C_S_ONLINE;
+                            drUploadNewRow[DBColOnlineOption] = C_V_ONLINEPB;
                         }
-                        else if (dtDataRow[DBColChannelName].ToString().Equals(C_S_ONLINE))
+                        else if (drUploadNewRow[DBColChannelName].ToString().Equals(C_S_ONLINE))
                         {
-                            dtDataRow[DBColChannelName] = C_S_ONLINE;
+                            drUploadNewRow[DBColChannelName] = C_S_ONLINE;
                             // The option is stored partly as int and partly as string "0". The
                             // string-typed column converts both to text.
-                            dtDataRow[DBColOnlineOption] = "0";
+                            drUploadNewRow[DBColOnlineOption] = "0";
                         }
                         else
                         {
-                            dtDataRow[DBColChannelName] = dtDataRow[DBColChannelName].ToString();
-                            dtDataRow[DBColOnlineOption] = "0";
+                            drUploadNewRow[DBColChannelName] = drUploadNewRow[DBColChannelName].ToString();
+                            drUploadNewRow[DBColOnlineOption] = "0";
                         }
                     }
                     // Status and Action go into int columns here. Non-numeric text that passes
                     // validation throws during assignment.
-                    dtDataRow[DBColMCTStatus] = dataRow["Status"];
-                    dtDataRow["nAction"] = dataRow["Action"];
-                    dtDataRow[DBColEnteredBy] = strEnteredBy;
+                    drUploadNewRow[DBColMCTStatus] = dataRow["Status"];
+                    drUploadNewRow["nAction"] = dataRow["Action"];
+                    drUploadNewRow[DBColEnteredBy] = strEnteredBy;
 
-                    dtTempData.Rows.Add(dtDataRow);
+                    dtTempData.Rows.Add(drUploadNewRow);
                 }
             }
             if (dtTempData.Rows.Count > 0)
