@@ -195,7 +195,7 @@ namespace LORVETRO.UserBL
         /// </summary>
         private static String GetMappedBranches(AdminUser objUser)
         {
-            StringBuilder strMappedBranches = new StringBuilder();
+            StringBuilder sbMappedBranches = new StringBuilder();
             String strMappedBranchList = string.Empty;
             Dictionary<string, string> dict = objUser.MappedBranches != null ? objUser.MappedBranches : new Dictionary<string, string>();
             int i = 1;
@@ -204,18 +204,18 @@ namespace LORVETRO.UserBL
             {
                 if (i == dict.Count)
                 {
-                    strMappedBranches.Append("'");
-                    strMappedBranches.Append(key);
-                    strMappedBranches.Append("'");
+                    sbMappedBranches.Append("'");
+                    sbMappedBranches.Append(key);
+                    sbMappedBranches.Append("'");
                 }
                 else
                 {
-                    strMappedBranches.Append("'");
-                    strMappedBranches.Append(key + "',");
+                    sbMappedBranches.Append("'");
+                    sbMappedBranches.Append(key + "',");
                 }
                 i++;
             }
-            strMappedBranchList = strMappedBranches.ToString();
+            strMappedBranchList = sbMappedBranches.ToString();
 
             return strMappedBranchList;
         }

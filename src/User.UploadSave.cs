@@ -26,7 +26,7 @@ namespace LORVETRO.UserBL
             String strLiveConnection = String.Empty;
             GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
 
-            StringBuilder strMappedBranches = new StringBuilder(String.Empty);
+            StringBuilder sbMappedBranches = new StringBuilder(String.Empty);
 
             Database wlConnection = DatabaseFactory.CreateDatabase(GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
             Database odinConnection = DatabaseFactory.CreateDatabase(GenericBL.GenericConfigManager.ODIN_CONN_STRING, true);
@@ -329,7 +329,7 @@ namespace LORVETRO.UserBL
             String strLiveConnection = String.Empty;
             GenericBL.GenericResponse objResponse = new GenericBL.GenericResponse();
 
-            StringBuilder strMappedBranches = new StringBuilder(String.Empty);
+            StringBuilder sbMappedBranches = new StringBuilder(String.Empty);
 
             Database wlConnection = DatabaseFactory.CreateDatabase(GenericBL.GenericConfigManager.WEBADMIN_CONN_STRING, true);
 
