@@ -916,19 +916,19 @@ namespace LORVETRO.UserBL
             bool blValidData = true;
             // sUploadType is stored before dispatch so the validators can read it.
             sUploadType = strUploadType;
-            if (strUploadType.Equals("2"))
+            if (strUploadType.Equals(((int)UploadIdentifiers.BankDetails).ToString()))
             {
                 blValidData = ValidateBankDetails(objUser, drUploadDetails,dcProductType);
             }
-            else if (strUploadType.Equals("3"))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.DPDetails).ToString()))
             {
                 blValidData = ValidateDPDetails(objUser, drUploadDetails,strUploadType);
             }
-            else if (strUploadType.Equals("5"))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.UserContacts).ToString()))
             {
                 blValidData = ValidateContactDetails(objUser, drUploadDetails);
             }
-            else if (strUploadType.Equals("6"))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.ProductsAllowed).ToString()))
             {
                 blValidData = ValidateProductsAllowedDetails(objUser, drUploadDetails);
             }
@@ -940,15 +940,15 @@ namespace LORVETRO.UserBL
             {
                 blValidData = ValidateUserMCTChannelMappingDetails(objUser, drUploadDetails);
             }
-            else if (strUploadType.Equals("17"))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.MFAdditionalDetails).ToString()))
             {
                 blValidData = ValidateMFAdditionalDetails(objUser, drUploadDetails);
             }
-            else if (strUploadType.Equals("21"))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.TPACodeSegmentMapping).ToString()))
             {
                 blValidData = ValidateTPACodeMapping(objUser, drUploadDetails);
             }
-            else if (strUploadType.Equals("26"))
+            else if (strUploadType.Equals(((int)UploadIdentifiers.BranchDetails).ToString()))
             {
                 blValidData = ValidateBranchUploadDetails(objUser, drUploadDetails);
             }
@@ -959,7 +959,7 @@ namespace LORVETRO.UserBL
                 DataRow drResult = dtUploadResult.NewRow();
 
                 // Type "21" copies the mapping columns by name.
-                if (strUploadType.Equals("21"))
+                if (strUploadType.Equals(((int)UploadIdentifiers.TPACodeSegmentMapping).ToString()))
                 {
                     drResult[CSVColSegmentName] = drUploadDetails[CSVColSegmentName];
                     drResult[CSVColSegmentId] = drUploadDetails[CSVColSegmentId];
@@ -971,7 +971,7 @@ namespace LORVETRO.UserBL
                     drResult["ErrorMessage"] = sbErrorReport.ToString();
                     dtUploadResult.Rows.Add(drResult);
                 }
-                else if (strUploadType.Equals("26"))
+                else if (strUploadType.Equals(((int)UploadIdentifiers.BranchDetails).ToString()))
                 {
                     // Type "26" takes branch code and name from the first two columns by position.
                     drResult["BranchCode"] = drUploadDetails[0].ToString();
