@@ -159,7 +159,7 @@ namespace LORVETRO.UserBL
             }
 
             //skip User Id check for auto-generated client ids
-            bool validateMobileNo = true;
+            bool blnValidateUserId = true;
             // The User Id check is skipped only when the row is not coming from the service,
             // client id auto-generation is on, and the category is Ext or arbitration. In every
             // other case the check runs, including every row that starts from the service.
@@ -167,17 +167,17 @@ namespace LORVETRO.UserBL
             {
 
                 if (GenericBL.AdminConfigManager.CLIENTID_AUTOGENERATION_FLAG == "OFF")
-                    validateMobileNo = true;
+                    blnValidateUserId = true;
                 else
                 {
                     if (strSubUploadCatId == ((int)UserCategories.eBuzzEXTUser).ToString() || strSubUploadCatId == ((int)UserCategories.eBuzzARBUSER).ToString())
-                        validateMobileNo = false;
+                        blnValidateUserId = false;
                     else
-                        validateMobileNo = true;
+                        blnValidateUserId = true;
                 }
             }
 
-            if (validateMobileNo)
+            if (blnValidateUserId)
             {
                 // The User Id must be present, at most 10 characters long, and alphanumeric. The
                 // else-if chain reports only the first of these rules that fails.
@@ -234,7 +234,7 @@ namespace LORVETRO.UserBL
                 // uploader's mapped branches. The check runs when a User Id is present or left to
                 // auto-generation, and MappedBranches is not null. When MappedBranches is null,
                 // any Group Id is accepted.
-                if (strClientId.Length > 0 || !validateMobileNo)
+                if (strClientId.Length > 0 || !blnValidateUserId)
                 {
                     if (strUploadCategoryId == (Convert.ToString((int)UserCategories.eBuzzEXTUser)) ||
                         strUploadCategoryId == (Convert.ToString((int)UserCategories.eBuzzARBUSER))

@@ -130,20 +130,20 @@ namespace LORVETRO.UserBL
             }
 
             //Validation for UserId
-            bool isClientIdAutoGenerationOn = true;
+            bool blnValidateUserId = true;
             // When the flag is "OFF", the user id checks always run. When it is not "OFF", they
             // are skipped for OldATMTrader and CorporateAndRetail.
             if (GenericBL.AdminConfigManager.CLIENTID_AUTOGENERATION_FLAG == "OFF")
-                isClientIdAutoGenerationOn = true;
+                blnValidateUserId = true;
             else
             {
                 if (strSubUploadCatId == Convert.ToString((Int32)AdminUserCategory.OldATMTrader) || strSubUploadCatId == Convert.ToString((Int32)AdminUserCategory.CorporateAndRetail))
-                    isClientIdAutoGenerationOn = false;
+                    blnValidateUserId = false;
                 else
-                    isClientIdAutoGenerationOn = true;
+                    blnValidateUserId = true;
             }
 
-            if (isClientIdAutoGenerationOn)
+            if (blnValidateUserId)
             {
                 // These checks stop at the first failure: empty, then longer than 10, then not
                 // alphanumeric.
@@ -197,7 +197,7 @@ namespace LORVETRO.UserBL
                 // Group Id is matched against the uploader's mapped branches when a User Id is
                 // given or left to auto-generation, and the category is one of the four listed. A
                 // null MappedBranches skips the match.
-                if (strUserId.Length > 0 || !isClientIdAutoGenerationOn)
+                if (strUserId.Length > 0 || !blnValidateUserId)
                 {
                     if (strUploadCatId == Convert.ToString((Int32)AdminUserCategory.Level1) || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.BrokerTrader)
                         || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.CorporateAndRetail) || strUploadCatId == Convert.ToString((Int32)AdminUserCategory.OldATMTrader))
