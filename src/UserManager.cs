@@ -300,7 +300,7 @@ namespace LORVETRO.UserBL
             }
 
             //Validation for Date Of Birth
-            bool blnIsProductsAllowed = true;
+            bool blnIsValidDate = true;
             // blnIsDateOfBirth records that a "not provided" message was already added. This keeps
             // the RIA and PMS blocks from repeating it. blnIsGender, blnIsPAN and blnIsAddress1 do
             // the same for their fields.
@@ -310,26 +310,26 @@ namespace LORVETRO.UserBL
             if (strDateOfBirth.Length == 0 && (strSubUploadCatId == Convert.ToString((Int32)AdminUserCategory.OldATMTrader) || strSubUploadCatId == Convert.ToString((Int32)AdminUserCategory.CorporateAndRetail)) && intProductsAllowed != 0)
             {
                 sbErrorReport.Append("Date Of Birth is not provided | ");
-                blnIsProductsAllowed = false;
+                blnIsValidDate = false;
                 isUserValidated = false;
                 blnIsDateOfBirth = true;
             }
             else if (strDateOfBirth.Length > 20)
             {
                 sbErrorReport.Append("Date Of Birth is not in DD/MM/YYYY format | ");
-                blnIsProductsAllowed = false;
+                blnIsValidDate = false;
                 isUserValidated = false;
             }
             else if (strDateOfBirth.Length > 0 && GenericMethods.IsDate(strDateOfBirth) == false)
             {
                 sbErrorReport.Append("Date Of Birth is not in DD/MM/YYYY format | ");
-                blnIsProductsAllowed = false;
+                blnIsValidDate = false;
                 isUserValidated = false;
             }
             else if (strDateOfBirth.Length > 0 && GenericMethods.IsLessThanCurrentDate(strDateOfBirth) == false)
             {
                 sbErrorReport.Append("Date Of Birth cannot be greater than or equal to current date | ");
-                blnIsProductsAllowed = false;
+                blnIsValidDate = false;
                 isUserValidated = false;
             }
 
@@ -861,25 +861,25 @@ namespace LORVETRO.UserBL
                     }
                 }
                 //Validate the DOB of Nominee
-                bool blnIsMinorUser = true;
+                bool blnIsValidNomineeDate = true;
                 if (strNomineeDOB.Length > 0)
                 {
                     if (GenericMethods.IsDate(strNomineeDOB) == false)
                     {
                         sbErrorReport.Append("Nominee Date Of Birth is not in DD/MM/YYYY format | ");
-                        blnIsMinorUser = false;
+                        blnIsValidNomineeDate = false;
                         isUserValidated = false;
                     }
                     else if (GenericMethods.IsLessThanCurrentDate(strNomineeDOB) == false)
                     {
                         sbErrorReport.Append("Nominee Date Of Birth cannot be greater than or equal to current date | ");
-                        blnIsMinorUser = false;
+                        blnIsValidNomineeDate = false;
                         isUserValidated = false;
                     }
                 }
                 else
                 {
-                    blnIsMinorUser = false;
+                    blnIsValidNomineeDate = false;
                 }
                 //Validate the Address Of Nominee
                 if (strNomineeAddress.Length > 300)
@@ -978,7 +978,7 @@ namespace LORVETRO.UserBL
                         sbErrorReport.Append("Date Of Birth is not provided | ");
                         isUserValidated = false;
                         blnIsDateOfBirth = true;
-                        blnIsProductsAllowed = false;
+                        blnIsValidDate = false;
 
                     }
 
@@ -1050,7 +1050,7 @@ namespace LORVETRO.UserBL
                         }
                         // When both the investor and the nominee are minors, the guardian messages
                         // can appear twice.
-                        if (blnIsProductsAllowed && GenericMethods.IsMinorUser(strDateOfBirth) && !strGender.Equals("NA"))
+                        if (blnIsValidDate && GenericMethods.IsMinorUser(strDateOfBirth) && !strGender.Equals("NA"))
                         {
                             if (strGuardianFirstName.Length == 0)
                             {
@@ -1075,7 +1075,7 @@ namespace LORVETRO.UserBL
                         }
                     }
                     // A minor nominee needs full guardian details, whatever the investor's age.
-                    if (blnIsMinorUser && GenericMethods.IsMinorUser(strNomineeDOB))
+                    if (blnIsValidNomineeDate && GenericMethods.IsMinorUser(strNomineeDOB))
                     {
                         if (strGuardianFirstName.Length == 0)
                         {
