@@ -13,7 +13,7 @@ namespace LORVETRO.UserBL
 {
     public partial class User : BaseUser
     {
-        private bool ValidateUserDetails(AdminUser objUser, DataRow drUploadDetails, string strSubUploadCatId, Dictionary<int, string> dcPGPRoducts)
+        private bool ValidateUserDetails(AdminUser objUser, DataRow drUploadDetails, string strSubUploadCatId, Dictionary<int, string> dcPGProducts)
         {
             bool isUserValidated = true;
             string strErrorMessage = string.Empty;
@@ -82,7 +82,7 @@ namespace LORVETRO.UserBL
             string strTaxStatus = string.Empty;
             string strKYCCompleted = string.Empty;
             string strForm60Submitted = string.Empty;
-            string strRIAUserType = string.Empty;
+            string strClientType = string.Empty;
             string strMFHoldingMode = string.Empty;
 
             // The MF, tax and joint-holder columns are read only for CorporateAndRetail and
@@ -118,7 +118,7 @@ namespace LORVETRO.UserBL
                 strKarvyPaymentMode = Convert.ToString(drUploadDetails[CSVColMFKarvyPaymentMode]);
                 strKarvyPaymentCode = Convert.ToString(drUploadDetails[CSVColMFKarvyPaymentCode]);
                 strOtherRTAPaymentMode = Convert.ToString(drUploadDetails[CSVColMFCAMSPaymentMode]);
-                strRIAUserType = Convert.ToString(drUploadDetails[CSVColClientType]);
+                strClientType = Convert.ToString(drUploadDetails[CSVColClientType]);
                 strMFHoldingMode = Convert.ToString(drUploadDetails[CSVColMFHoldingMode]);
             }
             else
@@ -895,7 +895,7 @@ namespace LORVETRO.UserBL
                 }
 
                 //Validate the Client Type
-                if (strRIAUserType.Length > 10)
+                if (strClientType.Length > 10)
                 {
                     sbErrorReport.Append("Client Type cannot be of more than " + 10 + " characters | ");
                     isUserValidated = false;
@@ -1182,7 +1182,7 @@ namespace LORVETRO.UserBL
                 // given, with the same guard against a repeated message.
                 if (isPMSProductAllowed)
                 {
-                    if (strRIAUserType.Length == 0)
+                    if (strClientType.Length == 0)
                     {
                         sbErrorReport.Append("Client Type is not provided | ");
                         isUserValidated = false;
@@ -1216,7 +1216,7 @@ namespace LORVETRO.UserBL
                 }
 
                 //Validate bank details
-                isUserValidated = ValidateBankDetails(objUser, drUploadDetails, dcPGPRoducts);
+                isUserValidated = ValidateBankDetails(objUser, drUploadDetails, dcPGProducts);
                 if (!isUserValidated)
                 {
                     isUserValidatedBeforeUploadCategoryCheck = isUserValidated;
