@@ -266,7 +266,7 @@ namespace LORVETRO.UserBL
             // This stays 0 for categories that have no products column. Later code compares it
             // with FD, where it decides whether a date of birth is required, and passes it to
             // GetProductsAllowed.
-            int iProductsAllowed1 = 0;
+            int iProductsAllowed = 0;
             if (strUploadCategoryId == ((int)UserCategories.eBuzzEXTUser).ToString() || strUploadCategoryId == ((int)UserCategories.eBuzzARBUSER).ToString())
             {
                 // An empty value fails both the "not provided" check and, most likely, the numeric
@@ -290,11 +290,11 @@ namespace LORVETRO.UserBL
                     try
                     {
 
-                        iProductsAllowed1 = Convert.ToInt32(strProductsAllowed);
+                        iProductsAllowed = Convert.ToInt32(strProductsAllowed);
 
                         // Only the listed ProductsAllowed values are accepted. Any other number is
                         // reported as invalid.
-                        switch (iProductsAllowed1)
+                        switch (iProductsAllowed)
                         {
                             case (int)ConstantsBL.ProductsAllowed.ALL:
                             case (int)ConstantsBL.ProductsAllowed.EQ:
@@ -384,7 +384,7 @@ namespace LORVETRO.UserBL
             bool blnIsValidDate = true;
             // Date of birth may be empty only when the products value is FD. Anything longer than
             // 20 characters is rejected before it is parsed.
-            if (strDOB.Length == 0 && iProductsAllowed1 != (int)ConstantsBL.ProductsAllowed.FD)
+            if (strDOB.Length == 0 && iProductsAllowed != (int)ConstantsBL.ProductsAllowed.FD)
             {
                 sbErrorReport.Append("Date Of Birth is not provided | ");
                 blnIsValidDate = false;
@@ -1071,7 +1071,7 @@ namespace LORVETRO.UserBL
                 bool blnIsAllowedMutualFund = false;
                 bool blnIsAllowedEQFD = false;
                 bool blnIsAllowedGI = false;
-                GenericMethods.GetProductsAllowed(iProductsAllowed1, ref blnIsAllowedEQFD, ref blnIsAllowedMutualFund, ref blnIsAllowedGI);
+                GenericMethods.GetProductsAllowed(iProductsAllowed, ref blnIsAllowedEQFD, ref blnIsAllowedMutualFund, ref blnIsAllowedGI);
                 if (blnIsAllowedMutualFund)
                 {
                     if (strOccupation.Length == 0)
