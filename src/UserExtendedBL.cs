@@ -411,15 +411,15 @@ namespace LORVETRO.UserBL
                     blnValidation = false;
                 }
             }
-            // Despite its name, blnIsProperGender is set to true only when Gender is missing. Its
+            // blnGenderNotProvided is set to true only when Gender is missing. Its
             // purpose is to stop the "Gender is not provided" message being added a second time in
             // the MF block.
-            bool blnIsProperGender = false;
+            bool blnGenderNotProvided = false;
             if (strGender.Length == 0)
             {
                 sbErrorReport.Append("Gender is not provided | ");
                 blnValidation = false;
-                blnIsProperGender = true;
+                blnGenderNotProvided = true;
             }
             else if (strGender.Length > 2)
             {
@@ -1142,13 +1142,13 @@ namespace LORVETRO.UserBL
                     if (strGender.Length > 0 || strFatherHusbandName.Length > 0)
                     {
                         // The Gender value was already checked at the top of this method.
-                        // blnIsProperGender stops the "not provided" message from being added
+                        // blnGenderNotProvided stops the "not provided" message from being added
                         // twice.
-                        if (strGender.Length == 0 && !blnIsProperGender)
+                        if (strGender.Length == 0 && !blnGenderNotProvided)
                         {
                             sbErrorReport.Append("Gender is not provided | ");
                             blnValidation = false;
-                            blnIsProperGender = true;
+                            blnGenderNotProvided = true;
                         }
                         if (blnIsValidDate && GenericBL.GenericMethods.IsMinorUser(strDOB)
                             && !strGender.Equals("NA"))
