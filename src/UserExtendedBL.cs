@@ -102,8 +102,8 @@ namespace LORVETRO.UserBL
             string strMFNomineeDOB = string.Empty;
             string strMFNomineeRelation = string.Empty;
             string strMFNomineeAddress = string.Empty;
-            string strMFINASPaymentMode = string.Empty;
-            string strMFINASPaymentCode = string.Empty;
+            string strMFKarvyPaymentMode = string.Empty;
+            string strMFKarvyPaymentCode = string.Empty;
             string strMFPayoutPaymentMode = string.Empty;
             string strClientType = string.Empty;
             string strFatherHusbandName = string.Empty;
@@ -143,8 +143,8 @@ namespace LORVETRO.UserBL
                 strMFNomineeDOB = Convert.ToString(drUploadDetails[CSVColMFNomineeDOB]);
                 strMFNomineeRelation = Convert.ToString(drUploadDetails[CSVColMFNomineeRelation]);
                 strMFNomineeAddress = Convert.ToString(drUploadDetails[CSVColMFNomineeAddress]);
-                strMFINASPaymentMode = Convert.ToString(drUploadDetails[CSVColMFKarvyPaymentMode]);
-                strMFINASPaymentCode = Convert.ToString(drUploadDetails[CSVColMFKarvyPaymentCode]);
+                strMFKarvyPaymentMode = Convert.ToString(drUploadDetails[CSVColMFKarvyPaymentMode]);
+                strMFKarvyPaymentCode = Convert.ToString(drUploadDetails[CSVColMFKarvyPaymentCode]);
                 strMFPayoutPaymentMode = Convert.ToString(drUploadDetails[CSVColMFCAMSPaymentMode]);
                 strClientType = Convert.ToString(drUploadDetails[CSVColClientType]);
                 strMFHoldingMode = Convert.ToString(drUploadDetails[CSVColMFHoldingMode]);
@@ -1211,53 +1211,53 @@ namespace LORVETRO.UserBL
                     // fails this check. RTGS requires a code of up to 11 characters, ECS one of up
                     // to 9, and NEFT any non-empty code. All codes are held to an overall limit of
                     // 15.
-                    if (strMFINASPaymentCode.Length > 15)
+                    if (strMFKarvyPaymentCode.Length > 15)
                     {
                         sbErrorReport.Append("Karvy Payment Code cannot be of more than " + 15 + " characters | ");
                         blnValidation = false;
                     }
                     else
                     {
-                        if (strMFINASPaymentMode != "AM" &&
-                            strMFINASPaymentMode != "C" &&
-                            strMFINASPaymentMode != "D" &&
-                            strMFINASPaymentMode != "E" &&
-                            strMFINASPaymentMode != "R" &&
-                            strMFINASPaymentMode != "N"
+                        if (strMFKarvyPaymentMode != "AM" &&
+                            strMFKarvyPaymentMode != "C" &&
+                            strMFKarvyPaymentMode != "D" &&
+                            strMFKarvyPaymentMode != "E" &&
+                            strMFKarvyPaymentMode != "R" &&
+                            strMFKarvyPaymentMode != "N"
                             )
                         {
                             sbErrorReport.Append("Karvy Payment Code should be from AM -AutoMapping, C - Cheque, D - Direct Credit, E-ECS, R-RTGS, N-NEFT | ");
                             blnValidation = false;
                         }
-                        if (strMFINASPaymentMode == "R")
+                        if (strMFKarvyPaymentMode == "R")
                         {
-                            if (strMFINASPaymentCode.Length == 0)
+                            if (strMFKarvyPaymentCode.Length == 0)
                             {
                                 sbErrorReport.Append("Karvy Payment Code is not provided for RTGS Mode | ");
                                 blnValidation = false;
                             }
-                            else if (strMFINASPaymentCode.Length > 11)
+                            else if (strMFKarvyPaymentCode.Length > 11)
                             {
                                 sbErrorReport.Append("Karvy Payment Code for RTGS Mode should be less than or equal to 11 characters | ");
                                 blnValidation = false;
                             }
                         }
-                        else if (strMFINASPaymentMode == "E")
+                        else if (strMFKarvyPaymentMode == "E")
                         {
-                            if (strMFINASPaymentCode.Length == 0)
+                            if (strMFKarvyPaymentCode.Length == 0)
                             {
                                 sbErrorReport.Append("Karvy Payment Code is not provided for ECS Mode | ");
                                 blnValidation = false;
                             }
-                            else if (strMFINASPaymentCode.Length > 9)
+                            else if (strMFKarvyPaymentCode.Length > 9)
                             {
                                 sbErrorReport.Append("Karvy Payment Code for ECS Mode should be less than or equal to 9 characters | ");
                                 blnValidation = false;
                             }
                         }
-                        else if (strMFINASPaymentMode == "N")
+                        else if (strMFKarvyPaymentMode == "N")
                         {
-                            if (strMFINASPaymentCode.Length == 0)
+                            if (strMFKarvyPaymentCode.Length == 0)
                             {
                                 sbErrorReport.Append("Karvy Payment Code is not provided for NEFT Mode | ");
                                 blnValidation = false;
