@@ -34,7 +34,6 @@ namespace LORVETRO.UserBL
         {
 
             bool blnValidation = true;
-            string strErrorMessage = string.Empty;
             // The report is rebuilt for every row. It is written to dtUploadResult at the end of
             // this method, so it has to hold only this row's messages.
             sbErrorReport = new StringBuilder(string.Empty);
@@ -309,7 +308,7 @@ namespace LORVETRO.UserBL
                                 break;
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         sbErrorReport.Append("Products Allowed is Invalid | ");
                         blnValidation = false;

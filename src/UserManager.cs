@@ -16,7 +16,6 @@ namespace LORVETRO.UserBL
         private bool ValidateUserDetails(AdminUser objUser, DataRow drUploadDetails, string strSubUploadCatId, Dictionary<int, string> dcPGProducts)
         {
             bool isUserValidated = true;
-            string strErrorMessage = string.Empty;
             // sbErrorReport to be used for validations, making sure that correct value is set to it, where ever it is used
             sbErrorReport = new StringBuilder(string.Empty);
             string strUserId = Convert.ToString(drUploadDetails[CSVColClientId]);
