@@ -1297,7 +1297,7 @@ namespace LORVETRO.UserBL
             {
                 // Whether ValidateDPDetails and ValidateBankDetails write into sbErrorReport
                 // cannot be told from this method.
-                blnValidation = ValidateDPDetails(objUser, drUploadDetails, "100");
+                blnValidation = ValidateDPDetails(objUser, drUploadDetails, ((int)UserCategories.eBuzzARBUSER).ToString());
                 if (!blnValidation)
                 {
                     blnFinalValidation = blnValidation;
