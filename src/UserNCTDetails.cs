@@ -406,8 +406,8 @@ namespace LORVETRO.UserBL
         /// Save Nomination Details
         /// </summary>
         /// <returns></returns>
-        public GenericResponse SaveNCTNominationDetails(string strNomFName, string strNomLName, string strNomRelation, string strNomPAN, string dtDOB,
-                                                        string strNomAdd, string dtNomDate, string strGuardFName, string strGuardLName, string strGuardPAN, string dtGuardDOB,
+        public GenericResponse SaveNCTNominationDetails(string strNomFName, string strNomLName, string strNomRelation, string strNomPAN, string strNomDOB,
+                                                        string strNomAdd, string strNomDate, string strGuardFName, string strGuardLName, string strGuardPAN, string strGuardDOB,
                                                         string strGuardAdd)
         {
             GenericResponse objGenResp = new GenericResponse();
@@ -429,13 +429,13 @@ namespace LORVETRO.UserBL
                                                                     strNomLName,
                                                                     strNomRelation,
                                                                     strNomPAN,
-                                                                    dtDOB,
+                                                                    strNomDOB,
                                                                     strNomAdd,
-                                                                    dtNomDate,
+                                                                    strNomDate,
                                                                     strGuardFName,
                                                                     strGuardLName,
                                                                     strGuardPAN,
-                                                                    dtGuardDOB,
+                                                                    strGuardDOB,
                                                                     strGuardAdd
                                                                  );
                 if (objGenResp.SucessRecords > 0)
