@@ -330,10 +330,10 @@ namespace LORVETRO.UserBL
         /// </summary>
         /// <param name="strBankId"></param>
         /// <param name="strAccountNo"></param>
-        /// <param name="bDefault"></param>
+        /// <param name="nDefault"></param>
         /// <param name="strProductType"></param>
         /// <returns></returns>
-        public GenericResponse SaveBankDefaultModeDetails(string strBankId, string strAccountNo, int bDefault, string strProductType = "")
+        public GenericResponse SaveBankDefaultModeDetails(string strBankId, string strAccountNo, int nDefault, string strProductType = "")
         {
             GenericResponse objGenResp = new GenericResponse();
 
@@ -353,7 +353,7 @@ namespace LORVETRO.UserBL
                                                                     _strModifiedBy,
                                                                     strBankId,                                                                    
                                                                     strAccountNo,
-                                                                    bDefault,
+                                                                    nDefault,
                                                                     strProductType
                                                                  );                                                               
 
