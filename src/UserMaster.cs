@@ -17,12 +17,10 @@ namespace LORVETRO.UserBL
         /// <returns></returns>
         public static DataSet CreateMasterCache(int iCacheItemId)
         {
-            DataSet MasterDS = null;
             Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.MF_CONN_STRING);
             // The cache item id is passed positionally to the stored procedure, which picks which
             // master list to return.
-            MasterDS = db.ExecuteDataSet("stp_MFGetMasters", iCacheItemId);
-            return MasterDS;
+            return db.ExecuteDataSet("stp_MFGetMasters", iCacheItemId);
         }
 
         /// <summary>
