@@ -209,11 +209,11 @@ namespace LORVETRO.UserBL
         /// <summary>
         /// Phone Number of the client.
         /// </summary>
-        private byte[] strPhone = null;
+        private byte[] byPhone = null;
         /// <summary>
         /// Mobile Number of the Client.
         /// </summary>
-        private byte[] strMobileNo = null;
+        private byte[] byMobileNo = null;
         /// <summary>
         /// FAX No of the client.
         /// </summary>
@@ -221,7 +221,7 @@ namespace LORVETRO.UserBL
         /// <summary>
         /// Email Id of the client.
         /// </summary>
-        private byte[] strEmailId = null;
+        private byte[] byEmailId = null;
         /// <summary>
         /// Occupation of the client.
         /// </summary>

@@ -178,9 +178,9 @@ namespace LORVETRO.UserBL
             objNodeVal.Add("PinCode",strPINCode);
             // Phone, mobile and e-mail are held as byte arrays and sent as Base64 text. When one
             // is null its element is left out rather than written empty.
-            if (strPhone != null) objNodeVal.Add("PhoneNo", Convert.ToBase64String(strPhone));
-            if (strMobileNo != null) objNodeVal.Add("MobileNo", Convert.ToBase64String(strMobileNo));
-            if (strEmailId != null) objNodeVal.Add(CSVColEmail, Convert.ToBase64String(strEmailId));
+            if (byPhone != null) objNodeVal.Add("PhoneNo", Convert.ToBase64String(byPhone));
+            if (byMobileNo != null) objNodeVal.Add("MobileNo", Convert.ToBase64String(byMobileNo));
+            if (byEmailId != null) objNodeVal.Add(CSVColEmail, Convert.ToBase64String(byEmailId));
             objNodeVal.Add("FaxNo",strFax);
             objNodeVal.Add(CSVColOccupation,strOccupation);
             objNodeVal.Add(CSVColTaxStatus,strTaxStatus);
@@ -703,16 +703,16 @@ namespace LORVETRO.UserBL
                 objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));
             }
 
-            // strPhone must be non-null here, unlike in CreatePersonalInfoXml. The digit test runs
+            // byPhone must be non-null here, unlike in CreatePersonalInfoXml. The digit test runs
             // on the uncompressed text, but the 40 limit counts bytes of the stored value.
-            if (this.strPhone.Length != 0)
+            if (this.byPhone.Length != 0)
             {
-                if (!GenericMethods.IsNumeric(GenericMethods.UnCompress(this.strPhone)))
+                if (!GenericMethods.IsNumeric(GenericMethods.UnCompress(this.byPhone)))
                 {
                     objGenericResponse.ResponseStatus = false;
                     objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));
                 }
-                if (this.strPhone.Length > 40)
+                if (this.byPhone.Length > 40)
                 {
                     objGenericResponse.ResponseStatus = false;
                     objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));
@@ -737,14 +737,14 @@ namespace LORVETRO.UserBL
 
             // The mobile number follows the same rules as the phone: digits are tested after
             // UnCompress, and length is measured on stored bytes.
-            if (this.strMobileNo.Length != 0)
+            if (this.byMobileNo.Length != 0)
             {
-                if (!GenericMethods.IsNumeric(GenericMethods.UnCompress(this.strMobileNo)))
+                if (!GenericMethods.IsNumeric(GenericMethods.UnCompress(this.byMobileNo)))
                 {
                     objGenericResponse.ResponseStatus = false;
                     objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));
                 }
-                if (this.strMobileNo.Length > 40)
+                if (this.byMobileNo.Length > 40)
                 {
                     objGenericResponse.ResponseStatus = false;
                     objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));
@@ -753,13 +753,13 @@ namespace LORVETRO.UserBL
 
             // E-mail is required. Unlike phone and mobile, its 50 limit applies to the
             // uncompressed text.
-            if (string.IsNullOrEmpty(GenericMethods.UnCompress(this.strEmailId)))
+            if (string.IsNullOrEmpty(GenericMethods.UnCompress(this.byEmailId)))
             {
                 objGenericResponse.ResponseStatus = false;
                 objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));
             }
 
-            if (GenericMethods.UnCompress(this.strEmailId).Length > 50)
+            if (GenericMethods.UnCompress(this.byEmailId).Length > 50)
             {
                 objGenericResponse.ResponseStatus = false;
                 objGenericResponse.Messages.Add(MsgManager.GetMsgCodeValue("MF47"));

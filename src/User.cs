@@ -646,9 +646,9 @@ namespace LORVETRO.UserBL
         /// The phone, mobile and email properties are byte arrays, unlike the other contact fields,
         /// which are strings. Callers must convert to and from text.
         /// </summary>
-        public byte[] Phone { get { return strPhone; } set { strPhone = value; } }
-        public byte[] MobileNo { get { return strMobileNo; } set { strMobileNo = value; } }
-        public byte[] EMailId { get { return strEmailId; } set { strEmailId = value; } }
+        public byte[] Phone { get { return byPhone; } set { byPhone = value; } }
+        public byte[] MobileNo { get { return byMobileNo; } set { byMobileNo = value; } }
+        public byte[] EMailId { get { return byEmailId; } set { byEmailId = value; } }
         public string Fax { get { return strFax; } set { strFax = value; } }
         public string Occupation { get { return strOccupation; } set { strOccupation = value; } }
         public string TaxStatus { get { return strTaxStatus; } set { strTaxStatus = value; } }
