@@ -50,14 +50,14 @@ namespace LORVETRO.UserBL
             iDeletionFailedInPriliminaryCheck = 0;
             iOthersFailedInPriliminaryCheck = 0;
 
-            // The Action column is added when the spreadsheet lacks it, so the reads at line 112
+            // The Action column is added when the spreadsheet lacks it, so the reads below
             // never throw for older templates. Cells in the added column are DBNull, and
             // ToString() turns them into "", so such rows take the default action.
             if (!dtDetails.Columns.Contains("Action"))
                 dtDetails.Columns.Add("Action");
 
             // The column is added for the same reason as Action, so a sheet without it stages the
-            // default of 1 at line 118 for every row.
+            // default of 1 below for every row.
             if (!dtDetails.Columns.Contains(CSVColAllowWithdrawal))
             {
                 dtDetails.Columns.Add(CSVColAllowWithdrawal);
@@ -123,9 +123,9 @@ namespace LORVETRO.UserBL
                     else
                     {
                         // A product name that is not in dicProduct gives FirstOrDefault's default
-                        // of 0, the same code an empty product gets at line 102. So an unknown
+                        // of 0, the same code an empty product gets above. So an unknown
                         // product and no product stage the same value, and only the description
-                        // column at line 98 tells them apart. The input is upper-cased before it
+                        // column above tells them apart. The input is upper-cased before it
                         // is compared, so the dictionary values must be upper case or nothing will
                         // ever match.
                         int productTypeID = dicProduct.Where (n => n.Value == strProductType.ToUpper())
@@ -325,7 +325,7 @@ namespace LORVETRO.UserBL
                         drUploadNewRow[5] = Convert.ToInt32(Convert.ToString(drUploadCSVFile[2]) == "" ? 0 : drUploadCSVFile[2]);
                         drUploadNewRow[6] = Convert.ToInt32(Convert.ToString(drUploadCSVFile[3]) == "" ? 0 : drUploadCSVFile[3]);
                         // When the locator setting is not 1, columns 7 to 15 stay null and are not
-                        // mapped at line 281. Both conditions must stay identical.
+                        // mapped below. Both conditions must stay identical.
                         if (AdminConfigManager.BRANCH_LOCATOR_CONFIG == 1)
                         {
                             drUploadNewRow[7] = drUploadCSVFile[4];

@@ -107,7 +107,7 @@ namespace LORVETRO.UserBL
                         }
                     }
                     // A blank Action defaults to 1; any other text passes through unchanged as a
-                    // string. Line 54 guarantees the column exists, so sheets without an Action
+                    // string. The check above guarantees the column exists, so sheets without an Action
                     // column always stage 1.
                     if (dataRow["Action"].ToString() == "") drUploadNewRow["nAction"] = 1; else drUploadNewRow["nAction"] = dataRow["Action"].ToString();
                     dtTempData.Rows.Add(drUploadNewRow);

@@ -609,7 +609,7 @@ namespace LORVETRO.UserBL
                 }
             }
 
-            // Everything from here to 1146 applies only to CorporateAndRetail and OldATMTrader.
+            // Everything in the block below applies only to CorporateAndRetail and OldATMTrader.
             // This is the only place the MF fields hold read values.
             if (strSubUploadCatId == Convert.ToString((Int32)AdminUserCategory.CorporateAndRetail) || strSubUploadCatId == Convert.ToString((Int32)AdminUserCategory.OldATMTrader))
             {
