@@ -1071,8 +1071,6 @@ namespace LORVETRO.UserBL
         /// <param name="drcoll">DataRowCollection to retrieve details.</param>
         private void GetODINDetails(DataRowCollection drColl)
         {
-            int iMaskedValue = -1;
-
             string strDBIP = Convert.ToString(drColl[0]["sDBIP"]);
             string strDBName = Convert.ToString(drColl[0]["sDBName"]);
             string strDBLoginId = Convert.ToString(drColl[0]["sDBLoginId"]);

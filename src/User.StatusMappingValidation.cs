@@ -35,7 +35,6 @@ namespace LORVETRO.UserBL
             string strSendingMode = Convert.ToString(drUploadDetails[CSVColSendingMode]);
 
             bool bBroking = true;
-            bool bDemat = false;
 
             // bBroking is set to true just above, so the client id checks always run for this
             // upload type.
