@@ -1068,7 +1068,7 @@ namespace LORVETRO.UserBL
         /// <summary>
         /// To retrieve the ODIN details.
         /// </summary>
-        /// <param name="drcoll">DataRowCollection to retrieve details.</param>
+        /// <param name="drColl">DataRowCollection to retrieve details.</param>
         private void GetODINDetails(DataRowCollection drColl)
         {
             string strDBIP = Convert.ToString(drColl[0]["sDBIP"]);
